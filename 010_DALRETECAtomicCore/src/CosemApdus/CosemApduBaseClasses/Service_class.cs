@@ -1,0 +1,4 @@
+namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
+{
+    public enum Service_class { UNCONFIRMED, CONFIRMED }
+}

@@ -1,0 +1,20 @@
+using DALRETEC.Atomic.Core.Classes.Class17Components;
+using DALRETEC.Atomic.Core.HeadEndModels.Meter;
+using RabbitMq.Sender;
+using System.Net.Sockets;
+using Contracts;
+using Contracts.Enums;
+
+namespace DALRETEC.Atomic.Core.HeadEndModels.Dcus
+{
+    public class SaaDcu : DlmsCosemMeter
+    {
+        public SaaDcu(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Unknown) : base(metersocket, prtcl)
+        { }
+
+        public override AuthenticationTypeEnum specifyAssociationLevel()
+        {
+            return AuthenticationTypeEnum.HLS_GMAC;
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using DALRETEC.Atomic.Common;
+using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers.MacClasses;
+using System;
+using System.Collections.Generic;
+
+namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
+{
+    /// <summary>
+    /// Adds the frame format byte and flags around a pdu. The buffer takes the caller's list, so
+    /// that list is changed in place.
+    /// </summary>
+    public class Mac
+    {
+        ByteBuffer buffer;
+        public Mac()
+        {
+            buffer = new ByteBuffer();
+        }
+        public List<byte> addHeaderTrailers(List<byte> pdu)
+        {
+            buffer.bytes = pdu;
+            new FrameFormat(buffer).addHeader();
+            // Both flags are pushed at the front, so the frame starts with two 0x7E bytes and no
+            // closing flag is added.
+            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Front);
+            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Front);
+            return buffer.bytes;
+        }
+        public List<byte> removeHeaderTrailers(List<byte> MacPacket)
+        {
+            try
+            {
+                buffer.bytes = MacPacket;
+                // Checks only a single flag byte taken by popUInt8.
+                new Flag(buffer).removeFlag();
+                return buffer.bytes;
+            }
+            catch (Exception ex)
+            {
+                throw;
+            }
+        }
+
+
+    }
+}

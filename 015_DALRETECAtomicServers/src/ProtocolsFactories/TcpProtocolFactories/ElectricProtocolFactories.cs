@@ -1,0 +1,44 @@
+using DALRETEC.Atomic.Core.HeadEndModels.Meter;
+using DALRETEC.Atomic.Servers.ProtocolsFactories;
+using Hes.Models;
+using DALRETEC.Atomic.Servers.Protocols;
+
+namespace DALRETEC.Atomic.Servers.ProtocolsFactories.TcpProtocolFactories
+{
+    public class SolrifenProtocolDummyFactory : ITcpProtocolFactory
+    {
+        public SolrifenProtocolDummyFactory(DALRETEC.Atomic.Servers.Servers.IServer server)
+        {
+            this.server = server;
+        }
+
+        public override IProtocol CreateProtocol(BaseMeter meterParent)
+        {
+            return new SolrifenMeterProtocolDummy(server, meterParent);
+        }
+
+        public override BaseMeter CreateMeter()
+        {
+            Core.HeadEndModels.Meter.MeterFactory m = new Core.HeadEndModels.Meter.MeterFactory();
+            return m.createMeter(socket, "FID2");
+        }
+    }
+    public class SolrifenProtocolFactory : ITcpProtocolFactory
+    {
+        public SolrifenProtocolFactory(DALRETEC.Atomic.Servers.Servers.IServer server)
+        {
+            this.server = server;
+        }
+
+        public override IProtocol CreateProtocol(BaseMeter meterParent)
+        {
+            return new SolrifenMeterProtocol(server, meterParent);
+        }
+
+        public override BaseMeter CreateMeter()
+        {
+            Core.HeadEndModels.Meter.MeterFactory m = new Core.HeadEndModels.Meter.MeterFactory();
+            return m.createMeter(socket, "FID2");
+        }
+    }
+}

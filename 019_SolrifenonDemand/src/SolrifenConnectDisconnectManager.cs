@@ -1,0 +1,74 @@
+using Contracts;
+using Hes.Models.ConnectDisconnect;
+using Hes.Models.ConnectDisconnect.ResultLogger;
+using Hes.Models.ConnectDisconnect.ResultParser;
+using DALRETEC.Atomic.Common;
+using DALRETEC.Atomic.Core.Services;
+using System;
+using System.Threading.Tasks;
+
+namespace Solrifen.onDemand
+{
+    public class SolrifenConnectDisconnectManager : IMeterConnectDisconnectManager
+    {
+        public ConnectDisconnectInput connectDisconnectInput { get; set; }
+        public MeterActivationInfo meterActivationInfo { get; set; }
+        public SolrifenConnectDisconnectManager(ConnectDisconnectInput connectDisconnectInput, MeterActivationInfo meterActivationInfo)
+        {
+            this.connectDisconnectInput = connectDisconnectInput;
+            this.meterActivationInfo = meterActivationInfo;
+        }
+
+
+
+        public override async Task MeterConnectDisconnect()
+        {
+            // Exceptions are swallowed here, so a failed switch leaves no log entry unless the
+            // logger recorded it before throwing.
+            try
+            {
+                // The logger is created first so the outcome of the switch can be logged against
+                // the right sync or async target.
+                this.ConnectDisconnectLogger = createConnectDisconnectLogger();
+
+                Capture_Definition CaptureExecutionTime = new Capture_Definition();
+                // Written as a hex string of six bytes, the form this service expects for a
+                // logical name.
+                CaptureExecutionTime.logical_name = "000060030AFF";
+
+                // CONNECT maps to "1"; every other value of connectOrDisconnect, not only
+                // DISCONNECT, writes "0".
+                String satus = connectDisconnectInput.connectOrDisconnect == ConnectDisconnectInput.ConnectDisconnect.CONNECT ? "1" : "0";
+                Reading reading = await BasicServices.SingleGetSetAction(meterActivationInfo.meter, new Reading { capture_Definition = CaptureExecutionTime, Value = satus }, BasicServices.GetSetAction.SET_ONLY);
+
+                bool res = ResultChecker.SingleCheckSuccess(reading);
+
+                this.ConnectDisconnectLogger.log(reading.LatestReadingQualities, "Connect/Disconnect");
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        /// <summary>
+        /// Virtual, so a subclass can supply a different logger.
+        /// </summary>
+        public virtual IConnectDisconnectLogger createConnectDisconnectLogger()
+        {
+            IConnectDisconnectLogger connectDisconnectLogger;
+            if (connectDisconnectInput.syncAsync == ServiceEnums.MdmRequestSyncAsyncType.ASYNC)
+            {
+                // Async results are keyed by guidImageTransferInput, the request's ID field on
+                // this input.
+                connectDisconnectLogger = new AsyncConnectDisconnectLogger(meterActivationInfo.meter, connectDisconnectInput.guidImageTransferInput);
+            }
+            else
+            {
+                connectDisconnectLogger = new SyncConnectDisconnectLogger(this.connectDisconnectResultDetail);
+            }
+            return connectDisconnectLogger;
+        }
+
+    }
+}

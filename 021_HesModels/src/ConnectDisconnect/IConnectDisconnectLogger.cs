@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Contracts;
+
+namespace Hes.Models.ConnectDisconnect
+{
+    /// <summary>
+    /// One overload takes raw qualities, the other a success flag computed beforehand.
+    /// </summary>
+    public interface IConnectDisconnectLogger
+    {
+        void log(List<ReadingQuality> readingQualities, string additionalMessage);
+        void log(bool success, string additionalMessage);
+    }
+}

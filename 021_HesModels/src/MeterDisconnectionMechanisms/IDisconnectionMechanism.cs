@@ -1,0 +1,12 @@
+namespace Hes.Models.MeterDisconnectionMechanisms
+{
+    /// <summary>
+    /// Callbacks a meter uses for its three kinds of link failure.
+    /// </summary>
+    public interface IDisconnectionMechanism
+    {
+        void onDisconnect();
+        void onTimeOut();
+        void onWrapperProblem();
+    }
+}

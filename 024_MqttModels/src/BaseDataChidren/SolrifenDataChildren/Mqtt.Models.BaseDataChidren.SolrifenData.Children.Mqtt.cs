@@ -1,0 +1,31 @@
+namespace Mqtt.Models.BaseDataChidren.SolrifenDataChildren
+{
+    /// <summary>
+    /// DP, IP and LS add no members to SolrifenPushedData; only the type differs.
+    /// </summary>
+    public class DP : SolrifenPushChildren.SolrifenPushedData
+    {
+    }
+
+    public class IP : SolrifenPushChildren.SolrifenPushedData
+    {
+    }
+
+    public class LS : SolrifenPushChildren.SolrifenPushedData
+    {
+    }
+}
+
+namespace Mqtt.Models.BaseDataChidren.SolrifenPushChildren
+{
+    public class SolrifenPushedData
+    {
+        public string MacId
+        { get; set; }
+        public string Type
+        { get; set; }
+        public string RegisterCode
+        { get; set; }
+    }
+
+}

@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using Contracts;
+using Contracts.Data_Formats;
+using DALRETEC.Atomic.Common;
+
+namespace ParsersAndDecoders
+{
+    public class XmlParserToTlv
+    {
+        /// <summary>
+        /// fills TLV's based on XML string
+        /// </summary>
+        public static List<TLV> FillTLVsByXmlString(string xmlString)
+        {
+            try
+            {
+                if (String.IsNullOrEmpty(xmlString.Trim()))
+                {
+                    return null;
+                }
+                var tlv = new TLV();
+                var doc = XDocument.Parse(xmlString.Trim());
+                List<TLV> tlVs = new List<TLV>();
+                foreach (XElement element in doc.Elements())
+                {
+                    tlVs.Add(FillTlvByParentElement(element));
+                }
+                return tlVs;
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("Input XML string format problem " + ex.Message);
+            }
+        }
+
+
+        private static TLV FillTlvByParentElement(XElement parent)
+        {
+            var tlv = new TLV();
+            switch (parent.Name.LocalName.ToUpper())
+            {
+                    case "ARRAY":
+                        UInt32 len = 0;
+                        if (parent.Attribute("Len") != null)
+                        {
+                            len = (UInt32)parent.Attribute("Len");
+                        }
+                        else if (parent.Attribute("len") != null)
+                        {
+                            len = (UInt32)parent.Attribute("len");
+                        }
+                        else
+                        {
+                            throw new Exception("Len Attribute doesn't Exists");
+                        }
+                        var arrayElements = new List<XElement>(parent.Elements());
+                        if (len != arrayElements.Count)
+                        {
+                            throw new Exception("Len Attribute doesn't match the number of elements");
+                        }
+                        var tlvs = new TLV[len];
+                        var tlvsIndex = 0;
+                        foreach (XElement childElement in arrayElements)
+                        {
+                            tlvs[tlvsIndex++] = FillTlvByParentElement(childElement);
+                        }
+                        return new TLV(Data.ARRAY, len, tlvs);
+                    case "STRUCT":
+                        UInt32 subs = 0;
+                        if (parent.Attribute("Sub") != null)
+                        {
+                            subs = (UInt32)parent.Attribute("Sub");
+                        }
+                        else if (parent.Attribute("sub") != null)
+                        {
+                            subs = (UInt32)parent.Attribute("sub");
+                        }
+                        else
+                        {
+                            throw new Exception("Sub Attribute doesn't Exists");
+                        }
+                        var structElements = new List<XElement>(parent.Elements());
+                        if (subs != structElements.Count)
+                        {
+                            throw new Exception("Sub Attribute doesn't match the number of elements");
+                        }
+                        var structTlvs = new TLV[subs];
+                        var structTlvsIndex = 0;
+                        foreach (XElement childElement in structElements)
+                        {
+                            structTlvs[structTlvsIndex++] = FillTlvByParentElement(childElement);
+                        }
+                        return new TLV(Data.STRUCTURE, subs, structTlvs);
+                    case "SIMPLE":
+                        TLV.ReadingType_HE_MDM ftype = TLV.ReadingType_HE_MDM.Null;
+                        if (parent.Attribute("FType") != null)
+                        {
+                            ftype =
+                                (TLV.ReadingType_HE_MDM)
+                                    Enum.Parse(typeof(TLV.ReadingType_HE_MDM), ((String)parent.Attribute("FType")).Replace('-', '_'));
+                        }
+                        else if (parent.Attribute("Ftype") != null)
+                        {
+                            ftype =
+                                (TLV.ReadingType_HE_MDM)
+                                    Enum.Parse(typeof(TLV.ReadingType_HE_MDM),
+                                        ((String)parent.Attribute("Ftype")).Replace('-', '_'));
+                        }
+                        else if (parent.Attribute("ftype") != null)
+                        {
+                            ftype =
+                                (TLV.ReadingType_HE_MDM)
+                                    Enum.Parse(typeof(TLV.ReadingType_HE_MDM),
+                                        ((String)parent.Attribute("ftype")).Replace('-', '_'));
+                        }
+                        Data type;
+                        if (parent.Attribute("Type") != null)
+                        {
+                            type = (Data)Enum.Parse(typeof(Data), ((String)parent.Attribute("Type")).Replace('-', '_'));
+                        }
+                        else if (parent.Attribute("type") != null)
+                        {
+                            type = (Data)Enum.Parse(typeof(Data), ((String)parent.Attribute("type")).Replace('-', '_'));
+                        }
+                        else
+                        {
+                            throw new Exception("Type Attribute Doesn't Exists");
+                        }
+                        UInt32 valLen = 0;
+                        Object val = new object();
+                        String valString = String.Empty;
+                        if (parent.Element("Val") != null)
+                        {
+                            valString = parent.Element("Val").Value;
+                        }
+                        else if (parent.Element("val") != null)
+                        {
+                            valString = parent.Element("val").Value;
+                        }
+                        else
+                        {
+                            throw new Exception("Value Attribute Doesn't Exists");
+                        }
+                        switch (type)
+                        {
+                            case Data.NULL_DATA:
+                                break;
+                            case Data.BOOLEAN:
+                                valLen = 1;
+                                val = valString;
+                                break;
+                            case Data.BIT_STRING:
+                                valLen = (UInt32)valString.Length;
+                                val = valString;
+                                break;
+                            case Data.DOUBLE_LONG:
+                                valLen = 4;
+                                val = Convert.ToInt32(valString);
+                                break;
+                            case Data.DOUBLE_LONG_UNSIGNED:
+                                valLen = 4;
+                                val = Convert.ToUInt32(valString);
+                                break;
+                            case Data.OCTET_STRING:
+                                valLen = (UInt32)valString.Length;
+                                val = valString;
+                                break;
+                            case Data.VISIBLE_STRING:
+                                valLen = (UInt32)valString.Length;
+                                val = valString;
+                                break;
+                            case Data.UTF8_STRING:
+                                valLen = (UInt32)valString.Length;
+                                val = valString;
+                                break;
+                            case Data.BCD:
+                                break;
+                            case Data.INTEGER:
+                                valLen = 1;
+                                val = valString;
+                                break;
+                            case Data.LONG:
+                                valLen = 2;
+                                val = valString;
+                                break;
+                            case Data.UNSIGNED_CHAR:
+                                valLen = 1;
+                                val = valString;
+                                break;
+                            case Data.LONG_UNSIGNED:
+                                valLen = 2;
+                                val = valString;
+                                break;
+                            case Data.COMPACT_ARRAY:
+                                break;
+                            case Data.LONG64:
+                                valLen = 8;
+                                val = valString;
+                                break;
+                            case Data.LONG64_UNSIGNED:
+                                valLen = 8;
+                                val = valString;
+                                break;
+                            case Data.ENUMERATE:
+                                valLen = 1;
+                                val = valString;
+                                break;
+                            case Data.FLOAT32:
+                                break;
+                            case Data.FLOAT64:
+                                break;
+                            case Data.DATE_TIME: //19
+                            case Data.DATE: //26
+                            case Data.TIME: //27
+                                valLen = (UInt32)valString.Length;
+                                val = valString;
+                                break;
+                            case Data.DONT_CARE:
+                                break;
+                            default:
+                                if ((int)type == 254 || (int)type == 253)
+                                    break;
+                                throw new ArgumentOutOfRangeException();
+                        }
+
+                        if (ftype == TLV.ReadingType_HE_MDM.Null)
+                        {
+                            return new TLV(type, valLen, val);
+                        }
+                        else
+                        {
+                            return new TLV(type, valLen, val, ftype);
+                        }
+                   
+                    default:
+                        
+                        throw new Exception("value can not be Parsed in the xml format!");
+                }
+        }
+    }
+}
