@@ -23,7 +23,7 @@ namespace Contracts
         [DataMember]
         public ushort data_index { get; set; }
         [DataMember]
-        public ReadingType readingtype { get; set; }
+        public TLV.ReadingType_HE_MDM readingtype { get; set; }
 
        
     }

@@ -563,7 +563,7 @@ namespace Contracts
             // DotnetDateTime is set only by the full constructor. After parsing it is the default
             // DateTime, so the Persian values used below come from that, not from the stored
             // fields.
-            int[] ShamsiDate = Calendar.ConvertToPersian(DotnetDateTime).ArrayType;//روز تا سال و میلادی به شمسی
+            int[] ShamsiDate = Persia.Calendar.ConvertToPersian(DotnetDateTime).ArrayType;//روز تا سال و میلادی به شمسی
 
             // Any null status makes the comparison false, so dates that were parsed always come
             // out as "key=value;" text.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Enums;
+using static Contracts.Enums;
 
 namespace Contracts {
 

@@ -58,6 +58,22 @@ namespace Contracts {
             this.asyncSentFlag = false;
         }
 
+        /// <summary>
+        /// Leaves Source at its first value, HeadEndSystem.
+        /// </summary>
+        public ReadingQuality(Error comment) {
+            this.Comment = comment;
+            this.TimeStamp = DateTime.Now.ToString();
+            this.asyncSentFlag = false;
+        }
+
+        public ReadingQuality(Error comment, string AdditionalComment) {
+            this.Comment = comment;
+            this.AdditionalComment = AdditionalComment;
+            this.TimeStamp = DateTime.Now.ToString();
+            this.asyncSentFlag = false;
+        }
+
         public ReadingQuality() {
             asyncSentFlag = false;
         }

@@ -1,5 +1,5 @@
 using DALRETEC.Atomic.Ciphering.AesGcmManagement;
-using DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
+using static DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
 using DALRETEC.Atomic.Ciphering.Model.Keys;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core;
@@ -8,7 +8,7 @@ using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.EncryptDecryptManager;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using System.Collections.Generic;
 
 namespace DALRETEC.Atomic.BusinessLogic

@@ -27,7 +27,7 @@ namespace DALRETEC.Atomic.ClockSync
                 {
                     // Only the Gregorian and Jalali values write a command; for any other calendar
                     // the first reading keeps whatever value it already had.
-                    if (ameterReading.Meter.calendar == CalendarType.Gregtorgian)
+                    if (ameterReading.Meter.calendar == CalendarType.Gregorian)
                     {
                         // The payload always carries the value 1.
                         ameterReading.Readings[0].Value = "<Simple Type=\"GregorgianClockSync\"> <Val>" + "" + 1 + "</Val> </Simple>";

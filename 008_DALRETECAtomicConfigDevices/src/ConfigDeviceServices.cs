@@ -66,11 +66,11 @@ namespace DALRETEC.Atomic.ConfigDevices
             {
                 // None and PLC give no manager; only SOLRIFEN gets one, carrying the shared result
                 // entry.
-                case ApplicationProtocol.None:
+                case ApplicationProtocol.NotDetermined:
                     return null;
                 case ApplicationProtocol.PLC:
                     return null;
-                case ApplicationProtocol.SOLRIFEN:
+                case ApplicationProtocol.Solrifen:
                     IConfigDeviceManager solrifenConfigDeviceManager = new SolrifenConfigDeviceManager(configDeviceInput, meter);
                     solrifenConfigDeviceManager.ConfigDeviceResultDetail = configDeviceResultDetail;
                     return solrifenConfigDeviceManager;

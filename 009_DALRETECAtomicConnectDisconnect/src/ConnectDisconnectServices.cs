@@ -124,7 +124,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect
         }
 
         /// <summary>
-        /// Chooses the manager by the meter's active application protocol. IEC and HDLC share the
+        /// Chooses the manager by the meter's active application protocol. DLMS over TCP/UDP/IP and plain DLMS share the
         /// DLMS manager, and any other protocol throws, which faults that meter's task.
         /// </summary>
         public virtual IMeterConnectDisconnectManager createMeterConnectDisconnectManager(MeterActivationInfo meterActivationInfo , ConnectDisconnectResultDetail connectDisconnectResultDetail)
@@ -132,13 +132,13 @@ namespace DALRETEC.Atomic.ConnectDisconnect
             var applicationProtocol = meterActivationInfo.meter.getActiveConnectionInteface().ApplicationProtocol;
             switch (applicationProtocol)
             {
-                case ApplicationProtocol.IEC:
-                case ApplicationProtocol.HDLC:
+                case ApplicationProtocol.DlmsOverTcpUdpIp:
+                case ApplicationProtocol.Dlms:
                     return new DlmsConnectDisconnectManager(connectDisconnectInput, meterActivationInfo)
                     {
                         connectDisconnectResultDetail = connectDisconnectResultDetail
                     };
-                case ApplicationProtocol.SOLRIFEN:
+                case ApplicationProtocol.Solrifen:
                     return new Solrifen.onDemand.SolrifenConnectDisconnectManager(connectDisconnectInput, meterActivationInfo)
                     {
                         connectDisconnectResultDetail = connectDisconnectResultDetail

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Contracts;
  
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Common.DataAccess.Connector;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Common.ServiceClients;
 using DALRETEC.Atomic.Common.ServiceContracts;

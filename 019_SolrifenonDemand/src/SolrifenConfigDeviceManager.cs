@@ -1,7 +1,6 @@
 using Contracts;
 using Hes.Models.ConfigDevices;
 using Hes.Models.ConfigDevices.ResultLogger;
-using Hes.Models.ConfigDevices.ResultParser;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.Services;
 using System;

@@ -1,7 +1,6 @@
 using Contracts;
 using Hes.Models.ConnectDisconnect;
 using Hes.Models.ConnectDisconnect.ResultLogger;
-using Hes.Models.ConnectDisconnect.ResultParser;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.Services;
 using System;

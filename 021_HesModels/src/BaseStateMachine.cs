@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Common.LockingClasses;
-using Contracts.ServiceEnums;
+using static Contracts.ServiceEnums;
 using Contracts;
-using Contracts.Enums;
-using Contracts.IServiceClient;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Ciphering;
-using DALRETEC.Atomic.Ciphering.Context;
 
 namespace Hes.Models
 {

@@ -1,5 +1,5 @@
 using Contracts;
-using DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
+using static DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
 using DALRETEC.Atomic.Ciphering.Model.Keys;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
@@ -7,6 +7,7 @@ using DALRETEC.Atomic.Common.ServiceClients;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Key = DALRETEC.Atomic.Ciphering.Model.Keys.Key;
 
 namespace Hes.Models
 {

@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using Newtonsoft.Json;
 using ParsersAndDecoders;
 using System;

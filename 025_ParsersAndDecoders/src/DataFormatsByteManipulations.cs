@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Contracts;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using DALRETEC.Atomic.Common;
 
 namespace ParsersAndDecoders

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Contracts;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using DALRETEC.Atomic.Common;
 
 namespace ParsersAndDecoders

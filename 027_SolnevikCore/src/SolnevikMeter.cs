@@ -12,11 +12,10 @@ using Velvovik.ApplicationLayer.ApplicationLayerFrameChildren;
 using Hes.Models.MeterDisconnectionMechanisms;
 using Hes.Models.TransportLayers;
 using Dlt645;
-using Hes.Models.Json;
 using Velvovik.DataLink;
 using DALRETEC.Atomic.Common;
 using Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwardingChildren;
-using Velvovik.ApplicationLayer.ApplicationLayerFrame;
+using static Velvovik.ApplicationLayer.ApplicationLayerFrame;
 
 namespace Solnevik.Core
 {

@@ -1,8 +1,4 @@
-using DALRETEC.Atomic.BusinessLogic.AmiStateMachines.HeadEnd.GeneralServices;
-using DALRETEC.Atomic.BusinessLogic.AmiStateMachines.HeadEnd.TariffServices;
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Common.AmiStateMachines;
-using DALRETEC.Atomic.Common.AmiStateMachines.BasicEventSimulator.HeadEnd;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Common.MasterService;
 using DALRETEC.Atomic.Common.ServiceClients;
@@ -14,13 +10,6 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using System.Timers;
-using DALRETEC.Atomic.BusinessLogic.AmiStateMachines;
-using DALRETEC.Atomic.BusinessLogic.AmiStateMachines.DSMR.HES;
-using DALRETEC.Atomic.BusinessLogic.Services.Instrumentation.DFCC;
-using DALRETEC.Atomic.Common.AmiStateMachines.DSMR;
-using DALRETEC.Atomic.Common.AmiStateMachines.DSMR.HeadEnd;
-using DALRETEC.Atomic.Common.AmiStateMachines.DSMR.HeadEnd.KeyManagement;
-using DALRETEC.Atomic.Common.AmiStateMachines.DSMR.HeadEnd.TOUTariff;
 using RabbitMq.Sender;
 
 namespace DALRETEC.Atomic.BusinessLogic.Services

@@ -7,26 +7,17 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using DALRETEC.Atomic.Core.Logger;
 using DALRETEC.Atomic.Core.Queues.Clients.ClientsRequests;
 using DALRETEC.Atomic.Core;
 using DALRETEC.Atomic.Core.Services;
 using DALRETEC.Atomic.Servers;
-using DALRETEC.Atomic.Core.CipheringInfo;
 using DALRETEC.Atomic.Ciphering;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
-using DALRETEC.Atomic.Core.Repositories;
-using Contracts.ServiceEnums;
+using static Contracts.ServiceEnums;
 using Solrifen.Core.Services;
-using DALRETEC.Atomic.Common.Queues;
 using System.IO.Pipes;
 using System.Runtime.Serialization.Json;
-using DALRETEC.Atomic.Core.Messaging;
-using DALRETEC.Atomic.Common.Services;
-using DALRETEC.Atomic.Core.Variables;
-using DALRETEC.Atomic.Core.Ciphering;
-using DALRETEC.Atomic.Core.Queues.Clients.Mqtt;
 using DALRETEC.Atomic.ClockSync;
 using DALRETEC.Atomic.ImageTransfer.Services;
 using DALRETEC.Atomic.Tariff.Services;
@@ -34,10 +25,8 @@ using DALRETEC.Atomic.ConnectDisconnect;
 using DALRETEC.Atomic.ConfigDevices;
 using DALRETEC.Atomic.Common.ServiceContracts;
 using DALRETEC.Atomic.HeToRf;
-using DALRETEC.Atomic.Ciphering.Info;
 using DALRETEC.Atomic.KeyManagement.Services;
 using DALRETEC.Atomic.KeyManagement.KeyTransferResultLogger;
-using Contracts.Messaging.Mqtt.Request.Meter;
 
 namespace DALRETEC.Atomic.BusinessLogic.Services
 {

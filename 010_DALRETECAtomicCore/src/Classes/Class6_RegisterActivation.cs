@@ -1,5 +1,5 @@
 using DALRETEC.Atomic.Core.Classes.ClassesComponents;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 
 namespace DALRETEC.Atomic.Core.Classes
 {

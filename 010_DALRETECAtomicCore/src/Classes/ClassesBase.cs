@@ -1,4 +1,4 @@
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using DALRETEC.Atomic.Core.Classes.ClassesComponents;
 using System;
 

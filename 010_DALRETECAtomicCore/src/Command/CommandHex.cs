@@ -1,6 +1,6 @@
 using System;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common.Logger.Models;
 
 namespace DALRETEC.Atomic.Core.Command

@@ -4,11 +4,11 @@ using System.Linq;
 using DALRETEC.Atomic.Ciphering.AesGcmManagement;
 using DALRETEC.Atomic.Ciphering.Libs;
 using DALRETEC.Atomic.Ciphering.Model;
-using DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
+using static DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
 using DALRETEC.Atomic.Ciphering.Model.Keys;
 using Contracts;
 using static Contracts.Utility;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using DALRETEC.Atomic.Ciphering.AesGcmManagement;
 using DALRETEC.Atomic.Ciphering.Libs;
 using DALRETEC.Atomic.Ciphering.Model;
-using DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
+using static DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
 using DALRETEC.Atomic.Ciphering.Model.Keys;
 using static Contracts.Utility;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
@@ -12,6 +12,7 @@ using DALRETEC.Atomic.Common.Specifications;
 using Contracts;
 using DALRETEC.Atomic.Core.CosemApdus;
 using ParsersAndDecoders;
+using Key = DALRETEC.Atomic.Ciphering.Model.Keys.Key;
 
 namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 {
@@ -22,7 +23,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
             XDLMS_APDU apdu, InvocationCounter invocationCounter,
             SecurityType securityType, Key Encryption_Key,
             GlobalKey Authentication_Key, ServerSystemTitle serverSystemTitle,
-            Security_Suite_Id securitySuiteId = Security_Suite_Id.Gcm128,
+            Security_Suite_Id securitySuiteId = Security_Suite_Id.Zero,
             CompressionUse compressionUse = CompressionUse.NoCompression)
         {
 

@@ -1,6 +1,5 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using solnevik.Models;
 using System;
 using System.Collections.Generic;
 

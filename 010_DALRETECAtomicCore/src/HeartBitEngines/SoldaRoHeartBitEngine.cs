@@ -1,9 +1,6 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren;
 using DALRETEC.Atomic.Core.Model.BlueBookModels;
-using DALRETEC.Atomic.Core.WrapperTcpAdapter;
-using DALRETEC.Atomic.RF.SerialInterface;
-using solnevik.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

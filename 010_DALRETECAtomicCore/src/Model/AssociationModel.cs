@@ -1,4 +1,4 @@
-using Contracts.Enums;
+using static Contracts.Enums;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.ServiceEnums;
+using static Contracts.ServiceEnums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Core.CosemApdus;

@@ -4,12 +4,12 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Contracts;
-using Contracts.ServiceEnums;
+using static Contracts.ServiceEnums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Core.Phases;
 using DALRETEC.Atomic.Core.Queues.Clients.ClientsRequests;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.Services
 {

@@ -1,12 +1,8 @@
 using System;
 using Contracts;
-using Ciphering.Type;
-using DALRETEC.Atomic.Core.DataModel;
-using Ciphering;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState;
-using Common.Enums.Dlms;
 
 namespace DALRETEC.Atomic.Core.StateMachine
 {

@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;

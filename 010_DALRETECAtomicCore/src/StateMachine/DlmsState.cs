@@ -5,7 +5,6 @@ using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
-using DALRETEC.Atomic.Core.StateMachine.MeterInfoGettingService.States;
 using Hes.Models;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Contracts;
-using Contracts.ProtocolWrapper;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using Hes.Models;

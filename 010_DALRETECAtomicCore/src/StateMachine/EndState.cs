@@ -1,6 +1,5 @@
 using Contracts;
 using Solrifen.Core.IntergrationLayerService.SynchronousService;
-using DALRETEC.Atomic.Common.Dttos.DataAggregationModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using Hes.Models;
 using Solnevik.Core;

@@ -12,7 +12,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
     /// بایت های دستور و پاسخ مشخصی در قالب هگز استرینگ
     /// توالی های ارسال و دریافت و همچنین وضعیت موفقیت ان را ذخیره میکند
     /// </summary>
-    public class HeStateHex : BaseState
+    public abstract class HeStateHex : BaseState
     {
         public override string STATE_TAG => "HeStateHex";
 

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Contracts;
 using Contracts.ProtocolsModels.ObjectModels;
-using Contracts.ProtocolWrapper;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;

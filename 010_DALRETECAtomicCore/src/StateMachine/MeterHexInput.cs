@@ -1,6 +1,6 @@
 using Contracts;
-using Contracts.HeadEndHex;
-using Contracts.ServiceEnums;
+using static Contracts.HeadEndHex;
+using static Contracts.ServiceEnums;
 using DALRETEC.Atomic.Core.StateMachine.ChildrenHeStateHexSend;
 using Hes.Models;
 using System;

@@ -1,16 +1,14 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Models.Meters;
 using Hes.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Core;
-using Contracts.Enums;
+using static Contracts.Enums;
 using Contracts;
-using Contracts.Masters;
 using DALRETEC.Atomic.Common.Logger;
 
 namespace DALRETEC.Atomic.Core.StateMachine

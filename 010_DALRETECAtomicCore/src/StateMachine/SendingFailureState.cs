@@ -1,9 +1,6 @@
-using DALRETEC.Atomic.Layers;
-using DALRETEC.Atomic.Models.Meters;
 using Hes.Models;
 using Contracts;
-using Contracts.Enums;
-using Contracts.Masters;
+using static Contracts.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

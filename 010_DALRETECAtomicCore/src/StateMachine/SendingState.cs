@@ -1,14 +1,12 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Common.Logger;
-using DALRETEC.Atomic.Layers;
-using DALRETEC.Atomic.Models.Meters;
 using Hes.Models;
 using System;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core;
-using Contracts.Enums;
+using static Contracts.Enums;
 using Contracts;
 
 namespace DALRETEC.Atomic.Core.StateMachine

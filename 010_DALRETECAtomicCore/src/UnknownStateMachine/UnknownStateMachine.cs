@@ -1,11 +1,7 @@
 using Contracts;
-using Contracts.Info;
 using Hes.Models;
-using DALRETEC.Atomic.Core.DataModel;
-using DALRETEC.Atomic.Core.DlmsWorker;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine;
-using DALRETEC.Atomic.Core.StateMachine.MeterState.Components;
 using DALRETEC.Atomic.Common;
 using System;
 using System.Collections.Generic;

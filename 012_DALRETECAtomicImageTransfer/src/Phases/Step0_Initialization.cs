@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Contracts;
 using DALRETEC.Atomic.Core;
 using DALRETEC.Atomic.Core.Services;
+using DALRETEC.Atomic.ImageTransfer.ResultLogger;
 
 namespace DALRETEC.Atomic.ImageTransfer.Phases
 {

@@ -1,6 +1,5 @@
 using Contracts;
 using DALRETEC.Atomic.Common;
-using Hes.Logging;
 using Hes.Models;
 using System;
 using System.Collections.Generic;

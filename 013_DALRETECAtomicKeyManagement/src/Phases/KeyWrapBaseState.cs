@@ -1,11 +1,9 @@
 using Contracts;
 using DALRETEC.Atomic.KeyManagement.Model;
 using DALRETEC.Atomic.KeyManagement.KeyTransferResultLogger;
-using Hes.Logging;
 using System;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using Contracts.Locking;
 
 namespace DALRETEC.Atomic.KeyManagement.Phases
 {

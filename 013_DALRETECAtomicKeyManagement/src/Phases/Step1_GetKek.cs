@@ -1,5 +1,4 @@
 using DALRETEC.Atomic.Ciphering.Model.Keys;
-using Hes.Logging;
 using System;
 using System.Threading.Tasks;
 

@@ -1,11 +1,9 @@
 using Contracts;
-using Hes.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using Contracts.Locking;
 using DALRETEC.Atomic.KeyManagement.KeyWrap_Management;
 using DALRETEC.Atomic.KeyManagement.Model;
 

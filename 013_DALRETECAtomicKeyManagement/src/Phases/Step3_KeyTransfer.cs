@@ -3,13 +3,11 @@ using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core;
 using DALRETEC.Atomic.Core.Services;
 using DALRETEC.Atomic.KeyManagement.Model;
-using Hes.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using Contracts.Locking;
 using DALRETEC.Atomic.KeyManagement.KeyTransferResultLogger;
 
 namespace DALRETEC.Atomic.KeyManagement.Phases

@@ -1,9 +1,7 @@
 using Contracts;
-using Hes.Logging;
 using System;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
-using Contracts.Locking;
 using Hes.Models;
 
 namespace DALRETEC.Atomic.KeyManagement.Phases

@@ -1,7 +1,6 @@
 using Contracts;
 using DALRETEC.Atomic.KeyManagement.KeyTransferResultLogger;
 using DALRETEC.Atomic.KeyManagement.Phases;
-using Hes.Logging;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

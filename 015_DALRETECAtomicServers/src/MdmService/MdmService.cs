@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using Contracts;
-using Contracts.SmsServicesContracts;
 
 namespace DALRETEC.Atomic.Servers.MdmService
 {
@@ -110,83 +109,6 @@ namespace DALRETEC.Atomic.Servers.MdmService
                 propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
             }
         }
-    }
-    
-    /// <remarks/>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    public interface IMdmService
-    {
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/RegisterReadyReadings", ReplyAction="http://tempuri.org/IMdmService/RegisterReadyReadingsResponse")]
-        bool RegisterReadyReadings(System.Collections.Generic.List<Contracts.Reading> param, bool push);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/RegisterReadyReadings", ReplyAction="http://tempuri.org/IMdmService/RegisterReadyReadingsResponse")]
-        System.Threading.Tasks.Task<bool> RegisterReadyReadingsAsync(System.Collections.Generic.List<Contracts.Reading> param, bool push);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/asyncPartialResponseErrors", ReplyAction="http://tempuri.org/IMdmService/asyncPartialResponseErrorsResponse")]
-        bool asyncPartialResponseErrors(System.Collections.Generic.List<Contracts.ReadingQuality> readingQualities);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/asyncPartialResponseErrors", ReplyAction="http://tempuri.org/IMdmService/asyncPartialResponseErrorsResponse")]
-        System.Threading.Tasks.Task<bool> asyncPartialResponseErrorsAsync(System.Collections.Generic.List<Contracts.ReadingQuality> readingQualities);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistTarrif", ReplyAction="http://tempuri.org/IMdmService/PersistTarrifResponse")]
-        bool PersistTarrif(System.Collections.Generic.List<Contracts.TariffResultDetail> tarrifResult);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistTarrif", ReplyAction="http://tempuri.org/IMdmService/PersistTarrifResponse")]
-        System.Threading.Tasks.Task<bool> PersistTarrifAsync(System.Collections.Generic.List<Contracts.TariffResultDetail> tarrifResult);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistFirmwareUpgrade", ReplyAction="http://tempuri.org/IMdmService/PersistFirmwareUpgradeResponse")]
-        bool PersistFirmwareUpgrade(System.Collections.Generic.List<Contracts.ImageTransferResultDetail> imageTransferResultDetailList);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistFirmwareUpgrade", ReplyAction="http://tempuri.org/IMdmService/PersistFirmwareUpgradeResponse")]
-        System.Threading.Tasks.Task<bool> PersistFirmwareUpgradeAsync(System.Collections.Generic.List<Contracts.ImageTransferResultDetail> imageTransferResultDetailList);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistConnectDisconnect", ReplyAction="http://tempuri.org/IMdmService/PersistConnectDisconnectResponse")]
-        bool PersistConnectDisconnect(System.Collections.Generic.List<Contracts.ConnectDisconnectResultDetail> connectDisconnectResult);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistConnectDisconnect", ReplyAction="http://tempuri.org/IMdmService/PersistConnectDisconnectResponse")]
-        System.Threading.Tasks.Task<bool> PersistConnectDisconnectAsync(System.Collections.Generic.List<Contracts.ConnectDisconnectResultDetail> connectDisconnectResult);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistFirmwareHex", ReplyAction="http://tempuri.org/IMdmService/PersistFirmwareHexResponse")]
-        bool PersistFirmwareHex(System.Collections.Generic.List<Contracts.HeadEndHexOutput> headEndHexs);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/PersistFirmwareHex", ReplyAction="http://tempuri.org/IMdmService/PersistFirmwareHexResponse")]
-        System.Threading.Tasks.Task<bool> PersistFirmwareHexAsync(System.Collections.Generic.List<Contracts.HeadEndHexOutput> headEndHexs);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/GetListOfSmsProvider", ReplyAction="http://tempuri.org/IMdmService/GetListOfSmsProviderResponse")]
-        System.Collections.Generic.List<Contracts.SmsServicesContracts.SmsServiceProvider> GetListOfSmsProvider();
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/GetListOfSmsProvider", ReplyAction="http://tempuri.org/IMdmService/GetListOfSmsProviderResponse")]
-        System.Threading.Tasks.Task<System.Collections.Generic.List<Contracts.SmsServicesContracts.SmsServiceProvider>> GetListOfSmsProviderAsync();
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/NewEvent", ReplyAction="http://tempuri.org/IMdmService/NewEventResponse")]
-        void NewEvent(string atomicIpAddress, string atomicPort, System.Collections.Generic.List<Contracts.MeterEvent> meterEvents);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/NewEvent", ReplyAction="http://tempuri.org/IMdmService/NewEventResponse")]
-        System.Threading.Tasks.Task NewEventAsync(string atomicIpAddress, string atomicPort, System.Collections.Generic.List<Contracts.MeterEvent> meterEvents);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/GasDailyMetrics", ReplyAction="http://tempuri.org/IMdmService/GasDailyMetricsResponse")]
-        void GasDailyMetrics(Contracts.SendDailyMetrics sendDailyMetrics);
-        
-        /// <remarks/>
-        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMdmService/GasDailyMetrics", ReplyAction="http://tempuri.org/IMdmService/GasDailyMetricsResponse")]
-        System.Threading.Tasks.Task GasDailyMetricsAsync(Contracts.SendDailyMetrics sendDailyMetrics);
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]

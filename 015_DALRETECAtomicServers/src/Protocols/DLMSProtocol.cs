@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
@@ -34,7 +34,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
                 // A failed association aborts the sequence, and the catch block below releases the
                 // connection.
-                if ((await MeterParent.AssociationAsync(AuthenticationTypeEnum.AssociationOrHighLow)).result !=
+                if ((await MeterParent.AssociationAsync(AuthenticationTypeEnum.NoSecurityLn)).result !=
                     AssociationStatus.Success)
                     throw new Exception("Public Association Failed.....");
                 
@@ -76,7 +76,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
                 // the cast throws. The new meter takes over the same listener socket.
                 var tfc = new MeterFactory().createMeter(
                     ((Hes.Models.TransportLayers.TcpListenerConnectionManager) MeterParent.ConManager)
-                    .listenerSocket, "TFC", Contracts.ApplicationProtocol.Tcp);
+                    .listenerSocket, "TFC", Contracts.ApplicationProtocol.Wrapper);
                 tfc.assignMeterName(logicalDevName.DeviceName);
                 return tfc;
             }
@@ -85,7 +85,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
                 var tfc = new MeterFactory().createMeter(
                     ((Hes.Models.TransportLayers.TcpListenerConnectionManager) MeterParent.ConManager)
-                    .listenerSocket, "EAA", Contracts.ApplicationProtocol.Tcp);
+                    .listenerSocket, "EAA", Contracts.ApplicationProtocol.Wrapper);
                 tfc.assignMeterName(logicalDevName.DeviceName);
                 return tfc;
             }
@@ -94,7 +94,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
                 var d = new MeterFactory().createMeter(
                     ((Hes.Models.TransportLayers.TcpListenerConnectionManager) MeterParent.ConManager)
-                    .listenerSocket, "BSC", Contracts.ApplicationProtocol.Tcp);
+                    .listenerSocket, "BSC", Contracts.ApplicationProtocol.Wrapper);
                 d.assignMeterName(logicalDevName.DeviceName);
                 return d;
             }
@@ -103,7 +103,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
                 var d = new MeterFactory().createMeter(
                     ((Hes.Models.TransportLayers.TcpListenerConnectionManager) MeterParent.ConManager)
-                    .listenerSocket, "PRG", Contracts.ApplicationProtocol.Tcp);
+                    .listenerSocket, "PRG", Contracts.ApplicationProtocol.Wrapper);
                 d.assignMeterName(logicalDevName.DeviceName);
                 return d;
             }
@@ -112,7 +112,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
                 var d = new MeterFactory().createMeter(
                     ((Hes.Models.TransportLayers.TcpListenerConnectionManager) MeterParent.ConManager)
-                    .listenerSocket, "SAA", Contracts.ApplicationProtocol.Tcp);
+                    .listenerSocket, "SAA", Contracts.ApplicationProtocol.Wrapper);
                 d.assignMeterName(logicalDevName.DeviceName);
                 return d;
             }
@@ -123,7 +123,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
                 var p = new MeterFactory().createMeter(
                     ((Hes.Models.TransportLayers.TcpListenerConnectionManager) MeterParent.ConManager)
                     .listenerSocket, "FID2HXE",
-                    Contracts.ApplicationProtocol.Tcp);
+                    Contracts.ApplicationProtocol.Wrapper);
                 p.assignMeterName(logicalDevName.DeviceName);
                 return p;
             }

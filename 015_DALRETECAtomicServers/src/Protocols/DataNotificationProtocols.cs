@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using Contracts;
 using System.Net.Sockets;
-using static DALRETEC.Atomic.Core.CosemApdus.GBTs.GeneralBlockTransfer;
 using DALRETEC.Atomic.Servers.DataNotificationsPerConnection;
 using DALRETEC.Atomic.Servers.Protocols;
 

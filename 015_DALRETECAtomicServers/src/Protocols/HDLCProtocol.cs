@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using Hes.Models;
 
@@ -32,7 +32,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
              
 
-                if ((await MeterParent.AssociationAsync(AuthenticationTypeEnum.AssociationOrHighLow)).result !=
+                if ((await MeterParent.AssociationAsync(AuthenticationTypeEnum.NoSecurityLn)).result !=
                     AssociationStatus.Success)
                     throw new Exception("Public Association Failed.....");
                 var logicalDevName = await MeterParent.GetMrid();

@@ -47,13 +47,13 @@ namespace DALRETEC.Atomic.Servers.Protocols
             {
                 // The cast requires ConManager to be a TcpListenerConnectionManager, otherwise it
                 // throws. The new meter reuses the same socket.
-                var tfc = new MeterFactory().createMeter(((Hes.Models.TransportLayers.TcpListenerConnectionManager)MeterParent.ConManager).listenerSocket, "TFC", Contracts.ApplicationProtocol.Tcp);
+                var tfc = new MeterFactory().createMeter(((Hes.Models.TransportLayers.TcpListenerConnectionManager)MeterParent.ConManager).listenerSocket, "TFC", Contracts.ApplicationProtocol.Wrapper);
                 tfc.assignMeterName(logicalDevName.DeviceName);
                 return tfc;
             }
             else if (MeterParent.LogicalDeviceName.DeviceName.Contains("BSC"))
             {
-                var d = new MeterFactory().createMeter(((Hes.Models.TransportLayers.TcpListenerConnectionManager)MeterParent.ConManager).listenerSocket, "BSC", Contracts.ApplicationProtocol.Tcp);
+                var d = new MeterFactory().createMeter(((Hes.Models.TransportLayers.TcpListenerConnectionManager)MeterParent.ConManager).listenerSocket, "BSC", Contracts.ApplicationProtocol.Wrapper);
                 d.assignMeterName(logicalDevName.DeviceName);
                 return d;
             }

@@ -1,6 +1,5 @@
 using Contracts;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Servers.InterRuntimeServer;
 using DALRETEC.Atomic.Servers.Protocols;
 using DALRETEC.Atomic.Servers.ProtocolsFactories.TcpProtocolFactories;
 using Hes.Models;

@@ -30,7 +30,7 @@ namespace DALRETEC.Atomic.Servers.Servers
             ITcpProtocolFactory tcpProtocolFactory = new DLMSProtocolFactory(this);
             // Pool size comes from ConfigurableConsts.DlmsServerThreads.
             ITcpDispatcher tcpDispatcher = new TcpPoolDispatcher(ConfigurableConsts.DlmsServerThreads);
-            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Tcp);
+            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Wrapper);
         }
     }
 }

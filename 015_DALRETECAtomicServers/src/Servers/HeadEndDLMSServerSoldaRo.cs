@@ -26,7 +26,7 @@ namespace DALRETEC.Atomic.Servers.Servers
             ITcpProtocolFactory protocolFactory = new DLMSProtocoSoldaroFactory(this);
             // Pool size comes from its own configuration value, separate from the other servers.
             ITcpDispatcher dispatcher = new TcpPoolDispatcher(DALRETEC.Atomic.Common.ConfigurableConsts.CustomSoldaRoServerThreads);
-            dispatcher.startDispatching(tcpListener2, protocolFactory, _port, ApplicationProtocol.Solnevik_Binary);
+            dispatcher.startDispatching(tcpListener2, protocolFactory, _port, ApplicationProtocol.Solnevik);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace DALRETEC.Atomic.Servers.Servers
             ITcpDispatcher dispatcher = new TcpPoolDispatcher(DALRETEC.Atomic.Common.ConfigurableConsts.CustomSelriViaServerThreads);
             // Passes the same protocol value as the other servers; the meter-specific framing
             // comes from the factory.
-            dispatcher.startDispatching(tcpListener2, protocolFactory, _port, ApplicationProtocol.Solnevik_Binary);
+            dispatcher.startDispatching(tcpListener2, protocolFactory, _port, ApplicationProtocol.Solnevik);
         }
         /// <summary>
         /// Overrides the default strategy so that every meter gets its keys straight away instead

@@ -7,7 +7,7 @@ namespace DALRETEC.Atomic.Servers.Servers
 {
     /// <summary>
     /// Listens for HDLC devices on _port over IPv4 and tags every connection with
-    /// ApplicationProtocol.Hdlc, not Tcp.
+    /// ApplicationProtocol.Hdlc, not Wrapper.
     /// </summary>
     public class HeadEndHDLCServer : IServer
     {

@@ -29,7 +29,7 @@ namespace DALRETEC.Atomic.Servers.Servers
             ServerManager.Instance.TcpListeners.Add(tcpListener2);
             ITcpProtocolFactory protocolFactory = new SolnevikWaterMeterProtocolFactory(this);
             ITcpDispatcher dispatcher = new TcpPoolDispatcher(DALRETEC.Atomic.Common.ConfigurableConsts.SolnevikServerThreads);
-            dispatcher.startDispatching(tcpListener2, protocolFactory, _port,ApplicationProtocol.Solnevik_Binary);
+            dispatcher.startDispatching(tcpListener2, protocolFactory, _port,ApplicationProtocol.Solnevik);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace DALRETEC.Atomic.Servers.Servers
             var tcpProtocolFactory = new Solrifen3PhaseDataNotificationFactory(this);
             // Shares the thread-count setting with TcpDataNotificationServer.
             ITcpDispatcher tcpDispatcher = new TcpPoolDispatcher(ConfigurableConsts.TcpDataNotificationServerThreads);
-            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Tcp);
+            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Wrapper);
 
         }
         /// <summary>

@@ -28,7 +28,7 @@ namespace DALRETEC.Atomic.Servers.Servers
             ServerManager.Instance.TcpListeners.Add(tcpListener);
             var tcpProtocolFactory = new TcpDataNotificationProtocolFactory(this);
             ITcpDispatcher tcpDispatcher = new TcpPoolDispatcher(ConfigurableConsts.TcpDataNotificationServerThreads);
-            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Tcp);
+            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Wrapper);
 
         }
         /// <summary>

@@ -7,7 +7,6 @@ using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Servers.SyncingToMaster.GatherManyMetersComposites;
 using Hes.Models;
-using Hes.Models.LoadAndStoreActions;
 using Hes.Models.TransportLayers;
 
 namespace DALRETEC.Atomic.Servers.SyncingToMaster

@@ -6,7 +6,6 @@ using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Common.ServiceClients;
 using Hes.Models;
-using Hes.Models.LoadAndStoreActions;
 
 namespace DALRETEC.Atomic.Servers.SyncingToMaster
 {

@@ -1,7 +1,7 @@
 using System.Linq;
 using Contracts;
 using DALRETEC.Atomic.Common;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using Mqtt.Models.BaseDataChidren.ShadowUpdateComposites;
 
 namespace Mqtt.Models.BaseDataChidren

@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using DALRETEC.Atomic.Common;
 using Mqtt.Models.BaseDataChidren.SolrifenDataChildren;
 using Mqtt.Models.BaseDataChidren.SolrifenPushChildren;

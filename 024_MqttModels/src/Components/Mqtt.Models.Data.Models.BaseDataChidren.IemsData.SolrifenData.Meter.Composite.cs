@@ -1,7 +1,7 @@
 using DALRETEC.Atomic.Common;
 using Contracts;
 using Newtonsoft.Json;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 
 namespace Mqtt.Models.Components
 {

@@ -1,6 +1,7 @@
 using DALRETEC.Atomic.Common.Logger;
 using Solnevik.Core.Logger;
 using System.Threading.Tasks;
+using Hes.Models;
 
 namespace Solnevik.Core.OnDemandStates
 {

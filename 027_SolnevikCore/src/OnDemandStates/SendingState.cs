@@ -5,6 +5,7 @@ using Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwardin
 using Solnevik.Models;
 using System;
 using System.Threading.Tasks;
+using Hes.Models;
 
 namespace Solnevik.Core.OnDemandStates
 {

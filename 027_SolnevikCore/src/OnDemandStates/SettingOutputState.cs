@@ -3,6 +3,7 @@ using Solnevik.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Hes.Models;
 
 namespace Solnevik.Core.OnDemandStates
 {

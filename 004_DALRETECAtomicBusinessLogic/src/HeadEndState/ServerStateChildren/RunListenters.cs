@@ -1,4 +1,4 @@
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Servers;
 using System;
 using System.Threading.Tasks;

@@ -1,4 +1,3 @@
-using DALRETEC.Atomic.BusinessLogic.DAL;
 using DALRETEC.Atomic.BusinessLogic.Server;
 using DALRETEC.Atomic.BusinessLogic.Services;
 using DALRETEC.Atomic.Common.Logger;

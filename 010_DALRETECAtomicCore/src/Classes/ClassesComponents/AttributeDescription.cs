@@ -1,4 +1,4 @@
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 
 namespace DALRETEC.Atomic.Core.Classes.ClassesComponents
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
 {

@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using ParsersAndDecoders;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using ParsersAndDecoders;
 using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.HeadEndClasses;
 using System.Linq;
@@ -19,7 +19,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
         public string logical_name { get; set; }
         public sbyte attribute_index { get; set; }
         public ushort data_index { get; set; }
-        public Contracts.ReadingType readingtype { get; set; }
+        public Contracts.TLV.ReadingType_HE_MDM readingtype { get; set; }
 
         public const byte Length_CaptureObjectDefinition = 4;
         public const byte length_Logical_name = 6;

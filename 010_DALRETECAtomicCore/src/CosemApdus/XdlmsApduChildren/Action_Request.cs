@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using ParsersAndDecoders;
@@ -10,15 +10,6 @@ using System.Text;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {
-    public enum ActionRequest :byte
-    {
-        ACTION_REQUEST_NORMAL=1,
-        ACTION_REQUEST_NEXT_PBLOCK=2,
-        ACTION_REQUEST_WITH_LIST=3,
-        ACTION_REQUEST_WITH_FIRST_PBLOCK=4,
-        ACTION_REQUEST_WITH_LIST_AND_FIRST_PBLOCK=5
-    };
-    
     public class Action_Request : XDLMS_APDU
     {
         public ActionRequest ActionRequestStatus;

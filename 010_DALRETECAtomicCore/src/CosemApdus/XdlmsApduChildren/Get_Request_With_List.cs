@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using ParsersAndDecoders;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 

@@ -1,5 +1,5 @@
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using Contracts.Enums;
+using static Contracts.Enums;
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {
     /// <summary>

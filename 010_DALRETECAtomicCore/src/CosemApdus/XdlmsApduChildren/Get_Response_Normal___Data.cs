@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Contracts;
-using Contracts.Data_Formats;
-using Contracts.Enums;
+using static Contracts.Data_Formats;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren

@@ -1,4 +1,4 @@
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using Contracts;
-using Contracts.Data_Formats;
-using Contracts.Enums;
+using static Contracts.Data_Formats;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.HeadEndClasses;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.HeadEndClasses;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

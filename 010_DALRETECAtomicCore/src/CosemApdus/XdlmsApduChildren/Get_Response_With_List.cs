@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using Contracts.Enums;
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.HeadEndClasses;
+using static Contracts.Enums;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.HeadEndClasses;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

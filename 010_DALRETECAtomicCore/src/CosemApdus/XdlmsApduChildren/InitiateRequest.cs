@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using ParsersAndDecoders;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren

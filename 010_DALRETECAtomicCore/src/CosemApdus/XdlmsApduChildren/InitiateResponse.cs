@@ -2,7 +2,7 @@ using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using System.Collections.Generic;
 using System.Linq;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

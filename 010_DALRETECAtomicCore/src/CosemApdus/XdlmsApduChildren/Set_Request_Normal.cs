@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using Contracts.AttributeValidationRules;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using ParsersAndDecoders;
+using Range_descriptor = DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.Range_descriptor;
+using Entry_Descriptor = DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.Entry_Descriptor;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

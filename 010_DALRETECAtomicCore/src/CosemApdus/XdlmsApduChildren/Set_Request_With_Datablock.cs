@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using ParsersAndDecoders;
 

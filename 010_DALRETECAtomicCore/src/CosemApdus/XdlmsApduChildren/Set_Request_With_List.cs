@@ -1,9 +1,8 @@
 using Contracts;
-using Contracts.AttributeValidationRules;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using ParsersAndDecoders;
 using System.Collections.Generic;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Contracts;
-using Contracts.AttributeValidationRules;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using ParsersAndDecoders;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 {

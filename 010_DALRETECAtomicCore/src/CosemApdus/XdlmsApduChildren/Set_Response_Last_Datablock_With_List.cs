@@ -1,6 +1,5 @@
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using Contracts.AttributeValidationRules;
-using Contracts.Enums;
+using static Contracts.Enums;
 using System;
 using System.Collections.Generic;
 

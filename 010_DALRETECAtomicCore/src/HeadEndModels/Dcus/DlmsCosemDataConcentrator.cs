@@ -5,11 +5,8 @@ using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRE;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRQ;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
-using DALRETEC.Atomic.Core.Helpers;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols;
-using DALRETEC.Atomic.Core.HistoricalData;
-using DALRETEC.Atomic.Core.TransportLayer;
 using Hes.Models;
 using Hes.Models.MeterDisconnectionMechanisms;
 using DALRETEC.Atomic.Common;
@@ -18,21 +15,16 @@ using DALRETEC.Atomic.Common.Specifications;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.Classes.Class17Components;
 using Hes.Models.TransportLayers;
-using Solnevik.Core.AssemblerModel;
-using Solnevik.Core.AssemblerModel.ParsingHelpers;
-using Solnevik.Core.SolnevikClasses.MessageModel;
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Ciphering.AesGcmManagement;
 using System.IO;
 using static DALRETEC.Atomic.Common.ByteBuffer;
 using DALRETEC.Atomic.Core.HeadEndModels.HeartBits;
-using ParsersAndDecoders.Enums;
-using ParsersAndDecoders.Abstraction.TransportLayer;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Dcus
 {
@@ -174,12 +166,12 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Dcus
         /// <summary>
         /// Association, handshake and security calls all run on DcItself's connection.
         /// </summary>
-        public override async Task<AssociationResult> AssociationAsync(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.None)
+        public override async Task<AssociationResult> AssociationAsync(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.NoSecurityLn)
         {
             return await DcItself.AssociationAsync(authenticationType);
         }
 
-        public override AssociationResult Association(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.None)
+        public override AssociationResult Association(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.NoSecurityLn)
         {
             return DcItself.Association(authenticationType);
         }

@@ -3,18 +3,18 @@ using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using RabbitMq.Sender;
 using System.Net.Sockets;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Dcus
 {
     public class SaaDcu : DlmsCosemMeter
     {
-        public SaaDcu(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Unknown) : base(metersocket, prtcl)
+        public SaaDcu(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.NotDetermined) : base(metersocket, prtcl)
         { }
 
         public override AuthenticationTypeEnum specifyAssociationLevel()
         {
-            return AuthenticationTypeEnum.HLS_GMAC;
+            return AuthenticationTypeEnum.HighLevelSecurityLn;
         }
     }
 }

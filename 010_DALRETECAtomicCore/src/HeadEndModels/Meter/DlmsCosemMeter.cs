@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARE;
@@ -11,7 +11,7 @@ using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRQ;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRE;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols;
 using DALRETEC.Atomic.Core.HeadEndModels.Dcus;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
@@ -20,7 +20,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
     {
         #region constructors
 
-        public DlmsCosemMeter(Socket metersocket, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.New)
+        public DlmsCosemMeter(Socket metersocket, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.Wrapper)
         {
             // A meter accepted on a listener socket can be registered, and it uses the configured
             // read timeout.
@@ -28,7 +28,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             isItaRegisterableMeter = true;
             intializeMeter(prtcl);
         }
-        public DlmsCosemMeter(UdpClient udpListener, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.New)
+        public DlmsCosemMeter(UdpClient udpListener, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.Wrapper)
         {
             ConManager = new Hes.Models.TransportLayers.UdpListenerConnectionManager(udpListener);
             isItaRegisterableMeter = true;
@@ -38,7 +38,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
         /// An outbound client connection is used here, so the system title comes straight from the
         /// given logical device name. Meters accepted from a listener learn their name later.
         /// </summary>
-        public DlmsCosemMeter(string logicalDevName, System.Net.IPAddress meterIp, int port, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.Old)
+        public DlmsCosemMeter(string logicalDevName, System.Net.IPAddress meterIp, int port, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.Wrapper)
         {
             LogicalDeviceName = new COSEMLogicalDeviceName(logicalDevName);
             isItaRegisterableMeter = false;
@@ -364,14 +364,14 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
         #endregion
         #endregion
         #region Association
-        public virtual async Task<AssociationResult> AssociationAsync(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.No_Security)
+        public virtual async Task<AssociationResult> AssociationAsync(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.NoSecurityLn)
         {
             try
             {
                 var assocMethods = new Dictionary<AuthenticationTypeEnum, Func<Task<AssociationResult>>>() {
-                    { AuthenticationTypeEnum.No_Security, NoSecurityLnAssociationAsync },
-                    { AuthenticationTypeEnum.LowLevelSecurity, LowLevelSecurityLnAssociationAsync },
-                    { AuthenticationTypeEnum.HighLevelSecurity, HighLevelSecurityLnAsync}
+                    { AuthenticationTypeEnum.NoSecurityLn, NoSecurityLnAssociationAsync },
+                    { AuthenticationTypeEnum.LowLevelSecurityLn, LowLevelSecurityLnAssociationAsync },
+                    { AuthenticationTypeEnum.HighLevelSecurityLn, HighLevelSecurityLnAsync}
                 };
                 // An authentication type that is not in the map throws inside the try. That is
                 // reported as FailedToMakeAssociation instead of being thrown on.
@@ -379,14 +379,14 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             }
             catch (Exception ex) { return new AssociationResult() { result = AssociationResult.MeterAssociationResult.FailedToMakeAssociation, message = ex.Message }; }
         }
-        public virtual AssociationResult Association(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.No_Security)
+        public virtual AssociationResult Association(AuthenticationTypeEnum authenticationType = AuthenticationTypeEnum.NoSecurityLn)
         {
             try
             {
                 var assocMethods = new Dictionary<AuthenticationTypeEnum, Func<AssociationResult>>() {
-                    { AuthenticationTypeEnum.No_Security, NoSecurityLnAssociation },
-                    { AuthenticationTypeEnum.LowLevelSecurity, LowLevelSecurityLnAssociation },
-                    { AuthenticationTypeEnum.HighLevelSecurity, HighLevelSecurityLn}
+                    { AuthenticationTypeEnum.NoSecurityLn, NoSecurityLnAssociation },
+                    { AuthenticationTypeEnum.LowLevelSecurityLn, LowLevelSecurityLnAssociation },
+                    { AuthenticationTypeEnum.HighLevelSecurityLn, HighLevelSecurityLn}
                 };
                 // An unknown authentication type ends up as FailedToMakeAssociation.
                 return assocMethods[authenticationType]();
@@ -576,7 +576,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
         {
             
             Wrapper = createWrapper("PUBLIC_CLIENT");
-            Model.AssociationModel publicAssocModel = new Model.AssociationModel() { AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.No_Security };
+            Model.AssociationModel publicAssocModel = new Model.AssociationModel() { AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.NoSecurityLn };
             publicAssocModel.setApplicationContextName(Contracts.Enums.ApplicationContextNameEnum.LN_No_Cipher);
             Aarq = new AARQ_NoSecurity(publicAssocModel);
             Rlrq = new CosemApdus.AcseApduChildren.RLRQ.RLRQ_apdu();
@@ -599,7 +599,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
         {
            
             Wrapper = createWrapper("PUBLIC_CLIENT");
-            Model.AssociationModel publicAssocModel = new Model.AssociationModel() { AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.No_Security };
+            Model.AssociationModel publicAssocModel = new Model.AssociationModel() { AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.NoSecurityLn };
             publicAssocModel.setApplicationContextName(Contracts.Enums.ApplicationContextNameEnum.LN_No_Cipher);
             Aarq = new AARQ_NoSecurity(publicAssocModel);
             Rlrq = new CosemApdus.AcseApduChildren.RLRQ.RLRQ_apdu();
@@ -629,7 +629,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap);
             Aarq = new AARQ_LLS(new Model.AssociationModel()
             {
-                AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.LowLevelSecurity,
+                AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.LowLevelSecurityLn,
                 AuthenticationValue = meterInfo.LlsPassword
             }, ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName).getServerSystemTitle().sysT);
 
@@ -677,7 +677,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap);
             Aarq = new AARQ_LLS(new Model.AssociationModel()
             {
-                AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.LowLevelSecurity,
+                AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.LowLevelSecurityLn,
                 AuthenticationValue = meterInfo.LlsPassword
             }, ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName).getServerSystemTitle().sysT);
 
@@ -721,7 +721,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap);
                 Aarq = new AARQ_HLS(new Model.AssociationModel()
                 {
-                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurity,
+                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurityLn,
                 }, ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName).getServerSystemTitle().sysT);
 
                 var hlsMechanism = new Meter.AuthenticationMechanisms.HlsMechanismFactory().createAuthenticatioMechanism(this);
@@ -750,7 +750,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap);
                 Aarq = new AARQ_HLS(new Model.AssociationModel()
                 {
-                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurity,
+                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurityLn,
                 }, ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName).getServerSystemTitle().sysT);
 
                 var hlsMechanism = new Meter.AuthenticationMechanisms.HlsMechanismFactory().createAuthenticatioMechanism(this);
@@ -807,7 +807,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 // The value that is read is not used here beyond that.
                 if (Common.ConfigurableConsts.CipheringEnabled && meterInfo.CipheringEnabled)
                 {
-                    var publicAssociationResult = await this.AssociationAsync(AuthenticationTypeEnum.No_Security);
+                    var publicAssociationResult = await this.AssociationAsync(AuthenticationTypeEnum.NoSecurityLn);
                     if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
 
                     var fcUni = await this.GetSecurityFrameCounterUnicastKeyAsync();
@@ -851,7 +851,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 // again before the secured one is opened.
                 if (Common.ConfigurableConsts.CipheringEnabled && meterInfo.CipheringEnabled)
                 {
-                    var publicAssociationResult = this.Association(AuthenticationTypeEnum.No_Security);
+                    var publicAssociationResult = this.Association(AuthenticationTypeEnum.NoSecurityLn);
                     if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
 
                     var fcUni = GetSecurityFrameCounterUnicastKey();
@@ -1042,9 +1042,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             // Any level other than LLS in the configuration picks HLS.
             if (Common.ConfigurableConsts.associationLevel == AssociationLevel.LLS)
             {
-                return AuthenticationTypeEnum.LowLevelSecurity;
+                return AuthenticationTypeEnum.LowLevelSecurityLn;
             }
-            else return AuthenticationTypeEnum.HighLevelSecurity;
+            else return AuthenticationTypeEnum.HighLevelSecurityLn;
         }
         #endregion
      

@@ -1,10 +1,5 @@
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.CosemDataTypes;
-using DALRETEC.Atomic.Core.CosemApdus.CosemDataTypes.DataType;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
-using DALRETEC.Atomic.Core.DlmsCommunication.Wrapper;
-using DALRETEC.Atomic.Core.DlmsCommunication.Wrapper.Enums;
-using DALRETEC.Atomic.Core.DlmsCommunication.Wrapper.Tables;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using System;
 

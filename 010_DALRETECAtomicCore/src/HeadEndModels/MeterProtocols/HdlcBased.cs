@@ -4,7 +4,6 @@ using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.Command;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Core.Parsers.SimpleParser;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using Contracts;
-using Contracts.Enums;
-using CosemObject.Interface_Classes;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.LockingClasses;
 using DALRETEC.Atomic.Core.CosemApdus;
@@ -8,21 +7,16 @@ using System;
 using DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets;
 using DALRETEC.Atomic.Core.HeadEndModels.Dcus;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Core.RfModels;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using DALRETEC.Atomic.RF;
 using Hes.Models;
-using Hes.Models.Exceptions;
 using Hes.Models.LockingStates;
 using Hes.Models.TransportLayers;
 using static DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets.LyDc12DirectToMeterWrapper;
 using DALRETEC.Atomic.Common.Logger;
-using Hes.States.HeBase.Childclasses;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Response.Normal;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.APDUFactory;
 
 namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
 {

@@ -3,7 +3,6 @@ using DALRETEC.Atomic.Core.CosemApdus;
 using System;
 using DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Core.RfModels;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using DALRETEC.Atomic.RF;
 using Hes.Models;

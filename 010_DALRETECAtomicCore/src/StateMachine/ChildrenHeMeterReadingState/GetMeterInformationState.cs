@@ -9,18 +9,12 @@ using System;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren;
 using DALRETEC.Atomic.Common.Logger;
-using ServiceContracts.RequestAttributePatterns;
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.RfModels;
 using DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets;
 using DALRETEC.Atomic.RF;
 using Hes.Models.TransportLayers;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Request.Normal;
 using static DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets.LyDc12DirectToMeterWrapper;
 using static Hes.Models.TransportLayers.IConnectionManager;
-using DALRETEC.Atomic.Common.ConfigurationObjects.ECryptorFiles;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Response.Normal;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.APDUFactory;
 
 namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
 {

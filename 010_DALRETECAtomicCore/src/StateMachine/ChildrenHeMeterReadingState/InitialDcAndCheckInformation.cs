@@ -1,5 +1,4 @@
 using Contracts;
-using CosemObject.Interface_Classes;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.LockingClasses;
 using DALRETEC.Atomic.Core.CosemApdus;
@@ -7,7 +6,6 @@ using System;
 using DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets;
 using DALRETEC.Atomic.Core.HeadEndModels.Dcus;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Core.RfModels;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using DALRETEC.Atomic.RF;
 using Hes.Models;
@@ -19,8 +17,6 @@ using DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using System.Collections.Generic;
-using Hes.Models.Inputs;
-using Hes.Models.Exceptions;
 
 namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
 {

@@ -1,14 +1,11 @@
 using Contracts;
-using Contracts.ServiceEnums;
+using static Contracts.ServiceEnums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.CosemApdus;
 using System;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Request.Normal;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Set.Request;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using Hes.Models;
-using ServiceContracts.RequestAttributeValues.MeterUiClasses;
 using DALRETEC.Atomic.Common.LockingClasses;
 using Hes.Models.LockingStates;
 using System.Threading.Tasks;

@@ -3,7 +3,6 @@ using System;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using Hes.Models;
-using DALRETEC.Atomic.Core.Managers;
 using DALRETEC.Atomic.RF;
 using Contracts;
 using Hes.Models.LockingStates;

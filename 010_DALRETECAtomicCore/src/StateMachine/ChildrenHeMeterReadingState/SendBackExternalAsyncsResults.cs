@@ -1,13 +1,11 @@
 using Contracts;
-using Contracts.ServiceEnums;
+using static Contracts.ServiceEnums;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using Hes.Models;
 using System;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Request.Normal;
 using DALRETEC.Atomic.Common.Logger;
 using System.Linq;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Response.Normal;
 using System.Threading.Tasks;
 using RabbitMq.Sender;
 using System.Collections.Concurrent;

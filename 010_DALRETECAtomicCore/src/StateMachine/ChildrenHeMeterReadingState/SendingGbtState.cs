@@ -1,16 +1,12 @@
 using System;
 using Contracts;
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Request.Normal;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;
 using Hes.Models;
 using System.Linq;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.WrapperBasedComponents;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.Get.Response.Normal;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS.APDUFactory;
 using System.Threading.Tasks;
 
 namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState

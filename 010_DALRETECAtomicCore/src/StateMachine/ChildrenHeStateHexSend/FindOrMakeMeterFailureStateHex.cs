@@ -1,8 +1,5 @@
 using Contracts;
 using DALRETEC.Atomic.Common.Logger;
-using DALRETEC.Atomic.Core.CosemApdus.StandardCosemInterfaceClasses.IC_C23_ComunicationPortProtectionOneWayCallingWakeUpMethodInterfaceClass;
-using DALRETEC.Atomic.Core.Extensions;
-using DALRETEC.Atomic.Core.HandleOperational;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using Hes.Models;

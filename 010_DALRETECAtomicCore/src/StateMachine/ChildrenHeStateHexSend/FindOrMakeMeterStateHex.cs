@@ -1,19 +1,11 @@
 using Contracts;
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Core.CosemApdus.StandardCosemInterfaceClasses.IC_C23_ComunicationPortProtectionOneWayCallingWakeUpMethodInterfaceClass;
-using DALRETEC.Atomic.Core.Extensions;
-using DALRETEC.Atomic.Core.HandleOperational;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
-using DALRETEC.Atomic.Core.HeadEndModels.ProfileGeneric;
-using DALRETEC.Atomic.Core.HeadEndModels.StackingAndPort;
-using DALRETEC.Atomic.Core.StateMachine.GroupScheduleAtomic;
-using Enums;
 using Hes.Models;
 using System;
 using System.Collections.Concurrent;
 using System.Threading.Tasks;
-using static Contracts.NotificationEvent;
 
 namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeStateHexSend
 {

@@ -1,11 +1,7 @@
 using Contracts;
-using Contracts.HeadEndHex;
+using static Contracts.HeadEndHex;
 using DALRETEC.Atomic.Common.Logger;
-using DALRETEC.Atomic.Core.CosemApdus.StandardCosemInterfaceClasses.IC_C23_ComunicationPortProtectionOneWayCallingWakeUpMethodInterfaceClass;
-using DALRETEC.Atomic.Core.Extensions;
-using DALRETEC.Atomic.Core.HandleOperational;
 using DALRETEC.Atomic.Core.HeadEndModels;
-using DALRETEC.Atomic.Core.HeadEndModels.StackingAndPort;
 using Hes.Models;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,12 +1,9 @@
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Common.ServiceClients;
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.StandardCosemInterfaceClasses.IC_C15_MeterAssetManagementInterfaceClass;
-using DALRETEC.Atomic.Core.Extensions;
 using DALRETEC.Atomic.Core.HeadEndModels;
-using DALRETEC.Atomic.Core.HeadEndModels.DlmsCosemClassAogProtocol;
 using Hes.Models;
 using System;
 

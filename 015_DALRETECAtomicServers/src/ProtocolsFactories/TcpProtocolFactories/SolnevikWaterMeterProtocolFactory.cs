@@ -2,7 +2,6 @@ using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Servers.ProtocolsFactories;
 using Hes.Models;
 using DALRETEC.Atomic.Servers.Protocols;
-using DALRETEC.Atomic.Core.ExternalSystems.SolnevikMetersData;
 
 namespace DALRETEC.Atomic.Servers.ProtocolsFactories.TcpProtocolFactories
 {

@@ -27,7 +27,7 @@ namespace DALRETEC.Atomic.Servers.Servers.TcpServers
             ServerManager.Instance.TcpListeners.Add(tcpListener);
             ITcpProtocolFactory tcpProtocolFactory = new SolrifenProtocolDummyFactory(this);
             ITcpDispatcher tcpDispatcher = new TcpPoolDispatcher(ConfigurableConsts.SolrifenServerThreads);
-            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Tcp);
+            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Wrapper);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace DALRETEC.Atomic.Servers.Servers.TcpServers
             ServerManager.Instance.TcpListeners.Add(tcpListener);
             ITcpProtocolFactory tcpProtocolFactory = new SolrifenProtocolFactory(this);
             ITcpDispatcher tcpDispatcher = new TcpPoolDispatcher(ConfigurableConsts.SolrifenServerThreads);
-            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Tcp);
+            tcpDispatcher.startDispatching(tcpListener, tcpProtocolFactory, _port, Contracts.ApplicationProtocol.Wrapper);
         }
     }
 }

@@ -4,18 +4,11 @@ using Contracts;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.ServiceClients;
 using Hes.Models;
-using Hes.Models.LoadAndStoreActions;
 using DALRETEC.Atomic.Servers.SyncingToMaster.GatherManyMetersComposites;
 
 namespace DALRETEC.Atomic.Servers.SyncingToMaster.EveryMeterSyncComposites
 {
     #region [Base Interface]
-    internal interface ISingleSync
-    {
-        #region [For Every Meter]
-        Task sync(BaseMeter meter, string meterId, DateTime registeredDateTime,string eventMeter, string eventData);
-        #endregion
-    }
     #endregion
     #region [Implementations]
     /// <summary>

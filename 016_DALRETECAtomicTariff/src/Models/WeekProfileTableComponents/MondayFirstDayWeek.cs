@@ -1,6 +1,6 @@
 using System;
 using Contracts;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using static Contracts.TLV;
 
 namespace DALRETEC.Atomic.Tariff.Models.WeekProfileTableComponents

@@ -1,5 +1,5 @@
 using Contracts;
-using Contracts.Data_Formats;
+using static Contracts.Data_Formats;
 using System;
 using static Contracts.TLV;
 

@@ -2,7 +2,6 @@ using Contracts;
 using DALRETEC.Atomic.Core;
 using DALRETEC.Atomic.Core.Classes.Class6_Objects;
 using DALRETEC.Atomic.Core.Model.BlueBookModels.RegisterActivation;
-using DALRETEC.Atomic.Core.Model.BlueBookModels.Utility.DataTypes;
 using DALRETEC.Atomic.Core.Services;
 using DALRETEC.Atomic.Tariff.Models;
 using DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction;

@@ -15,17 +15,3 @@ namespace Mqtt.Models.BaseDataChidren.SolrifenDataChildren
     {
     }
 }
-
-namespace Mqtt.Models.BaseDataChidren.SolrifenPushChildren
-{
-    public class SolrifenPushedData
-    {
-        public string MacId
-        { get; set; }
-        public string Type
-        { get; set; }
-        public string RegisterCode
-        { get; set; }
-    }
-
-}

@@ -3,7 +3,6 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconManager.TfcBySchedulePhases
     using Contracts;
     using DALRETEC.Atomic.Common;
     using DALRETEC.Atomic.Core;
-    using DALRETEC.Atomic.Core.Model.BlueBookModels.Profile;
     using DALRETEC.Atomic.Core.Services;
     using DALRETEC.Atomic.Tariff.Models;
     using Hes.Models.ConnectDisconnect;

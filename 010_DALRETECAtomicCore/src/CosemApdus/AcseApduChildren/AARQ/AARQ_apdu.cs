@@ -5,7 +5,7 @@ using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.Model;
 using Contracts;
-using Contracts.Enums;
+using static Contracts.Enums;
 
 namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
 {

@@ -1,4 +1,4 @@
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using Contracts.Enums;
+using static Contracts.Enums;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using ParsersAndDecoders;

@@ -1,8 +1,6 @@
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARE;
-using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.Choice5Components;
-using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.Choice5Components.PairwiseModulusChildren;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren;
 using DALRETEC.Atomic.Core.Model;

@@ -1,17 +1,16 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ;
 using DALRETEC.Atomic.Core.Model;
-using Contracts.Enums;
+using static Contracts.Enums;
 using Hes.Models.TransportLayers;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren;
-using DALRETEC.Atomic.Cosem;
 using Contracts;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
@@ -22,12 +21,12 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
     /// </summary>
     public class BscMeter : DlmsCosemMeter
     {
-        public BscMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.IP)
+        public BscMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
            : base(metersocket, prtcl)
         {
 
         }
-        public BscMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.UDP)
+        public BscMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
             : base(logicalDevName, meterIp, port, prtcl)
         {
 
@@ -72,10 +71,10 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         {
 
             if (this.meterInfo.CipheringEnabled)
-                return AuthenticationTypeEnum.HlsEncrypt;
+                return AuthenticationTypeEnum.HighLevelSecurityLn;
 
 
-            return AuthenticationTypeEnum.Hls;
+            return AuthenticationTypeEnum.HighLevelSecurityLn;
         }
 
     }

@@ -4,13 +4,12 @@ using Hes.Models.TransportLayers;
 using Contracts;
 
 using Newtonsoft.Json;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.Model;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren;
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Core.Factories;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
 {
@@ -31,7 +30,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             this.digitalMeterName = digitalMeterName;
             // intializeMeter runs after digitalMeterName is set, because the override assigns that
             // name.
-            this.intializeMeter(ApplicationProtocol.Digital);
+            this.intializeMeter(ApplicationProtocol.DigitalWrapper);
         }
         public override void intializeMeter(ApplicationProtocol prtcl)
         {

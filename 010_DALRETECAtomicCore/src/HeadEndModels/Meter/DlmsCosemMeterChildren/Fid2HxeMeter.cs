@@ -1,19 +1,17 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ;
 using DALRETEC.Atomic.Core.Model;
-using Contracts.Enums;
+using static Contracts.Enums;
 using Hes.Models.TransportLayers;
 using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren;
-using DALRETEC.Atomic.Cosem;
-using Contracts.Models;
 using Contracts;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
@@ -24,13 +22,13 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
     /// </summary>
     public class Fid2HxeMeter : DlmsCosemMeter
     {
-        public Fid2HxeMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.IP)
+        public Fid2HxeMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
            : base(metersocket, prtcl)
         {
 
         }
 
-        public Fid2HxeMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.UDP)
+        public Fid2HxeMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
             : base(logicalDevName, meterIp, port, prtcl)
         {
 
@@ -85,7 +83,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
 
 
 
-            return AuthenticationTypeEnum.Hls;
+            return AuthenticationTypeEnum.HighLevelSecurityLn;
 
 
 
@@ -101,7 +99,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 this.Wrapper = createWrapper("MANAGEMENT_CLIENT", this.LogicalDeviceName.DeviceName, this.Sap, "");
 
 
-                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HlsEncrypt },
+                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLn },
                     ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName)
                     .getServerSystemTitle().sysT
                     );
@@ -160,7 +158,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 this.Wrapper = createWrapper("MANAGEMENT_CLIENT", this.LogicalDeviceName.DeviceName, this.Sap, "");
 
 
-                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HlsEncrypt },
+                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLn },
                     ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName)
                     .getServerSystemTitle().sysT
                     );

@@ -5,15 +5,12 @@ using DALRETEC.Atomic.Core.Classes.Class17Components;
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRE;
-using DALRETEC.Atomic.Core.CosemApdus.DlmsApduChildren.AarqChildren;
 using DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren;
 using DALRETEC.Atomic.Core.Model;
-using DALRETEC.Atomic.Core.WrapperEvents;
 using Hes.Models;
 using Hes.Models.TransportLayers;
-using PacketParserAndDecoder;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +19,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Utility = Contracts.Utility;
+using ByteBuffer = DALRETEC.Atomic.Common.ByteBuffer;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
 {
@@ -35,7 +33,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         public new LyDc12DirectToMeterWrapper.PlcOrRs485 lyDc12_PlcOrRs485 { get; set; }
         public new Contracts.DirectToMeterOrThroughDc directToMeterOrThroughDcOrNone = Contracts.DirectToMeterOrThroughDc.None;
         private MeterInformationManager backupMeterInfo = null;
-        public LyeMeter(Socket metersocket, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.COSEM)
+        public LyeMeter(Socket metersocket, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.Wrapper)
             : base(metersocket, prtcl) { }
         /// <summary>
         /// The timeout is fixed at 90000, and assignments through the setter are ignored.
@@ -49,7 +47,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             set { }
         }
 
-        public LyeMeter(string logicalDevName, IPAddress meterIp, int port, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.DLMS_COSEM)
+        public LyeMeter(string logicalDevName, IPAddress meterIp, int port, Contracts.ApplicationProtocol prtcl = Contracts.ApplicationProtocol.Wrapper)
             : base(logicalDevName, meterIp, port, prtcl) { }
 
         public LyeMeter() { }
@@ -95,13 +93,13 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
 
         protected virtual async Task NonCipheredHandShake()
         {
-            if (((await AssociationAsync(Contracts.Enums.AuthenticationTypeEnum.Public)).result != AssociationResult.MeterAssociationResult.Accepted))
+            if (((await AssociationAsync(Contracts.Enums.AuthenticationTypeEnum.NoSecurityLn)).result != AssociationResult.MeterAssociationResult.Accepted))
                 throw new Exception("Public Association Failed.....");
         }
 
         protected virtual async Task CipheringHandShake()
         {
-            if ((await AssociationAsync(Contracts.Enums.AuthenticationTypeEnum.LLS)).result != AssociationResult.MeterAssociationResult.Accepted)
+            if ((await AssociationAsync(Contracts.Enums.AuthenticationTypeEnum.LowLevelSecurityLn)).result != AssociationResult.MeterAssociationResult.Accepted)
                 throw new Exception("LLS Association Failed.....");
         }
                         
@@ -665,7 +663,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 directToMeterOrThroughDcOrNone = Contracts.DirectToMeterOrThroughDc.NotDirectToMeter;
                 meterInfo = backupMeterInfo;
                 Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap, CHECK_STATUS_REQUEST);
-                meterProtcol = meterComponentsFactory.createMeterProtocol(this, Contracts.ApplicationProtocol.COSEM, "LYDC12");
+                meterProtcol = meterComponentsFactory.createMeterProtocol(this, Contracts.ApplicationProtocol.Wrapper, "LYDC12");
             }
             catch (Exception)
             {
@@ -702,7 +700,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             {
                 directToMeterOrThroughDcOrNone = Contracts.DirectToMeterOrThroughDc.Throuth_Dc;
                 meterInfo = parentDc.meterInfo;
-                meterProtcol = meterComponentsFactory.createMeterProtocol(this, Contracts.ApplicationProtocol.COSEM, "");
+                meterProtcol = meterComponentsFactory.createMeterProtocol(this, Contracts.ApplicationProtocol.Wrapper, "");
             }
             catch (Exception)
             {

@@ -2,24 +2,12 @@ using DALRETEC.Atomic.Ciphering.Model.Keys;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARE;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRQ;
-using DALRETEC.Atomic.Core.CosemApdus.UserInformations;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.Meters;
-using DALRETEC.Atomic.Core.Meters.CosemClasses;
 using DALRETEC.Atomic.Core.Model;
-using DALRETEC.Atomic.Core.RequestPackets.AttributePackets;
-using DALRETEC.Atomic.Core.RequestPackets.MethodPackets;
-using DALRETEC.Atomic.Core.Utilities.MyConverter;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
-using DALRETEC.Atomic.Common.Specifications.Base.Services;
-using DALRETEC.Atomic.Common.Specifications.Child.Services;
-using DALRETEC.Atomic.Common.Specifications.Child.Meters;
-using DALRETEC.Atomic.Core.Utilities.Checker.PBs.ReceivedResponse.AcseApdu;
-using DALRETEC.Atomic.Core.Utilities.Converter.Hexa.HexaChildren;
-using DLMS.Rf;
 using Solrifen.Core.Logging;
-using Solnevik.Core.Cosem.ApplicationReferences.UserInformations;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,9 +15,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Ciphering.Model;
-using DALRETEC.Atomic.Ciphering.Utilities.MyLogger;
-using DALRETEC.Atomic.Common.Consts;
-using Contracts.Enums;
+using static DALRETEC.Atomic.Common.Consts;
+using static Contracts.Enums;
 using Contracts;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
@@ -45,11 +32,11 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         /// </summary>
         public string meterExtractedSerial { get; set; } = null!;
 
-        public OldHxeMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.SolnevikDlms) : base(metersocket, prtcl)
+        public OldHxeMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper) : base(metersocket, prtcl)
         {
         }
 
-        public OldHxeMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.DlmsCosem) : base(logicalDevName, meterIp, port, prtcl)
+        public OldHxeMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper) : base(logicalDevName, meterIp, port, prtcl)
         {
         }
 
@@ -112,7 +99,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                     // Cleared only for the public association. If that association is not
                     // accepted, the method returns at the next check and the flag stays false.
                     meterInfo.CipheringEnabled = false;
-                    var publicAssociationResult = await AssociationAsync(AuthenticationTypeEnum.StartRLS);
+                    var publicAssociationResult = await AssociationAsync(AuthenticationTypeEnum.LowLevelSecurityLn);
                     if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
 
                     meterInfo.CipheringEnabled = true;
@@ -127,7 +114,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                     await ReleaseAssociationAsync();
                 }
                 // Runs in both cases. Without ciphering, this is the only association attempt.
-                return await AssociationAsync(AuthenticationTypeEnum.HighLevelSecurityLN);
+                return await AssociationAsync(AuthenticationTypeEnum.HighLevelSecurityLn);
             }
             catch (Exception ex)
             {
@@ -154,7 +141,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 if (meterInfo.CipheringEnabled)
                 {
                     meterInfo.CipheringEnabled = false;
-                    AssociationResult publicAssociationResult = Association(AuthenticationTypeEnum.StartRLS);
+                    AssociationResult publicAssociationResult = Association(AuthenticationTypeEnum.LowLevelSecurityLn);
                     if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
                     meterInfo.CipheringEnabled = true;
 
@@ -163,7 +150,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
 
                     ReleaseAssociation();
                 }
-                return Association(AuthenticationTypeEnum.HighLevelSecurityLN);
+                return Association(AuthenticationTypeEnum.HighLevelSecurityLn);
             }
             catch (Exception ex)
             {
@@ -180,7 +167,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap, "");
             Aarq = new AARQ_LLS(new AssociationModel()
             {
-                AuthenticationType = AuthenticationTypeEnum.StartRLS,
+                AuthenticationType = AuthenticationTypeEnum.LowLevelSecurityLn,
                 AuthenticationValue = meterInfo.LlsPassword
             },
                 ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
@@ -232,7 +219,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap, "");
             Aarq = new AARQ_LLS(new AssociationModel()
             {
-                AuthenticationType = AuthenticationTypeEnum.StartRLS,
+                AuthenticationType = AuthenticationTypeEnum.LowLevelSecurityLn,
                 AuthenticationValue = meterInfo.LlsPassword
             },
                 ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
@@ -274,7 +261,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap, "");
                 Aarq = new AARQ_HLS(new AssociationModel()
                 {
-                    AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLN,
+                    AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLn,
                 },
                    ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
 
@@ -319,7 +306,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 Wrapper = createWrapper("MANAGEMENT_CLIENT", LogicalDeviceName.DeviceName, Sap, "");
                 Aarq = new AARQ_HLS(new AssociationModel()
                 {
-                    AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLN,
+                    AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLn,
                 },
                     ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
 

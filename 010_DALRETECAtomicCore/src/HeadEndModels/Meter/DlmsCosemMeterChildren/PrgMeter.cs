@@ -14,10 +14,10 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
     /// </summary>
     public class PrgMeter : DlmsCosemMeter
     {
-        public PrgMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.IP)
+        public PrgMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
            : base(metersocket, prtcl) { }
 
-        public PrgMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.UDP)
+        public PrgMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
             : base(logicalDevName, meterIp, port, prtcl)
         {
 

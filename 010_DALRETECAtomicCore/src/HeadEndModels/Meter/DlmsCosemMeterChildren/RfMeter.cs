@@ -10,8 +10,6 @@ using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.Dcus;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols;
-using DALRETEC.Atomic.RF.HeadEndModels.Meter;
-using DALRETEC.Atomic.RF.HeadEndModels.Meter.Meter_Version_based_Object.Hxe;
 using Hes.Models.MeterDisconnectionMechanisms;
 using System;
 using System.Collections.Generic;
@@ -38,7 +36,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 LogicalDeviceName = new COSEMLogicalDeviceName(logicalDevName);
                 systemTitle = LogicalDeviceName.toSystemTitle();
                 ConManager = new Hes.Models.TransportLayers.RfConnectionManager(RfDeviceId.fillByLogicalDevName(LogicalDeviceName).ToString());
-                intializeMeter(Contracts.ApplicationProtocol.Rf);
+                intializeMeter(Contracts.ApplicationProtocol.RFWrapper);
                 isItaRegisterableMeter = false;
             }
             catch (Exception)
@@ -99,7 +97,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         public override void intializeMeter(Contracts.ApplicationProtocol prtcl)
         {
             this.applicationProtocol = prtcl;
-            this.meter.applicationProtocol = Contracts.ApplicationProtocol.COSEM;
+            this.meter.applicationProtocol = Contracts.ApplicationProtocol.Wrapper;
             this.meterComponentsFactory = new MeterComponentsFactory();
             DisconnectionMechanism = meterComponentsFactory.createDisconnectionMechanism(this);
             meterProtcol = meterComponentsFactory.createMeterProtocol(this, prtcl, "RF");
@@ -116,11 +114,11 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         {
             return meter.assignMeterName(meterName);
         }
-        public override async Task<AssociationResult> AssociationAsync(Contracts.Enums.AuthenticationTypeEnum authenticationType = Contracts.Enums.AuthenticationTypeEnum.hls)
+        public override async Task<AssociationResult> AssociationAsync(Contracts.Enums.AuthenticationTypeEnum authenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurityLn)
         {
             return await meter.AssociationAsync(authenticationType);
         }
-        public override AssociationResult Association(Contracts.Enums.AuthenticationTypeEnum authenticationType = Contracts.Enums.AuthenticationTypeEnum.hls)
+        public override AssociationResult Association(Contracts.Enums.AuthenticationTypeEnum authenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurityLn)
         {
             return meter.Association(authenticationType);
         }

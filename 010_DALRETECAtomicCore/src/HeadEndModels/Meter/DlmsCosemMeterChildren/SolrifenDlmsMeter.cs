@@ -1,7 +1,7 @@
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ;
 using DALRETEC.Atomic.Core.Model;
-using Contracts.Enums;
+using static Contracts.Enums;
 using Hes.Models.TransportLayers;
 using System;
 using System.Collections.Generic;
@@ -10,11 +10,10 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using DALRETEC.Atomic.Common;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren;
-using DALRETEC.Atomic.Cosem;
 using Contracts;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
@@ -25,17 +24,17 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
     /// </summary>
     internal class SolrifenDlmsMeter : DlmsCosemMeter
     {
-        public SolrifenDlmsMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.IP)
+        public SolrifenDlmsMeter(Socket metersocket, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
            : base(metersocket, prtcl)
         {
 
         }
-        public SolrifenDlmsMeter(UdpClient udpListener, ApplicationProtocol prtcl = ApplicationProtocol.IP)
+        public SolrifenDlmsMeter(UdpClient udpListener, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
            : base(udpListener, prtcl)
         {
 
         }
-        public SolrifenDlmsMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.UDP)
+        public SolrifenDlmsMeter(string logicalDevName, IPAddress meterIp, int port, ApplicationProtocol prtcl = ApplicationProtocol.Wrapper)
             : base(logicalDevName, meterIp, port, prtcl)
         {
 
@@ -216,7 +215,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 this.Wrapper = createWrapper("MANAGEMENT_CLIENT", this.LogicalDeviceName.DeviceName, this.Sap, "");
 
 
-                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HlsEncrypt },
+                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLn },
                     ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName)
                     .getServerSystemTitle().sysT,
                     createClientChallenge()
@@ -271,7 +270,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 this.Wrapper = createWrapper("MANAGEMENT_CLIENT", this.LogicalDeviceName.DeviceName, this.Sap, "");
 
 
-                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HlsEncrypt },
+                this.Aarq = new AARQ_HLS(new AssociationModel { AuthenticationType = AuthenticationTypeEnum.HighLevelSecurityLn },
                     ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName)
                     .getServerSystemTitle().sysT,
                     createClientChallenge()

@@ -1,5 +1,4 @@
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs.Confirmed;
 using DALRETEC.Atomic.Core.DigitalMetersPackets;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using System;

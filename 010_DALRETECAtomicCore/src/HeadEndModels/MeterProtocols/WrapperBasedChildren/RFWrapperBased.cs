@@ -1,7 +1,6 @@
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.Command;
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs.Confirmed;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using System;
 using System.IO;

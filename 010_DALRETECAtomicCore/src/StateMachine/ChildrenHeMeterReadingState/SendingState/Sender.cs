@@ -1,7 +1,6 @@
 using Contracts;
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduLists;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.HeadEndModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;

@@ -8,12 +8,12 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
 using System.Security.Cryptography;
-using DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
+using static DALRETEC.Atomic.Ciphering.Model.EnumsKeyManagement;
 using DALRETEC.Atomic.Ciphering.AesGcmManagement;
 using DALRETEC.Atomic.Ciphering.Libs;
 using Contracts;
 using DALRETEC.Atomic.Ciphering.Model.Keys;
-using DALRETEC.Atomic.Common.Consts;
+using static DALRETEC.Atomic.Common.Consts;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren
 {

@@ -4,7 +4,6 @@ using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using DALRETEC.Atomic.Core.CosemApdus.CosemDataAccessDescripotrs;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using System;
 using System.Collections.Generic;

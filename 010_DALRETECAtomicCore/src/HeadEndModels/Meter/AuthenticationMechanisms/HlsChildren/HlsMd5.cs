@@ -2,7 +2,6 @@ using Contracts;
 using DALRETEC.Atomic.Ciphering.Libs;
 using DALRETEC.Atomic.Core.CosemApdus;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
-using DALRETEC.Atomic.Core.CosemApdus.CosemDataAccessDescripotrs;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using System;
 using System.Linq;

@@ -1,6 +1,6 @@
 using Contracts;
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transfer;
 using DALRETEC.Atomic.Core.Command;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
@@ -8,8 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DALRETEC.Atomic.Core.Logger;
-using DALRETEC.Atomic.Core.Interfaces;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.WrapperBasedComponents.GbtStateMachine
 {

@@ -1,12 +1,8 @@
 using Contracts;
 using DALRETEC.Atomic.Core.Command;
 using DALRETEC.Atomic.Core.CosemApdus;
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs.Confirmed;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs.UnConfirmed;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transfer;
-using DALRETEC.Atomic.Core.Logger;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transfer;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using System;

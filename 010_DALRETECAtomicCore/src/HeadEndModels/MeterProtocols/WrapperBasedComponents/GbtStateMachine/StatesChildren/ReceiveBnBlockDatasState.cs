@@ -1,18 +1,11 @@
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transfer;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Contracts;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs.ExceptionResponses;
 
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.ExceptionResponses;
-using DALRETEC.Atomic.Core.CosemApdus.XDLMS_APDUs.Confirmed;
 using DALRETEC.Atomic.Core.Command;
-using DALRETEC.Atomic.Core.Logger;
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.AttributeAccess;
-using static DALRETEC.Atomic.Core.CosemApdus.FirmwareUpdateParameter;
-using static DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.WrapperBasedComponents.MeterFirmwareUpdateWorkflowFSMManager;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.WrapperBasedComponents.GbtStateMachine.StatesChildren
 {

@@ -1,4 +1,3 @@
-using DALRETEC.Atomic.Core.Logger;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
-using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
+using static DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.BlockControl;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transfer;
-using DALRETEC.Atomic.Core.Logger;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
