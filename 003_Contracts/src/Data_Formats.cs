@@ -49,7 +49,8 @@ namespace Contracts
             /// 253 and 254 are local codes for clock sync, not data types.
             /// </summary>
             JalaliClockSync = 253,
-            GregorgianClockSync = 254
+            GregorgianClockSync = 254,
+            PersianDate_time = 35 //0x23
             
 
         }
@@ -76,7 +77,8 @@ namespace Contracts
             GreGorianDate_time = 25,
             date = 26,
             time = 27,
-            PersianDate_time = 35
+            PersianDate_time = 35,
+            ENUM = 22
         }
     }
 }

@@ -33,6 +33,10 @@ namespace Contracts
             data_notification = 15, //0x0f
             event_notification_request = 194, //0xC2
             exception_response = 216,
+            InformationReport = 24, //0x18, information-report-request
+            // Old HXE meters' own first-registration and repeating heart-beat frames (not DLMS tags)
+            FirstRegistrationMc = 241,
+            RepeatingHeartBitMC = 242,
         
             //GLOBAL_CIPHERING
             glo_initiateRequest = 33,

@@ -972,7 +972,7 @@ namespace Contracts
             {
                 // The reading type depends on the calendar. Gregorian uses ClockStatus and Jalali
                 // uses HE_ClockStatus, and the payload is this object's ToString text.
-                TLV.ReadingType_HE_MDM readingType_HE_MDM = this.gregorianJalali == GregorianJalali.Gregorian ? TLV.ReadingType_HE_MDM.ClockStatus : TLV.ReadingType_HE_MDM.HE_ClockStatus;
+                TLV.ReadingType_HE_MDM readingType_HE_MDM = this.gregorianJalali == GregorianJalali.Gregorian ? TLV.ReadingType_HE_MDM.GregorianDateTime : TLV.ReadingType_HE_MDM.PersianDateTime;
                 return new TLV(Contracts.Data_Formats.Data.octet_string, 0, this.ToString(), readingType_HE_MDM);
             }
             catch (Exception)

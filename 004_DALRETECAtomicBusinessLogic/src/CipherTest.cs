@@ -84,27 +84,27 @@ namespace DALRETEC.Atomic.BusinessLogic
 
             // Each structure holds four fields: a long-unsigned, a six-byte logical name given as
             // twelve hex digits, an integer and a long-unsigned.
-            TLV tfields1 = new TLV(Data_Formats.Data.Structure, 4, new TLV[]{
-                new TLV(Data_Formats.Data.LongUnsigned, 2, 1),
-                new TLV(Data_Formats.Data.OctetString, 12, "0000616100ff"),
-                new TLV(Data_Formats.Data.Integer, 1,2),
-                new TLV(Data_Formats.Data.LongUnsigned, 2,  0),
+            TLV tfields1 = new TLV(Data_Formats.Data.structure, 4, new TLV[]{
+                new TLV(Data_Formats.Data.long_unsigned, 2, 1),
+                new TLV(Data_Formats.Data.octet_string, 12, "0000616100ff"),
+                new TLV(Data_Formats.Data.integer, 1,2),
+                new TLV(Data_Formats.Data.long_unsigned, 2,  0),
             });
 
-            TLV tfields2 = new TLV(Data_Formats.Data.Structure, 4, new TLV[]{
-                new TLV(Data_Formats.Data.LongUnsigned, 2, 1),
-                new TLV(Data_Formats.Data.OctetString, 12, "0000616200ff"),
-                new TLV(Data_Formats.Data.Integer, 1,2),
-                new TLV(Data_Formats.Data.LongUnsigned, 2,  0),
+            TLV tfields2 = new TLV(Data_Formats.Data.structure, 4, new TLV[]{
+                new TLV(Data_Formats.Data.long_unsigned, 2, 1),
+                new TLV(Data_Formats.Data.octet_string, 12, "0000616200ff"),
+                new TLV(Data_Formats.Data.integer, 1,2),
+                new TLV(Data_Formats.Data.long_unsigned, 2,  0),
             });
 
 
             Get_Response_Normal___Data getResponseNormal = new Get_Response_Normal___Data
             {
-                data = Data_Formats.Data.Array,
+                data = Data_Formats.Data.array,
                 invokeID_and_priority = new InvokeID_and_priority(0xc0),
                 result = Get_Data_Result.Success,
-                tlv = new TLV(Data_Formats.Data.Array, 2, new TLV[] { tfields1, tfields2 })
+                tlv = new TLV(Data_Formats.Data.array, 2, new TLV[] { tfields1, tfields2 })
             };
 
             // The encoded hex is only held in a local for inspection in the debugger; the method

@@ -38,8 +38,8 @@ namespace DALRETEC.Atomic.ImageTransfer
                 // The block travels as a hex string, so the octet string length passed is the hex
                 // character count, twice the byte count.
                 string sImageBlockBytes = imageBlock.bytes.ToArray().ConvertToHexStringWithout();
-                var tlvImageBlockValue = new TLV(Data_Formats.Data.octet_string, (uint)sImageBlockBytes.Length, sImageBlockBytes,TLV.ReadingType_HE_MDM.hex);
-                var tlvImageBlockNumber = new TLV(Data_Formats.Data.doubleLongUnsigned, 4, imageBlock.ImageBlockNumber);
+                var tlvImageBlockValue = new TLV(Data_Formats.Data.octet_string, (uint)sImageBlockBytes.Length, sImageBlockBytes,TLV.ReadingType_HE_MDM.Hex);
+                var tlvImageBlockNumber = new TLV(Data_Formats.Data.double_long_unsigned, 4, imageBlock.ImageBlockNumber);
 
                 // The structure order is fixed: block number first, then the block bytes.
                 tlvStructObjects[0] = tlvImageBlockNumber;

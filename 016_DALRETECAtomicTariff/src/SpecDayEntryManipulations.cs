@@ -12,7 +12,7 @@ namespace DALRETEC.Atomic.Tariff
         public static TLV toTLV(SpecDayEntry s)
         {
 
-            TLV indexTLV = new TLV(Data_Formats.Data.uint16, 2, s.index);
+            TLV indexTLV = new TLV(Data_Formats.Data.long_unsigned, 2, s.index);
 
             TLV datetimeTLV = s.specialday_date.toTLV();
 

@@ -22,21 +22,21 @@ namespace ParsersAndDecoders
 
                
                 //4 bytes
-                case SimpleDataTypes.Int32:
+                case SimpleDataTypes.double_long:
                     byte[] INT32 = BitConverter.GetBytes((Int32)val);
                     result.Add(INT32[3]);
                     result.Add(INT32[2]);
                     result.Add(INT32[1]);
                     result.Add(INT32[0]);
                     break; //4
-                case SimpleDataTypes.UInt32:
+                case SimpleDataTypes.double_long_unsigned:
                     byte[] UINT32 = BitConverter.GetBytes((UInt32)val);
                     result.Add(UINT32[3]);
                     result.Add(UINT32[2]);
                     result.Add(UINT32[1]);
                     result.Add(UINT32[0]);
                     break; //6
-                case SimpleDataTypes.OctetString:
+                case SimpleDataTypes.octet_string:
 
                     var value = Utility.FillBytesByHexString(((String)val));
 
@@ -49,7 +49,7 @@ namespace ParsersAndDecoders
                     else
                         throw new Exception("string length Problem");
                     break;//9
-                case SimpleDataTypes.VisibleString:
+                case SimpleDataTypes.visible_string:
                     var value_visibleString = Utility.FillBytesByHexString(((String)val));
 
                     if (value_visibleString.Count == (len / 2))
@@ -63,7 +63,7 @@ namespace ParsersAndDecoders
                     break;//A
 
 
-                case SimpleDataTypes.Utf8Str:
+                case SimpleDataTypes.utf8_string:
                     var value_Str = Utility.FillBytesByHexString(((String)val));
 
                     if (value_Str.Count == (len / 2))
@@ -76,27 +76,27 @@ namespace ParsersAndDecoders
                         throw new Exception("string length Problem");
                     break; //C
 
-                case SimpleDataTypes.Int8:
+                case SimpleDataTypes.integer:
                     result.Add(Convert.ToByte((SByte)val));
                     break;//F
 
-                case SimpleDataTypes.Int16:
+                case SimpleDataTypes.LONG:
                     byte[] INT16 = BitConverter.GetBytes((Int16)val);
                     result.Add(INT16[1]);
                     result.Add(INT16[0]);
                     break;//10
 
-                case SimpleDataTypes.UInt8:
+                case SimpleDataTypes.unsigned:
                     result.Add((byte)val);
                     break;//11
 
-                case SimpleDataTypes.UInt16:
+                case SimpleDataTypes.long_unsigned:
                     byte[] UINT16 = BitConverter.GetBytes((UInt16)val);
                     result.Add(UINT16[1]);
                     result.Add(UINT16[0]);
                     break;//12
                 //8 bytes
-                case SimpleDataTypes.Int64:
+                case SimpleDataTypes.long64:
                     byte[] INT64 = BitConverter.GetBytes((Int64)val);
                     result.Add(INT64[7]);
                     result.Add(INT64[6]);
@@ -107,7 +107,7 @@ namespace ParsersAndDecoders
                     result.Add(INT64[1]);
                     result.Add(INT64[0]);
                     break; //14
-                case SimpleDataTypes.UInt64:
+                case SimpleDataTypes.long64_unsigned:
                     byte[] UINT64 = BitConverter.GetBytes((UInt64)val);
                     result.Add(UINT64[7]);
                     result.Add(UINT64[6]);
@@ -118,28 +118,28 @@ namespace ParsersAndDecoders
                     result.Add(UINT64[1]);
                     result.Add(UINT64[0]);
                     break; //15
-                case SimpleDataTypes.EnumType:
+                case SimpleDataTypes.ENUM:
                     break; //16
-                case SimpleDataTypes.Float32:
+                case SimpleDataTypes.float32:
                     break; //17
-                case SimpleDataTypes.Float64:
+                case SimpleDataTypes.float64:
                     break; //18
-                case SimpleDataTypes.DateTime:
-                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.OctetString);
+                case SimpleDataTypes.GreGorianDate_time:
+                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.octet_string);
                     result.AddRange(HE_DatetimeWildCarded.Parse(((String)val),HE_DatetimeWildCarded.GregorianJalali.Gregorian).toDATA());
                     break;//19
 
-                case SimpleDataTypes.NDateTime:
-                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.OctetString);
+                case SimpleDataTypes.PersianDate_time:
+                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.octet_string);
                     result.AddRange(HE_DatetimeWildCarded.Parse(((String)val),HE_DatetimeWildCarded.GregorianJalali.Jalali ).toDATA());
 
                     break;//23
-                case SimpleDataTypes.Date:
-                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.OctetString);
+                case SimpleDataTypes.date:
+                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.octet_string);
                     result.AddRange(HE_Date.ParseWildCarded(((String)val)).toDATA());
                     break;//1A
-                case SimpleDataTypes.Time:
-                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.OctetString);
+                case SimpleDataTypes.time:
+                    result = new List<byte>(); result.Add((byte)SimpleDataTypes.octet_string);
                     result.AddRange(HE_Time.ParseWildCarded(((String)val)).toDATA());
                     break;//1B
 
@@ -166,11 +166,11 @@ namespace ParsersAndDecoders
         {
             if ((int)tlv.Type == 254)
             {
-                tlv = new TLV(Contracts.Data_Formats.Data.OCTET_STRING, (uint)DateTime.Now.ToString().Length, CalendarTypes.NowGreGorian, TLV.ReadingType_HE_MDM.DateTime);
+                tlv = new TLV(Contracts.Data_Formats.Data.octet_string, (uint)DateTime.Now.ToString().Length, CalendarTypes.NowGreGorian, TLV.ReadingType_HE_MDM.GregorianDateTime);
             }
             else if ((int)tlv.Type == 253)
             {
-                tlv = new TLV(Contracts.Data_Formats.Data.OCTET_STRING, (uint)DateTime.Now.ToString().Length, CalendarTypes.NowJalali, TLV.ReadingType_HE_MDM.NDateTime);
+                tlv = new TLV(Contracts.Data_Formats.Data.octet_string, (uint)DateTime.Now.ToString().Length, CalendarTypes.NowJalali, TLV.ReadingType_HE_MDM.PersianDateTime);
             }
 
             dataTypesBytes.Add((byte)tlv.Type);
@@ -178,50 +178,50 @@ namespace ParsersAndDecoders
             {
                 switch (tlv.Type)
                 {
-                    case Data.NULL_DATA:
+                    case Data.null_data:
                         break;
-                    case Data.ARRAY:
+                    case Data.array:
                         dataTypesBytes.AddRange(Axdr.MakeVariableLength(tlv.len));
                         foreach (TLV element in (TLV[])tlv.val)
                         {
                             DataTypesToDATA(element);
                         }
                         break;
-                    case Data.STRUCTURE:
+                    case Data.structure:
                         dataTypesBytes.AddRange(Axdr.MakeVariableLength(tlv.len));
                         foreach (TLV element in (TLV[])tlv.val)
                         {
                             DataTypesToDATA(element);
                         }
                         break;
-                    case Data.BOOLEAN:
+                    case Data.boolean:
                         dataTypesBytes.Add(Convert.ToByte(tlv.val));
                         break;
-                    case Data.BIT_STRING:
+                    case Data.bit_string:
                         var value = Utility.FillBytesByBitString(((String)tlv.val));
                         var bitLen = (uint)((String)tlv.val).Length;
 
                         dataTypesBytes.AddRange(Axdr.MakeVariableLength(bitLen));
                         dataTypesBytes.AddRange(value);
                         break;
-                    case Data.DOUBLE_LONG:
+                    case Data.double_long:
                         byte[] INT32 = BitConverter.GetBytes(Convert.ToInt32(tlv.val));
                         dataTypesBytes.Add(INT32[3]);
                         dataTypesBytes.Add(INT32[2]);
                         dataTypesBytes.Add(INT32[1]);
                         dataTypesBytes.Add(INT32[0]);
                         break; //4
-                    case Data.DOUBLE_LONG_UNSIGNED:
+                    case Data.double_long_unsigned:
                         byte[] UINT32 = BitConverter.GetBytes(Convert.ToUInt32(tlv.val));
                         dataTypesBytes.Add(UINT32[3]);
                         dataTypesBytes.Add(UINT32[2]);
                         dataTypesBytes.Add(UINT32[1]);
                         dataTypesBytes.Add(UINT32[0]);
                         break; //6
-                    case Data.OCTET_STRING:
+                    case Data.octet_string:
                         dataTypesBytes.AddRange(ReadingTypeSwitch(tlv));
                         break;//9
-                    case Data.VISIBLE_STRING:
+                    case Data.visible_string:
                         var val_VisibleString = Utility.FillBytesByHexString(((String)tlv.val));
 
                         if (val_VisibleString.Count == (tlv.len /2))
@@ -233,7 +233,7 @@ namespace ParsersAndDecoders
                         else
                             throw new Exception("string length Problem");
                         break;//A
-                    case Data.UTF8_STRING:
+                    case Data.utf8_string:
                         var valStr = Utility.FillBytesByHexString(((String)tlv.val));
 
                         if (valStr.Count == (tlv.len / 2))
@@ -245,9 +245,9 @@ namespace ParsersAndDecoders
                         else
                             throw new Exception("string length Problem");
                         break; //C
-                    case Data.BCD:
+                    case Data.bcd:
                         break; //D
-                    case Data.INTEGER:
+                    case Data.integer:
                         dataTypesBytes.Add((byte)Convert.ToSByte(tlv.val));
                         break;//F
                     case Data.LONG:
@@ -255,19 +255,19 @@ namespace ParsersAndDecoders
                         dataTypesBytes.Add(INT16[1]);
                         dataTypesBytes.Add(INT16[0]);
                         break;//10
-                    case Data.UNSIGNED_CHAR: //unsigned_int_8 in IDIS
+                    case Data.unsigned: //unsigned_int_8 in IDIS
                         dataTypesBytes.Add(Convert.ToByte(tlv.val));
                         break;//11
-                    case Data.LONG_UNSIGNED: //unsigned_int_16 in idis
+                    case Data.long_unsigned: //unsigned_int_16 in idis
                         byte[] UINT16 = BitConverter.GetBytes(Convert.ToUInt16(tlv.val));
                         dataTypesBytes.Add(UINT16[1]);
                         dataTypesBytes.Add(UINT16[0]);
                         break;//12
-                    case Data.COMPACT_ARRAY:
+                    case Data.compact_array:
                         break;//13
 
                     //8 bytes
-                    case Data.LONG64:
+                    case Data.long64:
                         byte[] INT64 = BitConverter.GetBytes(Convert.ToInt64(tlv.val));
                         dataTypesBytes.Add(INT64[7]);
                         dataTypesBytes.Add(INT64[6]);
@@ -278,7 +278,7 @@ namespace ParsersAndDecoders
                         dataTypesBytes.Add(INT64[1]);
                         dataTypesBytes.Add(INT64[0]);
                         break; //14
-                    case Data.LONG64_UNSIGNED:
+                    case Data.long64_unsigned:
                         byte[] UINT64 = BitConverter.GetBytes(Convert.ToUInt64(tlv.val));
                         dataTypesBytes.Add(UINT64[7]);
                         dataTypesBytes.Add(UINT64[6]);
@@ -289,41 +289,30 @@ namespace ParsersAndDecoders
                         dataTypesBytes.Add(UINT64[1]);
                         dataTypesBytes.Add(UINT64[0]);
                         break; //15
-                    case Data.ENUMERATE:
+                    case Data.ENUM:
                         dataTypesBytes.Add(Convert.ToByte(tlv.val));
                         break; //16
-                    case Data.FLOAT32:
+                    case Data.float32:
                         break; //17
-                    case Data.FLOAT64:
+                    case Data.float64:
                         break; //18
-                    case Data.DATE_TIME:
+                    case Data.date_time:
                         break;//19
 
-                    case Data.DONT_CARE:
+                    case Data.dont_care:
                         break;
 
-                    case Data.N_DATE_TIME:
+                    case Data.PersianDate_time:
                         break;//23
-                    case Data.DATE:
+                    case Data.date:
                         dataTypesBytes.AddRange(HE_Date.ParseWildCarded(((String)tlv.val)).toDATA());
                         break;//1A
 
-                    case Data.TIME:
+                    case Data.time:
                         dataTypesBytes.AddRange(HE_Time.ParseWildCarded(((String)tlv.val)).toDATA());
                         break;//1B
 
 
-                    //non dlms ds
-                    case Data.NON_DLMS_SEND:
-                        break;
-                    case Data.NON_DLMS_RECEIVE:
-                        break;
-                    case Data.FORMAT_SEND:
-                        break;
-                    case Data.FORMAT_RECEIVE:
-                        break;
-                    case Data.ERROR:
-                        break;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -345,12 +334,12 @@ namespace ParsersAndDecoders
             List<byte> bytes = new List<byte>();
             switch (tlv.readingType)
             {
-                case TLV.ReadingType_HE_MDM.AsciiStr:
+                case TLV.ReadingType_HE_MDM.Ascii:
                     var valStr = Utility.FillBytesbyAsciiString(((String) tlv.val));
                     bytes.AddRange(Axdr.MakeVariableLength((uint) valStr.Count));
                     bytes.AddRange(valStr);
                     break;
-                case TLV.ReadingType_HE_MDM.N_Time:
+                case TLV.ReadingType_HE_MDM.Time:
                     var N_Time = HE_Time.ParseWildCarded(tlv.val.ToString());
                     bytes.AddRange(N_Time.toDATA());
                     break;
@@ -358,15 +347,15 @@ namespace ParsersAndDecoders
                     var Date = HE_Date.ParseWildCarded(tlv.val.ToString());
                     bytes.AddRange(Date.toDATA());
                     break;
-                case TLV.ReadingType_HE_MDM.DateTime:
+                case TLV.ReadingType_HE_MDM.GregorianDateTime:
                     var DateTime = HE_DatetimeWildCarded.Parse(tlv.val.ToString(), HE_DatetimeWildCarded.GregorianJalali.Gregorian);
                     bytes.AddRange(DateTime.toDATA());
                     break;
-                case TLV.ReadingType_HE_MDM.NDateTime:
+                case TLV.ReadingType_HE_MDM.PersianDateTime:
                     var NDateTime = HE_DatetimeWildCarded.Parse(tlv.val.ToString(), HE_DatetimeWildCarded.GregorianJalali.Jalali);
                     bytes.AddRange(NDateTime.toDATA());
                     break;
-                case TLV.ReadingType_HE_MDM.Null:
+                case TLV.ReadingType_HE_MDM.DontCare:
                     break;
                 default:
                     var val = Utility.FillBytesByHexString(((String) tlv.val));

@@ -66,7 +66,7 @@ namespace ParsersAndDecoders
                         {
                             tlvs[tlvsIndex++] = FillTlvByParentElement(childElement);
                         }
-                        return new TLV(Data.ARRAY, len, tlvs);
+                        return new TLV(Data.array, len, tlvs);
                     case "STRUCT":
                         UInt32 subs = 0;
                         if (parent.Attribute("Sub") != null)
@@ -92,9 +92,9 @@ namespace ParsersAndDecoders
                         {
                             structTlvs[structTlvsIndex++] = FillTlvByParentElement(childElement);
                         }
-                        return new TLV(Data.STRUCTURE, subs, structTlvs);
+                        return new TLV(Data.structure, subs, structTlvs);
                     case "SIMPLE":
-                        TLV.ReadingType_HE_MDM ftype = TLV.ReadingType_HE_MDM.Null;
+                        TLV.ReadingType_HE_MDM ftype = TLV.ReadingType_HE_MDM.DontCare;
                         if (parent.Attribute("FType") != null)
                         {
                             ftype =
@@ -145,39 +145,39 @@ namespace ParsersAndDecoders
                         }
                         switch (type)
                         {
-                            case Data.NULL_DATA:
+                            case Data.null_data:
                                 break;
-                            case Data.BOOLEAN:
+                            case Data.boolean:
                                 valLen = 1;
                                 val = valString;
                                 break;
-                            case Data.BIT_STRING:
+                            case Data.bit_string:
                                 valLen = (UInt32)valString.Length;
                                 val = valString;
                                 break;
-                            case Data.DOUBLE_LONG:
+                            case Data.double_long:
                                 valLen = 4;
                                 val = Convert.ToInt32(valString);
                                 break;
-                            case Data.DOUBLE_LONG_UNSIGNED:
+                            case Data.double_long_unsigned:
                                 valLen = 4;
                                 val = Convert.ToUInt32(valString);
                                 break;
-                            case Data.OCTET_STRING:
+                            case Data.octet_string:
                                 valLen = (UInt32)valString.Length;
                                 val = valString;
                                 break;
-                            case Data.VISIBLE_STRING:
+                            case Data.visible_string:
                                 valLen = (UInt32)valString.Length;
                                 val = valString;
                                 break;
-                            case Data.UTF8_STRING:
+                            case Data.utf8_string:
                                 valLen = (UInt32)valString.Length;
                                 val = valString;
                                 break;
-                            case Data.BCD:
+                            case Data.bcd:
                                 break;
-                            case Data.INTEGER:
+                            case Data.integer:
                                 valLen = 1;
                                 val = valString;
                                 break;
@@ -185,39 +185,39 @@ namespace ParsersAndDecoders
                                 valLen = 2;
                                 val = valString;
                                 break;
-                            case Data.UNSIGNED_CHAR:
+                            case Data.unsigned:
                                 valLen = 1;
                                 val = valString;
                                 break;
-                            case Data.LONG_UNSIGNED:
+                            case Data.long_unsigned:
                                 valLen = 2;
                                 val = valString;
                                 break;
-                            case Data.COMPACT_ARRAY:
+                            case Data.compact_array:
                                 break;
-                            case Data.LONG64:
+                            case Data.long64:
                                 valLen = 8;
                                 val = valString;
                                 break;
-                            case Data.LONG64_UNSIGNED:
+                            case Data.long64_unsigned:
                                 valLen = 8;
                                 val = valString;
                                 break;
-                            case Data.ENUMERATE:
+                            case Data.ENUM:
                                 valLen = 1;
                                 val = valString;
                                 break;
-                            case Data.FLOAT32:
+                            case Data.float32:
                                 break;
-                            case Data.FLOAT64:
+                            case Data.float64:
                                 break;
-                            case Data.DATE_TIME: //19
-                            case Data.DATE: //26
-                            case Data.TIME: //27
+                            case Data.date_time: //19
+                            case Data.date: //26
+                            case Data.time: //27
                                 valLen = (UInt32)valString.Length;
                                 val = valString;
                                 break;
-                            case Data.DONT_CARE:
+                            case Data.dont_care:
                                 break;
                             default:
                                 if ((int)type == 254 || (int)type == 253)
@@ -225,7 +225,7 @@ namespace ParsersAndDecoders
                                 throw new ArgumentOutOfRangeException();
                         }
 
-                        if (ftype == TLV.ReadingType_HE_MDM.Null)
+                        if (ftype == TLV.ReadingType_HE_MDM.DontCare)
                         {
                             return new TLV(type, valLen, val);
                         }

@@ -91,7 +91,7 @@ namespace Solnevik.Core
         {
             byte[] header = (await SolnevikConnectionManager.ReadBytes(6)).ToArray();
             int len = DataLinkFrameFormat.extractLength(new List<byte> { header[3], header[4] });
-            byteBuffer.pushBytes(header.ToList(), ByteBuffer.BeginEnd.begin);
+            byteBuffer.pushBytes(header.ToList(), ByteBuffer.BeginEnd.Begin);
             // Two extra bytes are read after the length taken from the header; a length of 10
             // means 12 more bytes.
             return len + 2;

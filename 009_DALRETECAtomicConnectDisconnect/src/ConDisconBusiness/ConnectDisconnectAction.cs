@@ -52,7 +52,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconBusiness
                     };
                 // The action argument is an integer zero of length 1, because the connect and
                 // disconnect methods carry no meaningful payload.
-                TLV tlvConnectDisconnect = new TLV(Contracts.Data_Formats.Data.Integer, 1u, 0);
+                TLV tlvConnectDisconnect = new TLV(Contracts.Data_Formats.Data.integer, 1u, 0);
                 // The byte order is not swapped for this call. The result is always logged,
                 // whether the meter accepted or rejected it, since the method returns nothing to
                 // the caller.

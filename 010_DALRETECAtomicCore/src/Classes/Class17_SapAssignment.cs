@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Core.Classes
                 return new AttributeDescription
                 {
                     attribute = 2,
-                    dataType = Data.ARRAY
+                    dataType = Data.array
                 };
             }
         }

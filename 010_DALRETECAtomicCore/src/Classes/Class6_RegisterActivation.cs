@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Core.Classes
                 return new AttributeDescription
                 {
                     attribute = 2,
-                    dataType = Data.ARRAY
+                    dataType = Data.array
                 };
             }
         }
@@ -27,7 +27,7 @@ namespace DALRETEC.Atomic.Core.Classes
                 return new AttributeDescription
                 {
                     attribute = 3,
-                    dataType = Data.ARRAY
+                    dataType = Data.array
                 };
             }
         }
@@ -38,7 +38,7 @@ namespace DALRETEC.Atomic.Core.Classes
                 return new AttributeDescription
                 {
                     attribute = 4,
-                    dataType = Data.OCTET_STRINGS
+                    dataType = Data.octet_string
                 };
             }
         }

@@ -24,7 +24,7 @@ namespace DALRETEC.Atomic.Core.Classes
                 return new AttributeDescription
                 {
                     attribute = 2,
-                    dataType = Data.BOOLEAN
+                    dataType = Data.boolean
                 };
             }
         }

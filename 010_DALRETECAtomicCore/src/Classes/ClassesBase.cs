@@ -17,7 +17,7 @@ namespace DALRETEC.Atomic.Core.Classes
                 return new AttributeDescription
                 {
                     attribute = 1,
-                    dataType = Data.OCTET_STRINGS
+                    dataType = Data.octet_string
                 };
             }
         }

@@ -41,15 +41,15 @@ namespace DALRETEC.Atomic.Core.Command
                 // The first two hex characters are the packet tag; for get, set and action
                 // responses the next two give the response subtype shown instead.
                 APDU_TAG apduTag = (APDU_TAG)Convert.ToByte(Hex.Substring(0, 2), 16);
-                if (apduTag == APDU_TAG.GetResponse)
+                if (apduTag == APDU_TAG.get_response)
                 {
                     return ((GetResponse)Convert.ToByte(Hex.Substring(2, 2), 16)).ToString();
                 }
-                else if (apduTag == APDU_TAG.SetResponse)
+                else if (apduTag == APDU_TAG.set_response)
                 {
                     return ((SetResponse)Convert.ToByte(Hex.Substring(2, 2), 16)).ToString();
                 }
-                else if (apduTag == APDU_TAG.ActionResponse)
+                else if (apduTag == APDU_TAG.action_response)
                 {
                     return ((ActionResponse)Convert.ToByte(Hex.Substring(2, 2), 16)).ToString();
                 }
@@ -67,9 +67,9 @@ namespace DALRETEC.Atomic.Core.Command
                 // empty hex give null.
                 if (Hex == string.Empty) return null;
 
-                if (Convert.ToByte(Hex.Substring(0, 2), 16) == (byte)APDU_TAG.GetResponse
-                    || Convert.ToByte(Hex.Substring(0, 2), 16) == (byte)APDU_TAG.SetResponse
-                    || Convert.ToByte(Hex.Substring(0, 2), 16) == (byte)APDU_TAG.ActionResponse)
+                if (Convert.ToByte(Hex.Substring(0, 2), 16) == (byte)APDU_TAG.get_response
+                    || Convert.ToByte(Hex.Substring(0, 2), 16) == (byte)APDU_TAG.set_response
+                    || Convert.ToByte(Hex.Substring(0, 2), 16) == (byte)APDU_TAG.action_response)
                     return Convert.ToInt16(Convert.ToByte(Hex.Substring(5, 1), 16));
                 else
                     return null;

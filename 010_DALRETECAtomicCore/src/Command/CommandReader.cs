@@ -87,67 +87,67 @@ namespace DALRETEC.Atomic.Core.Command
 
 
                     #region RAW
-                    case APDU_TAG.get_Response:
+                    case APDU_TAG.get_response:
                         res = readGet_Response();
                         break;
 
-                    case APDU_TAG.set_Response:
+                    case APDU_TAG.set_response:
                         res = readSet_Response();
                         break;
 
-                    case APDU_TAG.action_Response:
+                    case APDU_TAG.action_response:
                         res = readAction_Response();
                         break;
 
-                    case APDU_TAG.AARE:
+                    case APDU_TAG.AARE_apdu:
                         res = readAARE_Apdu(mStream.ToArray().ToList());
                         break;
 
-                    case APDU_TAG.Release_Response:
+                    case APDU_TAG.RLRE_apdu:
                         res = readRlre(mStream.ToArray().ToList());
                         break;
 
-                    case APDU_TAG.data_Notification:
+                    case APDU_TAG.data_notification:
                         var dataNotification = readData_Notification();
                         _meter.onDataNotification(dataNotification);
                         res = dataNotification;
                         break;
 
-                    case APDU_TAG.exception_Response:
+                    case APDU_TAG.exception_response:
                         res = new ExceptionResponse();
                         break;
 
-                    case APDU_TAG.event_Notification_Request:
+                    case APDU_TAG.event_notification_request:
                         res = new EventNotificationRequest();
                         break;
 
-                    case APDU_TAG.InitiateResponse:
-                    case APDU_TAG.ConfirmedServiceError:
+                    case APDU_TAG.initiateResponse:
+                    case APDU_TAG.confirmedServiceError:
                         break;
                     #endregion
 
                     #region Decryption
-                    case APDU_TAG.glo_Initiate_Response:
-                    case APDU_TAG.glo_Confirmed_Service_Error:
-                    case APDU_TAG.glo_get_Response:
-                    case APDU_TAG.glo_set_Response:
-                    case APDU_TAG.glo_action_Response:
+                    case APDU_TAG.glo_initiateResponse:
+                    case APDU_TAG.glo_confirmedServiceError:
+                    case APDU_TAG.glo_get_response:
+                    case APDU_TAG.glo_set_response:
+                    case APDU_TAG.glo_action_response:
                         var decryptedGloServiceBytes = AES_GCM_Decryption_Manager.DecryptServiceSpecificGlo(mStream.ToArray().ToList(), new List<GlobalKey>() { _meter.meterInfo.EK_GlobalUnicast, _meter.meterInfo.EK_GlobalBroadcast }, _meter.meterInfo.AK_GlobalUnicast, _meter.systemTitle.sysT);
                         var gloServiceReader = new CommandReader(new MemoryStream(decryptedGloServiceBytes.ToArray()));
                         res = await gloServiceReader.read_APDU(_meter);
                         break;
 
-                    case APDU_TAG.ded_Initiate_Response:
-                    case APDU_TAG.ded_Confirmed_Service_Error:
-                    case APDU_TAG.ded_get_Response:
-                    case APDU_TAG.ded_set_Response:
-                    case APDU_TAG.ded_action_Response:
+                    case APDU_TAG.ded_initiateResponse:
+                    case APDU_TAG.ded_confirmedServiceError:
+                    case APDU_TAG.ded_get_response:
+                    case APDU_TAG.ded_set_response:
+                    case APDU_TAG.ded_action_response:
                         var decryptedBytes = AES_GCM_Decryption_Manager.DecryptServiceSpecificDed(mStream.ToArray().ToList(), _meter.meterInfo.EK_DedicatedUnicast, _meter.meterInfo.AK_GlobalUnicast, _meter.systemTitle.sysT);
                         var dedReader = new CommandReader(new MemoryStream(decryptedBytes.ToArray()));
                         res = await dedReader.read_APDU(_meter);
                         break;
 
-                    case APDU_TAG.gloTag:
+                    case APDU_TAG.general_glo_ciphering:
                         var glocipheringStruct = readGeneralGloDedCiphering();
                         meter.LogicalDeviceName = glocipheringStruct.systemTitle.toCOSEMLogicalDeviceName();
                         await _meter.getMeterInsformationAsync();
@@ -156,7 +156,7 @@ namespace DALRETEC.Atomic.Core.Command
                         res = await gloReader.read_APDU(_meter);
                         break;
 
-                    case APDU_TAG.gloDedTag:
+                    case APDU_TAG.general_ded_ciphering:
                         var glodedcipheringStruct = readGeneralGloDedCiphering();
                         meter.LogicalDeviceName = glodedcipheringStruct.systemTitle.toCOSEMLogicalDeviceName();
                         await _meter.getMeterInsformationAsync();
@@ -180,7 +180,7 @@ namespace DALRETEC.Atomic.Core.Command
 
                         #region request
 
-                    case APDU_TAG.InitiateRequest:
+                    case APDU_TAG.initiateRequest:
 
                         res = new InitiateRequest();
 
@@ -690,16 +690,16 @@ namespace DALRETEC.Atomic.Core.Command
         {
             switch ((APDU_TAG)bytes[4])
             {
-                case APDU_TAG.InitiateResponse:
+                case APDU_TAG.initiateResponse:
                     return new UserInformationAARE(InitiateResponse.FillByBytes(bytes.GetRange(4, bytes[3])));
-                case APDU_TAG.glo_Initiate_Response:
+                case APDU_TAG.glo_initiateResponse:
 
                     List<byte> decipheredBytes = AES_GCM_Decryption_Manager.DecryptServiceSpecificGlo(bytes.GetRange(4, bytes[3]), new List<GlobalKey> { _meter.meterInfo.EK_GlobalUnicast, _meter.meterInfo.EK_GlobalBroadcast }, _meter.meterInfo.AK_GlobalUnicast, _meter.systemTitle.sysT);
                     return new UserInformationAARE(InitiateResponse.FillByBytes(decipheredBytes));
-                case APDU_TAG.ded_Initiate_Response:
+                case APDU_TAG.ded_initiateResponse:
 
                     return null;
-                case APDU_TAG.ConfirmedServiceError:
+                case APDU_TAG.confirmedServiceError:
                     return new UserInformationAARE(ConfirmedServiceError.FillByBytes(bytes.GetRange(4, bytes[3])));
             }
             return null;
@@ -709,15 +709,15 @@ namespace DALRETEC.Atomic.Core.Command
         {
             switch ((APDU_TAG)bytes[2])
             {
-                case APDU_TAG.InitiateResponse:
+                case APDU_TAG.initiateResponse:
                     return new UserInformationAARE(InitiateResponse.FillByBytes(bytes.GetRange(2, bytes[1])));
-                case APDU_TAG.glo_Initiate_Response:
+                case APDU_TAG.glo_initiateResponse:
 
                     List<byte> decipheredBytes = AES_GCM_Decryption_Manager.DecryptServiceSpecificGlo(bytes.GetRange(2, bytes[1]), new List<GlobalKey> { _meter.meterInfo.EK_GlobalUnicast, _meter.meterInfo.EK_GlobalBroadcast }, _meter.meterInfo.AK_GlobalUnicast, _meter.systemTitle.sysT);
                     return new UserInformationAARE(InitiateResponse.FillByBytes(decipheredBytes));
-                case APDU_TAG.ded_Initiate_Response:
+                case APDU_TAG.ded_initiateResponse:
                     return null;
-                case APDU_TAG.ConfirmedServiceError:
+                case APDU_TAG.confirmedServiceError:
                     return new UserInformationAARE(ConfirmedServiceError.FillByBytes(bytes.GetRange(2, bytes[1])));
             }
             return null;

@@ -28,10 +28,10 @@ namespace DALRETEC.Atomic.Core.Command
 
             switch (type)
             {
-                case Data.NULL:
-                    tlv = new TLV(Data.NULL, 0, null);
+                case Data.null_data:
+                    tlv = new TLV(Data.null_data, 0, null);
                     break;
-                case Data.ARRAY:
+                case Data.array:
                     uint arrayLen = extractArrayLength();
                     List<TLV> arrayItems = new List<TLV>();
                     for (long i = 0; i < arrayLen; i++)
@@ -43,9 +43,9 @@ namespace DALRETEC.Atomic.Core.Command
                     {
                         throw new Exception(Errors.METER_DATA_STRUCTURE_ERROR.errorString);
                     }
-                    tlv = new TLV(Data.ARRAY, arrayLen, arrayTlvs);
+                    tlv = new TLV(Data.array, arrayLen, arrayTlvs);
                     break;
-                case Data.STRUCTURE:
+                case Data.structure:
                     uint structLength = extractArrayLength();
                     List<TLV> structItems = new List<TLV>();
                     for (long i = 0; i < structLength; i++)
@@ -57,12 +57,12 @@ namespace DALRETEC.Atomic.Core.Command
                     {
                         structTlvs.tlvs[i] = structItems[i];
                     }
-                    tlv = new TLV(Data.STRUCTURE, structLength, structTlvs);
+                    tlv = new TLV(Data.structure, structLength, structTlvs);
                     break;
-                case Data.BOOLEAN:
-                    tlv = new TLV(Data.BOOLEAN, 1, reader.ReadByte());
+                case Data.boolean:
+                    tlv = new TLV(Data.boolean, 1, reader.ReadByte());
                     break;
-                case Data.BIT_STRING:
+                case Data.bit_string:
                     uint len = extractBitStringLength();
                     StringBuilder bitStr = new StringBuilder();
                     for (int i = 0; i < len; i++)
@@ -71,15 +71,15 @@ namespace DALRETEC.Atomic.Core.Command
                         string s = Convert.ToString(t, 2).PadLeft(8, '0');
                         bitStr.Append(s);
                     }
-                    tlv = new TLV(Data.BIT_STRING, (uint)bitStr.Length, bitStr.ToString());
+                    tlv = new TLV(Data.bit_string, (uint)bitStr.Length, bitStr.ToString());
                     break;
-                case Data.INT32:
-                    tlv = new TLV(Data.INT32, 4, reader.ReadInt32());
+                case Data.double_long:
+                    tlv = new TLV(Data.double_long, 4, reader.ReadInt32());
                     break;
-                case Data.UINT32:
-                    tlv = new TLV(Data.UINT32, 4, reader.ReadUInt32());
+                case Data.double_long_unsigned:
+                    tlv = new TLV(Data.double_long_unsigned, 4, reader.ReadUInt32());
                     break;
-                case Data.OCTET_STRINGS:
+                case Data.octet_string:
                     uint strLen = extractArrayLength();
                     StringBuilder sb = new StringBuilder();
                     for (int i = 0; i < strLen; i++)
@@ -88,9 +88,9 @@ namespace DALRETEC.Atomic.Core.Command
                         string val = b.ToString("x2");
                         sb.Append(val);
                     }
-                    tlv = new TLV(Data.OCTET_STRINGS, (uint)sb.Length, sb.ToString());
+                    tlv = new TLV(Data.octet_string, (uint)sb.Length, sb.ToString());
 
-                    if (tlv.Type == Data.OCTET_STRINGS && tlv.len == 24)
+                    if (tlv.Type == Data.octet_string && tlv.len == 24)
                     {
                         if (sb.ToString().ToLower() != "ffffffffffffffffffffffff")
                         {
@@ -104,7 +104,7 @@ namespace DALRETEC.Atomic.Core.Command
                             }
                         }
                     }
-                    if (tlv.Type == Data.OCTET_STRINGS && tlv.len == 8)
+                    if (tlv.Type == Data.octet_string && tlv.len == 8)
                     {
                         if (sb.ToString().ToLower() != "ffffffff")
                         {
@@ -115,7 +115,7 @@ namespace DALRETEC.Atomic.Core.Command
                             }
                         }
                     }
-                    if (tlv.Type == Data.OCTET_STRINGS && tlv.len == 10)
+                    if (tlv.Type == Data.octet_string && tlv.len == 10)
                     {
                         if (sb.ToString().ToLower() != "ffffffffff")
                         {
@@ -127,11 +127,11 @@ namespace DALRETEC.Atomic.Core.Command
                         }
                     }
                     break;
-                case Data.STRING:
+                case Data.visible_string:
                     break;
-                case Data.STRING_UTF8:
+                case Data.utf8_string:
                     break;
-                case Data.BCD:
+                case Data.bcd:
                     uint bcdLen = extractArrayLength();
                     List<byte> bcdBytes = new List<byte>();
                     for (long i = 0; i < bcdLen; i++)
@@ -139,42 +139,42 @@ namespace DALRETEC.Atomic.Core.Command
                         bcdBytes.Add(reader.ReadByte());
                     }
                     byte[] bytes = bcdBytes.ToArray();
-                    tlv = new TLV(Data.BCD, 16, Utility.byteArrayToBcdResult(bytes));
+                    tlv = new TLV(Data.bcd, 16, Utility.byteArrayToBcdResult(bytes));
                     break;
-                case Data.INT8:
-                    tlv = new TLV(Data.INT8, 1, reader.ReadSByte());
+                case Data.integer:
+                    tlv = new TLV(Data.integer, 1, reader.ReadSByte());
                     break;
-                case Data.INT16:
-                    tlv = new TLV(Data.INT16, 2, reader.ReadInt16());
+                case Data.LONG:
+                    tlv = new TLV(Data.LONG, 2, reader.ReadInt16());
                     break;
-                case Data.UINT8:
-                    tlv = new TLV(Data.UINT8, 1, reader.ReadByte());
+                case Data.unsigned:
+                    tlv = new TLV(Data.unsigned, 1, reader.ReadByte());
                     break;
-                case Data.UINT16:
-                    tlv = new TLV(Data.UINT16, 2, reader.ReadUInt16());
+                case Data.long_unsigned:
+                    tlv = new TLV(Data.long_unsigned, 2, reader.ReadUInt16());
                     break;
-                case Data.COMPACT_ARRAY:
+                case Data.compact_array:
                     break;
-                case Data.INT64:
-                    tlv = new TLV(Data.INT64, 8, reader.ReadInt64());
+                case Data.long64:
+                    tlv = new TLV(Data.long64, 8, reader.ReadInt64());
                     break;
-                case Data.UINT64:
-                    tlv = new TLV(Data.UINT64, 8, reader.ReadUInt64());
+                case Data.long64_unsigned:
+                    tlv = new TLV(Data.long64_unsigned, 8, reader.ReadUInt64());
                     break;
                 case Data.ENUM:
                     tlv = new TLV(Data.ENUM, 1, reader.ReadByte());
                     break;
-                case Data.FLOAT32:
+                case Data.float32:
                     break;
-                case Data.FLOAT64:
+                case Data.float64:
                     break;
-                case Data.DATETIME:
+                case Data.date_time:
                     break;
-                case Data.DATE:
+                case Data.date:
                     break;
-                case Data.TIME:
+                case Data.time:
                     break;
-                case Data.DONT_CARE:
+                case Data.dont_care:
                     break;
             }
 

@@ -85,28 +85,28 @@ namespace DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets
             try
             {
                 ByteBuffer bytes = new ByteBuffer();
-                bytes.pushEnum(this.plcOrRs485, ByteBuffer.BeginEnd.LSB);
-                bytes.pushEnum(this._dcOrMeter, ByteBuffer.BeginEnd.LSB);
+                bytes.pushEnum(this.plcOrRs485, ByteBuffer.BeginEnd.end);
+                bytes.pushEnum(this._dcOrMeter, ByteBuffer.BeginEnd.end);
                 List<byte> asciiStringBytes = Contracts.Utility.FillBytesbyAsciiString(this.logicalDevName);
                 // Convert.ToByte throws if the name is longer than 255 bytes, since its length
                 // goes out in one byte.
                 byte lenLogicalDevName = Convert.ToByte(asciiStringBytes.Count());
-                bytes.pushUInt8(lenLogicalDevName, ByteBuffer.BeginEnd.LSB);
-                bytes.pushBytes(asciiStringBytes, ByteBuffer.BeginEnd.LSB);
+                bytes.pushUInt8(lenLogicalDevName, ByteBuffer.BeginEnd.end);
+                bytes.pushBytes(asciiStringBytes, ByteBuffer.BeginEnd.end);
                 if (this._dcOrMeter == DcOrMeter.Meter && this.meterWrapper != null)
                 {
                     // The frame length byte counts the four meter-wrapper bytes plus the data;
                     // dataLength above 251 wraps in the byte cast.
-                    bytes.pushUInt8((byte)(dataLength + 4), ByteBuffer.BeginEnd.LSB);
-                    bytes.pushUInt8(0, ByteBuffer.BeginEnd.LSB);
-                    bytes.pushUInt8((byte)this.meterWrapper.destination_wPort, ByteBuffer.BeginEnd.LSB);
-                    bytes.pushUInt8((byte)this.meterWrapper.source_wPort, ByteBuffer.BeginEnd.LSB);
+                    bytes.pushUInt8((byte)(dataLength + 4), ByteBuffer.BeginEnd.end);
+                    bytes.pushUInt8(0, ByteBuffer.BeginEnd.end);
+                    bytes.pushUInt8((byte)this.meterWrapper.destination_wPort, ByteBuffer.BeginEnd.end);
+                    bytes.pushUInt8((byte)this.meterWrapper.source_wPort, ByteBuffer.BeginEnd.end);
                 }
-                bytes.pushUInt8(this.status, ByteBuffer.BeginEnd.LSB);
+                bytes.pushUInt8(this.status, ByteBuffer.BeginEnd.end);
                 // Pushed at the MSB end so the base header sits in front of the prefix already
                 // built; e.g. a 5-byte name gives a 9-byte prefix without meter wrapper, so data
                 // of 20 gives length 29.
-                bytes.pushBytes(base.toByteList((ushort)(bytes.bytes.Count + dataLength)), ByteBuffer.BeginEnd.MSB);
+                bytes.pushBytes(base.toByteList((ushort)(bytes.bytes.Count + dataLength)), ByteBuffer.BeginEnd.Begin);
                 return bytes.bytes;
             }
             catch (Exception)
@@ -124,7 +124,7 @@ namespace DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets
                 // Only the 8-byte base header is read first; its version decides how much more
                 // follows.
                 byte[] readBytes = await lyDc12WrapperBased.receiveByteArrayAsync(8);
-                forstringOutputBuffer.pushBytes(readBytes.ToList(), ByteBuffer.BeginEnd.MSB);
+                forstringOutputBuffer.pushBytes(readBytes.ToList(), ByteBuffer.BeginEnd.Begin);
                 ByteBuffer bytes = new ByteBuffer(readBytes);
                 UInt16 transparentVer = (ushort)bytes.popUInt16();
                 UInt16 SapOfMeterInDc = bytes.popUInt16();
@@ -143,16 +143,16 @@ namespace DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets
                 {
                     //Read after the read of Destination and source reading
                     byte[] after8Bytes = await lyDc12WrapperBased.receiveByteArrayAsync(19);
-                    forstringOutputBuffer.pushBytes(after8Bytes.ToList(), ByteBuffer.BeginEnd.LSB);
-                    bytes.pushBytes(after8Bytes.ToList(),ByteBuffer.BeginEnd.LSB);
+                    forstringOutputBuffer.pushBytes(after8Bytes.ToList(), ByteBuffer.BeginEnd.end);
+                    bytes.pushBytes(after8Bytes.ToList(),ByteBuffer.BeginEnd.end);
                    byte plcOrRs485=bytes.popUInt8();
                     byte dcOrMeter = bytes.popUInt8();
                     byte lenOfLogicalMeterName = bytes.popUInt8();
                     List<byte> logicalMeterNamebytes = bytes.popBytes(lenOfLogicalMeterName);
                     // this was to set status or read frame size
                     byte tempRead = (await lyDc12WrapperBased.receiveByteArrayAsync(1))[0];
-                    bytes.pushUInt8(tempRead, ByteBuffer.BeginEnd.LSB);
-                    forstringOutputBuffer.pushUInt8(tempRead, ByteBuffer.BeginEnd.LSB);
+                    bytes.pushUInt8(tempRead, ByteBuffer.BeginEnd.end);
+                    forstringOutputBuffer.pushUInt8(tempRead, ByteBuffer.BeginEnd.end);
                     byte statusOrLengthOfFrame = bytes.popUInt8();
                     // A value of 0 or 1 is a status and ends the header; any other value is the
                     // meter frame length, followed by four meter-wrapper bytes.
@@ -165,8 +165,8 @@ namespace DALRETEC.Atomic.Core.DataConcentratorSpecific_Packets
                         return new Tuple<Wrapper, string>(LyDc12DirectToMeterWrapper, forstringOutputBuffer.ToString());
                     }
                     List<byte> meterWrapperBytes = await lyDc12WrapperBased.receiveByteListAsync(LyDc12DirectToMeterWrapper.LEN_METER_WRAPPER);
-                    bytes.pushBytes(meterWrapperBytes, ByteBuffer.BeginEnd.LSB);
-                    forstringOutputBuffer.pushBytes(meterWrapperBytes, ByteBuffer.BeginEnd.LSB);
+                    bytes.pushBytes(meterWrapperBytes, ByteBuffer.BeginEnd.end);
+                    forstringOutputBuffer.pushBytes(meterWrapperBytes, ByteBuffer.BeginEnd.end);
                     byte lenthOfFrame = statusOrLengthOfFrame;
                     // The frame length includes the four meter-wrapper bytes; e.g. 30 leaves 26
                     // bytes of data.

@@ -30,12 +30,12 @@ namespace DALRETEC.Atomic.Core.DigitalMetersPackets
             // The base header's length field covers this 5-byte digital header plus the payload,
             // so len is the payload size alone.
             ByteBuffer bytes = new ByteBuffer(base.toByteList((ushort)(len + DigitalMeterWrapper.DIGITALWRAPPER_LENGTH)));
-            bytes.pushUInt8(DigitalMeterWrapper.DIGITAL_HEADER_HIGH_BYTE, ByteBuffer.BeginEnd.LSB);
-            bytes.pushUInt8(DigitalMeterWrapper.DIGITAL_HEADER_LOW_BYTE, ByteBuffer.BeginEnd.LSB);
-            bytes.pushUInt8(DigitalMeterWrapper.DIGITAL_HEADER_ADDRESS_LENGTH, ByteBuffer.BeginEnd.LSB);
+            bytes.pushUInt8(DigitalMeterWrapper.DIGITAL_HEADER_HIGH_BYTE, ByteBuffer.BeginEnd.end);
+            bytes.pushUInt8(DigitalMeterWrapper.DIGITAL_HEADER_LOW_BYTE, ByteBuffer.BeginEnd.end);
+            bytes.pushUInt8(DigitalMeterWrapper.DIGITAL_HEADER_ADDRESS_LENGTH, ByteBuffer.BeginEnd.end);
             // Header layout after the 8-byte base wrapper: two fixed header bytes, the address
             // length, then the 16-bit address.
-            bytes.pushUInt16(this.digitalAddress, ByteBuffer.BeginEnd.LSB);
+            bytes.pushUInt16(this.digitalAddress, ByteBuffer.BeginEnd.end);
             return bytes.bytes;
         }
         internal static async Task<Tuple<Wrapper, string>> readWrapperAsync(HeadEndModels.MeterProtocols.WrapperBasedChildren.DigitalWrapperBased wrapperBased)

@@ -97,31 +97,31 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 case Key.GloOrDed.Glo:
                     switch (apdu.apduTAG)
                     {
-                        case Contracts.Enums.APDU_TAG.GetRequest:
+                        case Contracts.Enums.APDU_TAG.get_request:
                             tagInt.Add((byte)0xC8);
                             break;
-                        case Contracts.Enums.APDU_TAG.SetRequest:
+                        case Contracts.Enums.APDU_TAG.set_request:
                             tagInt.Add((byte)0xC9);
                             break;
-                        case Contracts.Enums.APDU_TAG.ActionRequest:
+                        case Contracts.Enums.APDU_TAG.action_request:
                             tagInt.Add((byte)0xCB);
                             break;
-                        case Contracts.Enums.APDU_TAG.GetResponse:
+                        case Contracts.Enums.APDU_TAG.get_response:
                             tagInt.Add((byte)0xCC);
                             break;
-                        case Contracts.Enums.APDU_TAG.SetResponse:
+                        case Contracts.Enums.APDU_TAG.set_response:
                             tagInt.Add((byte)0xCD);
                             break;
-                        case Contracts.Enums.APDU_TAG.ActionResponse:
+                        case Contracts.Enums.APDU_TAG.action_response:
                             tagInt.Add((byte)0xCF);
                             break;
-                        case Contracts.Enums.APDU_TAG.ConfirmedServiceError:
+                        case Contracts.Enums.APDU_TAG.confirmedServiceError:
                             tagInt.Add((byte)0x2E);
                             break;
-                        case Contracts.Enums.APDU_TAG.InitiateRequest:
+                        case Contracts.Enums.APDU_TAG.initiateRequest:
                             tagInt.Add((byte)0x21);
                             break;
-                        case Contracts.Enums.APDU_TAG.InitiateResponse:
+                        case Contracts.Enums.APDU_TAG.initiateResponse:
                             tagInt.Add((byte)0x28);
                             break;
                         default:
@@ -131,31 +131,31 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 case Key.GloOrDed.Ded:
                     switch (apdu.apduTAG)
                     {
-                        case Contracts.Enums.APDU_TAG.GetRequest:
+                        case Contracts.Enums.APDU_TAG.get_request:
                             tagInt.Add((byte)0xD0);
                             break;
-                        case Contracts.Enums.APDU_TAG.SetRequest:
+                        case Contracts.Enums.APDU_TAG.set_request:
                             tagInt.Add((byte)0xD1);
                             break;
-                        case Contracts.Enums.APDU_TAG.ActionRequest:
+                        case Contracts.Enums.APDU_TAG.action_request:
                             tagInt.Add((byte)0xD3);
                             break;
-                        case Contracts.Enums.APDU_TAG.GetResponse:
+                        case Contracts.Enums.APDU_TAG.get_response:
                             tagInt.Add((byte)0xD4);
                             break;
-                        case Contracts.Enums.APDU_TAG.SetResponse:
+                        case Contracts.Enums.APDU_TAG.set_response:
                             tagInt.Add((byte)0xD5);
                             break;
-                        case Contracts.Enums.APDU_TAG.ActionResponse:
+                        case Contracts.Enums.APDU_TAG.action_response:
                             tagInt.Add((byte)0xD7);
                             break;
-                        case Contracts.Enums.APDU_TAG.ConfirmedServiceError:
+                        case Contracts.Enums.APDU_TAG.confirmedServiceError:
                             tagInt.Add((byte)0x4E);
                             break;
-                        case Contracts.Enums.APDU_TAG.InitiateRequest:
+                        case Contracts.Enums.APDU_TAG.initiateRequest:
                             tagInt.Add((byte)0x41);
                             break;
-                        case Contracts.Enums.APDU_TAG.InitiateResponse:
+                        case Contracts.Enums.APDU_TAG.initiateResponse:
                             tagInt.Add((byte)0x48);
                             break;
                         default:

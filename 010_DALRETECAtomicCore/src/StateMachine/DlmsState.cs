@@ -1,5 +1,4 @@
 using Contracts;
-using Contracts.ProtocolsModels.ObjectModels;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;

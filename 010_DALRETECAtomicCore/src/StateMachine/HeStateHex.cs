@@ -1,5 +1,4 @@
 using Contracts;
-using Contracts.ProtocolsModels.ProtocolLayers;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using Hes.Models;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Contracts;
-using Contracts.ProtocolsModels.ObjectModels;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState;
 using DALRETEC.Atomic.Core.StateMachine.HeMeterReadingsStateComponents;

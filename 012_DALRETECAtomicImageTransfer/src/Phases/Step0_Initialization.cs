@@ -131,7 +131,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                 // Identifier length is its character count, which matches the byte count only for
                 // single-byte characters.
                 var tlvImageIdentifier = new TLV(Data_Formats.Data.octet_string, (uint)imageIdentifier.Length, imageIdentifier);
-                var tlvImageSize = new TLV(Data_Formats.Data.doubleLongUnsigned, 4, imageSize);
+                var tlvImageSize = new TLV(Data_Formats.Data.double_long_unsigned, 4, imageSize);
 
                 // The structure order is fixed: identifier first, then size.
                 tlvStructObjects[0] = tlvImageIdentifier;

@@ -43,7 +43,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                 };
 
                 // Parameter of the verify method, an integer of length 1 with value 0.
-                TLV tlvImageVerify = new TLV(Data_Formats.Data.Integer, 1, 0);
+                TLV tlvImageVerify = new TLV(Data_Formats.Data.integer, 1, 0);
                 
                 Reading reading = await BasicServices.SingleGetSetAction(this.meter,
                                                                           new Reading()

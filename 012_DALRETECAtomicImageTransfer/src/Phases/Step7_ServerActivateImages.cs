@@ -43,7 +43,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                 };
 
                 // Parameter of the activate method, an integer of length 1 with value 0.
-                TLV tlvImageActivate = new TLV(Data_Formats.Data.Integer, 1, 0);
+                TLV tlvImageActivate = new TLV(Data_Formats.Data.integer, 1, 0);
 
 
                 // The extra argument of 20 is passed to SingleGetSetAction, unlike the verify

@@ -17,7 +17,7 @@ namespace DALRETEC.Atomic.KeyManagement.Model
 
         public TLV toTLV()
         {
-            TLV keyIdTLV = new TLV(Data_Formats.Data.enum8, 1, (Byte)this.keyId);
+            TLV keyIdTLV = new TLV(Data_Formats.Data.ENUM, 1, (Byte)this.keyId);
 
             TLV keyWrappedTLV = new TLV(Data_Formats.Data.octet_string, 0, this.keyWrapped, TLV.ReadingType_HE_MDM.Hex);
 

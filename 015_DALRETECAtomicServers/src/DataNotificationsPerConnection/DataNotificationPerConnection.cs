@@ -43,9 +43,9 @@ namespace DALRETEC.Atomic.Servers.DataNotificationsPerConnection
                 {
                     var s = ss[i].Split(new[] { "28" }, StringSplitOptions.None);
                     var s1 = s[1].Split(new[] { "202A" }, StringSplitOptions.None);
-                    ((Contracts.TlvStruct)stru.val).tlvs[i] = new Contracts.TLV(Contracts.Data_Formats.Data.octetString, (uint)s1[0].Length, Contracts.Utility.ConvertHexStrToAsciiStr(s1[0]));
+                    ((Contracts.TlvStruct)stru.val).tlvs[i] = new Contracts.TLV(Contracts.Data_Formats.Data.octet_string, (uint)s1[0].Length, Contracts.Utility.ConvertHexStrToAsciiStr(s1[0]));
                     if (i == 0)
-                        id = new Contracts.TLV(Contracts.Data_Formats.Data.octetString, (uint)s1[0].Length, s1[0]);
+                        id = new Contracts.TLV(Contracts.Data_Formats.Data.octet_string, (uint)s1[0].Length, s1[0]);
                     if (i == 1)
                     {
                         var s2 = ((Contracts.TlvStruct)stru.val).tlvs[i].val.ToString();
@@ -56,7 +56,7 @@ namespace DALRETEC.Atomic.Servers.DataNotificationsPerConnection
                 Contracts.TLV arrayOfStucts = new Contracts.TLV(Contracts.Data_Formats.Data.array, 1, new[] { stru });
                 String pushObject = "0002190900ff";
                 MeterParent.LogicalDeviceName = new Common.Specifications.Base.Meter.COSEMLogicalDeviceName(((Contracts.TlvStruct)stru.val).tlvs[0].val.ToString());
-                Contracts.TLV pushObjectTlv = new Contracts.TLV(Contracts.Data_Formats.Data.octetString, (uint)pushObject.Length, pushObject);
+                Contracts.TLV pushObjectTlv = new Contracts.TLV(Contracts.Data_Formats.Data.octet_string, (uint)pushObject.Length, pushObject);
                 Contracts.TLV dataValue = arrayOfStucts;
                 Contracts.TLV p = new Contracts.TLV(Contracts.Data_Formats.Data.structure, 3, new Contracts.TlvStruct(3) { tlvs = new[] { id, pushObjectTlv, dataValue } });
                 ParsersAndDecoders.TlvToXml ttx = new ParsersAndDecoders.TlvToXml();

@@ -10,10 +10,10 @@ namespace DALRETEC.Atomic.Tariff.Models
     {
         public static TLV toTLV(DayProfileAction d)
         {
-            TLV tScriptLogicalName = new TLV(Data_Formats.Data.OctetString, (uint)d.script_logical_name.Length, d.script_logical_name);
+            TLV tScriptLogicalName = new TLV(Data_Formats.Data.octet_string, (uint)d.script_logical_name.Length, d.script_logical_name);
             // The selector is sent as a two-byte long-unsigned value.
-            TLV tScriptSelector = new TLV(Data_Formats.Data.LongUnsigned, 2, d.script_selector);
-            TLV tRetVal = new TLV(Data_Formats.Data.Structure, 3, new TLV[] { d.start_time.toTLV(), tScriptLogicalName, tScriptSelector });
+            TLV tScriptSelector = new TLV(Data_Formats.Data.long_unsigned, 2, d.script_selector);
+            TLV tRetVal = new TLV(Data_Formats.Data.structure, 3, new TLV[] { d.start_time.toTLV(), tScriptLogicalName, tScriptSelector });
             return tRetVal;
         }
         internal static DayProfileAction fillByTlv(TLV tt)

@@ -10,16 +10,16 @@ namespace DALRETEC.Atomic.Tariff.Models
         public static TLV toTLV(DayProfile d)
         {
             // The day id is sent as a one-byte unsigned value.
-            TLV tDayId = new TLV(Data_Formats.Data.Unsigned, 1, d.day_id);
+            TLV tDayId = new TLV(Data_Formats.Data.unsigned, 1, d.day_id);
             TLV[] tlvactions = new TLV[d.day_schedule.Count];
             for (int i = 0; i < d.day_schedule.Count; i++)
             {
                 tlvactions[i] = DayProfileActionManipulations.toTLV(d.day_schedule[i]);
             }
             // An empty schedule still produces an array with count 0.
-            TLV tDayProfile = new TLV(Data_Formats.Data.Structure, 2, new TLV[] {
+            TLV tDayProfile = new TLV(Data_Formats.Data.structure, 2, new TLV[] {
                     tDayId,
-                    new TLV(Data_Formats.Data.Array, (uint)d.day_schedule.Count, tlvactions) });
+                    new TLV(Data_Formats.Data.array, (uint)d.day_schedule.Count, tlvactions) });
             return tDayProfile;
         }
         public static DayProfile fillByTlv(TLV tlv)

@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Tariff.Models
                 dayProfilesTLV[i] = DayProfileManipulations.toTLV(d.dayProfiles[i]);
             }
             // An empty list gives an array TLV with count 0.
-            return new TLV(Data_Formats.Data.Array, (uint)d.dayProfiles.Count, dayProfilesTLV);
+            return new TLV(Data_Formats.Data.array, (uint)d.dayProfiles.Count, dayProfilesTLV);
         }
         public static DayProfileTable fillByTlv(TLV tlv)
         {

@@ -11,11 +11,11 @@ namespace DALRETEC.Atomic.Tariff.Models
         public static TLV toTLV(Season s)
         {
             // The length is the name character count. A null name throws.
-            TLV tlvSeasonProfileName = new TLV(Data_Formats.Data.OctetString, (uint)s.season_profile_name.Length,
-                s.season_profile_name, TLV.ReadingType_HE_MDM.ASCII);
+            TLV tlvSeasonProfileName = new TLV(Data_Formats.Data.octet_string, (uint)s.season_profile_name.Length,
+                s.season_profile_name, TLV.ReadingType_HE_MDM.Ascii);
             TLV tlvSeasonStart = s.season_start.toTLV();
-            TLV tlvWeekName = new TLV(Data_Formats.Data.OctetString, (uint)s.week_name.Length, s.week_name, TLV.ReadingType_HE_MDM.ASCII);
-            TLV tRetVal = new TLV(Data_Formats.Data.Structure, 3, new TLV[] { tlvSeasonProfileName, tlvSeasonStart, tlvWeekName });
+            TLV tlvWeekName = new TLV(Data_Formats.Data.octet_string, (uint)s.week_name.Length, s.week_name, TLV.ReadingType_HE_MDM.Ascii);
+            TLV tRetVal = new TLV(Data_Formats.Data.structure, 3, new TLV[] { tlvSeasonProfileName, tlvSeasonStart, tlvWeekName });
             return tRetVal;
         }
         public static Season fillByTlv(TLV tlv)

@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Tariff.Models
             }
             // The array count always equals sp.seasons.Count, so an empty list gives an empty
             // array.
-            return new TLV(Data_Formats.Data.Array, (uint)sp.seasons.Count, sa);
+            return new TLV(Data_Formats.Data.array, (uint)sp.seasons.Count, sa);
         }
         public static SeasonProfile fillByTlv(TLV tlv)
         {

@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Tariff.Models
                 sa[i] = SpecDayEntryManipulations.toTLV(s.specialDayEntries[i]);
             }
             // An empty list gives an empty array TLV.
-            return new TLV(Data_Formats.Data.Array, (uint)s.specialDayEntries.Count, sa);
+            return new TLV(Data_Formats.Data.array, (uint)s.specialDayEntries.Count, sa);
         }
         public static SpecDayEntries fillByTlv(TLV tlv)
         {

@@ -37,7 +37,7 @@ namespace DALRETEC.Atomic.Tariff.Models
             {
                 weekP[i] = weekProfile.toTLV(w.weeks[i]);
             }
-            return new TLV(Data_Formats.Data.Array, (uint)w.weeks.Count, weekP);
+            return new TLV(Data_Formats.Data.array, (uint)w.weeks.Count, weekP);
         }
         public WeekProfileTable fillByTlv(TLV tlv)
         {

@@ -38,7 +38,7 @@ namespace DALRETEC.Atomic.Tariff.Phases
 				   .SingleGetSetAction(meter, new Reading()
 				   {
 					   capture_Definition = CaptureExecutionTime,
-					   ValueTLV = new TLV(Data_Formats.Data.enumerate,
+					   ValueTLV = new TLV(Data_Formats.Data.ENUM,
 				   0, controlMode),
 				   }, BasicServices.GetSetAction.set, 0, true);
 				// The label is added to the last quality entry so that it shows in the logged

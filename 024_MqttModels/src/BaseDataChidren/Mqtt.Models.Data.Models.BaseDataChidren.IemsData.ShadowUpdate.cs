@@ -19,15 +19,15 @@ namespace Mqtt.Models.BaseDataChidren
         public override TLV toTlv()
         {
             // cloud.mqtt.topic must be non-null; it becomes the first element.
-            var appNameTLV = new Contracts.TLV(Contracts.Data_Formats.Data.STRING, (uint)(cloud.mqtt.topic.Length), cloud.mqtt.topic);
+            var appNameTLV = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string, (uint)(cloud.mqtt.topic.Length), cloud.mqtt.topic);
             var mqttDevName = "ShadowUpdate";
-            var deviceMacTLV = new Contracts.TLV(Contracts.Data_Formats.Data.STRING, (uint)(mqttDevName.Length), mqttDevName);
+            var deviceMacTLV = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string, (uint)(mqttDevName.Length), mqttDevName);
             // The whole object, cloud section included, is serialized again as the third element.
             var payloadString = toJsonString();
 
-            var infoTLV = new Contracts.TLV(Contracts.Data_Formats.Data.STRING, (uint)(payloadString.Length), payloadString);
+            var infoTLV = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string, (uint)(payloadString.Length), payloadString);
 
-            var mainTLV = new Contracts.TLV(Contracts.Data_Formats.Data.LIST,
+            var mainTLV = new Contracts.TLV(Contracts.Data_Formats.Data.structure,
                 (uint)(3),
                 new Contracts.TlvStruct(3)
                 {

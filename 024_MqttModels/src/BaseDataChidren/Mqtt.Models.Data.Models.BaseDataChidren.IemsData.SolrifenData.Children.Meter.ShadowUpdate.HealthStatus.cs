@@ -115,61 +115,61 @@ namespace Mqtt.Models.BaseDataChidren
         /// </summary>
         public override TLV toTlv()
         {
-            var appNameTLV = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ClientID.Length) , ClientID);
+            var appNameTLV = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ClientID.Length) , ClientID);
             var obisCode = SolrifenObjects.HEALTH_STATUS_OBISCODE;
-            var obisCodeTLV = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(obisCode.Length) , obisCode);
+            var obisCodeTLV = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(obisCode.Length) , obisCode);
 
             var fieldsTLV = new Contracts.TLV [HEALTH_STATUS_FIELDS_COUNT];
-            fieldsTLV [0] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ClientID.Length) , ClientID);
+            fieldsTLV [0] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ClientID.Length) , ClientID);
             // The length comes from the raw TimeStamp string, but the value is the DateTime.
             // shortValue holds its text in the current culture's format.
-            fieldsTLV [1] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(TimeStamp.Length) , dateTime);
+            fieldsTLV [1] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(TimeStamp.Length) , dateTime);
             fieldsTLV [1].shortValue = dateTime.ToString();
-            fieldsTLV [2] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(DataBit.Length) , DataBit);
-            fieldsTLV [3] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(Application.Length) , Application);
-            fieldsTLV [4] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(Kernel.Length) , Kernel);
-            fieldsTLV [5] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(Display.Length) , Display);
-            fieldsTLV [6] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(Keypad.Length) , Keypad);
-            fieldsTLV [7] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(Led.Length) , Led);
-            fieldsTLV [8] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(RYB.Length) , RYB);
-            fieldsTLV [9] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(GsmDriver.Length) , GsmDriver);
-            fieldsTLV [10] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(DLMS.Length) , DLMS);
-            fieldsTLV [11] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(Local_server.Length) , Local_server);
-            fieldsTLV [12] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(app_checking_deamon.Length) , app_checking_deamon);
-            fieldsTLV [13] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(app_downloader.Length) , app_downloader);
-            fieldsTLV [14] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(cpu_mem_info.Length) , cpu_mem_info);
-            fieldsTLV [15] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(create_backup.Length) , create_backup);
-            fieldsTLV [16] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(date_time_update.Length) , date_time_update);
-            fieldsTLV [17] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(dcu_app_stop.Length) , dcu_app_stop);
-            fieldsTLV [18] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(default_configuration.Length) , default_configuration);
-            fieldsTLV [19] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ethernet_checking.Length) , ethernet_checking);
-            fieldsTLV [20] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(get_current_eth0_ip.Length) , get_current_eth0_ip);
-            fieldsTLV [21] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(hw_rtc_sync_deamon.Length) , hw_rtc_sync_deamon);
-            fieldsTLV [22] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(java_server_restart.Length) , java_server_restart);
-            fieldsTLV [23] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(log_clear.Length) , log_clear);
-            fieldsTLV [24] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(network_selection.Length) , network_selection);
-            fieldsTLV [25] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ngrok_monitor.Length) , ngrok_monitor);
-            fieldsTLV [26] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ota_downloader.Length) , ota_downloader);
-            fieldsTLV [27] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ota_status_updator.Length) , ota_status_updator);
-            fieldsTLV [28] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(ppp_wcdma_creator.Length) , ppp_wcdma_creator);
-            fieldsTLV [29] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(rebooting_deamon.Length) , rebooting_deamon);
-            fieldsTLV [30] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(script_version_reading.Length) , script_version_reading);
-            fieldsTLV [31] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(software_updator.Length) , software_updator);
-            fieldsTLV [32] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(time_zoneupdate.Length) , time_zoneupdate);
-            fieldsTLV [33] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(usb_backup.Length) , usb_backup);
-            fieldsTLV [34] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(usb_firmware_update.Length) , usb_firmware_update);
-            fieldsTLV [35] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(wifi_connection_script.Length) , wifi_connection_script);
-            fieldsTLV [36] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(wifi_signal_strength.Length) , wifi_signal_strength);
-            fieldsTLV [37] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(S99startup_script.Length) , S99startup_script);
-            fieldsTLV [38] = new Contracts.TLV(Contracts.Data_Formats.Data.STRING , (uint)(RemoteUrl.Length) , RemoteUrl);
-            var fieldListTLV = new Contracts.TLV(Contracts.Data_Formats.Data.LIST , (uint)(fieldsTLV.Count()) , new TlvStruct(fieldsTLV.Count()) { tlvs = fieldsTLV });
+            fieldsTLV [2] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(DataBit.Length) , DataBit);
+            fieldsTLV [3] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(Application.Length) , Application);
+            fieldsTLV [4] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(Kernel.Length) , Kernel);
+            fieldsTLV [5] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(Display.Length) , Display);
+            fieldsTLV [6] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(Keypad.Length) , Keypad);
+            fieldsTLV [7] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(Led.Length) , Led);
+            fieldsTLV [8] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(RYB.Length) , RYB);
+            fieldsTLV [9] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(GsmDriver.Length) , GsmDriver);
+            fieldsTLV [10] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(DLMS.Length) , DLMS);
+            fieldsTLV [11] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(Local_server.Length) , Local_server);
+            fieldsTLV [12] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(app_checking_deamon.Length) , app_checking_deamon);
+            fieldsTLV [13] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(app_downloader.Length) , app_downloader);
+            fieldsTLV [14] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(cpu_mem_info.Length) , cpu_mem_info);
+            fieldsTLV [15] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(create_backup.Length) , create_backup);
+            fieldsTLV [16] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(date_time_update.Length) , date_time_update);
+            fieldsTLV [17] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(dcu_app_stop.Length) , dcu_app_stop);
+            fieldsTLV [18] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(default_configuration.Length) , default_configuration);
+            fieldsTLV [19] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ethernet_checking.Length) , ethernet_checking);
+            fieldsTLV [20] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(get_current_eth0_ip.Length) , get_current_eth0_ip);
+            fieldsTLV [21] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(hw_rtc_sync_deamon.Length) , hw_rtc_sync_deamon);
+            fieldsTLV [22] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(java_server_restart.Length) , java_server_restart);
+            fieldsTLV [23] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(log_clear.Length) , log_clear);
+            fieldsTLV [24] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(network_selection.Length) , network_selection);
+            fieldsTLV [25] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ngrok_monitor.Length) , ngrok_monitor);
+            fieldsTLV [26] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ota_downloader.Length) , ota_downloader);
+            fieldsTLV [27] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ota_status_updator.Length) , ota_status_updator);
+            fieldsTLV [28] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(ppp_wcdma_creator.Length) , ppp_wcdma_creator);
+            fieldsTLV [29] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(rebooting_deamon.Length) , rebooting_deamon);
+            fieldsTLV [30] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(script_version_reading.Length) , script_version_reading);
+            fieldsTLV [31] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(software_updator.Length) , software_updator);
+            fieldsTLV [32] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(time_zoneupdate.Length) , time_zoneupdate);
+            fieldsTLV [33] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(usb_backup.Length) , usb_backup);
+            fieldsTLV [34] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(usb_firmware_update.Length) , usb_firmware_update);
+            fieldsTLV [35] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(wifi_connection_script.Length) , wifi_connection_script);
+            fieldsTLV [36] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(wifi_signal_strength.Length) , wifi_signal_strength);
+            fieldsTLV [37] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(S99startup_script.Length) , S99startup_script);
+            fieldsTLV [38] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(RemoteUrl.Length) , RemoteUrl);
+            var fieldListTLV = new Contracts.TLV(Contracts.Data_Formats.Data.structure , (uint)(fieldsTLV.Count()) , new TlvStruct(fieldsTLV.Count()) { tlvs = fieldsTLV });
             // The field list is wrapped in a BOOLEAN with a single child, in the same shape as
             // RegisterValues.
-            var signalWrapper = new Contracts.TLV(Contracts.Data_Formats.Data.BOOLEAN , 1 , new Contracts.TLV [] { fieldListTLV });
+            var signalWrapper = new Contracts.TLV(Contracts.Data_Formats.Data.boolean , 1 , new Contracts.TLV [] { fieldListTLV });
 
             // The outer order is fixed: client id, then the health-status code, then the wrapped
             // field list.
-            var mainTLV = new Contracts.TLV(Contracts.Data_Formats.Data.LIST ,
+            var mainTLV = new Contracts.TLV(Contracts.Data_Formats.Data.structure ,
                 (uint)(3) ,
                 new TlvStruct(3) { tlvs = new Contracts.TLV [] { appNameTLV , obisCodeTLV , signalWrapper } });
 

@@ -22,7 +22,7 @@ namespace Mqtt.Models.Components
                 TLVArray [i] = registerValues [i].toTlv();
 
             }
-            TLV FTlv = new TLV(Contracts.Data_Formats.Data.LIST , (uint)(TLVArray.Count()) , new TlvStruct(TLVArray.Count()) { tlvs = TLVArray });
+            TLV FTlv = new TLV(Contracts.Data_Formats.Data.structure , (uint)(TLVArray.Count()) , new TlvStruct(TLVArray.Count()) { tlvs = TLVArray });
             return (FTlv);
 
         }

@@ -22,7 +22,7 @@ namespace Mqtt.Models.Components
         public override TLV toTlv()
         {
 
-            var tlvObject = new TLV(Contracts.Data_Formats.Data.STRING, (uint)formattedValue.Length , formattedValue);
+            var tlvObject = new TLV(Contracts.Data_Formats.Data.visible_string, (uint)formattedValue.Length , formattedValue);
             // The code is upper-cased so that it matches the upper-case constants whatever case
             // the input uses.
             tlvObject.registerObisCode = CosemModel.ObisToLogical(formattedRegisterObisCode).ToUpper();
@@ -70,8 +70,8 @@ namespace Mqtt.Models.Components
             {
                 childTLVlist [i] = registerValues [i].toTlv();
             }
-            TLV childTLV = new TLV(Contracts.Data_Formats.Data.LIST, (uint)(childTLVlist.Count()) , new TlvStruct(childTLVlist.Count()) { tlvs = childTLVlist });
-            TLV mainTLV = new TLV(Contracts.Data_Formats.Data.BOOLEAN , 1 , new TLV [] { childTLV } );
+            TLV childTLV = new TLV(Contracts.Data_Formats.Data.structure, (uint)(childTLVlist.Count()) , new TlvStruct(childTLVlist.Count()) { tlvs = childTLVlist });
+            TLV mainTLV = new TLV(Contracts.Data_Formats.Data.boolean , 1 , new TLV [] { childTLV } );
             return mainTLV;
         }
     }

@@ -7,6 +7,6 @@ namespace DALRETEC.Atomic.Core.CosemApdus.NonStandardApdus
     /// </summary>
     public class OldHxeFirstRegisterationApdu : APDU
     {
-        public override APDU_TAG apduTAG => APDU_TAG.oldFirstRegisteration;
+        public override APDU_TAG apduTAG => APDU_TAG.FirstRegistrationMc;
     }
 }

@@ -10,7 +10,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.NonStandardApdus
         public string serial { get; set; } 
         public int gprsSignalStrength { get; set; }
 
-        public override APDU_TAG apduTAG => APDU_TAG.oldHeartBit;
+        public override APDU_TAG apduTAG => APDU_TAG.RepeatingHeartBitMC;
 
     }
 

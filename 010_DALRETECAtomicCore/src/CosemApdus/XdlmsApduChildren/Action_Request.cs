@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         public InvokeID_and_priority invokeID_and_priority;
         public const int ACTION_REQUEST_STATUS_SIZE = 1;
 
-        public override APDU_TAG apduTAG { get { return APDU_TAG.Action_Request; } }
+        public override APDU_TAG apduTAG { get { return APDU_TAG.action_request; } }
     }
 
     public class Action_Request_Normal : Action_Request

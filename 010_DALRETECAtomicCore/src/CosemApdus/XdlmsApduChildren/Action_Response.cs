@@ -24,7 +24,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return APDU_TAG.ACTIONRESPONSE_PDU;
+                return APDU_TAG.action_response;
             }
         }
     }

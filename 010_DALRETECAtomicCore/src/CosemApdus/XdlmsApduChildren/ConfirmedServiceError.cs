@@ -19,7 +19,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return Contracts.Enums.APDU_TAG.CONFIRMED_SERVICE_ERROR;
+                return Contracts.Enums.APDU_TAG.confirmedServiceError;
             }
         }
 

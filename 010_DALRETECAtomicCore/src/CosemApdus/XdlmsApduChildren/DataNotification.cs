@@ -21,7 +21,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return Contracts.Enums.APDU_TAG.DataNotification;
+                return Contracts.Enums.APDU_TAG.data_notification;
             }
         }
 

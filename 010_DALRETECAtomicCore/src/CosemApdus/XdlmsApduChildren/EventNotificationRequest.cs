@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return Contracts.Enums.APDU_TAG.EVENT_NOTIFICATION;
+                return Contracts.Enums.APDU_TAG.event_notification_request;
             }
         }
     }

@@ -14,7 +14,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return APDU_TAG.GET_REQUEST_PDU;
+                return APDU_TAG.get_request;
             }
         }
     }

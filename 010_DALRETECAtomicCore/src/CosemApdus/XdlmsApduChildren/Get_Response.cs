@@ -27,7 +27,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return APDU_TAG.GETRESPONSE_PDU;
+                return APDU_TAG.get_response;
             }
         }
     }

@@ -21,7 +21,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return APDU_TAG.INITIATE_REQUEST;
+                return APDU_TAG.initiateRequest;
             }
         }
         public override TAG tag

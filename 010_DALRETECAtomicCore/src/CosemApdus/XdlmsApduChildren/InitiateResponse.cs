@@ -28,7 +28,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return  APDU_TAG.INITIATE_RESPONSE;
+                return  APDU_TAG.initiateResponse;
             }
         }
 

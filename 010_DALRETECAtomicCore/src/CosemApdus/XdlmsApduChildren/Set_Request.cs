@@ -17,7 +17,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         {
             get
             {
-                return APDU_TAG.SET_REQUEST_PDU;
+                return APDU_TAG.set_request;
             }
         }
     }

@@ -9,6 +9,6 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
     {
         public const uint index_setResponseStatus = 9; public const uint sizeOF_setResponseStatus = 1;
         public override TAG tag => TAG.Set_Response;
-        public override APDU_TAG apduTAG => APDU_TAG.SetResponse;
+        public override APDU_TAG apduTAG => APDU_TAG.set_response;
     }
 }

@@ -994,7 +994,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
         /// </summary>
         public virtual List<APDU_TAG> skippingApdus()
         {
-            return new List<APDU_TAG>() { APDU_TAG.DataNotification, APDU_TAG.InformationReport };
+            return new List<APDU_TAG>() { APDU_TAG.data_notification, APDU_TAG.InformationReport };
         }
         #endregion
         #region methodology_nonvirtual

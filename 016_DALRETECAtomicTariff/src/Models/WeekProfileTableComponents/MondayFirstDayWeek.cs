@@ -13,18 +13,18 @@ namespace DALRETEC.Atomic.Tariff.Models.WeekProfileTableComponents
     {
         public Contracts.TLV toTLV(WeekProfile w)
         {
-            var weekProfileName = new TLV(Data.ASCII, (uint)w.week_profile_name.Length, w.week_profile_name, ReadingType_HE_MDM.INTERVAL_DATA);
-            var monday = new TLV(Data.Unsigned, 1, w.monday);
-            var tuesday = new TLV(Data.Unsigned, 1, w.tuesday);
-            var wednesday = new TLV(Data.Unsigned, 1, w.wednesday);
-            var thursday = new TLV(Data.Unsigned, 1, w.thursday);
-            var friday = new TLV(Data.Unsigned, 1, w.friday);
-            var saturday = new TLV(Data.Unsigned, 1, w.saturday);
-            var sunday = new TLV(Data.Unsigned, 1, w.sunday);
+            var weekProfileName = new TLV(Data.octet_string, (uint)w.week_profile_name.Length, w.week_profile_name, ReadingType_HE_MDM.Ascii);
+            var monday = new TLV(Data.unsigned, 1, w.monday);
+            var tuesday = new TLV(Data.unsigned, 1, w.tuesday);
+            var wednesday = new TLV(Data.unsigned, 1, w.wednesday);
+            var thursday = new TLV(Data.unsigned, 1, w.thursday);
+            var friday = new TLV(Data.unsigned, 1, w.friday);
+            var saturday = new TLV(Data.unsigned, 1, w.saturday);
+            var sunday = new TLV(Data.unsigned, 1, w.sunday);
 
             // The count 8 is the name plus seven day ids; reordering this array silently shifts
             // every day's tariff to another weekday.
-            var week_profile_data = new TLV(Data.StructureData, 8, new TLV[] { weekProfileName, monday, tuesday, wednesday, thursday, friday, saturday, sunday });
+            var week_profile_data = new TLV(Data.structure, 8, new TLV[] { weekProfileName, monday, tuesday, wednesday, thursday, friday, saturday, sunday });
             return week_profile_data;
         }
 

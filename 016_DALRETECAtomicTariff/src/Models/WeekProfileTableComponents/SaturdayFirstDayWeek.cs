@@ -13,18 +13,18 @@ namespace DALRETEC.Atomic.Tariff.Models.WeekProfileTableComponents
     {
         public Contracts.TLV toTLV(WeekProfile w)
         {
-            var weekProfileName = new TLV(Data.ASCII, (uint)w.week_profile_name.Length, w.week_profile_name, ReadingType_HE_MDM.INTERVAL_DATA);
-            var saturday = new TLV(Data.Unsigned, 1, w.saturday);
-            var sunday = new TLV(Data.Unsigned, 1, w.sunday);
-            var monday = new TLV(Data.Unsigned, 1, w.monday);
-            var tuesday = new TLV(Data.Unsigned, 1, w.tuesday);
-            var wednesday = new TLV(Data.Unsigned, 1, w.wednesday);
-            var thursday = new TLV(Data.Unsigned, 1, w.thursday);
-            var friday = new TLV(Data.Unsigned, 1, w.friday);
+            var weekProfileName = new TLV(Data.octet_string, (uint)w.week_profile_name.Length, w.week_profile_name, ReadingType_HE_MDM.Ascii);
+            var saturday = new TLV(Data.unsigned, 1, w.saturday);
+            var sunday = new TLV(Data.unsigned, 1, w.sunday);
+            var monday = new TLV(Data.unsigned, 1, w.monday);
+            var tuesday = new TLV(Data.unsigned, 1, w.tuesday);
+            var wednesday = new TLV(Data.unsigned, 1, w.wednesday);
+            var thursday = new TLV(Data.unsigned, 1, w.thursday);
+            var friday = new TLV(Data.unsigned, 1, w.friday);
 
             // Same eight-element shape as the Monday variant, so the position alone decides which
             // weekday a slot means.
-            var week_profile_data = new TLV(Data.StructureData, 8, new TLV[] { weekProfileName, saturday, sunday, monday, tuesday, wednesday, thursday, friday });
+            var week_profile_data = new TLV(Data.structure, 8, new TLV[] { weekProfileName, saturday, sunday, monday, tuesday, wednesday, thursday, friday });
             return week_profile_data;
         }
 

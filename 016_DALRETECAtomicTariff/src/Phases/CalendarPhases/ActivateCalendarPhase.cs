@@ -30,7 +30,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases
                     logical_name = MeterObjectsInformation.COSEM_ACTIVATE_PASSIVE_CALENDAR.instance_id,
                 };
                 // The one-byte integer 0 is passed as the argument of the activate method.
-                TLV tlv = new TLV(Data_Formats.Data.Integer, 1, 0);
+                TLV tlv = new TLV(Data_Formats.Data.integer, 1, 0);
                 var readingReuslt = await BasicServices.SingleGetSetAction(meter, new Reading
                 {
                     capture_Definition = CD_SeasonProfile,
@@ -70,10 +70,10 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases
                 };
                 // The reading type tells the TLV how to encode activationTime, either as a
                 // calendar activation date or as a special-day activation date.
-                TLV.ReadingType_HE_MDM readingType= meter.calendar == CalendarType.CALENDAR ? TLV.ReadingType_HE_MDM.CALENDAR_ACTIVATION_DATE: TLV.ReadingType_HE_MDM.SPECIAL_DAY_ENTRIES_ACTIVATION_DATE;
+                TLV.ReadingType_HE_MDM readingType= meter.calendar == CalendarType.CALENDAR ? TLV.ReadingType_HE_MDM.GregorianDateTime: TLV.ReadingType_HE_MDM.GregorianDateTime;
                 // The declared length is the length of the current local DateTime string, not of
                 // activationTime. It therefore depends on the machine culture.
-                TLV tlv = new TLV(Data_Formats.Data.OctetString, (uint)DateTime.Now.ToString().Length,activationTime, readingType);
+                TLV tlv = new TLV(Data_Formats.Data.octet_string, (uint)DateTime.Now.ToString().Length,activationTime, readingType);
                 var readingReuslt = await BasicServices.SingleGetSetAction(meter, new Reading
                 {
                     capture_Definition = CD_ActivationTime,

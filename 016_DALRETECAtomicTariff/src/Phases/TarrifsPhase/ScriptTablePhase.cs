@@ -162,7 +162,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
 
                         // The length passed is the string's character count, so a mask "abc" is
                         // sent with length 3.
-                        actionSpecification_.parameter = new TLV(AciveEnergyRegisterActivation.activeMask.dataType, (uint)mScriptAction.ActiveEnergyRateCode.Length, mScriptAction.ActiveEnergyRateCode, TLV.ReadingType_HE_MDM.Unknown_0000);
+                        actionSpecification_.parameter = new TLV(AciveEnergyRegisterActivation.activeMask.dataType, (uint)mScriptAction.ActiveEnergyRateCode.Length, mScriptAction.ActiveEnergyRateCode, TLV.ReadingType_HE_MDM.Hex);
 
                         actionSpecification_List.Add(actionSpecification_);
                     }
@@ -182,7 +182,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         actionSpecification_.parameter = new TLV(
                             MaxDemandRegisterActivation.activeMask.dataType,
                             (uint)mScriptAction.MaximumDemandRateCode.Length,
-                            mScriptAction.MaximumDemandRateCode, TLV.ReadingType_HE_MDM.Unknown_0000);
+                            mScriptAction.MaximumDemandRateCode, TLV.ReadingType_HE_MDM.Hex);
 
                         actionSpecification_List.Add(actionSpecification_);
                     }

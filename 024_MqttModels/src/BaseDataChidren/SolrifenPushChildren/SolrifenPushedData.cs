@@ -13,12 +13,12 @@ namespace Mqtt.Models.BaseDataChidren.SolrifenPushChildren
         public RegisterValue[] registerValues { get; set; }
         public override TLV toTlv()
         {
-            var meterSerialNoTlv = new TLV(Data_Formats.Data.OctetString, (uint)meterSerialNo.Length, meterSerialNo);
-            var registerCodeTlv = new TLV(Data_Formats.Data.OctetString, (uint)CosemModel.ObisToLogical(RegisterCode).Length, CosemModel.ObisToLogical(RegisterCode));
+            var meterSerialNoTlv = new TLV(Data_Formats.Data.octet_string, (uint)meterSerialNo.Length, meterSerialNo);
+            var registerCodeTlv = new TLV(Data_Formats.Data.octet_string, (uint)CosemModel.ObisToLogical(RegisterCode).Length, CosemModel.ObisToLogical(RegisterCode));
             var registerValuesTlv = new RegisterValues(registerValues).toTlv();
             // The field order is serial, register, values and must match the count of 3 given
             // twice.
-            return new TLV(Data_Formats.Data.Structure, 3, new TlvStruct(3)
+            return new TLV(Data_Formats.Data.structure, 3, new TlvStruct(3)
             {
                 tlvs = new TLV[] { meterSerialNoTlv, registerCodeTlv, registerValuesTlv }
             });

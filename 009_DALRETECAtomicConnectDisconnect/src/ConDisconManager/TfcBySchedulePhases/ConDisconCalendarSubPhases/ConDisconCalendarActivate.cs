@@ -31,7 +31,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconManager.TfcBySchedulePhases
                     logical_name = MeterObjectsInformation.SelriViaCOSEM_CONDISCON_ACTIVATE.instance_id
                 };
                 // An unsigned zero is sent as the method argument.
-                TLV tlv = new TLV(Data_Formats.Data.e_unsigned, 1, 0);
+                TLV tlv = new TLV(Data_Formats.Data.unsigned, 1, 0);
                 Reading reading = await Atomic.Core.Services.BasicServices.SingleGetSetAction(meter, new Reading()
                 {
                     capture_Definition = CD_SeasonProfile,

@@ -16,7 +16,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.GeneralApdus
 
         public override TAG tag => TAG.general_glo_ciphering;
 
-        public override APDU_TAG apduTAG => APDU_TAG.GeneralGLOCiphering;
+        public override APDU_TAG apduTAG => APDU_TAG.general_glo_ciphering;
 
         public GeneralGloDedCiphering()
         {

@@ -38,7 +38,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transf
         {
         }
 
-        public override APDU_TAG apduTAG => APDU_TAG.GeneralBlockTransfer;
+        public override APDU_TAG apduTAG => APDU_TAG.general_block_transfer;
 
         public override TAG tag => TAG.general_block_transfer;
 

@@ -57,7 +57,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         /// </summary>
         public override List<APDU_TAG> skippingApdus()
         {
-            var lst = new List<APDU_TAG> { APDU_TAG.EventNotification };
+            var lst = new List<APDU_TAG> { APDU_TAG.event_notification_request };
             lst.AddRange(base.skippingApdus());
 
             return lst;

@@ -362,7 +362,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         {
             // Confirmed-service and initiate error responses are added to the base skip list and
             // checked ahead of it.
-            var tempList = new List<APDU_TAG>() { APDU_TAG.COSEM_CONFIRMED_SERVICE_ERROR, APDU_TAG.COSEM_INITIATE_ERROR };
+            var tempList = new List<APDU_TAG>() { APDU_TAG.confirmedServiceError, APDU_TAG.confirmedServiceError };
             tempList.AddRange(base.skippingApdus());
             return tempList;
         }

@@ -75,12 +75,12 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
 
                 // 160 is 0xA0, the frame format high byte. The second byte is a length that is
                 // filled in at the end.
-                buffer.pushUInt8(160, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0, ByteBuffer.BeginEnd.End);
+                buffer.pushUInt8(160, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0, ByteBuffer.BeginEnd.end);
                 // Address bytes are pushed as fixed hex.
-                buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x21, ByteBuffer.BeginEnd.End);
-                buffer.pushBytes(Utility.FillBytesByHexString("93"), ByteBuffer.BeginEnd.End);
+                buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x21, ByteBuffer.BeginEnd.end);
+                buffer.pushBytes(Utility.FillBytesByHexString("93"), ByteBuffer.BeginEnd.end);
                 // The length byte counts the frame without the 0x7E flags and includes the two
                 // checksum bytes not yet added. Example: 8 bytes so far plus 2 gives 10.
                 buffer.setUInt8(1, (byte)(buffer.bytes.Count + 2));
@@ -89,10 +89,10 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
                 // length byte is patched and before the flags are added.
                 ushort fcs = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count);
 
-                buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.End);
+                buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.end);
                 // Flags go on last so neither the length nor the checksum counts them.
-                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Front);
-                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.End);
+                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Begin);
+                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.end);
 
                 string s1 = Utility.ConvertToHexStringWithout(buffer.bytes.ToArray());
 
@@ -132,18 +132,18 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
             try
             {
                 ByteBuffer buffer = new ByteBuffer();
-                buffer.pushUInt8(160, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0, ByteBuffer.BeginEnd.End);
-                buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x21, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x10, ByteBuffer.BeginEnd.End);
+                buffer.pushUInt8(160, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0, ByteBuffer.BeginEnd.end);
+                buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x21, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x10, ByteBuffer.BeginEnd.end);
                 // Two placeholder bytes at offsets 8-9 hold the header checksum, which is written
                 // after the length is known.
-                buffer.pushUInt16(0x0000, ByteBuffer.BeginEnd.End);  
+                buffer.pushUInt16(0x0000, ByteBuffer.BeginEnd.end);  
                 // The LLC bytes E6 E6 00 come before the association APDU.
-                buffer.pushUInt16(0xE6E6, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x00, ByteBuffer.BeginEnd.End);
-                buffer.pushBytes(Utility.FillBytesByHexString("601DA109060760857405080102BE10040E01000000065F1F04001C032004B0"), ByteBuffer.BeginEnd.End);
+                buffer.pushUInt16(0xE6E6, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x00, ByteBuffer.BeginEnd.end);
+                buffer.pushBytes(Utility.FillBytesByHexString("601DA109060760857405080102BE10040E01000000065F1F04001C032004B0"), ByteBuffer.BeginEnd.end);
                 // The length covers the whole frame including the final checksum, so it is set
                 // before either checksum is computed.
                 buffer.setUInt8(1, (byte)(buffer.bytes.Count + 2));
@@ -159,9 +159,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
                 // after setUInt16 at offset 8.
                 ushort fcs = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count);
 
-                buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Front);
-                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.End);
+                buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Begin);
+                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.end);
 
 
                 string s1 = Utility.ConvertToHexStringWithout(buffer.bytes.ToArray());
@@ -193,7 +193,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
         private async Task sendReadReqForClock()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushBytes(Contracts.Utility.FillBytesByHexString("7EA01121413261EEE6E6000501024F08CEDA7E"), ByteBuffer.BeginEnd.End);
+            buffer.pushBytes(Contracts.Utility.FillBytesByHexString("7EA01121413261EEE6E6000501024F08CEDA7E"), ByteBuffer.BeginEnd.end);
 
             await _meter.meterProtcol.sendBytesAsync(buffer.bytes);
 
@@ -219,15 +219,15 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
             try
             {
                 ByteBuffer buffer = new ByteBuffer();
-                buffer.pushUInt8(160, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0, ByteBuffer.BeginEnd.End);
-                buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x41, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x10, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt16(0x0000, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt16(0xE6E6, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x00, ByteBuffer.BeginEnd.End);
-                buffer.pushBytes(Utility.FillBytesByHexString("6036a1090607608574050801028a0207808b0760857405080201ac0a80083030303030303030be10040e01000000065f1f0400180000ffff"), ByteBuffer.BeginEnd.End);
+                buffer.pushUInt8(160, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0, ByteBuffer.BeginEnd.end);
+                buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x41, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x10, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt16(0x0000, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt16(0xE6E6, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x00, ByteBuffer.BeginEnd.end);
+                buffer.pushBytes(Utility.FillBytesByHexString("6036a1090607608574050801028a0207808b0760857405080201ac0a80083030303030303030be10040e01000000065f1f0400180000ffff"), ByteBuffer.BeginEnd.end);
                 buffer.setUInt8(1, (byte)(buffer.bytes.Count + 2));
 
                 ushort hcs = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, 8);
@@ -236,9 +236,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
 
                 ushort fcs = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count);
 
-                buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.End);
-                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Front);
-                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.End);
+                buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Begin);
+                buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.end);
 
 
                 string s1 = Utility.ConvertToHexStringWithout(buffer.bytes.ToArray());

@@ -52,7 +52,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
         public void addFcs()
         {
             ushort fcs = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count);
-            buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.Front);
+            buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.Begin);
         }
 
         /// <summary>

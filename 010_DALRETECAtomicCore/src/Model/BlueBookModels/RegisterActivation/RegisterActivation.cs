@@ -64,19 +64,19 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.RegisterActivation
         public TLV toTLV()
         {
             // The mask name must be non-null, and its length is counted in characters.
-            TLV mask_nameTLV = new TLV(Data_Formats.Data.OctetString, (uint)mask_name.Length, mask_name);
+            TLV mask_nameTLV = new TLV(Data_Formats.Data.octet_string, (uint)mask_name.Length, mask_name);
             
             TLV[] index_listTLVs = new TLV[index_list.Count];
             for (int i = 0; i < index_list.Count; i++)
             {
-                index_listTLVs[i] = new TLV(Data_Formats.Data.Unsigned, 1, index_list[i]);
+                index_listTLVs[i] = new TLV(Data_Formats.Data.unsigned, 1, index_list[i]);
             }
 
             TLV RegisterActMaskTLV =
-                new TLV(Contracts.Data_Formats.Data.Structure, RegisterActMask_FIELD_COUNT, new TLV[]
+                new TLV(Contracts.Data_Formats.Data.structure, RegisterActMask_FIELD_COUNT, new TLV[]
                 {
                      mask_nameTLV,
-                     new TLV(Data_Formats.Data.Array, (uint)index_list.Count, index_listTLVs)
+                     new TLV(Data_Formats.Data.array, (uint)index_list.Count, index_listTLVs)
                 });
 
             return RegisterActMaskTLV;

@@ -35,12 +35,12 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.ScriptTable
         /// </summary>
         public TLV toTLV()
         {
-            TLV ActionSpecificationTLV = new TLV(Data_Formats.Data.Structure,
+            TLV ActionSpecificationTLV = new TLV(Data_Formats.Data.structure,
                 ACTIONSPECIFICATION_FIELD_COUNT,
-                new TLV[] { new TLV( Data_Formats.Data.Enum, 1, (byte)service_id),
-                            new TLV(Data_Formats.Data.Long_Unsigned, 2, class_id),
-                            new TLV(Data_Formats.Data.OctetString, (uint)logical_name.Length, logical_name, TLV.ReadingType_HE_MDM.Comma_Separated),
-                            new TLV(Data_Formats.Data.Integer, 1, index),
+                new TLV[] { new TLV( Data_Formats.Data.ENUM, 1, (byte)service_id),
+                            new TLV(Data_Formats.Data.long_unsigned, 2, class_id),
+                            new TLV(Data_Formats.Data.octet_string, (uint)logical_name.Length, logical_name, TLV.ReadingType_HE_MDM.Hex),
+                            new TLV(Data_Formats.Data.integer, 1, index),
                             parameter});
             return ActionSpecificationTLV;
         }
@@ -104,7 +104,7 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.ScriptTable
         /// </summary>
         public TLV toTLV()
         {
-            TLV script_identifierTLV = new TLV(Data_Formats.Data.Long_Unsigned, 2, script_identifier);
+            TLV script_identifierTLV = new TLV(Data_Formats.Data.long_unsigned, 2, script_identifier);
 
             TLV[] actionsTLVs = new TLV[actions.Count];
             for(int i = 0; i < actions.Count; i++)
@@ -113,10 +113,10 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.ScriptTable
             }
 
             TLV ScriptTLV =
-                new TLV(Contracts.Data_Formats.Data.Structure, SCRIPT_FIELD_COUNT, new TLV[]
+                new TLV(Contracts.Data_Formats.Data.structure, SCRIPT_FIELD_COUNT, new TLV[]
                 {
                      script_identifierTLV,
-                     new TLV(Data_Formats.Data.Array, (uint)actions.Count, actionsTLVs),
+                     new TLV(Data_Formats.Data.array, (uint)actions.Count, actionsTLVs),
                 });
             return ScriptTLV;
         }
@@ -220,7 +220,7 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.ScriptTable
             {
                 value[i] = scripts[i].toTLV();
             }
-            TLV ScriptTableTLV = new TLV(Data_Formats.Data.Array, (uint)scripts.Count, value);
+            TLV ScriptTableTLV = new TLV(Data_Formats.Data.array, (uint)scripts.Count, value);
             return ScriptTableTLV;
         }
 

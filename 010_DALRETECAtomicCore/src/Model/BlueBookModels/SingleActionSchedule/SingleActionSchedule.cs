@@ -22,11 +22,11 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.SingleActionSchedule
         public Contracts.TLV toTLV()
         {
             // The length is the number of characters in the string.
-            TLV script_logical_nameTLV = new TLV(Data_Formats.Data.OctetString, (uint)script_logical_name.Length, script_logical_name);
-            TLV script_selectorTLV = new TLV(Data_Formats.Data.Long_Unsigned, 2, script_selector);
+            TLV script_logical_nameTLV = new TLV(Data_Formats.Data.octet_string, (uint)script_logical_name.Length, script_logical_name);
+            TLV script_selectorTLV = new TLV(Data_Formats.Data.long_unsigned, 2, script_selector);
 
             TLV ExecutedScriptTLV =
-                new TLV(Contracts.Data_Formats.Data.Structure, EEXCUTED_SCRIPT_FIELD_COUNT, new TLV[]
+                new TLV(Contracts.Data_Formats.Data.structure, EEXCUTED_SCRIPT_FIELD_COUNT, new TLV[]
                 {
                      script_logical_nameTLV,
                      script_selectorTLV,
@@ -58,7 +58,7 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.SingleActionSchedule
                 {
                     valueTemp[i] = this.executionTimeDates[i].toTLV();
                 }
-                TLV executionTime = new TLV(Data_Formats.Data.Array, (uint)this.executionTimeDates.Count, valueTemp);
+                TLV executionTime = new TLV(Data_Formats.Data.array, (uint)this.executionTimeDates.Count, valueTemp);
                 return executionTime;
             }
             catch(Exception)
@@ -93,7 +93,7 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.SingleActionSchedule
             try
             {
                 TLV ExecutionTimeTypeTLV = new TLV(
-                    Data_Formats.Data.Enum, 1, (Byte)type);
+                    Data_Formats.Data.ENUM, 1, (Byte)type);
                 return ExecutionTimeTypeTLV;
             }
             catch (Exception)
@@ -124,7 +124,7 @@ namespace DALRETEC.Atomic.Core.Model.BlueBookModels.SingleActionSchedule
             {
                 // The time comes before the date in the structure, and both are created up front
                 // so neither is null.
-                TLV ExecutionTimeDateTLV = new TLV(Data_Formats.Data.Structure, LEN_EXECUTION_TIME_DATE, new TLV[] { time.toTLV(), date.toTLV() });
+                TLV ExecutionTimeDateTLV = new TLV(Data_Formats.Data.structure, LEN_EXECUTION_TIME_DATE, new TLV[] { time.toTLV(), date.toTLV() });
                 return ExecutionTimeDateTLV;
             }
             catch (Exception)

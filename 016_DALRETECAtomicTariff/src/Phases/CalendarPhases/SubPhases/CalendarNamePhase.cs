@@ -29,7 +29,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases.SubPhases
                 };
                 // The length is the character count of calendar.name, and the ASCII reading type
                 // encodes the name as text. A null name throws and the catch returns false.
-                TLV tlvCalenderName = new TLV(Data_Formats.Data.OctetString, (uint)calendar.name.Length, calendar.name, TLV.ReadingType_HE_MDM.ASCII);
+                TLV tlvCalenderName = new TLV(Data_Formats.Data.octet_string, (uint)calendar.name.Length, calendar.name, TLV.ReadingType_HE_MDM.Ascii);
                 var readngResult = await BasicServices.SingleGetSetAction(meter, new Reading
                 {
                     capture_Definition = CD_Calendar,

@@ -65,7 +65,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 // Create the Confirmed Service Class with Normal priority that we share its invoke id
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.OCTET_STRING, (uint)fstocBytes.Length, fstocBytes));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)fstocBytes.Length, fstocBytes));
 
                 // The cast throws if the meter answers with another APDU type, and the catch
                 // reports that as FailedToMakeAssociation.
@@ -100,7 +100,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 // Create the Confirmed Service Class with Normal priority that we share its invoke id
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.OCTET_STRING, (uint)fstocBytes.Length, fstocBytes));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)fstocBytes.Length, fstocBytes));
 
                 responseReplyToHls = (Action_Response_Normal)meter.SendAndReceivePacket(requestReplyToHls);
                 return new AssociationResult { result = AssociationResult.MeterAssociationResult.NotCompleted };

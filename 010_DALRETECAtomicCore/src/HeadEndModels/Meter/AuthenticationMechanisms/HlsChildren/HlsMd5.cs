@@ -35,7 +35,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
 
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.OCTET_STRING, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
 
                 // The stored response is read by pass4, so pass4 must follow pass3 on the same
                 // instance.
@@ -86,7 +86,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
 
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.OCTET_STRING, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
 
                 responseReplyToHls = (Action_Response_Normal)meter.SendAndReceivePacket(requestReplyToHls);
                 return new AssociationResult { result = AssociationResult.MeterAssociationResult.NotCompleted };

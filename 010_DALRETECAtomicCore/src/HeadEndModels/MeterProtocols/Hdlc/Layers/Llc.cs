@@ -29,7 +29,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
             try
             {
                 ByteBuffer buffer = new ByteBuffer();
-                buffer.pushUInt8(DESTINATION_LSAP, ByteBuffer.BeginEnd.Front);
+                buffer.pushUInt8(DESTINATION_LSAP, ByteBuffer.BeginEnd.Begin);
                 // Bit 0 of the source byte marks command (clear) or response (set). Example: 0xE6
                 // stays 0xE6 for a command and becomes 0xE7 for a response.
                 byte sourceControl = DESTINATION_LSAP;
@@ -43,9 +43,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
                         break;
                 }
                 
-                buffer.pushUInt8(sourceControl, ByteBuffer.BeginEnd.Front);
-                buffer.pushUInt8(LLC_QUALITY, ByteBuffer.BeginEnd.Front);
-                buffer.pushBytes(pdu, ByteBuffer.BeginEnd.Front);
+                buffer.pushUInt8(sourceControl, ByteBuffer.BeginEnd.Begin);
+                buffer.pushUInt8(LLC_QUALITY, ByteBuffer.BeginEnd.Begin);
+                buffer.pushBytes(pdu, ByteBuffer.BeginEnd.Begin);
                 return buffer.bytes;
             }
             catch (Exception ex)

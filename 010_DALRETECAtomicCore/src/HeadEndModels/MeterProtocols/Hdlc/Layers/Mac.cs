@@ -22,8 +22,8 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
             new FrameFormat(buffer).addHeader();
             // Both flags are pushed at the front, so the frame starts with two 0x7E bytes and no
             // closing flag is added.
-            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Front);
-            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Front);
+            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Begin);
+            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Begin);
             return buffer.bytes;
         }
         public List<byte> removeHeaderTrailers(List<byte> MacPacket)

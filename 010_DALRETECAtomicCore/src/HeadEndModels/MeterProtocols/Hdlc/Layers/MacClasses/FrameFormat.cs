@@ -24,7 +24,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers.MacClass
                 // gives.
                 Utility.SetBit(highByte, 3); // The frame contains a segmentation sub-field
             }
-            buffer.pushUInt8(highByte, ByteBuffer.BeginEnd.Front);
+            buffer.pushUInt8(highByte, ByteBuffer.BeginEnd.Begin);
         }
 
         // Type3:If clear, the frame does not contain a segmentation sub-field,If set, the frame contains a segmentation sub-field

@@ -101,7 +101,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.WrapperBasedComponen
             {
                 // The abort is a last, non-streaming block with both numbers zero, the same
                 // pattern abortedByServer detects.
-                var abortBlock = new GeneralBlockTransfer(LastBlock.LastBlock, Streaming.NoStreamingActive, CLIENT_WINDOW_SIZE, 0, 0);
+                var abortBlock = new GeneralBlockTransfer(LastBlock.LastBlock, Streaming.NoStreamingActive, CLIENT_WINDOW_SIZE, 0, 0, ParsersAndDecoders.Axdr.MakeVariableLength(0));
                 await meterParent.SendPacket(abortBlock);
             }
             catch (Exception ex)

@@ -43,16 +43,16 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
         {
 
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushUInt8(groupIdentifier, ByteBuffer.BeginEnd.Front);
+            buffer.pushUInt8(groupIdentifier, ByteBuffer.BeginEnd.Begin);
             // The length byte is stored as 0 and is never updated from the parameters that are
             // added.
-            buffer.pushUInt8(Convert.ToByte(groupLength), ByteBuffer.BeginEnd.Front);
+            buffer.pushUInt8(Convert.ToByte(groupLength), ByteBuffer.BeginEnd.Begin);
 
             // Each push goes to the front, so the byte order comes out reversed, with later
             // parameters first.
             foreach (ParameterField p in parameters)
             {
-                buffer.pushBytes(p.toByteList(), ByteBuffer.BeginEnd.Front);
+                buffer.pushBytes(p.toByteList(), ByteBuffer.BeginEnd.Begin);
             }
             return buffer.bytes;
         }

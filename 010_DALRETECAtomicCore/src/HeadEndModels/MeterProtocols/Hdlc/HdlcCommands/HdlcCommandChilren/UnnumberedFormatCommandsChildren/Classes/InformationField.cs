@@ -32,13 +32,13 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
         public List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushUInt8(formatIdentifier, ByteBuffer.BeginEnd.Front);
+            buffer.pushUInt8(formatIdentifier, ByteBuffer.BeginEnd.Begin);
             foreach (var dataLinkLayerSubfield in dataLinkLayerSubfields)
             {
-                buffer.pushBytes(dataLinkLayerSubfield.toByteList(), ByteBuffer.BeginEnd.Front);
+                buffer.pushBytes(dataLinkLayerSubfield.toByteList(), ByteBuffer.BeginEnd.Begin);
             }
             if (userDataSubfield != null)
-                buffer.pushBytes(userDataSubfield.toByteList(), ByteBuffer.BeginEnd.Front);
+                buffer.pushBytes(userDataSubfield.toByteList(), ByteBuffer.BeginEnd.Begin);
             return buffer.bytes;
         }
 
