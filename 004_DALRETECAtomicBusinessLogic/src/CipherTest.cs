@@ -19,11 +19,11 @@ namespace DALRETEC.Atomic.BusinessLogic
         {
 
             // Both keys are built but never used; only the request objects below are exercised.
-            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
-            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
+            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.Unicast, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
+            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.Broadcast, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
 
-            InvokeID_and_priority invokeIdPriority = new InvokeID_and_priority(0, Service_class.Unconfirmed, Priority.Low);//Normal Get
-            Get_Request_Normal get_Request_Normal = new Get_Request_Normal(invokeIdPriority, new Cosem_Attribute_Descriptor(8, "0000010000FF", 2));//Normal Get
+            InvokeID_and_priority invokeIdPriority = new InvokeID_and_priority(0, Service_class.UNCONFIRMED, Priority.NORMAL);//Normal Get
+            Get_Request_Normal get_Request_Normal = new Get_Request_Normal(invokeIdPriority, new Cosem_Attribute_Descriptor(8, "0000010000FF", 2), null, null);//Normal Get
 
             return "oLala";
         }
@@ -31,8 +31,8 @@ namespace DALRETEC.Atomic.BusinessLogic
         public static string testDecrypt(string inp)
         {
 
-            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
-            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
+            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.Unicast, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
+            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.Broadcast, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
 
             // The server system title is a static setting, so this assignment changes it for every
             // later caller in the process, not only for this decryption.
@@ -56,8 +56,8 @@ namespace DALRETEC.Atomic.BusinessLogic
             // The counter is set but never passed to the request built below, so it has no effect
             // on the encoded output.
             ic.SetIC(19088742);
-            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
-            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
+            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.Unicast, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
+            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.Broadcast, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
 
 
             int proposed_conformance_version = 6;
@@ -79,8 +79,8 @@ namespace DALRETEC.Atomic.BusinessLogic
 
             InvocationCounter ic = new InvocationCounter();
             ic.SetIC(1735);
-            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
-            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.GlobalKey, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
+            GlobalKey globalUnicastKey = new GlobalKey(Key_Set.Unicast, Utility.FillBytesByHexString("000102030405060708090A0B0C0D0E0F"));
+            GlobalKey globalBroadcastKey = new GlobalKey(Key_Set.Broadcast, Utility.FillBytesByHexString("D0D1D2D3D4D5D6D7D8D9DADBDCDDDEDF"));
 
             // Each structure holds four fields: a long-unsigned, a six-byte logical name given as
             // twelve hex digits, an integer and a long-unsigned.
@@ -103,7 +103,7 @@ namespace DALRETEC.Atomic.BusinessLogic
             {
                 data = Data_Formats.Data.array,
                 invokeID_and_priority = new InvokeID_and_priority(0xc0),
-                result = Get_Data_Result.Success,
+                result = Get_Data_Result.DATA,
                 tlv = new TLV(Data_Formats.Data.array, 2, new TLV[] { tfields1, tfields2 })
             };
 

@@ -47,7 +47,7 @@ namespace DALRETEC.Atomic.ImageTransfer
 
                 var tlvImageBlock = new TLV(Data_Formats.Data.structure, 2, tlvStructObjects);
 
-                Core.Services.BasicServices.GetSetAction Get_Action_image_block_transfer = Core.Services.BasicServices.GetSetAction.action;
+                Core.Services.BasicServices.GetSetAction Get_Action_image_block_transfer = Core.Services.BasicServices.GetSetAction.Action;
 
                 Reading ImageBlockTransferReading = new Reading
                 {

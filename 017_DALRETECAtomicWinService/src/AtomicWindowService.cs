@@ -57,7 +57,8 @@ namespace DALRETEC.Atomic.WinService
 
                 // Open ServiceHost.
 
-
+                TaskOperationInvoker.ApplyTo(AtomicHost);
+                TaskOperationInvoker.ApplyTo(RfHost);
 
                 AtomicHost.Open();
                 RfHost.Open();

@@ -34,7 +34,7 @@ namespace Solrifen.onDemand
                 String satus = configDeviceInput.configStr;
                 // SET_ONLY writes the configuration string to the meter without reading it back
                 // first.
-                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = CaptureExecutionTime, Value = satus }, BasicServices.GetSetAction.SET_ONLY);
+                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = CaptureExecutionTime, Value = satus }, BasicServices.GetSetAction.Set);
 
                 bool res = ResultChecker.SingleCheckSuccess(reading);
 
@@ -51,7 +51,7 @@ namespace Solrifen.onDemand
         public override IConfigDeviceLogger createConfigDeviceLogger()
         {
             IConfigDeviceLogger configDeviceLogger;
-            if (configDeviceInput.syncAsync == ServiceEnums.MdmRequestSyncAsyncType.ASYNC)
+            if (configDeviceInput.syncAsync == ServiceEnums.MdmRequestSyncAsyncType.Async)
             {
                 configDeviceLogger = new AsyncConfigLogger(meter, configDeviceInput.guidInput);
             }

@@ -37,8 +37,8 @@ namespace Solrifen.onDemand
 
                 // CONNECT maps to "1"; every other value of connectOrDisconnect, not only
                 // DISCONNECT, writes "0".
-                String satus = connectDisconnectInput.connectOrDisconnect == ConnectDisconnectInput.ConnectDisconnect.CONNECT ? "1" : "0";
-                Reading reading = await BasicServices.SingleGetSetAction(meterActivationInfo.meter, new Reading { capture_Definition = CaptureExecutionTime, Value = satus }, BasicServices.GetSetAction.SET_ONLY);
+                String satus = connectDisconnectInput.connectOrDisconnect == ConnectDisconnectInput.ConnectDisconnect.Connect ? "1" : "0";
+                Reading reading = await BasicServices.SingleGetSetAction(meterActivationInfo.meter, new Reading { capture_Definition = CaptureExecutionTime, Value = satus }, BasicServices.GetSetAction.Set);
 
                 bool res = ResultChecker.SingleCheckSuccess(reading);
 
@@ -56,7 +56,7 @@ namespace Solrifen.onDemand
         public virtual IConnectDisconnectLogger createConnectDisconnectLogger()
         {
             IConnectDisconnectLogger connectDisconnectLogger;
-            if (connectDisconnectInput.syncAsync == ServiceEnums.MdmRequestSyncAsyncType.ASYNC)
+            if (connectDisconnectInput.syncAsync == ServiceEnums.MdmRequestSyncAsyncType.Async)
             {
                 // Async results are keyed by guidImageTransferInput, the request's ID field on
                 // this input.

@@ -68,12 +68,12 @@ namespace Hes.Models
         {
             try
             {
-                // MasterKey and EK_GlobalBroadcast are tagged Globalunicast while EK_GlobalUnicast
+                // MasterKey and EK_GlobalBroadcast are tagged Unicast while EK_GlobalUnicast
                 // and AK_GlobalUnicast are tagged Broadcast; the Key_Set tag is passed as written
                 // here.
-                meterInformationManager.MasterKey = meterInformation.MasterKey == null ? null : new GlobalKey(Key_Set.Globalunicast,
+                meterInformationManager.MasterKey = meterInformation.MasterKey == null ? null : new GlobalKey(Key_Set.Unicast,
                     Utility.FillBytesByHexString(meterInformation.MasterKey));
-                meterInformationManager.EK_GlobalBroadcast = meterInformation.GlobalBroadcastEncryptionKey == null ? null : new GlobalKey(Key_Set.Globalunicast,
+                meterInformationManager.EK_GlobalBroadcast = meterInformation.GlobalBroadcastEncryptionKey == null ? null : new GlobalKey(Key_Set.Unicast,
                     Utility.FillBytesByHexString(meterInformation.GlobalBroadcastEncryptionKey));
                 meterInformationManager.EK_GlobalUnicast = meterInformation.GlobalUnicastEncryptionKey == null ? null : new GlobalKey(Key_Set.Broadcast,
                     Utility.FillBytesByHexString(meterInformation.GlobalUnicastEncryptionKey));

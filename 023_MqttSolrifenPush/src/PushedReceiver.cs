@@ -87,7 +87,7 @@ namespace Mqtt.Solrifen.Push
 
         public void onDisconnected(object obj, MqttClientDisconnectedEventArgs args)
         {
-            Logger.DebugFileLogger df = new Logger.DebugFileLogger();
+            DALRETEC.Atomic.Common.Logger.DebugFileLogger df = new DALRETEC.Atomic.Common.Logger.DebugFileLogger();
             // The disconnect note is written to this fixed log path; nothing here reconnects.
             df.logFilePath = "MqttServerDown";
             df.writeEntry("\r\n  Server Down ");

@@ -26,7 +26,7 @@ namespace ParsersAndDecoders
             }
             else
             {
-                if (tlv.Type == Data.ARRAY)
+                if (tlv.Type == Data_Formats.Data.array)
                 {
                     var arrTlv = (TLV[])tlv.val;
                     _writer.WriteStartElement("Array");
@@ -38,7 +38,7 @@ namespace ParsersAndDecoders
                     }
                     _writer.WriteEndElement();
                 }
-                else if (tlv.Type == Data.STRUCTURE)
+                else if (tlv.Type == Data_Formats.Data.structure)
                 {
                     _writer.WriteStartElement("Struct");
                     _writer.WriteAttributeString("Sub", tlv.len.ToString());

@@ -41,7 +41,7 @@ namespace Solnevik.Core
         {
             ConManager = new TcpListenerConnectionManager(metersocket, readTimeOut);
             SolnevikConnectionManager = new SolnevikConnectionManager(this);
-            meterInfo = new MeterInformationManager() { asciiOrHexLls = MeterInformationManager.AsciiOrHexLls.ASCII };
+            meterInfo = new MeterInformationManager() { asciiOrHexLls = MeterInformationManager.AsciiOrHexLls.Ascii };
             dataLinkFrameBuilder = new DataLinkFrameBuilder();
             DisconnectionMechanism = new DisposingMechanism(this);
             isItaRegisterableMeter = true;
@@ -67,7 +67,7 @@ namespace Solnevik.Core
             DataLinkFrameFormat DLMSFrameFormat = DataLinkFrameFormat.fillByBytes(byteBuffer.bytes);
             // Link interface detection frames are confirmed at once, with bit 4 of the sequence
             // byte cleared, and are still returned to the caller.
-            if (DLMSFrameFormat.applicationLayer.afn == Afn.Link_interface_detection)
+            if (DLMSFrameFormat.applicationLayer.afn == Afn.LinkInterfaceDetection)
             {
                 await sendConfirmPacket(DLMSFrameFormat.address, Utility.ClearBit(DLMSFrameFormat.applicationLayer.frameSequenceField, 4));
             }
@@ -154,10 +154,10 @@ namespace Solnevik.Core
             {
                 tryOnLinkInterfaceDetection += 1;
                 packet = await getPacket();
-            } while ((packet.applicationLayer.afn != Afn.Data_forwarding_packet)
+            } while ((packet.applicationLayer.afn != Afn.DataForwarding)
             && (tryOnLinkInterfaceDetection < RETRY_DATA_LINK_INTERFACE_DETECTION));
 
-            if (packet.applicationLayer.afn == Afn.Data_forwarding_packet)
+            if (packet.applicationLayer.afn == Afn.DataForwarding)
             {
                 return (DataForwarding)packet.applicationLayer;
             }

@@ -15,7 +15,6 @@ using DALRETEC.Atomic.Ciphering;
 using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Common.Logger;
 using static Contracts.ServiceEnums;
-using Solrifen.Core.Services;
 using System.IO.Pipes;
 using System.Runtime.Serialization.Json;
 using DALRETEC.Atomic.ClockSync;
@@ -189,7 +188,7 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
                 
             };
             //check if request is sync or async
-            if (tfcConnectDisconnectInput.syncAsync == MdmRequestSyncAsyncType.Asynchronous)
+            if (tfcConnectDisconnectInput.syncAsync == MdmRequestSyncAsyncType.Async)
             { 
                 // Not awaited: for an asynchronous request the caller gets only the RequestId, and
                 // ConnectDisconnectResultDetails stays unset.
@@ -217,7 +216,7 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
             };
 
             //check if request is sync or async
-            if (ConnectDisconnectInput.syncAsync == MdmRequestSyncAsyncType.Asynchronous)
+            if (ConnectDisconnectInput.syncAsync == MdmRequestSyncAsyncType.Async)
             {
               
 
@@ -247,7 +246,7 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
             {
                 guidParent = keyTransferInput.guidParent
             };
-            if (keyTransferInput.syncAsync == MdmRequestSyncAsyncType.Asynchronous)
+            if (keyTransferInput.syncAsync == MdmRequestSyncAsyncType.Async)
             {
                 foreach (var meterKey in keyTransferInput.metersKeys)
                 {
@@ -413,7 +412,7 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
             };
 
 
-            if (configDeviceInput.syncAsync == MdmRequestSyncAsyncType.Asynchronous)
+            if (configDeviceInput.syncAsync == MdmRequestSyncAsyncType.Async)
             {
                 // Not awaited; ConfigDeviceResultDetails stays unset for an asynchronous request.
                 new ConfigDeviceServices(configDeviceInput).AsyncConfig();

@@ -36,7 +36,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconBusiness
                 DisconnectControlObject disconnectControlObject = new DisconnectControlObject();
                 Capture_Definition captureConnectDisconnect;
                 //the capture definition will hold the method 2 if connect and method 1 for disconnect
-                if (connectOrDisconnect == ConnectDisconnectInput.ConnectDisconnect.connect)
+                if (connectOrDisconnect == ConnectDisconnectInput.ConnectDisconnect.Connect)
                     captureConnectDisconnect = new Capture_Definition
                     {
                         class_id = disconnectControlObject.classId,
@@ -56,7 +56,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconBusiness
                 // The byte order is not swapped for this call. The result is always logged,
                 // whether the meter accepted or rejected it, since the method returns nothing to
                 // the caller.
-                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = captureConnectDisconnect, ValueTLV = tlvConnectDisconnect }, BasicServices.GetSetAction.action, 0, swapping: false); ;
+                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = captureConnectDisconnect, ValueTLV = tlvConnectDisconnect }, BasicServices.GetSetAction.Action, 0); ;
                 //log it in the report
                 ConnectDisconnectLogger.log(reading.LatestReadingQualities, "Connect/Disconnect");
             }

@@ -51,8 +51,8 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconBusiness
                 // The map is built on every call. An input value other than connect or disconnect
                 // throws KeyNotFoundException, which the catch below turns into a false result.
                 Dictionary<ConnectDisconnectInput.ConnectDisconnect, int> scriptSelectors = new Dictionary<ConnectDisconnectInput.ConnectDisconnect, int>();
-                scriptSelectors.Add(ConnectDisconnectInput.ConnectDisconnect.disconnect, DisconnectScriptSelector);
-                scriptSelectors.Add(ConnectDisconnectInput.ConnectDisconnect.connect, ReconnectScriptSelector);
+                scriptSelectors.Add(ConnectDisconnectInput.ConnectDisconnect.Disconnect, DisconnectScriptSelector);
+                scriptSelectors.Add(ConnectDisconnectInput.ConnectDisconnect.Connect, ReconnectScriptSelector);
                 Capture_Definition CaptureExecutedScript = new Capture_Definition
                 {
                     class_id = MeterObjectsInformation.DISCONNECT_CONTROL_SCHEDULER_EXECUTED_SCRIPT.class_id,
@@ -65,7 +65,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconBusiness
                     script_logical_name = DisconnectControlSchedulerLogicalName,
                     script_selector = Convert.ToUInt16(scriptSelectors[connectOrDisconnect])
                 };
-                Reading reading = await BasicServices.SingleGetSetAction(meter,new Reading() { capture_Definition = CaptureExecutedScript, ValueTLV = executedScript.toTLV() }, BasicServices.GetSetAction.set);
+                Reading reading = await BasicServices.SingleGetSetAction(meter,new Reading() { capture_Definition = CaptureExecutedScript, ValueTLV = executedScript.toTLV() }, BasicServices.GetSetAction.Set);
                 // standardizing the format that will be printed on the Remarks colomn at the scv
                 reading.LatestReadingQualities[reading.LatestReadingQualities.Count() - 1].AdditionalComment = "Setting Executed Script ";
                 bool res = ResultChecker.SingleCheckSuccess(reading);

@@ -51,7 +51,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconBusiness
                 }
                 // The whole list is written in one set, so it replaces the meter's current
                 // execution times rather than adding to them.
-                Reading reading = await BasicServices.SingleGetSetAction(meter,new Reading() { capture_Definition = CaptureExecutionTime, ValueTLV = executionTimes.toTLV() }, BasicServices.GetSetAction.set);
+                Reading reading = await BasicServices.SingleGetSetAction(meter,new Reading() { capture_Definition = CaptureExecutionTime, ValueTLV = executionTimes.toTLV() }, BasicServices.GetSetAction.Set);
                 // standardizing the format that will be printed on the Remarks colomn at the scv
                 reading.LatestReadingQualities[reading.LatestReadingQualities.Count() - 1].AdditionalComment = "Setting Execution Time ";
                 bool res = ResultChecker.SingleCheckSuccess(reading);

@@ -64,19 +64,19 @@ namespace DALRETEC.Atomic.Core.Command
                 {
                     bytes.AddRange(xdlms.toByteList()); //Without Ciphering
                 }
-                else if (meter.Aarq.AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_Ciphering)
+                else if (meter.Aarq.AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
                 {
                     List<byte> cipheredData;
                     // The global or dedicated choice applies only to the encryption key.
                     // Authentication uses the global key in both branches.
-                    if (ConfigurableConsts.dedicatedOrGlobal == Common.Consts.DedicatedOrGlobal.Global)
+                    if (ConfigurableConsts.dedicatedOrGlobal == Common.Consts.DedicatedOrGlobal.GLOBAL)
                         cipheredData = AES_GCM_Encryption_Manager.Encrypt(xdlms, meter.invocationCounterUniCast
-                            , Ciphering.Model.EnumsKeyManagement.SecurityType.Encryption_PlusAuthentication
+                            , Ciphering.Model.EnumsKeyManagement.SecurityType.AuthenticatedEncryption
                             , meter.meterInfo.EK_GlobalUnicast, meter.meterInfo.AK_GlobalUnicast
                             , ServerSystemTitleFactory.Instance.createServerSystemTitle(meter.LogicalDeviceName)); //Cosem CiphetingData
                     else
                         cipheredData = AES_GCM_Encryption_Manager.Encrypt(xdlms, meter.invocationCounterUniCast
-                                        , Ciphering.Model.EnumsKeyManagement.SecurityType.Encryption_PlusAuthentication
+                                        , Ciphering.Model.EnumsKeyManagement.SecurityType.AuthenticatedEncryption
                                         , meter.meterInfo.EK_DedicatedUnicast, meter.meterInfo.AK_GlobalUnicast
                                         , ServerSystemTitleFactory.Instance.createServerSystemTitle(meter.LogicalDeviceName));
 
@@ -121,12 +121,12 @@ namespace DALRETEC.Atomic.Core.Command
             {
                 bytes.AddRange(aarq.toByteList());
             }
-            else if (this.meter.Aarq.AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_Ciphering)
+            else if (this.meter.Aarq.AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 // Only the initiate request inside the user information is ciphered; the
                 // association request around it goes out plain and carries the ciphered bytes.
                 List<byte> cipheredData = AES_GCM_Encryption_Manager.Encrypt(aarq.userInformationAARQ.InitiateRequest, this.meter.invocationCounterUniCast,
-                                    Ciphering.Model.EnumsKeyManagement.SecurityType.Encryption_PlusAuthentication
+                                    Ciphering.Model.EnumsKeyManagement.SecurityType.AuthenticatedEncryption
                                     , this.meter.meterInfo.EK_GlobalUnicast, this.meter.meterInfo.AK_GlobalUnicast
                                     , ServerSystemTitleFactory.Instance.createServerSystemTitle(this.meter.LogicalDeviceName));
 
@@ -141,12 +141,12 @@ namespace DALRETEC.Atomic.Core.Command
             {
                 bytes.AddRange(rlrq_apdu.toByteList());
             }
-            else if (this.meter.Aarq.AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_Ciphering)
+            else if (this.meter.Aarq.AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 // The release request likewise ciphers only its initiate request, always with the
                 // global keys.
                 List<byte> cipheredData = AES_GCM_Encryption_Manager.Encrypt(rlrq_apdu.userInformation.InitiateRequest, this.meter.invocationCounterUniCast,
-                                    Ciphering.Model.EnumsKeyManagement.SecurityType.Encryption_PlusAuthentication
+                                    Ciphering.Model.EnumsKeyManagement.SecurityType.AuthenticatedEncryption
                                     , this.meter.meterInfo.EK_GlobalUnicast, this.meter.meterInfo.AK_GlobalUnicast
                                     , ServerSystemTitleFactory.Instance.createServerSystemTitle(this.meter.LogicalDeviceName));
 

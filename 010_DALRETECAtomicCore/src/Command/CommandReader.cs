@@ -379,11 +379,11 @@ namespace DALRETEC.Atomic.Core.Command
                     action_Response_With_Optional_Data.return_parameters = (Get_Data_Result)reader.ReadByte();
                     switch (action_Response_With_Optional_Data.return_parameters)
                     {
-                        case Get_Data_Result.data:
+                        case Get_Data_Result.DATA:
                             var datatag = (Data)reader.ReadByte();
                             action_Response_With_Optional_Data.DataTlv = new TLV_Reader(reader, datatag).readAxdr(datatag);
                             break;
-                        case Get_Data_Result.data_access_error:
+                        case Get_Data_Result.DATA_ACCESS_RESULT:
                             action_Response_With_Optional_Data.DataAccessResult = (Data_Access_Result)reader.ReadByte();
                             break;
                         default:
@@ -420,11 +420,11 @@ namespace DALRETEC.Atomic.Core.Command
                     res.single_response.return_parameters = (Get_Data_Result)reader.ReadByte();
                     switch (res.single_response.return_parameters)
                     {
-                        case Get_Data_Result.data:
+                        case Get_Data_Result.DATA:
                             var datatag = (Data)reader.ReadByte();
                             res.single_response.DataTlv = new TLV_Reader(reader, datatag).readAxdr(datatag);
                             break;
-                        case Get_Data_Result.data_access_error:
+                        case Get_Data_Result.DATA_ACCESS_RESULT:
                             res.single_response.DataAccessResult = (Data_Access_Result)reader.ReadByte();
                             break;
                         default:
@@ -465,13 +465,13 @@ namespace DALRETEC.Atomic.Core.Command
             for (int i = 0; i < responseStruct.elementsCount; i++)
             {
                 responseStruct.results.Add((Get_Data_Result)((int)reader.ReadByte()));
-                if (responseStruct.results[i] == Get_Data_Result.data)
+                if (responseStruct.results[i] == Get_Data_Result.DATA)
                 {
                     var newD = (Data)reader.ReadByte();
                     responseStruct.dataTlvs.Add(new DataTLV { data = newD, tlv = new TLV_Reader(reader, newD).readAxdr(newD) });
                 }
 
-                if (responseStruct.results[i] == Get_Data_Result.data_access_error)
+                if (responseStruct.results[i] == Get_Data_Result.DATA_ACCESS_RESULT)
                 {
                     responseStruct.data_access_results.Add((Data_Access_Result)((int)reader.ReadByte()));
                 }
@@ -492,13 +492,13 @@ namespace DALRETEC.Atomic.Core.Command
 
                 switch (res.result.result)
                 {
-                    case Result.data:
+                    case Result.raw_data:
                         var rawDataResponse = readGet_Response_With_DataBlock___raw_data(res);
                         rawDataResponse.invokeID_and_priority = res.invokeID_and_priority;
                         rawDataResponse.result = res.result;
                         return rawDataResponse;
 
-                    case Result.data_access_error:
+                    case Result.data_access_result:
                         var dataAccessResponse = readGet_Response_With_DataBlock___data_access_result(res);
                         dataAccessResponse.invokeID_and_priority = res.invokeID_and_priority;
                         dataAccessResponse.result = res.result;
@@ -538,13 +538,13 @@ namespace DALRETEC.Atomic.Core.Command
 
             switch (responseStruct.result)
             {
-                case Get_Data_Result.data:
+                case Get_Data_Result.DATA:
                     Get_Response_Normal___Data dataResponse = readGet_Response_Normal___DATA();
                     dataResponse.invokeID_and_priority = responseStruct.invokeID_and_priority;
                     dataResponse.result = responseStruct.result;
                     return dataResponse;
 
-                case Get_Data_Result.data_access_error:
+                case Get_Data_Result.DATA_ACCESS_RESULT:
 
                     Get_Response_Normal___Data_Access_Result dataAccessResponse = readGet_Response_Normal___Data_Access_Result();
                     dataAccessResponse.invokeID_and_priority = responseStruct.invokeID_and_priority;
@@ -651,7 +651,7 @@ namespace DALRETEC.Atomic.Core.Command
 
             // ----------------------APPLICATION CONTEXT NAME----------------------------------//
             res.ApplicationContextName = new ApplicationContextName(byteList[12]);
-            res.AssociationResult = new AssociationResult(byteList[17]);
+            res.AssociationResult = new CosemApdus.AcseApduChildren.AssociationResult(byteList[17]);
             res.ResultSourceDiagnostic = new ResultSourceDiagnostic(byteList[20], byteList[24]);
             int startIndex = 25;
             int skipLength = 0;
@@ -814,13 +814,13 @@ namespace DALRETEC.Atomic.Core.Command
                             for (int i = 0; i < elementsCount; i++)
                             {
                                 res.results.Add((Get_Data_Result)((int)reader.ReadByte()));
-                                if (res.results[i] == Get_Data_Result.data)
+                                if (res.results[i] == Get_Data_Result.DATA)
                                 {
                                     var newD = (Data)reader.ReadByte();
                                     res.dataTlvs.Add(new DataTLV { data = newD, tlv = new TLV_Reader(reader, newD).readAxdr(newD) });
                                 }
 
-                                if (res.results[i] == Get_Data_Result.data_access_error)
+                                if (res.results[i] == Get_Data_Result.DATA_ACCESS_RESULT)
                                 {
                                     res.data_access_results.Add((Data_Access_Result)((int)reader.ReadByte()));
                                 }

@@ -76,7 +76,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.Authenticated,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -99,7 +99,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedAndEncrypted,
+                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
@@ -134,13 +134,13 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 Security_Control_Byte receiverSC = Security_Control_Byte.readByte(bytes[i]);
 
                 GlobalKey Encryption_Key;
-                if (receiverSC.keySet == Key_Set.Global_Unicast_Key)
+                if (receiverSC.keySet == Key_Set.Unicast)
                 {
-                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Global_Unicast_Key);
+                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Unicast);
                 }
                 else
                 {
-                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Global_Broadcast_Key);
+                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Broadcast);
                 }
 
                 i += SIZEOF_SC;
@@ -172,7 +172,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.Authenticated,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -195,7 +195,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedAndEncrypted,
+                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
@@ -264,7 +264,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.Authenticated,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -287,7 +287,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedAndEncrypted,
+                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
@@ -312,13 +312,13 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 Security_Control_Byte receiverSC = Security_Control_Byte.readByte(bytes[i]);
 
                 GlobalKey Encryption_Key;
-                if (receiverSC.keySet == Key_Set.Global_Unicast_Key)
+                if (receiverSC.keySet == Key_Set.Unicast)
                 {
-                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Global_Unicast_Key);
+                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Unicast);
                 }
                 else
                 {
-                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Global_Broadcast_Key);
+                    Encryption_Key = Encryption_Keys.FirstOrDefault(x => x.keySet == Key_Set.Broadcast);
                 }
 
                 i += SIZEOF_SC;
@@ -349,7 +349,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.Authenticated,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -372,7 +372,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                     Du_j = j + add_AuthData_len;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedAndEncrypted,
+                    add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),

@@ -30,7 +30,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
             Security_Control_Byte security_Control_Byte = new Security_Control_Byte(
                 Encryption_Key.keySet,
                 securityType,
-                Security_Suite_Id.Gcm128,
+                Security_Suite_Id.Zero,
                 CompressionUse.NoCompression);
             uint ic_next_temp = invocationCounter.generateNext();
             List<byte> Additional_Authenticated_Data = DALRETEC.Atomic.Ciphering.AesGcmManagement.Additional_Authenticated_Data.generate(
@@ -40,13 +40,13 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
             AES_GCM aesgcm = new AES_GCM();
 
             AES_GCM_Encryption_Output aesGcm_Encrypt_Out;
-            if (securityType == SecurityType.Authenticated)
+            if (securityType == SecurityType.AuthenticationOnly)
             {//Just authentication
                 aesGcm_Encrypt_Out = aesgcm.Encrypt(new byte[] { }, Additional_Authenticated_Data.ToArray(),
                     Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray());
             }
             else
-            {//Encrypt and Authentication--> AuthenticatedAndEncrypted
+            {//Encrypt and Authentication--> AuthenticatedEncryption
                 aesGcm_Encrypt_Out = aesgcm.Encrypt(apdu.toByteList().ToArray(), Additional_Authenticated_Data.ToArray(),
                     Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray());
             }
@@ -68,16 +68,16 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
             output.AddRange(invocationCounter.toByteList());
             switch (securityType)
             {
-                case SecurityType.None:
+                case SecurityType.NoSecurity:
                     break;
-                case SecurityType.Encrypted:
+                case SecurityType.EncryptionOnly:
                     output.AddRange(aesGcmOutput.CipheredBytes);
                     break;
-                case SecurityType.Authenticated:
+                case SecurityType.AuthenticationOnly:
                     output.AddRange(apdu.toByteList());
                     output.AddRange(aesGcmOutput.AuthenticationTag);
                     break;
-                case SecurityType.AuthenticatedAndEncrypted:
+                case SecurityType.AuthenticatedEncryption:
                     output.AddRange(aesGcmOutput.CipheredBytes);
                     output.AddRange(aesGcmOutput.AuthenticationTag);
                     break;
@@ -94,7 +94,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
             List<byte> tagInt = new List<byte>();
             switch (encryption_Key.gloOrDed)
             {
-                case Key.GloOrDed.Glo:
+                case Key.GloOrDed.Global:
                     switch (apdu.apduTAG)
                     {
                         case Contracts.Enums.APDU_TAG.get_request:
@@ -128,7 +128,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                             break;
                     }
                     break;
-                case Key.GloOrDed.Ded:
+                case Key.GloOrDed.Dedicated:
                     switch (apdu.apduTAG)
                     {
                         case Contracts.Enums.APDU_TAG.get_request:

@@ -32,7 +32,7 @@ namespace DALRETEC.Atomic.Core.Model
             {
                 if (meterInfoCondition())
                 {
-                    _applicationContextName = ApplicationContextNameEnum.LOW_CIPHERED_APDU;
+                    _applicationContextName = ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering;
                     return true;
                 }
                 else
@@ -40,7 +40,7 @@ namespace DALRETEC.Atomic.Core.Model
             }
             else
             {
-                _applicationContextName = ApplicationContextNameEnum.LOW_NO_CIPHERING;
+                _applicationContextName = ApplicationContextNameEnum.Logical_Name_Referencing_No_Ciphering;
                 return true;
             }
         }

@@ -125,9 +125,9 @@ namespace DALRETEC.Atomic.Core.Phases
 
             SequentialOrParallel sOrP = sequential ? SequentialOrParallel.Sequential : SequentialOrParallel.Parallel;
 
-            // Asynchronous and Schedule requests are awaited through PushAsync. Every other
+            // InternalAsync and ExternalAsync requests are awaited through PushAsync. Every other
             // request type blocks on Push.
-            bool isAsync = inputParam.RequestType == RequestTypeEnum.Asynchronous || inputParam.RequestType == RequestTypeEnum.Schedule;
+            bool isAsync = inputParam.RequestType == RequestTypeEnum.InternalAsync || inputParam.RequestType == RequestTypeEnum.ExternalAsync;
 
             IPushingMechanism pushingMechanism = createPushingMechanism(sOrP);
 

@@ -22,7 +22,7 @@ namespace DALRETEC.Atomic.Core.Services
             Action,
         }
         /// <summary>
-        /// Wraps one reading for one meter in a Sync request and returns that reading's result. A
+        /// Wraps one reading for one meter in an InternalSync request and returns that reading's result. A
         /// failed result is retried recursively, and each retry uses one less attempt. With
         /// retryAttmep = 2 there are at most three calls in all.
         /// </summary>
@@ -32,7 +32,7 @@ namespace DALRETEC.Atomic.Core.Services
             readings.Add(reading);
             var metersReadings = new List<AmeterReadings>();
             metersReadings.Add(new AmeterReadings { Meter = meter, Readings = readings, dontRelease = dontRelease });
-            var input = new HeadEndServiceParameter { MetersReadings = metersReadings, RequestType = RequestTypeEnum.Sync, };
+            var input = new HeadEndServiceParameter { MetersReadings = metersReadings, RequestType = RequestTypeEnum.InternalSync, };
             Reading res;
             switch (getSetAction)
             {
@@ -55,14 +55,14 @@ namespace DALRETEC.Atomic.Core.Services
             return res;
         }
         /// <summary>
-        /// Sends all readings for one meter in a single Sync request. After that, each failed
+        /// Sends all readings for one meter in a single InternalSync request. After that, each failed
         /// reading is retried on its own through SingleGetSetAction.
         /// </summary>
         public static async Task<List<Reading>> multipleGetSetAction(Meter meter, List<Reading> readings, GetSetAction getSetAction, int retryAttmep = 0, bool dontRelease = true)
         {
             var metersReadings = new List<AmeterReadings>();
             metersReadings.Add(new AmeterReadings { Meter = meter, Readings = readings, dontRelease = dontRelease });
-            var input = new HeadEndServiceParameter { MetersReadings = metersReadings, RequestType = RequestTypeEnum.Sync, };
+            var input = new HeadEndServiceParameter { MetersReadings = metersReadings, RequestType = RequestTypeEnum.InternalSync, };
             List<Reading> res;
             switch (getSetAction)
             {
@@ -97,18 +97,18 @@ namespace DALRETEC.Atomic.Core.Services
         /// </summary>
         public static async Task<HeadEndServiceParameter> GetMetersReadings(HeadEndServiceParameter inputParam)
         {
-            // Any exception, including an unknown RequestType, comes back as a Fault parameter
-            // rather than being thrown. A Fault has its MetersReadings set to null, so callers
+            // Any exception, including an unknown RequestType, comes back as a SingleError parameter
+            // rather than being thrown. A SingleError has its MetersReadings set to null, so callers
             // that index into the result will fail on it.
             try
             {
                 switch (inputParam.RequestType)
                 {
-                    case RequestTypeEnum.Sync:
+                    case RequestTypeEnum.InternalSync:
                         return await InternalSyncGetSetAction(inputParam, MdmBasicRequestType.Get);
                     case RequestTypeEnum.ExternalSync:
                         return await ExternalSyncGetSetAction(inputParam, MdmBasicRequestType.Get);
-                    case RequestTypeEnum.Async:
+                    case RequestTypeEnum.InternalAsync:
                         return await InternalAsyncGetSetAction(inputParam, MdmBasicRequestType.Get);
                     case RequestTypeEnum.ExternalAsync:
                         return await ExternalAsyncGetSetAction(inputParam, MdmBasicRequestType.Get);
@@ -131,11 +131,11 @@ namespace DALRETEC.Atomic.Core.Services
             {
                 switch (inputParam.RequestType)
                 {
-                    case RequestTypeEnum.Sync:
+                    case RequestTypeEnum.InternalSync:
                         return await InternalSyncGetSetAction(inputParam, MdmBasicRequestType.Set);
                     case RequestTypeEnum.ExternalSync:
                         return await ExternalSyncGetSetAction(inputParam, MdmBasicRequestType.Set);
-                    case RequestTypeEnum.Async:
+                    case RequestTypeEnum.InternalAsync:
                         return await InternalAsyncGetSetAction(inputParam, MdmBasicRequestType.Set);
                     case RequestTypeEnum.ExternalAsync:
                         return await ExternalAsyncGetSetAction(inputParam, MdmBasicRequestType.Set);
@@ -157,11 +157,11 @@ namespace DALRETEC.Atomic.Core.Services
             {
                 switch (inputParam.RequestType)
                 {
-                    case RequestTypeEnum.Sync:
+                    case RequestTypeEnum.InternalSync:
                         return await InternalSyncGetSetAction(inputParam, MdmBasicRequestType.Action);
                     case RequestTypeEnum.ExternalSync:
                         return await ExternalSyncGetSetAction(inputParam, MdmBasicRequestType.Action);
-                    case RequestTypeEnum.Async:
+                    case RequestTypeEnum.InternalAsync:
                         return await InternalAsyncGetSetAction(inputParam, MdmBasicRequestType.Action);
                     case RequestTypeEnum.ExternalAsync:
                         return await ExternalAsyncGetSetAction(inputParam, MdmBasicRequestType.Action);
@@ -193,7 +193,7 @@ namespace DALRETEC.Atomic.Core.Services
             // results back.
             await new MetersRequestsProcess().getSetActionRequests(inputParam, mdmBasicRequestType);
 
-            inputParam.ResponseType = ResponseTypeEnum.Response;
+            inputParam.ResponseType = ResponseTypeEnum.SyncCompleteParameter;
             return inputParam;
         }
 
@@ -236,7 +236,7 @@ namespace DALRETEC.Atomic.Core.Services
                     }
                 }
                 new DebugFileLogger { logFilePath = "SyncGetsRequestedIDsFinished" }.writeEntry(sb2.ToString());
-                inputParam.ResponseType = ResponseTypeEnum.Response;
+                inputParam.ResponseType = ResponseTypeEnum.SyncCompleteParameter;
                 return inputParam;
 
 
@@ -253,7 +253,7 @@ namespace DALRETEC.Atomic.Core.Services
         #region ////////// External Async [from rabbitMq] ///////////
 
         /// <summary>
-        /// Returns a Registration response right away, while processing continues in the background
+        /// Returns an AsyncAcknoledge response right away, while processing continues in the background
         /// on the same inputParam.
         /// </summary>
         private static Task<HeadEndServiceParameter> ExternalAsyncGetSetAction(HeadEndServiceParameter inputParam, MdmBasicRequestType mdmBasicRequestType)

@@ -40,7 +40,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
             var readingsCount = readings.Count();
             switch (mdmBasicRequestType)
             {
-                case MdmBasicRequestType.GET:
+                case MdmBasicRequestType.Get:
                     if (readingsCount <= meterParent.MAX_NUMBER_OF_READINGS_IN_PER_REQUEST
                         && readingsCount > 1
                         && meterParent.isGetListEnabled()
@@ -48,7 +48,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
                         return TAG.Get_Request_With_List;
                     else
                         return TAG.Get_Request_Normal;
-                case MdmBasicRequestType.SET:
+                case MdmBasicRequestType.Set:
                     if (readingsCount <= meterParent.MAX_NUMBER_OF_READINGS_IN_PER_REQUEST
                         && readingsCount > 1
                         && meterParent.isSetListEnabled()
@@ -56,7 +56,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
                         return TAG.Set_Request_With_List;
                     else
                         return TAG.Set_Request_Normal;
-                case MdmBasicRequestType.ACTION:
+                case MdmBasicRequestType.Action:
                     if (readingsCount <= meterParent.MAX_NUMBER_OF_READINGS_IN_PER_REQUEST
                         && readingsCount > 1
                         && meterParent.isActionListEnabled()

@@ -30,9 +30,9 @@ namespace DALRETEC.Atomic.Core.StateMachine
         {
             this.hemeterReadings = hemeterReadings;
             this.hemeterReadings.debugSb.AppendLine(STATE_TAG);
-            // Both Async and AsyncAppService count as async. This flag picks the retry and
+            // Both InternalAsync and ExternalAsync count as async. This flag picks the retry and
             // return-to-master paths in the derived states.
-            this.asyncFlag = hemeterReadings.RequestType == Contracts.ServiceEnums.RequestTypeEnum.Async || hemeterReadings.RequestType == Contracts.ServiceEnums.RequestTypeEnum.AsyncAppService;
+            this.asyncFlag = hemeterReadings.RequestType == Contracts.ServiceEnums.RequestTypeEnum.InternalAsync || hemeterReadings.RequestType == Contracts.ServiceEnums.RequestTypeEnum.ExternalAsync;
             this.readyErrors = new List<ReadingQuality>();
             this.ExceptionInState = new LogToMasterDlmsState(this);
         }

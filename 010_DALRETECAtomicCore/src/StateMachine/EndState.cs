@@ -1,5 +1,4 @@
 using Contracts;
-using Solrifen.Core.IntergrationLayerService.SynchronousService;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using Hes.Models;
 using Solnevik.Core;

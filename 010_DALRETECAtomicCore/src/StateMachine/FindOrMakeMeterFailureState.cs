@@ -1,5 +1,4 @@
 using Contracts;
-using Solrifen.Core.IntergrationLayerService.SynchronousService;
 using DALRETEC.Atomic.Core.StateMachine;
 using DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState;
 using Hes.Models;

@@ -124,7 +124,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
 
                 // For a TCP meter, a null stream or client means the cached connection is dead. It
                 // is disconnected and treated as not found, so a new meter gets made.
-                if (foundMeter.ConManager.getConnectionType() == Hes.Models.TransportLayers.IConnectionManager.ConnectionTypes.Tcp)
+                if (foundMeter.ConManager.getConnectionType() == Hes.Models.TransportLayers.IConnectionManager.ConnectionTypes.TcpClient)
                 {
                     if (((Hes.Models.TransportLayers.TcpClientConnectionManager)foundMeter.ConManager).clientStream == null ||
                         ((Hes.Models.TransportLayers.TcpClientConnectionManager)foundMeter.ConManager).tcpClient == null)

@@ -70,7 +70,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
                             return;
                         case AssociationResult.MeterAssociationResult.FailedToMakeAssociation:
                             // A failed attempt is retried until retryMax is used up. RejectedByHe
-                            // and RejectedByCOSEM fall to the default case and throw.
+                            // and NotCompleted fall to the default case and throw.
                             continue;
                         default:
                             throw new Exception("Unknown Association Result");
@@ -98,7 +98,6 @@ namespace DALRETEC.Atomic.Core.StateMachine
                             readingsError(hemeterReadings.ameterReadings.Readings, new ReadingQuality(Errors.ASSOCIATION_REJECTED_BY_METER, associationMessage, SystemIdentifierCode.HeadEndSystem));
                             break;
                         case AssociationResult.MeterAssociationResult.RejectedByHe:
-                        case AssociationResult.MeterAssociationResult.RejectedByCOSEM:
                         case AssociationResult.MeterAssociationResult.FailedToMakeAssociation:
                         default:
                             readingsError(hemeterReadings.ameterReadings.Readings, new ReadingQuality(Errors.MAKING_ASSOCIATION_ERROR, associationMessage, SystemIdentifierCode.HeadEndSystem));
@@ -167,7 +166,6 @@ namespace DALRETEC.Atomic.Core.StateMachine
                             readingsError(hemeterReadings.ameterReadings.Readings, new ReadingQuality(Errors.ASSOCIATION_REJECTED_BY_METER, associationMessage, SystemIdentifierCode.HeadEndSystem));
                             break;
                         case AssociationResult.MeterAssociationResult.RejectedByHe:
-                        case AssociationResult.MeterAssociationResult.RejectedByCOSEM:
                         case AssociationResult.MeterAssociationResult.FailedToMakeAssociation:
                         default:
                             readingsError(hemeterReadings.ameterReadings.Readings, new ReadingQuality(Errors.MAKING_ASSOCIATION_ERROR, associationMessage, SystemIdentifierCode.HeadEndSystem));

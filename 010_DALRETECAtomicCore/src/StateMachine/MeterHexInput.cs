@@ -61,20 +61,20 @@ namespace DALRETEC.Atomic.Core.StateMachine
         {
             switch (requestTypeEnum)
             {
-                case RequestTypeEnum.Sync:
-                case RequestTypeEnum.ReceiveLater:
+                case RequestTypeEnum.InternalSync:
+                case RequestTypeEnum.ExternalSync:
                     return setOutput(headEndHexOutput);
-                // Send-later output is also queued in the shared ready list under its lock so
+                // ExternalAsync output is also queued in the shared ready list under its lock so
                 // another thread can collect it.
-                case RequestTypeEnum.SendLater:
+                case RequestTypeEnum.ExternalAsync:
                     HeadEndHexOutput hho = setOutput(headEndHexOutput);
                     lock (ClientsRequestManager.Instance.lockHeAsyncHexes)
                     {
                         ClientsRequestManager.Instance.readyHeAsyncHexes.Add(hho);
                     }
                     return hho;
-                // Async requests are not supported and throw.
-                case RequestTypeEnum.Async:
+                // InternalAsync requests are not supported and throw.
+                case RequestTypeEnum.InternalAsync:
                 default:
                     throw new NotImplementedException();
             }

@@ -61,7 +61,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
 					}
 					if (hemeterReadings.meterRequests.Exists((MeterRequest meterReq) => meterReq.AssociationExpired || meterReq.AssociationClosedForcably))
 					{
-						nextState = new MakingAssociationFailureState(hemeterReadings, meterParent, null, forcing: true);
+						nextState = new MakingAssociationFailureState(hemeterReadings, meterParent, null, byForce: true);
 						return;
 					}
 					// The Where is re-evaluated on each pass, so only requests that failed on the
@@ -71,7 +71,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
 			}
 			else if (hemeterReadings.meterRequests.Exists((MeterRequest meterReq) => meterReq.AssociationExpired || meterReq.AssociationClosedForcably))
 			{
-				nextState = new MakingAssociationState(hemeterReadings, meterParent, forcing: true);
+				nextState = new MakingAssociationState(hemeterReadings, meterParent, byForce: true);
 				return;
 			}
 			// One successful request is enough to go on to result handling. Readings of the failed
@@ -121,7 +121,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
 					}
 					if (hemeterReadings.meterRequests.Exists((MeterRequest meterReq) => meterReq.AssociationExpired || meterReq.AssociationClosedForcably))
 					{
-						nextState = new MakingAssociationFailureState(hemeterReadings, meterParent, null, forcing: true);
+						nextState = new MakingAssociationFailureState(hemeterReadings, meterParent, null, byForce: true);
 						return;
 					}
 					resend(hemeterReadings.meterRequests.Where((MeterRequest meterRequest) => !meterRequest.FailedToBuild && meterRequest.failedToSendOrReceive));
@@ -129,7 +129,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
 			}
 			else if (hemeterReadings.meterRequests.Exists((MeterRequest meterReq) => meterReq.AssociationExpired || meterReq.AssociationClosedForcably))
 			{
-				nextState = new MakingAssociationState(hemeterReadings, meterParent, forcing: true);
+				nextState = new MakingAssociationState(hemeterReadings, meterParent, byForce: true);
 				return;
 			}
 			if (hemeterReadings.meterRequests.Exists((MeterRequest meterRequest) => !meterRequest.FailedToBuild && !meterRequest.failedToSendOrReceive))

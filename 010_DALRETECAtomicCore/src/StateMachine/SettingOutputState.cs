@@ -60,7 +60,7 @@ namespace DALRETEC.Atomic.Core.StateMachine
 				catch (Exception ex) {
                     // The error text holds the exception plus the raw response as JSON, so the bad
                     // reply can be seen from the reading quality.
-                    readingsError(request.Readings, new ReadingQuality(new Contracts.Error(ex.ToString()+(JsonConvert.SerializeObject(request.Response))), Contracts.SystemIdentifierCode.HES));
+                    readingsError(request.Readings, new Contracts.ReadingQuality(new Contracts.Error(ex.ToString()+(JsonConvert.SerializeObject(request.Response))), Contracts.SystemIdentifierCode.HES));
                 }
 			}
 			if (asyncFlag)

@@ -33,7 +33,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                 var ImageTransferEnableTLV = new TLV(Data_Formats.Data.boolean,
                     1, 1);
 
-                Core.Services.BasicServices.GetSetAction getSetAction = Core.Services.BasicServices.GetSetAction.set;
+                Core.Services.BasicServices.GetSetAction getSetAction = Core.Services.BasicServices.GetSetAction.Set;
 
                 Reading ImageTransferEnabledReading = new Reading
                 {
@@ -77,7 +77,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                     logical_name = MeterObjectsInformation.COSEM_IMAGE_BLOCK_SIZE.instance_id
                 };
                 
-                Core.Services.BasicServices.GetSetAction Get_action = Core.Services.BasicServices.GetSetAction.get;
+                Core.Services.BasicServices.GetSetAction Get_action = Core.Services.BasicServices.GetSetAction.Get;
 
                 Reading ImageBlockSizeReading = new Reading
                 {
@@ -139,7 +139,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
 
                 var tlvImageTransferInitiate = new TLV(Data_Formats.Data.structure, 2, tlvStructObjects);
 
-                Core.Services.BasicServices.GetSetAction Get_Action_ImageTransferInitiate = Core.Services.BasicServices.GetSetAction.action;
+                Core.Services.BasicServices.GetSetAction Get_Action_ImageTransferInitiate = Core.Services.BasicServices.GetSetAction.Action;
 
                 Reading ImageTransferInitiateReading = new Reading
                 {

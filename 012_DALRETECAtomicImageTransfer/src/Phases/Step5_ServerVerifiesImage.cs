@@ -51,7 +51,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                                                                               capture_Definition = CD_ImageVerify,
                                                                               ValueTLV = tlvImageVerify
                                                                           },
-                                                                          BasicServices.GetSetAction.ACTION);
+                                                                          BasicServices.GetSetAction.Action);
                 // Keep the meter's qualities even on success so the logger can show them.
                 progResult.readingQualities = reading.LatestReadingQualities;
 
@@ -61,19 +61,19 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                     case ResultChecker.ReadingQualityResults.Success:
                         progResult.success = true;
                         break;
-                    case ResultChecker.ReadingQualityResults.Fail:
+                    case ResultChecker.ReadingQualityResults.Other_reason:
                         progResult.success = false;
                         break;
                     // The poller builds its own result, so the qualities from this call are
                     // replaced, not merged.
-                    case ResultChecker.ReadingQualityResults.Temporary_Failure:
+                    case ResultChecker.ReadingQualityResults.Temporary_failure:
 
                         Step5TemporaryFailure step5TempFailure = new Step5TemporaryFailure(this.meter, this.logger);
                         progResult = await step5TempFailure.temporaryFailure();
                         break;
                     // Anything that is not a clear success or a temporary failure counts as
                     // failed.
-                    case ResultChecker.ReadingQualityResults.Unknown:
+                    case ResultChecker.ReadingQualityResults.Null:
                     default:
                         progResult.success = false;
                         break;

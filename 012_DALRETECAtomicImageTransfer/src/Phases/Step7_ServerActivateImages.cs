@@ -54,7 +54,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                                                                               capture_Definition = CD_ImageActive,
                                                                               ValueTLV = tlvImageActivate
                                                                           },
-                                                                          BasicServices.GetSetAction.ACTION, 20);
+                                                                          BasicServices.GetSetAction.Action, 20);
                 progResult.readingQualities = reading.LatestReadingQualities;
                 
                 switch (ResultChecker.SinglecheckResult(reading))
@@ -62,16 +62,16 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                     case ResultChecker.ReadingQualityResults.Success:
                         progResult.success = true;
                         break;
-                    case ResultChecker.ReadingQualityResults.Fail:
+                    case ResultChecker.ReadingQualityResults.Other_reason:
                         progResult.success = false;
                         break;
                     // The result from the poller replaces progResult, so qualities from the first
                     // call are dropped.
-                    case ResultChecker.ReadingQualityResults.Temporary_Failure:
+                    case ResultChecker.ReadingQualityResults.Temporary_failure:
                         Step7TemporaryFailure step7_tempFailure = new Step7TemporaryFailure(this.meter, this.logger);
                         progResult = await step7_tempFailure.temporaryFailure();
                         break;
-                    case ResultChecker.ReadingQualityResults.Unknown:
+                    case ResultChecker.ReadingQualityResults.Null:
                     default:
                         progResult.success = false;
                         break;

@@ -69,7 +69,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                                                                             capture_Definition = CD_ImageTransferActivationSchedulerExecTime,
                                                                             ValueTLV = executionTime.toTLV()
                                                                         },
-                                                                        BasicServices.GetSetAction.SET);
+                                                                        BasicServices.GetSetAction.Set);
                 progResult.readingQualities = reading.LatestReadingQualities;
 
                 // Only an explicit success counts. Temporary failures are not polled in this

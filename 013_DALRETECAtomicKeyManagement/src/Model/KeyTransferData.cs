@@ -21,7 +21,7 @@ namespace DALRETEC.Atomic.KeyManagement.Model
 
             TLV keyWrappedTLV = new TLV(Data_Formats.Data.octet_string, 0, this.keyWrapped, TLV.ReadingType_HE_MDM.Hex);
 
-            TLV keyData = new TLV(Data_Formats.Data.structure, KEY_TRANSFER_DATA_COUNT, keyIdTLV, keyWrappedTLV);
+            TLV keyData = new TLV(Data_Formats.Data.structure, KEY_TRANSFER_DATA_COUNT, new TLV[] { keyIdTLV, keyWrappedTLV });
 
             return keyData;
         }

@@ -13,7 +13,7 @@ using DALRETEC.Atomic.KeyManagement.KeyTransferResultLogger;
 namespace DALRETEC.Atomic.KeyManagement.Phases
 {
     /// <summary>
-    /// Writes the wrapped keys to the meter's security setup object in a single set request.
+    /// Writes the wrapped keys to the meter's security setup object in a single key transfer action.
     /// </summary>
     public class Step3_KeyTransfer : KeyWrapBaseState
     {
@@ -49,7 +49,7 @@ namespace DALRETEC.Atomic.KeyManagement.Phases
                         capture_Definition = CD_KeyTransfer,
                         ValueTLV = new TLV(Data_Formats.Data.array, (uint)KeyTransferDatas.Count, tlvArrayObjects)
                     },
-                    BasicServices.GetSetAction.setAction
+                    BasicServices.GetSetAction.Action
                     , 0
                     , false);
 

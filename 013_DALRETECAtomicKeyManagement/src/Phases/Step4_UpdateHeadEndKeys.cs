@@ -33,16 +33,16 @@ namespace DALRETEC.Atomic.KeyManagement.Phases
                         // Key ids not covered by these cases are skipped.
                         switch (key.key_id)
                         {
-                            case Key.Key_id.Unicast_Encryption_key:
+                            case Key.Key_id.GlobalUnicastEncryptionKey:
                                 meterInfo.meterInfo.EK_GlobalUnicast.encryptionKey = Utility.FillBytesByHexString(key.value);
                                 break;
-                            case Key.Key_id.Broadcast_Encryption_key:
+                            case Key.Key_id.GlobalBroadcastEncryptionKey:
                                 meterInfo.meterInfo.EK_GlobalBroadcast.encryptionKey = Utility.FillBytesByHexString(key.value);
                                 break;
-                            case Key.Key_id.Unicast_Authentication_key:
+                            case Key.Key_id.AuthenticationKey:
                                 meterInfo.meterInfo.AK_GlobalUnicast.encryptionKey = Utility.FillBytesByHexString(key.value);
                                 break;
-                            case Key.Key_id.Master_key:
+                            case Key.Key_id.MasterKey_KEK:
                                 meterInfo.meterInfo.MasterKey.encryptionKey = Utility.FillBytesByHexString(key.value);
                                 break;
 

@@ -35,7 +35,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
                 // A failed association aborts the sequence, and the catch block below releases the
                 // connection.
                 if ((await MeterParent.AssociationAsync(AuthenticationTypeEnum.NoSecurityLn)).result !=
-                    AssociationStatus.Success)
+                    AssociationResult.MeterAssociationResult.Accepted)
                     throw new Exception("Public Association Failed.....");
                 
                 var logicalDevName = await MeterParent.GetMrid();

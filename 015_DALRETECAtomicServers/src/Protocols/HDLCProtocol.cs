@@ -33,7 +33,7 @@ namespace DALRETEC.Atomic.Servers.Protocols
              
 
                 if ((await MeterParent.AssociationAsync(AuthenticationTypeEnum.NoSecurityLn)).result !=
-                    AssociationStatus.Success)
+                    AssociationResult.MeterAssociationResult.Accepted)
                     throw new Exception("Public Association Failed.....");
                 var logicalDevName = await MeterParent.GetMrid();
                 // The sync runs whether or not the release succeeds.

@@ -40,7 +40,7 @@ namespace DALRETEC.Atomic.Tariff.Phases
 					   capture_Definition = CaptureExecutionTime,
 					   ValueTLV = new TLV(Data_Formats.Data.ENUM,
 				   0, controlMode),
-				   }, BasicServices.GetSetAction.set, 0, true);
+				   }, BasicServices.GetSetAction.Set, 0, true);
 				// The label is added to the last quality entry so that it shows in the logged
 				// comments.
 				reading.LatestReadingQualities.Last().AdditionalComment = "Setting Disconnect Control Mode ";

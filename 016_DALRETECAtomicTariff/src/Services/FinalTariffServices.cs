@@ -30,7 +30,7 @@ namespace DALRETEC.Atomic.Tariff.Services
             {
                 RequestId = tariffParameter.RequestId
             };
-            if (tariffParameter.syncAsync == Contracts.ServiceEnums.MdmRequestSyncAsyncType.Asynchronus)
+            if (tariffParameter.syncAsync == Contracts.ServiceEnums.MdmRequestSyncAsyncType.Async)
             {
                 foreach (Meter meter in tariffParameter.Meters)
                 {

@@ -134,7 +134,7 @@ namespace DALRETEC.Atomic.Tariff.Services
                     WeeksTableReading,
                     DaysTableReaing,
                     scriptTableAndTariffNames
-                      }, BasicServices.GetSetAction.get, 0, false
+                      }, BasicServices.GetSetAction.Get, 0, false
                    );
                 // The lookup compares Meter references, so the meter passed here must be the same
                 // instance that was placed in the output list.

@@ -43,8 +43,8 @@ namespace Velvovik.ApplicationLayer
         public virtual List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushEnum(afn);
-            buffer.pushUInt8(frameSequenceField);
+            buffer.pushEnum(afn, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(frameSequenceField, ByteBuffer.BeginEnd.end);
             return buffer.bytes;
         }
 

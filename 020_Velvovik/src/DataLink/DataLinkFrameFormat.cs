@@ -29,18 +29,18 @@ namespace Velvovik.DataLink
         {
             ByteBuffer userDataBytes = new ByteBuffer();
 
-            userDataBytes.pushUInt8(controlDomain);
+            userDataBytes.pushUInt8(controlDomain, ByteBuffer.BeginEnd.end);
             List<byte> addressIn3 = Utility.FillBytesByHexString(address);
             // The address is sent with the first two byte pairs swapped; for hex bytes A0 A1 A2 A3
             // A4 the wire order is A1 A0 A3 A2 A4. The address must give at least five bytes.
-            userDataBytes.pushBytes(new List<byte>() { addressIn3[1], addressIn3[0], addressIn3[3], addressIn3[2], addressIn3[4] });
-            userDataBytes.pushBytes(applicationLayer.toByteList());
+            userDataBytes.pushBytes(new List<byte>() { addressIn3[1], addressIn3[0], addressIn3[3], addressIn3[2], addressIn3[4] }, ByteBuffer.BeginEnd.end);
+            userDataBytes.pushBytes(applicationLayer.toByteList(), ByteBuffer.BeginEnd.end);
 
             // The header is computed before the trailer is appended, so its length counts user
             // data only and leaves out checksum and end byte.
             List<byte> header = getHeader(userDataBytes);
 
-            userDataBytes.pushBytes(attachTrailer(userDataBytes));
+            userDataBytes.pushBytes(attachTrailer(userDataBytes), ByteBuffer.BeginEnd.end);
             // The header is added at the front last, after the checksum, so the checksum never
             // includes the header bytes.
             userDataBytes.pushBytes(header, ByteBuffer.BeginEnd.Begin);
@@ -101,8 +101,8 @@ namespace Velvovik.DataLink
             ByteBuffer trailerBytes = new ByteBuffer();
             checksum = calculateChecksum(userBytes);
 
-            trailerBytes.pushUInt8(checksum);
-            trailerBytes.pushUInt8(endCharacter);
+            trailerBytes.pushUInt8(checksum, ByteBuffer.BeginEnd.end);
+            trailerBytes.pushUInt8(endCharacter, ByteBuffer.BeginEnd.end);
 
             return trailerBytes.bytes;
         }
@@ -126,7 +126,7 @@ namespace Velvovik.DataLink
         {
             ByteBuffer headerBytes = new ByteBuffer();
 
-            headerBytes.pushUInt8(startingCharacter);
+            headerBytes.pushUInt8(startingCharacter, ByteBuffer.BeginEnd.end);
 
 
             // Length is stored shifted left by two with the low bits set to 2; 14 user bytes give
@@ -140,10 +140,10 @@ namespace Velvovik.DataLink
             // The length field is written twice, low byte first each time.
             for (int i = 0; i < 2; i++)
             {
-                headerBytes.pushUInt8(Utility.GetLowerByte(fieldValue));
-                headerBytes.pushUInt8(Utility.GetHigherByte(fieldValue));
+                headerBytes.pushUInt8(Utility.GetLowerByte(fieldValue), ByteBuffer.BeginEnd.end);
+                headerBytes.pushUInt8(Utility.GetHigherByte(fieldValue), ByteBuffer.BeginEnd.end);
             }
-            headerBytes.pushUInt8(startingCharacter);
+            headerBytes.pushUInt8(startingCharacter, ByteBuffer.BeginEnd.end);
 
             return headerBytes.bytes;
         }

@@ -46,17 +46,17 @@ namespace Mqtt.Solrifen.Push.Handlers
 
                 // The payload is parsed twice: first as the common parent to read RegisterCode,
                 // then again as the specific child type.
-                SolrifenPushed data = BaseData.fillByJsonString<SolrifenPushed>(payload);
+                SolrifenPushed data = (SolrifenPushed)BaseData.fillByJsonString<SolrifenPushed>(payload);
                 // The code is compared after uppercasing its logical form, so "0000636207ff" and
                 // "0000636207FF" both select the event shape.
                 if (CosemModel.ObisToLogical(data.RegisterCode).ToUpper() == "0000636207FF")
                 {
-                    data = BaseData.fillByJsonString<SolrifenPushedEvent>(payload);
+                    data = (SolrifenPushedEvent)BaseData.fillByJsonString<SolrifenPushedEvent>(payload);
 
                 }
                 else
                 {
-                    data = BaseData.fillByJsonString<SolrifenPushedData>(payload);
+                    data = (SolrifenPushedData)BaseData.fillByJsonString<SolrifenPushedData>(payload);
                 }
 
                 var res = data.convertToTlvString();

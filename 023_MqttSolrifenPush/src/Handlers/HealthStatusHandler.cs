@@ -42,7 +42,7 @@ namespace Mqtt.Solrifen.Push.Handlers
                 string payload = Encoding.UTF8.GetString(mqttApplicationMessage.Payload);
                 // The payload is read as UTF-8 JSON; ClientID of the parsed status is used as the
                 // meter identity.
-                HealthStatus data = BaseData.fillByJsonString<HealthStatus>(payload);
+                HealthStatus data = (HealthStatus)BaseData.fillByJsonString<HealthStatus>(payload);
 
                 var res = data.convertToTlvString();
                 // As with shadow updates, health reports always use the fixed code "020200000063"

@@ -42,7 +42,7 @@ namespace Mqtt.Solrifen.Push.Handlers
 
                 // The payload is read as UTF-8 JSON; the target meter is the MQTT topic carried
                 // inside the message, not the topic it arrived on.
-                ShadowUpdate data = BaseData.fillByJsonString<ShadowUpdate>(payload);
+                ShadowUpdate data = (ShadowUpdate)BaseData.fillByJsonString<ShadowUpdate>(payload);
                 var res = data.convertToTlvString();
                 // The register code is fixed to "020200000063" for every shadow update, and the
                 // timestamp is local time as formatted by the current culture.

@@ -53,10 +53,10 @@ namespace Mqtt.Models.BaseDataChidren
             bool situationIsUndesirable = missingFroms.Any() || unexpectedMissingFroms.Any() ;
             if (situationIsUndesirable)
             {
-                return new Contracts.ReadingQuality(new Contracts.Error(Enums.Action_Result.Request_Action_Failure.ToString()) , SystemIdentifierCode.SolrifenVee);
+                return new Contracts.ReadingQuality(new Contracts.Error(Enums.Action_Result.other_reason.ToString()) , SystemIdentifierCode.SolrifenVee);
             }
 
-            return new Contracts.ReadingQuality(new Contracts.Error(Enums.Action_Result.Success.ToString()) , SystemIdentifierCode.SolrifenVee);
+            return new Contracts.ReadingQuality(new Contracts.Error(Enums.Action_Result.success.ToString()) , SystemIdentifierCode.SolrifenVee);
         }
     }
 }

@@ -62,11 +62,11 @@ namespace Mqtt.Models.BaseDataChidren
             }
             else if (target.Status == desiredVal)
             {
-                return new Contracts.ReadingQuality(new Contracts.Error(Enums.Action_Result.Success.ToString()) , SystemIdentifierCode.eHes) ;
+                return new Contracts.ReadingQuality(new Contracts.Error(Enums.Action_Result.success.ToString()) , SystemIdentifierCode.eHes) ;
             }
             else 
             {
-               return new ReadingQuality(new Contracts.Error(Enums.Action_Result.Request_Action_Failure.ToString()) , Contracts.SystemIdentifierCode.eHes);
+               return new ReadingQuality(new Contracts.Error(Enums.Action_Result.other_reason.ToString()) , Contracts.SystemIdentifierCode.eHes);
             }
         }
     }
@@ -149,7 +149,7 @@ namespace Mqtt.Models.BaseDataChidren
             }
             else if (registerValues [0].successCode == "1")
             {
-                return new ReadingQuality(new Contracts.Error(Enums.Action_Result.Success.ToString()) , SystemIdentifierCode.eHes);
+                return new ReadingQuality(new Contracts.Error(Enums.Action_Result.success.ToString()) , SystemIdentifierCode.eHes);
             }
             else
             {

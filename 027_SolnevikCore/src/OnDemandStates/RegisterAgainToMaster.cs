@@ -46,7 +46,7 @@ namespace Solnevik.Core.OnDemandStates
                 MaxRetrys = solnevikStateMachine.MaxRetrys,
                 RequestId = solnevikStateMachine.RequestId,
                 RequestType = solnevikStateMachine.RequestType,
-                ResponseType = ServiceEnums.ResponseTypeEnum.MasterLog,
+                ResponseType = ServiceEnums.ResponseTypeEnum.ReturningForFurtherTry,
                 RequestDateTime = solnevikStateMachine.requestDateTime,
                 TimeOutMinutes = solnevikStateMachine.TimeOutMinutes
             };
@@ -65,13 +65,13 @@ namespace Solnevik.Core.OnDemandStates
             // The registration call depends on the request kind; an unknown kind throws.
             switch (solnevikStateMachine.mdmBasicRequestType)
             {
-                case Contracts.Enums.MdmBasicRequestType.GET:
+                case Contracts.Enums.MdmBasicRequestType.Get:
                     await service.MasterService.RegisterGetServiceObserverAsync("YOUR_MASTER_SERVICE_KEY", inputParam);
                     break;
-                case Contracts.Enums.MdmBasicRequestType.SET:
+                case Contracts.Enums.MdmBasicRequestType.Set:
                     await service.MasterService.RegisterSetServiceObserverAsync("YOUR_MASTER_SERVICE_KEY", inputParam);
                     break;
-                case Contracts.Enums.MdmBasicRequestType.ACTION:
+                case Contracts.Enums.MdmBasicRequestType.Action:
                     await service.MasterService.RegisterActionServiceObserverAsync("YOUR_MASTER_SERVICE_KEY", inputParam);
                     break;
                 default:

@@ -22,7 +22,7 @@ namespace Solnevik.Core.OnDemandStates
                     DataForwarding  res = await this.solnevikMeter.sendAndReceiveDataForwardingPacket(buildReading);
                     // Assumes the frame is F1TransparentForwarding. Any other type throws on the
                     // cast, and the catch below records it as a transfer error.
-                    if(((F1TransparentForwarding)res.dataFrameDataForwarding).transparentForwardingOfContent.slaveResponse == F1TransparentForwardingContent.SlaveResponse.Abnormal)
+                    if(((F1TransparentForwarding)res.dataFrameDataForwarding).transparentForwardingOfContent.slaveResponse == F1TransparentForwardingContent.SlaveResponse.SlaveAbnormalResponse)
                     {
                         // An abnormal slave response marks the reading as an error. The answer
                         // stays null and failedToSendReceive stays false, so output skips it and

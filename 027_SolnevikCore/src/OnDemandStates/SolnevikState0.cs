@@ -20,7 +20,7 @@ namespace Solnevik.Core.OnDemandStates
         {
             this.solnevikStateMachine = s;
             // Only the two async request types make this run async; all others run synchronously.
-            asyncFlag = solnevikStateMachine.RequestType == ServiceEnums.RequestTypeEnum.Async_Mandatory || solnevikStateMachine.RequestType == ServiceEnums.RequestTypeEnum.Async_UpdateCache;
+            asyncFlag = solnevikStateMachine.RequestType == ServiceEnums.RequestTypeEnum.InternalAsync || solnevikStateMachine.RequestType == ServiceEnums.RequestTypeEnum.ExternalAsync;
         }
     }
 }

@@ -14,7 +14,7 @@ namespace DALRETEC.Atomic.BusinessLogic.HeadEndState.ServerStateChildren
         public override void process()
         {
             if (ServerManager.Instance.IsPortBusy())
-                throw new Exception(serverStartResult.isAlreadyRunning.ToString());// tells the master service that the BELTEMEX came-up, but there was problem in opening the port
+                throw new Exception(serverStartResult.PortIsBusy.ToString());// tells the master service that the BELTEMEX came-up, but there was problem in opening the port
 
             if (ServerManager.Instance.KillListener)
             {

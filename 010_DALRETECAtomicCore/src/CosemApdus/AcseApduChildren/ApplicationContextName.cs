@@ -25,16 +25,16 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
       switch (applicationContextNameEnum)
       {
         case 1:
-          ApplicationContextNameEnum = ApplicationContextNameEnum.LN_WITHOUT_CIPHERING;
+          ApplicationContextNameEnum = ApplicationContextNameEnum.Logical_Name_Referencing_No_Ciphering;
           break;
         case 2:
-          ApplicationContextNameEnum = ApplicationContextNameEnum.LN_WITH_CIPHERING;
+          ApplicationContextNameEnum = ApplicationContextNameEnum.Short_Name_Referencing_No_Ciphering;
           break;
         case 3:
-          ApplicationContextNameEnum = ApplicationContextNameEnum.SN_WITHOUT_CIPHERING;
+          ApplicationContextNameEnum = ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering;
           break;
         case 4:
-          ApplicationContextNameEnum = ApplicationContextNameEnum.SN_WITH_CIPHERING;
+          ApplicationContextNameEnum = ApplicationContextNameEnum.Short_Name_Referencing_With_Ciphering;
           break;
       }
     }
@@ -45,16 +45,16 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
       List<byte> pdu = new List<byte>(){0xA1, 9, 6, 7, 0x60, 0x85, 0x74, 05, 08, 0x01};
       switch (ApplicationContextNameEnum)
       {
-        case ApplicationContextNameEnum.LN_WITHOUT_CIPHERING:
+        case ApplicationContextNameEnum.Logical_Name_Referencing_No_Ciphering:
           pdu.Add(1);
           break;
-        case ApplicationContextNameEnum.LN_WITH_CIPHERING:
+        case ApplicationContextNameEnum.Short_Name_Referencing_No_Ciphering:
           pdu.Add(2);
           break;
-        case ApplicationContextNameEnum.SN_WITHOUT_CIPHERING:
+        case ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering:
           pdu.Add(3);
           break;
-        case ApplicationContextNameEnum.SN_WITH_CIPHERING:
+        case ApplicationContextNameEnum.Short_Name_Referencing_With_Ciphering:
           pdu.Add(4);
           break;
         default:

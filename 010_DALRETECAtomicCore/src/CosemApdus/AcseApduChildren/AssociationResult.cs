@@ -18,10 +18,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
           this.AssociationResultEnum = AssociationResultEnum.Accepted;
           break;
         case 0x01:
-          this.AssociationResultEnum = AssociationResultEnum.RejectPermanent;
+          this.AssociationResultEnum = AssociationResultEnum.Rejected_permanent;
           break;
         case 0x02:
-          this.AssociationResultEnum = AssociationResultEnum.RejectTransient;
+          this.AssociationResultEnum = AssociationResultEnum.Rejected_transient;
           break;
       }
     }

@@ -22,28 +22,28 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
             switch (mechanismNamesEnum)
             {
                 case 0:
-                    MechanismNamesEnum = MechanismNamesEnum.None;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_Lowest_Level_Security_Mechanism_Name;
                     break;
                 case 1:
-                    MechanismNamesEnum = MechanismNamesEnum.Low_Level;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_Low_Level_Security_Mechanism_Name;
                     break;
                 case 2:
-                    MechanismNamesEnum = MechanismNamesEnum.High_Level_MD5;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name;
                     break;
                 case 3:
-                    MechanismNamesEnum = MechanismNamesEnum.High_Level_SHA1;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_MD5;
                     break;
                 case 4:
-                    MechanismNamesEnum = MechanismNamesEnum.High_Level_GMAC;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_SHA1;
                     break;
                 case 5:
-                    MechanismNamesEnum = MechanismNamesEnum.High_Level_Sha256;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_GMAC;
                     break;
                 case 6:
-                    MechanismNamesEnum = MechanismNamesEnum.High_Level_ECDSA;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_SHA256;
                     break;
                 case 7:
-                    MechanismNamesEnum = MechanismNamesEnum.High_Level_GMac_2;
+                    MechanismNamesEnum = MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_ECDSA;
                     break;
                 default:
                     break;
@@ -71,27 +71,27 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
             {
                 // No security means the field is omitted entirely, so an empty list is returned
                 // rather than the prefix.
-                case MechanismNamesEnum.None:
+                case MechanismNamesEnum.Cosem_Lowest_Level_Security_Mechanism_Name:
                     return new List<byte>();
-                case MechanismNamesEnum.Low_Level:
+                case MechanismNamesEnum.Cosem_Low_Level_Security_Mechanism_Name:
                     lst.Add(0x01);
                     break;
-                case MechanismNamesEnum.High_Level_MD5:
+                case MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name:
                     lst.Add(0x02);
                     break;
-                case MechanismNamesEnum.High_Level_SHA1:
+                case MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_MD5:
                     lst.Add(0x03);
                     break;
-                case MechanismNamesEnum.High_Level_GMAC:
+                case MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_SHA1:
                     lst.Add(0x04);
                     break;
-                case MechanismNamesEnum.High_Level_Sha256:
+                case MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_GMAC:
                     lst.Add(0x05);
                     break;
-                case MechanismNamesEnum.High_Level_ECDSA:
+                case MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_SHA256:
                     lst.Add(0x06);
                     break;
-                case MechanismNamesEnum.High_Level_GMac_2:
+                case MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_ECDSA:
                     lst.Add(0x07);
                     break;
                 default:

@@ -14,54 +14,54 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
             switch (resultSourceChoiceEnum)
             {
                 case 0xa1:
-                    ResultSourceChoiceEnum = ResultSourceChoiceEnum.acse_service_user;
+                    ResultSourceChoiceEnum = ResultSourceChoiceEnum.AcseServiceUser;
                     // Codes above 0x0e set nothing and leave AcseServiceUser at its default.
                     switch (acseService)
                     {
                         case 0x00:
-                            AcseServiceUser = AcseServiceUser.null_;
+                            AcseServiceUser = AcseServiceUser.Null;
                             break;
                         case 0x01:
-                            AcseServiceUser = AcseServiceUser.no_reason_given;
+                            AcseServiceUser = AcseServiceUser.No_reason_given;
                             break;
                         case 0x02:
-                            AcseServiceUser = AcseServiceUser.application_context_name_not_supported;
+                            AcseServiceUser = AcseServiceUser.Application_context_name_not_supported;
                             break;
                         case 0x03:
-                            AcseServiceUser = AcseServiceUser.calling_AP_title_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Calling_AP_title_not_recognized;
                             break;
                         case 0x04:
-                            AcseServiceUser = AcseServiceUser.calling_AP_invocation_identifier_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Calling_AP_invocation_identifier_not_recognized;
                             break;
                         case 0x05:
-                            AcseServiceUser = AcseServiceUser.calling_AE_qualifier_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Calling_AE_qualifier_not_recognized;
                             break;
                         case 0x06:
-                            AcseServiceUser = AcseServiceUser.calling_AE_invocation_identifier_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Calling_AE_invocation_identifier_not_recognized;
                             break;
                         case 0x07:
-                            AcseServiceUser = AcseServiceUser.called_AP_title_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Called_AP_title_not_recognized;
                             break;
                         case 0x08:
-                            AcseServiceUser = AcseServiceUser.called_AP_invocation_identifier_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Called_AP_invocation_identifier_not_recognized;
                             break;
                         case 0x09:
-                            AcseServiceUser = AcseServiceUser.called_AE_qualifier_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Called_AE_qualifier_not_recognized;
                             break;
                         case 0x0a:
-                            AcseServiceUser = AcseServiceUser.called_AE_invocation_identifier_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Called_AE_invocation_identifier_not_recognized;
                             break;
                         case 0x0b:
-                            AcseServiceUser = AcseServiceUser.authentication_mechanism_name_not_recognized;
+                            AcseServiceUser = AcseServiceUser.Authentication_mechanism_name_not_recognised;
                             break;
                         case 0x0c:
-                            AcseServiceUser = AcseServiceUser.authentication_mechanism_name_required;
+                            AcseServiceUser = AcseServiceUser.Authentication_mechanism_name_required;
                             break;
                         case 0x0d:
-                            AcseServiceUser = AcseServiceUser.authentication_failure;
+                            AcseServiceUser = AcseServiceUser.Authentication_failure;
                             break;
                         case 0x0e:
-                            AcseServiceUser = AcseServiceUser.authentication_required;
+                            AcseServiceUser = AcseServiceUser.Authentication_required;
                             break;
                     }
                     break;
@@ -71,13 +71,13 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
                     switch (acseService)
                     {
                         case 0x00:
-                            AcseServiceProvider = AcseServiceProvider.null_;
+                            AcseServiceProvider = AcseServiceProvider.Null;
                             break;
                         case 0x01:
-                            AcseServiceProvider = AcseServiceProvider.no_reason_given;
+                            AcseServiceProvider = AcseServiceProvider.No_reason_given;
                             break;
                         case 0x02:
-                            AcseServiceProvider = AcseServiceProvider.no_common_acse_version;
+                            AcseServiceProvider = AcseServiceProvider.No_common_acse_version;
                             break;
                     }
                     break;

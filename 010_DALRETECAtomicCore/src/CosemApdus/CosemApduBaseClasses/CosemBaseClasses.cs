@@ -73,7 +73,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             List<byte> tlv = new List<byte>();
             try
             {
-                tlv.Add((byte)Enums.Data_type.structure);
+                tlv.Add((byte)Data_Formats.Data.structure);
                 tlv.Add((byte)4);
    
                 tlv.AddRange(DataFormatsByteManipulations.SimpleDataTypesToDATA(Data_Formats.SimpleDataTypes.long_unsigned, this.class_id, 0));
@@ -173,20 +173,20 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
         public Entry_Descriptor entry_descriptor;
         private void setup_Cosem_Attribute_Descriptor_With_Selection(Cosem_Attribute_Descriptor cosem_att_des)
         {
-            access_selection = Access_Selection.No;
+            access_selection = Access_Selection.NO_ACCESS_SELECTION;
             cosem_attribute_descriptor = cosem_att_des;
         }
         private void setup_Cosem_Attribute_Descriptor_With_Selection(Cosem_Attribute_Descriptor cosem_att_des, Range_descriptor range_descriptor)
         {
-            access_selection = Access_Selection.yes;
-            access_selector = Access_Selector.range_descriptor;
+            access_selection = Access_Selection.SELECTIVE_ACCESS;
+            access_selector = Access_Selector.RANGE_DESCRIPTOR;
             this.range_descriptor = range_descriptor;
             cosem_attribute_descriptor = cosem_att_des;
         }
         private void setup_Cosem_Attribute_Descriptor_With_Selection(Cosem_Attribute_Descriptor cosem_att_des, Entry_Descriptor entry_descriptor)
         {
-            access_selection = Access_Selection.yes;
-            access_selector = Access_Selector.entry_descriptor;
+            access_selection = Access_Selection.SELECTIVE_ACCESS;
+            access_selector = Access_Selector.ENTRY_DESCRIPTOR;
             this.entry_descriptor = entry_descriptor;
             cosem_attribute_descriptor = cosem_att_des;
         }
@@ -217,16 +217,16 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             tlv.Add((byte)this.access_selection);
             switch (this.access_selection)
             {
-                case Access_Selection.No:
+                case Access_Selection.NO_ACCESS_SELECTION:
                     break;
-                case Access_Selection.yes:
+                case Access_Selection.SELECTIVE_ACCESS:
                     tlv.Add((byte)access_selector);
                     switch (this.access_selector)
                     {
-                        case Access_Selector.range_descriptor:
+                        case Access_Selector.RANGE_DESCRIPTOR:
                             tlv.AddRange(range_descriptor.toDATA());
                             break;
-                        case Access_Selector.entry_descriptor:
+                        case Access_Selector.ENTRY_DESCRIPTOR:
                             tlv.AddRange(entry_descriptor.toDATA());
                             break;
                         default:
@@ -402,7 +402,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             List<byte> tlv = new List<byte>();
             try
             {
-                tlv.Add((byte)Enums.Data_type.structure);
+                tlv.Add((byte)Data_Formats.Data.structure);
                 tlv.Add((byte)4);
                 
                 tlv.AddRange(DataFormatsByteManipulations.SimpleDataTypesToDATA(Data_Formats.SimpleDataTypes.double_long_unsigned, this.from_entry, 4));
@@ -442,7 +442,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
         public bool resv1;
         public bool resv2;
         public Service_class service_class = Service_class.CONFIRMED;
-        public Priority priority = Priority.High;
+        public Priority priority = Priority.HIGH;
         public InvokeID_and_priority()
         {
 
@@ -494,10 +494,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
 
             switch (this.priority)
             {
-                case Priority.Normal:
+                case Priority.NORMAL:
                     tmp = Utility.ClearBit(tmp, 7);
                     break;
-                case Priority.High:
+                case Priority.HIGH:
                     tmp = Utility.SetBit(tmp, 7);
                     break;
                 default:
@@ -551,7 +551,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
         public Service_class service_class = Service_class.CONFIRMED;
         public SelfDescriptive selfDescriptive;
         public ProcessingOption processingOption;
-        public Priority priority = Priority.High;
+        public Priority priority = Priority.HIGH;
         public Long_InvokeID_and_Priority()
         {
             this.invoke_id = new LongInvokeId();
@@ -635,10 +635,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
 
             switch (this.priority)
             {
-                case Enums.Priority.Normal:
+                case Enums.Priority.NORMAL:
                     tmp = Utility.ClearBit(tmp, 31);
                     break;
-                case Enums.Priority.High:
+                case Enums.Priority.HIGH:
                     tmp = Utility.SetBit(tmp, 31);
                     break;
                 default:
@@ -661,7 +661,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
         public bool resv1;
         public bool resv2;
         public Service_class service_class = Service_class.CONFIRMED;
-        public Priority priority = Priority.High;
+        public Priority priority = Priority.HIGH;
         public Fake_Long_InvokeID_and_Priority()
         {
 
@@ -701,10 +701,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
 
             switch (this.priority)
             {
-                case Priority.Normal:
+                case Priority.NORMAL:
                     tmp = Utility.ClearBit(tmp, 7);
                     break;
-                case Priority.High:
+                case Priority.HIGH:
                     tmp = Utility.SetBit(tmp, 7);
                     break;
                 default:
@@ -795,12 +795,12 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             List<byte> tlv = new List<byte>();
             try
             {
-                tlv.Add((byte)Enums.Data_type.structure);
+                tlv.Add((byte)Data_Formats.Data.structure);
                 tlv.Add((byte)4);
                 tlv.AddRange(this.restrictingObject.toDATA());
                 tlv.AddRange(DataFormatsByteManipulations.SimpleDataTypesToDATA(this.from, this.from_Value, (byte)this.from_Value.Length));
                 tlv.AddRange(DataFormatsByteManipulations.SimpleDataTypesToDATA(this.to, this.to_Value, (byte)this.to_Value.Length));
-                tlv.Add((byte)Enums.Data_type.array);
+                tlv.Add((byte)Data_Formats.Data.array);
                 // A null selectedValues is sent as an empty array, the same as an empty list.
                 if (this.selectedValues == null)
                 {

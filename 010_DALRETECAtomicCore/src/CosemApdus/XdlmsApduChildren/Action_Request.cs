@@ -179,7 +179,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
                 int size = 0;
                 size += ACTION_REQUEST_STATUS_SIZE;
                 size += APDU.APDU_TAG_SIZE;
-                size += Convert.ToInt32(InvokeID_and_priority.SIZE);
+                size += Convert.ToInt32(InvokeID_and_priority.sizeOF);
                 size += cosem_method_descriptor.toByteList().Count;
                 int dataBlockSize = DataBlock_SA.sizeOfPayLoad(maxSize - size);
                 if (dataBlockSize < 0)

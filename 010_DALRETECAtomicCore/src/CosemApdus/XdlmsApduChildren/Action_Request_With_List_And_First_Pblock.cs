@@ -64,7 +64,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 
                 size += 1; //precident byte
                 size += 1;//TotalAction_Request_With_List_And_First_Pblock Atag
-                size += Convert.ToInt32(InvokeID_and_priority.sizeOF_INVOKE_ID_AND_PRIORITY );//InvokeID_and_priority
+                size += Convert.ToInt32(InvokeID_and_priority.sizeOF );//InvokeID_and_priority
                 // The length-prefix size depends on the count, so it must match the
                 // MakeVariableLength encoding that toByteList uses.
                 size += Contracts.Utility.determineArrayLength((uint)cosem_method_descriptor_list.Count);//cosem_method_descriptor_list size

@@ -53,7 +53,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 
                 size += 1; //precident byte
                 size += 1;// TotalAction_Request_With_Pblock Atag
-                size += Convert.ToInt32(InvokeID_and_priority.sizeOF_INVOKE_ID_AND_PRIORITY); //InvokeID_and_priority
+                size += Convert.ToInt32(InvokeID_and_priority.sizeOF); //InvokeID_and_priority
 
                 int dataBlockSaSize = DataBlock_SA.sizeOfPayLoad(maxSize - size);
                 // Negative means maxSize cannot hold even the fixed header, so the transfer cannot

@@ -27,14 +27,14 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
 
         private void setup_Get_Request_Normal(InvokeID_and_priority invokeID_pri, Cosem_Attribute_Descriptor cosem_att_des)
         {
-            access_selection = Access_Selection.NONE;
+            access_selection = Access_Selection.NO_ACCESS_SELECTION;
             cosem_attribute_descriptor = cosem_att_des;
             invokeID_and_priority = invokeID_pri;
             getRequestStatus = GetRequest.GET_REQUEST_NORMAL;
         }
         private void setup_Get_Request_Normal(InvokeID_and_priority invokeID_pri, Cosem_Attribute_Descriptor cosem_att_des, Range_descriptor range_descriptor)
         {
-            access_selection = Access_Selection.ACCESS;
+            access_selection = Access_Selection.SELECTIVE_ACCESS;
             access_selector = Access_Selector.RANGE_DESCRIPTOR;
             this.range_descriptor = range_descriptor;
             cosem_attribute_descriptor = cosem_att_des;
@@ -43,7 +43,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         }
         private void setup_Get_Request_Normal(InvokeID_and_priority invokeID_pri, Cosem_Attribute_Descriptor cosem_att_des, Entry_Descriptor entry_descriptor)
         {
-            access_selection = Access_Selection.ACCESS;
+            access_selection = Access_Selection.SELECTIVE_ACCESS;
             access_selector = Access_Selector.ENTRY_DESCRIPTOR;
             this.entry_descriptor = entry_descriptor;
             cosem_attribute_descriptor = cosem_att_des;
@@ -71,7 +71,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         }
         /// <summary>
         /// Order: tag, choice, invoke id, attribute descriptor, access-selection flag, then only
-        /// when ACCESS the selector byte and its parameters.
+        /// when SELECTIVE_ACCESS the selector byte and its parameters.
         /// </summary>
         public override List<byte> toByteList()
         {
@@ -83,9 +83,9 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
             v.Add((byte)access_selection);
             switch (access_selection)
             {
-                case Access_Selection.NONE:
+                case Access_Selection.NO_ACCESS_SELECTION:
                     break;
-                case Access_Selection.ACCESS:
+                case Access_Selection.SELECTIVE_ACCESS:
                     v.Add((byte)access_selector);
                     // A selector with no matching case writes only the selector byte and no
                     // parameters.

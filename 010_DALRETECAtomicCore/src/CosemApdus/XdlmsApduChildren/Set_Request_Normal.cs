@@ -28,7 +28,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         private void setup_Set_Request_Normal(InvokeID_and_priority invokeID_pri,
             Cosem_Attribute_Descriptor cosem_att_des,Data d,TLV t)
         {
-            access_selection = Access_Selection.absent;
+            access_selection = Access_Selection.NO_ACCESS_SELECTION;
             cosem_attribute_descriptor = cosem_att_des;
             this.invokeID_and_priority = invokeID_pri;
             setRequestStatus = SetRequest.SET_REQUEST_NORMAL;
@@ -42,8 +42,8 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         private void setup_Set_Request_Normal(InvokeID_and_priority invokeID_pri,
             Cosem_Attribute_Descriptor cosem_att_des,Data d ,TLV t , Range_descriptor range_descriptor)
         {
-            access_selection = Access_Selection.present;
-            this.access_selector = Access_Selector.Range_Descriptor_selected;
+            access_selection = Access_Selection.SELECTIVE_ACCESS;
+            this.access_selector = Access_Selector.RANGE_DESCRIPTOR;
             this.range_descriptor = range_descriptor;
             cosem_attribute_descriptor = cosem_att_des;
             this.invokeID_and_priority = invokeID_pri;
@@ -58,8 +58,8 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
         private void setup_Set_Request_Normal(InvokeID_and_priority invokeID_pri,
             Cosem_Attribute_Descriptor cosem_att_des, Data d ,TLV t ,Entry_Descriptor entry_descriptor)
         {
-            access_selection = Access_Selection.present;
-            this.access_selector = Access_Selector.Entry_Descriptor_selected;
+            access_selection = Access_Selection.SELECTIVE_ACCESS;
+            this.access_selector = Access_Selector.ENTRY_DESCRIPTOR;
             this.entry_descriptor = entry_descriptor;
             cosem_attribute_descriptor = cosem_att_des;
             this.invokeID_and_priority = invokeID_pri;
@@ -107,16 +107,16 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
             bL.Add((byte)access_selection);
             switch (access_selection)
             {
-                case Access_Selection.absent:
+                case Access_Selection.NO_ACCESS_SELECTION:
                     break;
-                case Access_Selection.present:
+                case Access_Selection.SELECTIVE_ACCESS:
                     bL.Add((byte)access_selector);
                     switch (access_selector)
                     {
-                        case Access_Selector.Range_Descriptor_selected:
+                        case Access_Selector.RANGE_DESCRIPTOR:
                             bL.AddRange(range_descriptor.toDATA());
                             break;
-                        case Access_Selector.Entry_Descriptor_selected:
+                        case Access_Selector.ENTRY_DESCRIPTOR:
                             bL.AddRange(entry_descriptor.toDATA());
                             break;
                     }

@@ -32,7 +32,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.HeartBits
             }
             else
             {
-                List<byte> wr = wrapper.toByteList();
+                List<byte> wr = wrapper.toByteList(wrapper.length);
                 string wrStr = Utility.ConvertToHexStringWithout(wr.ToArray());
                 // Logged as received before echoing, so the trace shows the inbound frame.
                 meterProtocol.logReceiving(wrStr);

@@ -577,7 +577,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             
             Wrapper = createWrapper("PUBLIC_CLIENT");
             Model.AssociationModel publicAssocModel = new Model.AssociationModel() { AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.NoSecurityLn };
-            publicAssocModel.setApplicationContextName(Contracts.Enums.ApplicationContextNameEnum.LN_No_Cipher);
+            publicAssocModel.setApplicationContextName(Contracts.Enums.ApplicationContextNameEnum.Logical_Name_Referencing_No_Ciphering);
             Aarq = new AARQ_NoSecurity(publicAssocModel);
             Rlrq = new CosemApdus.AcseApduChildren.RLRQ.RLRQ_apdu();
             this.Aare = (AARE_apdu)await this.SendAndReceivePacketAsync(Aarq);
@@ -600,7 +600,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
            
             Wrapper = createWrapper("PUBLIC_CLIENT");
             Model.AssociationModel publicAssocModel = new Model.AssociationModel() { AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.NoSecurityLn };
-            publicAssocModel.setApplicationContextName(Contracts.Enums.ApplicationContextNameEnum.LN_No_Cipher);
+            publicAssocModel.setApplicationContextName(Contracts.Enums.ApplicationContextNameEnum.Logical_Name_Referencing_No_Ciphering);
             Aarq = new AARQ_NoSecurity(publicAssocModel);
             Rlrq = new CosemApdus.AcseApduChildren.RLRQ.RLRQ_apdu();
             this.Aare = (AARE_apdu)this.SendAndReceivePacket(Aarq);
@@ -635,7 +635,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
 
             // Dedicated mode needs the meter's dedicated unicast encryption key in the initiate
             // request. When that key is missing the association throws before anything is sent.
-            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
             {
                 if (((Ciphering.Model.Keys.Key)meterInfo.EK_DedicatedUnicast).encryptionKey == null)
                 {
@@ -681,7 +681,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 AuthenticationValue = meterInfo.LlsPassword
             }, ServerSystemTitleFactory.Instance.createServerSystemTitle(this.LogicalDeviceName).getServerSystemTitle().sysT);
 
-            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
             {
                 if (((Ciphering.Model.Keys.Key)meterInfo.EK_DedicatedUnicast).encryptionKey == null)
                 {
@@ -797,7 +797,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 }
                 // Dedicated-key mode switches ciphering on in the shared configuration, so the
                 // change reaches every meter that reads this setting, not only this one.
-                if(Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+                if(Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                 {
                     Common.ConfigurableConsts.CipheringEnabled = true;
                 }
@@ -842,7 +842,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 }
                 // Dedicated mode turns on ciphering in the shared configuration, which affects
                 // every meter that reads it.
-                if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+                if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                 {
                     Common.ConfigurableConsts.CipheringEnabled = true;
                 }
@@ -1039,8 +1039,8 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
         /// </summary>
         public virtual AuthenticationTypeEnum specifyAssociationLevel()
         {
-            // Any level other than LLS in the configuration picks HLS.
-            if (Common.ConfigurableConsts.associationLevel == AssociationLevel.LLS)
+            // Any level other than LOWLEVEL in the configuration picks HLS.
+            if (Common.ConfigurableConsts.associationLevel == AssociationLevel.LOWLEVEL)
             {
                 return AuthenticationTypeEnum.LowLevelSecurityLn;
             }

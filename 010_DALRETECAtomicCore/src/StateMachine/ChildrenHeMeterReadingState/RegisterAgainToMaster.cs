@@ -63,7 +63,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
             hes.MaxRetrys = hemeterReadings.MaxRetrys;
             hes.RequestId = hemeterReadings.RequestId;
             hes.RequestType = hemeterReadings.RequestType;
-            hes.ResponseType = Contracts.ServiceEnums.ResponseTypeEnum.Asynchronous;
+            hes.ResponseType = Contracts.ServiceEnums.ResponseTypeEnum.ReturningForFurtherTry;
             hes.RequestDateTime = hemeterReadings.requestDateTime;
             hes.TimeOutMinutes = hemeterReadings.TimeOutMinutes;
             Common.ServiceClients.MasterServices service = new Common.ServiceClients.MasterServices();
@@ -73,13 +73,13 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
                 // before Close is called.
                 switch (hemeterReadings.mdmBasicRequestType)
                 {
-                    case Contracts.Enums.MdmBasicRequestType.GetRequest:
+                    case Contracts.Enums.MdmBasicRequestType.Get:
                    await service.MasterService.RegisterGetServiceObserverAsync("<head-end-password>", hes);
                     break;
-                    case Contracts.Enums.MdmBasicRequestType.SetRequest:
+                    case Contracts.Enums.MdmBasicRequestType.Set:
                 await service.MasterService.RegisterSetServiceObserverAsync("<head-end-password>", hes);
                     break;
-                    case Contracts.Enums.MdmBasicRequestType.ActionRequest:
+                    case Contracts.Enums.MdmBasicRequestType.Action:
                 await service.MasterService.RegisterActionServiceObserverAsync("<head-end-password>", hes);
                     break;
                 default:

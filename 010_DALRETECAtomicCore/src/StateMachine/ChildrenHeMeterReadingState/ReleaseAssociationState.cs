@@ -50,8 +50,8 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
                             await meterParent.ReleaseAssociationAsync();
                         }
                        
-                        // Session connections are also disconnected after release.
-                        if (meterParent.ConManager.getConnectionType() == IConnectionManager.ConnectionTypes.session)
+                        // TcpClient (per-session) connections are also disconnected after release.
+                        if (meterParent.ConManager.getConnectionType() == IConnectionManager.ConnectionTypes.TcpClient)
                         {
                             meterParent.onDisconnect();
 
@@ -94,7 +94,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState
                             meterParent.ReleaseAssociation();
                         }
 
-                        if (meterParent.ConManager.getConnectionType() == IConnectionManager.ConnectionTypes.session)
+                        if (meterParent.ConManager.getConnectionType() == IConnectionManager.ConnectionTypes.TcpClient)
                         {
                             meterParent.onDisconnect();
 

@@ -50,7 +50,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeStateHexSend
                         // the chain.
                         throw new NotImplementedException("ReceiveOnly and SendAfterReceive are not implemented yet");
 
-                    case SendOrReceive.Send_Receive:
+                    case SendOrReceive.ReceiveAfterSend:
                         //send
                         await madeMeter.sendBytes(sendBytes);
                         logSending(sendBytes.toString());

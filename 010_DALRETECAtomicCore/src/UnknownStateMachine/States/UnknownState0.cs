@@ -33,12 +33,12 @@ namespace DALRETEC.Atomic.Core.UnknownStateMachine.States
 
         /// <summary>
         /// Must run before processing, because createNextState dereferences UnknownStateMachine.
-        /// Only agent/MDM and time-based commands are sent back asynchronously.
+        /// Only InternalAsync and ExternalAsync requests are sent back asynchronously.
         /// </summary>
         public void intializeS0(UnknownStateMachine  unknownStateMachine )
         {
             this.UnknownStateMachine =unknownStateMachine ;
-            this.asyncFlag = unknownStateMachine.RequestType == ServiceEnums.RequestTypeEnum.REQ_AGENT_OR_MDM || unknownStateMachine.RequestType == ServiceEnums.RequestTypeEnum.REQ_TIME_BASED_COMMAND;
+            this.asyncFlag = unknownStateMachine.RequestType == ServiceEnums.RequestTypeEnum.InternalAsync || unknownStateMachine.RequestType == ServiceEnums.RequestTypeEnum.ExternalAsync;
         }
     }
 }

@@ -57,7 +57,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases.SubPhases
                                                                         {
                                                                             capture_Definition = CD_ImageTransferStatus
                                                                         },
-                                                                        BasicServices.GetSetAction.GET, 200);
+                                                                        BasicServices.GetSetAction.Get, 200);
 
                 progResult.readingQualities = reading.LatestReadingQualities;
 

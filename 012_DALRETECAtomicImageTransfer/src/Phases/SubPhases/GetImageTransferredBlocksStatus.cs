@@ -43,7 +43,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases.SubPhases
                                                                         {
                                                                             capture_Definition = CD_ImageTransferredBlocksStatus
                                                                         },
-                                                                        BasicServices.GetSetAction.GET);
+                                                                        BasicServices.GetSetAction.Get);
 
                 progResult.readingQualities = reading.LatestReadingQualities;
 

@@ -35,7 +35,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases
                 {
                     capture_Definition = CD_SeasonProfile,
                     ValueTLV = tlv
-                }, BasicServices.GetSetAction.ACTION);
+                }, BasicServices.GetSetAction.Action);
                 // Tags the last quality entry so the log shows which step produced it. This
                 // assumes SingleGetSetAction always returns at least one entry, or the index
                 // throws and the catch reports failure.
@@ -78,7 +78,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases
                 {
                     capture_Definition = CD_ActivationTime,
                     ValueTLV = tlv
-                }, BasicServices.GetSetAction.SET);
+                }, BasicServices.GetSetAction.Set);
                 readingReuslt.LatestReadingQualities[readingReuslt.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Activation Time Calendar ";
                 bool res = DALRETEC.Atomic.Common.ResultChecker.SingleCheckSuccess(readingReuslt);
                 if (!res)

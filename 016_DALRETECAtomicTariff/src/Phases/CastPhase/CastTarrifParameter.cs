@@ -152,7 +152,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CastPhase
 
                 reading = await BasicServices.SingleGetSetAction(meterReadings.Meter,
                   new Reading { capture_Definition = registerAssignment },
-                  BasicServices.GetSetAction.GET);
+                  BasicServices.GetSetAction.Get);
 
                 meterReadings.Readings.Add(reading);
 
@@ -180,7 +180,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CastPhase
 
                 reading = await BasicServices.SingleGetSetAction(meterReadings.Meter,
                   new Reading { capture_Definition = registerAssignment },
-                  BasicServices.GetSetAction.GET);
+                  BasicServices.GetSetAction.Get);
 
                 meterReadings.Readings.Add(reading);
 

@@ -29,7 +29,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.MaskListPhase
 
             Reading readingActivationEnergy = await BasicServices.SingleGetSetAction(meterReadings.Meter,
                 new Reading { capture_Definition = activationEnergy, ValueTLV = activationEnergyTlv },
-                BasicServices.GetSetAction.SET);
+                BasicServices.GetSetAction.Set);
             // Both writes are tagged with the same comment text as the script table write.
             readingActivationEnergy.LatestReadingQualities[readingActivationEnergy.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Script Table ";
             // Each reading is added to the meter's readings whether it succeeded or not.
@@ -46,7 +46,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.MaskListPhase
             // The second write is sent even if the first failed.
             Reading readingMaximumDemand = await BasicServices.SingleGetSetAction(meterReadings.Meter,
                 new Reading { capture_Definition = activationMaximumDemand, ValueTLV = activationMaximumDemandTlv },
-                BasicServices.GetSetAction.SET);
+                BasicServices.GetSetAction.Set);
             readingMaximumDemand.LatestReadingQualities[readingMaximumDemand.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Script Table ";
             meterReadings.Readings.Add(readingMaximumDemand);
             bool res2 = ResultChecker.SingleCheckSuccess(readingMaximumDemand);

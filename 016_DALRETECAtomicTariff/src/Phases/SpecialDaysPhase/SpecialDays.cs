@@ -41,7 +41,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.SpecialDaysPhase
                     capture_Definition = CD_SpecialDaysTableEntries,
                     ValueTLV = tlvSpecialDaysTableEntries
                 },
-                    BasicServices.GetSetAction.SET, 10);
+                    BasicServices.GetSetAction.Set, 10);
 
                 // Assumes the call left at least one reading quality; an empty list throws and is
                 // caught below as a failure.

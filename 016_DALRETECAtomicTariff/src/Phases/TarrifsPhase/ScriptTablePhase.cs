@@ -53,7 +53,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                 TLV scriptTableTLV = scriptTable.toTLV();
 
                 //Pass capture_definitions to SingleGetSetAction for SET
-                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = CD_ScriptTable, ValueTLV = scriptTableTLV }, BasicServices.GetSetAction.SET);
+                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = CD_ScriptTable, ValueTLV = scriptTableTLV }, BasicServices.GetSetAction.Set);
 
                 // SingleGetSetAction is assumed to append at least one reading quality; with an
                 // empty list this index is -1 and throws, which the catch below turns into false.
@@ -115,7 +115,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         ActionSpecification actionSpecification_ = new ActionSpecification
                         {
 
-                            service_id = ServiceId.SET,
+                            service_id = ServiceId.WriteAttribute,
                             class_id = disconnectControl.classId,
                             logical_name = disconnectControl.instanceId,
                             index = disconnectControl.controlState.attribute
@@ -134,7 +134,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         ActionSpecification actionSpecification_ = new ActionSpecification
                         {
 
-                            service_id = ServiceId.SET,
+                            service_id = ServiceId.WriteAttribute,
                             class_id = disconnectControl.classId,
                             logical_name = disconnectControl.instanceId,
                             index = disconnectControl.controlState.attribute
@@ -153,7 +153,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         ActionSpecification actionSpecification_ = new ActionSpecification()
                         {
 
-                            service_id = ServiceId.SET,
+                            service_id = ServiceId.WriteAttribute,
                             class_id = AciveEnergyRegisterActivation.classId,
                             logical_name = AciveEnergyRegisterActivation.instanceId,
                             index = AciveEnergyRegisterActivation.activeMask.attribute
@@ -172,7 +172,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         ActionSpecification actionSpecification_ = new ActionSpecification()
                         {
 
-                            service_id = ServiceId.SET,
+                            service_id = ServiceId.WriteAttribute,
                             class_id = MaxDemandRegisterActivation.classId,
                             logical_name = MaxDemandRegisterActivation.instanceId,
                             index = MaxDemandRegisterActivation.activeMask.attribute
@@ -192,7 +192,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         ActionSpecification actionSpecification_ = new ActionSpecification
                         {
 
-                            service_id = ServiceId.SET,
+                            service_id = ServiceId.WriteAttribute,
                             class_id = disconnectControl.classId,
                             logical_name = disconnectControl.instanceId,
                             index = disconnectControl.controlState.attribute

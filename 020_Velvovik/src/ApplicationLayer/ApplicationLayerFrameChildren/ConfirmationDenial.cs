@@ -31,9 +31,9 @@ namespace Velvovik.ApplicationLayer.ApplicationLayerFrameChildren
         public override List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushBytes(base.toByteList());
-            buffer.pushBytes(DataUnitIdentification.toByteList());
-            buffer.pushBytes(confirmationDenialDataFrame.toByteList());
+            buffer.pushBytes(base.toByteList(), ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(DataUnitIdentification.toByteList(), ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(confirmationDenialDataFrame.toByteList(), ByteBuffer.BeginEnd.end);
             return buffer.bytes;
         }
         #endregion

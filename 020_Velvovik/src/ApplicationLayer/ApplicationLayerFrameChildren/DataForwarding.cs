@@ -34,11 +34,11 @@ namespace Velvovik.ApplicationLayer.ApplicationLayerFrameChildren
         public override List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushBytes(base.toByteList());
-            buffer.pushBytes(dataUnitIdentification.toByteList());
-            buffer.pushBytes(dataFrameDataForwarding.toByteList());
+            buffer.pushBytes(base.toByteList(), ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(dataUnitIdentification.toByteList(), ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(dataFrameDataForwarding.toByteList(), ByteBuffer.BeginEnd.end);
             if(Pw != null)
-                buffer.pushBytes(Pw.toByteList());
+                buffer.pushBytes(Pw.toByteList(), ByteBuffer.BeginEnd.end);
             return buffer.bytes;
         }
         #endregion

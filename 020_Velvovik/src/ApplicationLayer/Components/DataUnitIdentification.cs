@@ -55,7 +55,7 @@ namespace Velvovik.ApplicationLayer.Components
             for(int i = 0; i < 8; i++)
             {
 
-                if (inp.TestBit(i))
+                if (Utility.TestBit(inp, i))
                 {
                     return i;
                 }

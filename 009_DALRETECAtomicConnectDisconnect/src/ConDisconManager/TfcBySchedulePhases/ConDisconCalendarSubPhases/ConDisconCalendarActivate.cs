@@ -1,4 +1,5 @@
 using Contracts;
+using DALRETEC.Atomic.Core;
 using Hes.Models.ConnectDisconnect;
 using System;
 using System.Threading.Tasks;
@@ -36,7 +37,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconManager.TfcBySchedulePhases
                 {
                     capture_Definition = CD_SeasonProfile,
                     ValueTLV = tlv
-                }, Atomic.Core.Services.BasicServices.GetSetAction.ACTION, 0, true);
+                }, Atomic.Core.Services.BasicServices.GetSetAction.Action, 0, true);
                 // Labels the last quality entry for the log. An empty quality list would throw
                 // here, and the catch would report that as a failure.
                 reading.LatestReadingQualities[reading.LatestReadingQualities.Count - 1].AdditionalComment = "Activating Calendar ";

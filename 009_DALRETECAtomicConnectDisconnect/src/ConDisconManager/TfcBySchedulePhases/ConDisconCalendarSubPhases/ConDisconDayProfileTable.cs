@@ -1,4 +1,5 @@
 using Contracts;
+using DALRETEC.Atomic.Core;
 using DALRETEC.Atomic.Tariff.Models;
 using Hes.Models.ConnectDisconnect;
 using System;
@@ -36,7 +37,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconManager.TfcBySchedulePhases
                 {
                     capture_Definition = CD_DayProfileTable,
                     ValueTLV = dayProfileTableTLV
-                }, Atomic.Core.Services.BasicServices.GetSetAction.SET, 0, true);
+                }, Atomic.Core.Services.BasicServices.GetSetAction.Set, 0, true);
                 // Labels the last quality entry. An empty quality list throws and ends up as a
                 // logged failure.
                 reading.LatestReadingQualities[reading.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Day Profile Table ";

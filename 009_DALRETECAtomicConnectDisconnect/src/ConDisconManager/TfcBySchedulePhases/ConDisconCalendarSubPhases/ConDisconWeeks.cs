@@ -47,7 +47,7 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconManager.TfcBySchedulePhases
                 // The TLV is built with the meter passed in, so the same table can encode
                 // differently for different meters.
                 TLV WeekProfileTableTLV = new WeekProfileTableManipulations(meter).toTLV(weekProfileTable);
-                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading() { capture_Definition = CD_WeekProfileTable, ValueTLV = WeekProfileTableTLV }, BasicServices.GetSetAction.set);
+                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading() { capture_Definition = CD_WeekProfileTable, ValueTLV = WeekProfileTableTLV }, BasicServices.GetSetAction.Set);
 
                 // standardizing the format that will be printed on the Remarks colomn at the scv 
                 reading.LatestReadingQualities[reading.LatestReadingQualities.Count() - 1].AdditionalComment = "Setting Week Profile Table ";

@@ -134,7 +134,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             var mechanismNameBytes = MechanismNameBytes;
             var authenticationValueBytes = AuthenticationValueBytes;
             var userInformationAARQBytes = userInformationAARQ.ToByteList();
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.Add((byte)(applicationContextNameBytes.Count +
                                callingApTitleBytes.Count +
@@ -153,7 +153,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             }
 
             lst.AddRange(applicationContextNameBytes);
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.AddRange(callingApTitleBytes);
             }
@@ -180,7 +180,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             var mechanismNameBytes = MechanismNameBytes;
             var authenticationValueBytes = AuthenticationValueBytes;
             var userInformationAARQBytes = userInformationAARQ.ToByteList(initiateRequest);
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.Add((byte)(applicationContextNameBytes.Count +
                                callingApTitleBytes.Count +
@@ -199,7 +199,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             }
 
             lst.AddRange(applicationContextNameBytes);
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.AddRange(callingApTitleBytes);
             }
@@ -218,7 +218,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
         {
             // Writes to the caller's model, so after construction that shared model reports
             // low-level security for every later use.
-            AssociationModel.MechanismNames = MechanismNamesEnum.Low_Level;
+            AssociationModel.MechanismNames = MechanismNamesEnum.Cosem_Low_Level_Security_Mechanism_Name;
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             var mechanismNameBytes = MechanismNameBytes;
             var authenticationValueBytes = AuthenticationValueBytes;
             var userInformationAARQBytes = userInformationAARQ.ToByteList();
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.Add((byte)(applicationContextNameBytes.Count +
                                callingApTitleBytes.Count +
@@ -256,7 +256,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             }
 
             lst.AddRange(applicationContextNameBytes);
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.AddRange(callingApTitleBytes);
             }
@@ -283,7 +283,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             var mechanismNameBytes = MechanismNameBytes;
             var authenticationValueBytes = AuthenticationValueBytes;
             var userInformationAARQBytes = userInformationAARQ.ToByteList(initiateRequest);
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.Add((byte)(applicationContextNameBytes.Count +
                                callingApTitleBytes.Count +
@@ -302,7 +302,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.AARQ
             }
 
             lst.AddRange(applicationContextNameBytes);
-            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.ln_with_ciphering)
+            if (AssociationModel.getApplicationContextName() == ApplicationContextNameEnum.Logical_Name_Referencing_With_Ciphering)
             {
                 lst.AddRange(callingApTitleBytes);
             }

@@ -39,20 +39,20 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRQ
         {
             ByteBuffer bb = new ByteBuffer();
 
-            bb.pushUInt8(0x62);
+            bb.pushUInt8(0x62, ByteBuffer.BeginEnd.end);
             
             ByteBuffer bb1 = new ByteBuffer();
-            bb1.pushUInt8(0x80);
-            bb1.pushUInt8(0x01);
-            bb1.pushEnum(releaseRequestReason);
-            bb.pushBytes(bb1.bytes);
+            bb1.pushUInt8(0x80, ByteBuffer.BeginEnd.end);
+            bb1.pushUInt8(0x01, ByteBuffer.BeginEnd.end);
+            bb1.pushEnum(releaseRequestReason, ByteBuffer.BeginEnd.end);
+            bb.pushBytes(bb1.bytes, ByteBuffer.BeginEnd.end);
 
             ByteBuffer bb2 = new ByteBuffer();
 
             if (userInformation != null)
             {
-                bb2.pushBytes(userInformation.ToByteList());
-                bb.pushBytes(bb2.bytes);
+                bb2.pushBytes(userInformation.ToByteList(), ByteBuffer.BeginEnd.end);
+                bb.pushBytes(bb2.bytes, ByteBuffer.BeginEnd.end);
             }
 
             bb.pushUInt8(0x01, Convert.ToByte(bb1.bytes.Count+bb2.bytes.Count));
@@ -66,20 +66,20 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren.RLRQ
         {
             ByteBuffer bb = new ByteBuffer();
 
-            bb.pushUInt8(0x62);
+            bb.pushUInt8(0x62, ByteBuffer.BeginEnd.end);
             
             ByteBuffer bb1 = new ByteBuffer();
-            bb1.pushUInt8(0x80);
-            bb1.pushUInt8(0x01);
-            bb1.pushEnum(releaseRequestReason);
-            bb.pushBytes(bb1.bytes);
+            bb1.pushUInt8(0x80, ByteBuffer.BeginEnd.end);
+            bb1.pushUInt8(0x01, ByteBuffer.BeginEnd.end);
+            bb1.pushEnum(releaseRequestReason, ByteBuffer.BeginEnd.end);
+            bb.pushBytes(bb1.bytes, ByteBuffer.BeginEnd.end);
 
             ByteBuffer bb2 = new ByteBuffer();
 
             if (initiateReqBytes != null)
             {
-                bb2.pushBytes(userInformation.ToByteList(initiateReqBytes));
-                bb.pushBytes(bb2.bytes);
+                bb2.pushBytes(userInformation.ToByteList(initiateReqBytes), ByteBuffer.BeginEnd.end);
+                bb.pushBytes(bb2.bytes, ByteBuffer.BeginEnd.end);
             }
 
             bb.pushUInt8(0x01, Convert.ToByte(bb1.bytes.Count+bb2.bytes.Count));

@@ -59,11 +59,11 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transf
         public override List<byte> toByteList()
         {
             ByteBuffer dataBuffer = new ByteBuffer();
-            dataBuffer.pushUInt8((byte)apduTAG);
-            dataBuffer.pushUInt8(blockControl.toByte());
-            dataBuffer.pushUInt16(this.blockNumber);
-            dataBuffer.pushUInt16(this.blockNumberAck);
-            dataBuffer.pushBytes(blockData);
+            dataBuffer.pushUInt8((byte)apduTAG, ByteBuffer.BeginEnd.end);
+            dataBuffer.pushUInt8(blockControl.toByte(), ByteBuffer.BeginEnd.end);
+            dataBuffer.pushUInt16(this.blockNumber, ByteBuffer.BeginEnd.end);
+            dataBuffer.pushUInt16(this.blockNumberAck, ByteBuffer.BeginEnd.end);
+            dataBuffer.pushBytes(blockData, ByteBuffer.BeginEnd.end);
             return dataBuffer.bytes;
         }
         /// <summary>

@@ -20,7 +20,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms
         public virtual async Task<AssociationResult> makeAssociationAsync(DlmsCosemMeter meter,AssociationModel associationModel,bool ciphering)
         {
             this.meter = meter;
-            if (ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+            if (ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
             {
                 if (meter.meterInfo.EK_DedicatedUnicast.encryptionKey == null)
                 {
@@ -43,7 +43,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms
         public virtual AssociationResult makeAssociation(DlmsCosemMeter meter, AssociationModel associationModel, bool ciphering)
         {
             this.meter = meter;
-            if (ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+            if (ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
             {
                 if (meter.meterInfo.EK_DedicatedUnicast.encryptionKey == null)
                 {

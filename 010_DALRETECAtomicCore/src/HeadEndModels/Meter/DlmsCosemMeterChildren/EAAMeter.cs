@@ -120,7 +120,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                
                 // The mode getter always returns DED, so this always sets the shared global
                 // ciphering flag.
-                if (this.DedicatedOrGlobal == DedicatedOrGlobal.DED)
+                if (this.DedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                     ConfigurableConsts.CipheringEnabled = true;
 
                 //read invocation counter
@@ -144,7 +144,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         /// <summary>
         /// The getter always returns DED; assignments only reach the base field.
         /// </summary>
-        public override DedicatedOrGlobal DedicatedOrGlobal { get => DedicatedOrGlobal.DED; set => base.DedicatedOrGlobal = value; }
+        public override DedicatedOrGlobal DedicatedOrGlobal { get => DedicatedOrGlobal.DEDICATED; set => base.DedicatedOrGlobal = value; }
 
 
 
@@ -178,13 +178,13 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 //hls auth mechanism
                 HlsAuthenticationMechanism authenticationMechanism = new HlsAuthenticationMechanism(hlsMechanism);
 
-                this.DedicatedOrGlobal = DedicatedOrGlobal.GLO;
+                this.DedicatedOrGlobal = DedicatedOrGlobal.GLOBAL;
                 //make association
                 AssociationResult result = authenticationMechanism.makeAssociation(this,
                     new AssociationModel(),
                     ConfigurableConsts.CipheringEnabled && this.meterInfo.CipheringEnabled);
 
-                this.DedicatedOrGlobal = DedicatedOrGlobal.DED;
+                this.DedicatedOrGlobal = DedicatedOrGlobal.DEDICATED;
 
                 if (invokeIdManager.totallyBusy)
                 {

@@ -124,7 +124,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 if (byForce == false)
                     if (this.Aarq is object && this.Aare is object)
                     {
-                        if (((this.Aarq.GetType() == typeof(AARQ_LLS) || this.Aarq.GetType() == typeof(AARQ_HLS)) && this.Aare.AssociationResult.AssociationResultEnum == Contracts.Enums.AssociationResultEnum.AssociationSuccess))
+                        if (((this.Aarq.GetType() == typeof(AARQ_LLS) || this.Aarq.GetType() == typeof(AARQ_HLS)) && this.Aare.AssociationResult.AssociationResultEnum == Contracts.Enums.AssociationResultEnum.Accepted))
                         {
                             return new AssociationResult()
                             {
@@ -135,7 +135,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
 
                 // In global mode, ciphering is switched on in the shared static setting, which
                 // affects every meter, not only this one.
-                if (ConfigurableConsts.dedicatedOrGlobal == Consts.DedicatedOrGlobal.Global)
+                if (ConfigurableConsts.dedicatedOrGlobal == Consts.DedicatedOrGlobal.GLOBAL)
                 {
                     ConfigurableConsts.CipheringEnabled = true;
                 }
@@ -171,7 +171,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 if (byForce == false)
                     if (this.Aarq is object && this.Aare is object)
                     {
-                        if (((this.Aarq.GetType() == typeof(AARQ_LLS) || this.Aarq.GetType() == typeof(AARQ_HLS)) && this.Aare.AssociationResult.AssociationResultEnum == Contracts.Enums.AssociationResultEnum.AssociationSuccess))
+                        if (((this.Aarq.GetType() == typeof(AARQ_LLS) || this.Aarq.GetType() == typeof(AARQ_HLS)) && this.Aare.AssociationResult.AssociationResultEnum == Contracts.Enums.AssociationResultEnum.Accepted))
                         {
                             return new AssociationResult()
                             {
@@ -181,7 +181,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                     }
 
                 // In global mode, ciphering is switched on in the shared static setting.
-                if (ConfigurableConsts.dedicatedOrGlobal == Consts.DedicatedOrGlobal.Global)
+                if (ConfigurableConsts.dedicatedOrGlobal == Consts.DedicatedOrGlobal.GLOBAL)
                 {
                     ConfigurableConsts.CipheringEnabled = true;
                 }
@@ -470,19 +470,19 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 }
                 else if (physicalAddress >= 12017 && physicalAddress <= 14516)
                 {
-                    connectedType = Contracts.Enums.ConnectedType.ThreePhaseDirect;
+                    connectedType = Contracts.Enums.ConnectedType.DC;
                     rdn = (physicalAddress - 12017);
                     serial = (UInt32)((2500 * classVersion) + rdn + 70000000);
                 }
                 else if (physicalAddress >= 14517 && physicalAddress <= 15516)
                 {
-                    connectedType = Contracts.Enums.ConnectedType.ThreePhaseCt;
+                    connectedType = Contracts.Enums.ConnectedType.CT;
                     rdn = (physicalAddress - 14517);
                     serial = (UInt32)((1000 * classVersion) + rdn + 75000000);
                 }
                 else if (physicalAddress >= 15517 && physicalAddress <= 16016)
                 {
-                    connectedType = Contracts.Enums.ConnectedType.ThreePhaseCtPt;
+                    connectedType = Contracts.Enums.ConnectedType.CTPT;
                     rdn = (physicalAddress - 15517);
                     serial = (UInt32)((500 * classVersion) + rdn + 77000000);
 
@@ -516,7 +516,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 this.Wrapper = createWrapper("MANAGEMENT_CLIENT", this.LogicalDeviceName.DeviceName, Sap);
                 Aarq = new AARQ_HLS(new AssociationModel()
                 {
-                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HLS_SHA256
+                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurityLn
                 }, ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
 
 
@@ -553,7 +553,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 this.Wrapper = createWrapper("MANAGEMENT_CLIENT", this.LogicalDeviceName.DeviceName, Sap);
                 Aarq = new AARQ_HLS(new AssociationModel()
                 {
-                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HLS_SHA256
+                    AuthenticationType = Contracts.Enums.AuthenticationTypeEnum.HighLevelSecurityLn
                 }, ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
 
 

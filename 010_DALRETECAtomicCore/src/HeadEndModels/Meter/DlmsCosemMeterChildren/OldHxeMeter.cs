@@ -7,7 +7,6 @@ using DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChild
 using DALRETEC.Atomic.Core.HeadEndModels.Meters;
 using DALRETEC.Atomic.Core.Model;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
-using Solrifen.Core.Logging;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +87,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                                 return new AssociationResult() { result = AssociationResult.MeterAssociationResult.Accepted };
                 // In dedicated-key mode this sets the shared global ciphering flag, not the
                 // per-meter flag checked next, so every meter in the process is affected.
-                if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+                if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                     Common.ConfigurableConsts.CipheringEnabled = true;
                 // Ciphered mode runs in three steps: a plain public session with ciphering
                 // switched off, a read of the unicast frame counter, then a release before the
@@ -136,7 +135,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                         if (Aarq.GetType() == typeof(AARQ_LLS) || Aarq.GetType() == typeof(AARQ_HLS))
                             if (Aare.AssociationResult.AssociationResultEnum == AssociationResultEnum.Accepted)
                                 return new AssociationResult() { result = AssociationResult.MeterAssociationResult.Accepted };
-                if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+                if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                     Common.ConfigurableConsts.CipheringEnabled = true;
                 if (meterInfo.CipheringEnabled)
                 {
@@ -172,7 +171,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             },
                 ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
 
-            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
             {
                 // Dedicated mode reads EK_DedicatedUnicast directly, so the dedicated key must
                 // already be set on meterInfo.
@@ -224,7 +223,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
             },
                 ServerSystemTitleFactory.Instance.createServerSystemTitle(LogicalDeviceName).getServerSystemTitle().sysT);
 
-            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.Dedicated)
+            if (Common.ConfigurableConsts.dedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
             {
                 Aarq.userInformationAARQ.InitiateRequest.DedicatedKey = meterInfo.EK_DedicatedUnicast.encryptionKey;
             }

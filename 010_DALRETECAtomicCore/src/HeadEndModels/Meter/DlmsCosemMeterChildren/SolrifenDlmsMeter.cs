@@ -122,7 +122,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                
                 // DedicatedOrGlobal always returns DED here, so this always turns on the
                 // process-wide ciphering flag, which affects every meter.
-                if (this.DedicatedOrGlobal == DedicatedOrGlobal.DED)
+                if (this.DedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                     ConfigurableConsts.CipheringEnabled = true;
 
                 //read invocation counter
@@ -163,7 +163,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                     }
                 }
 
-                if (this.DedicatedOrGlobal == DedicatedOrGlobal.DED)
+                if (this.DedicatedOrGlobal == DedicatedOrGlobal.DEDICATED)
                     ConfigurableConsts.CipheringEnabled = true;
 
                 //read invocation counter
@@ -188,7 +188,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
         /// The getter always returns DED whatever was set; the setter still stores into the base,
         /// so base code that reads the stored value sees GLO or DED as last assigned.
         /// </summary>
-        public override DedicatedOrGlobal DedicatedOrGlobal { get => DedicatedOrGlobal.DED; set => base.DedicatedOrGlobal = value; }
+        public override DedicatedOrGlobal DedicatedOrGlobal { get => DedicatedOrGlobal.DEDICATED; set => base.DedicatedOrGlobal = value; }
 
 
         /// <summary>
@@ -232,12 +232,12 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 // The stored mode is GLO only during the exchange and is set back to DED
                 // afterwards. If makeAssociation throws, the reset is skipped and GLO stays
                 // stored.
-                this.DedicatedOrGlobal = DedicatedOrGlobal.GLO;
+                this.DedicatedOrGlobal = DedicatedOrGlobal.GLOBAL;
                 //make association
                 AssociationResult result = authenticationMechanism.makeAssociation(this,
                     new AssociationModel(),
                     ConfigurableConsts.CipheringEnabled && this.meterInfo.CipheringEnabled);
-                this.DedicatedOrGlobal = DedicatedOrGlobal.DED;
+                this.DedicatedOrGlobal = DedicatedOrGlobal.DEDICATED;
 
 
                 // A fresh invoke-id manager replaces one that has no free ids left, so later

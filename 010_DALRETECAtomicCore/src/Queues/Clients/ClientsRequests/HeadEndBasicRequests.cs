@@ -34,23 +34,23 @@ namespace DALRETEC.Atomic.Core.Queues.Clients.ClientsRequests
 
 
         /// <summary>
-        /// Clears all readings, so a Fault carries only the message. This changes the caller's
+        /// Clears all readings, so a SingleError carries only the message. This changes the caller's
         /// parameter object in place.
         /// </summary>
         public virtual HeadEndServiceParameter ReturnSingleMessageToMdm(string message)
         {
             headEndServiceParameter.ResponseMessage = message;
             headEndServiceParameter.MetersReadings = null;
-            headEndServiceParameter.ResponseType = Contracts.ServiceEnums.ResponseTypeEnum.Fault;
+            headEndServiceParameter.ResponseType = Contracts.ServiceEnums.ResponseTypeEnum.SingleError;
             return headEndServiceParameter;
         }
 
         /// <summary>
-        /// Leaves the readings in place and only marks the response type as Registration.
+        /// Leaves the readings in place and only marks the response type as AsyncAcknoledge.
         /// </summary>
         public virtual HeadEndServiceParameter ReturnAsyncRegistrationMessageToMdm()
         {
-            headEndServiceParameter.ResponseType = Contracts.ServiceEnums.ResponseTypeEnum.Registration;
+            headEndServiceParameter.ResponseType = Contracts.ServiceEnums.ResponseTypeEnum.AsyncAcknoledge;
             return headEndServiceParameter;
         }
     }

@@ -7,6 +7,8 @@ using ParsersAndDecoders;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Range_descriptor = DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.Range_descriptor;
+using Entry_Descriptor = DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses.Entry_Descriptor;
 
 namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.BuildMeterRequestsState
 {

@@ -116,7 +116,6 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                     // are pulled with get-next requests, and all of them are merged into one
                     // datablock response.
                     case TAG.Get_Response_With_Datablock:
-                    case TAG.Get_Response_With_List_And_Datablock:
                         {
                             List<XDLMS_APDU> blocks = await GetBlocksRecursiveAsync(packet);
                             // The merge is given the request tag rather than the reply tag. The
@@ -154,7 +153,6 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                             return packet;
                         }
                     case TAG.Get_Response_With_Datablock:
-                    case TAG.Get_Response_With_List_And_Datablock:
                         {
                             List<XDLMS_APDU> blocks = await GetBlocksRecursiveAsync(packet);
                             Get_Response_With_Datablock mergeBlocks = new Command.CommandReader().Combine_Get_Response_With_DataBlock(blocks, TAG.Get_Request_With_List);
@@ -477,10 +475,10 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
         /// one is flagged as the last. It uses a loop, so stack depth does not grow with the number
         /// of blocks.
         /// </summary>
-        async Task<List<XDLMS_APDU>> GetBlocksRecursiveAsync(XDLMS_APDU previousReceivedPacket)
+        async Task<List<XDLMS_APDU>> GetBlocksRecursiveAsync(APDU previousReceivedPacket)
         {
             List<XDLMS_APDU> res = new List<XDLMS_APDU>();
-            res.Add(previousReceivedPacket);
+            res.Add((XDLMS_APDU)previousReceivedPacket);
             // The first reply must be a Get_Response_With_Datablock. Otherwise the cast throws and
             // the failure is reported as a transfer error.
             Get_Response_With_Datablock previousBlock = (Get_Response_With_Datablock)previousReceivedPacket;
@@ -503,7 +501,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                 {
                     // Any reply that is not a datablock get response fails at the cast and is not
                     // retried.
-                    nextPacket = await meter.SendAndReceivePacketAsync(blockRequest);
+                    nextPacket = (XDLMS_APDU)await meter.SendAndReceivePacketAsync(blockRequest);
                     // both sent and received blockNumber excludes increamental block number
                     isCorrectBlockNumber = ((Get_Response_With_Datablock)nextPacket).result.block_number == blockRequest.block_number + 1;
                     if (!isCorrectBlockNumber) retryForBlockNumber++;
@@ -523,15 +521,15 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
         /// stack grows with the block count. The returned list starts with the given packet and
         /// ends with the last block.
         /// </summary>
-        static async Task<List<XDLMS_APDU>> ActionBlocksRecursiveAsync(DlmsCosemMeter meter, XDLMS_APDU previousReceivedPacket)
+        static async Task<List<XDLMS_APDU>> ActionBlocksRecursiveAsync(DlmsCosemMeter meter, APDU previousReceivedPacket)
         {
             List<XDLMS_APDU> res = new List<XDLMS_APDU>();
-            res.Add(previousReceivedPacket);
+            res.Add((XDLMS_APDU)previousReceivedPacket);
             Action_Response_With_Pblock previousBlock = (Action_Response_With_Pblock)previousReceivedPacket;
             // The next request echoes the number of the block just received and keeps the original
             // invoke id and priority.
             Action_Request_Next_Pblock blockRequest = new Action_Request_Next_Pblock(previousBlock.invokeID_and_priority, previousBlock.pblock.block_number);
-            XDLMS_APDU nextPacket = await meter.SendAndReceivePacketAsync(blockRequest);
+            XDLMS_APDU nextPacket = (XDLMS_APDU)await meter.SendAndReceivePacketAsync(blockRequest);
             // Every reply must be Action_Response_With_Pblock. Any other reply throws on the cast
             // and is recorded as a transfer error.
             if (!((Action_Response_With_Pblock)nextPacket).pblock.last_block) res.AddRange(await ActionBlocksRecursiveAsync(meter, nextPacket));
@@ -542,9 +540,9 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
         /// This stores the reply on the request. The tag is passed in separately so callers can
         /// store a tag that differs from the reply's own tag.
         /// </summary>
-        static void ResponseAssignment(MeterRequest meterRequest, XDLMS_APDU response, TAG responseTag)
+        static void ResponseAssignment(MeterRequest meterRequest, APDU response, TAG responseTag)
         {
-            meterRequest.Response = response;
+            meterRequest.Response = (XDLMS_APDU)response;
             meterRequest.ResponseTag = responseTag;
             if(response == null) { }
 
@@ -615,7 +613,6 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                             ResponseAssignment(meterRequest, packet, packet.tag); return packet;
                         }
                     case TAG.Get_Response_With_Datablock:
-                    case TAG.Get_Response_With_List_And_Datablock:
                         {
                             List<XDLMS_APDU> blocks =  GetBlocksRecursive(packet);
                             Get_Response_With_Datablock mergeBlocks = new Command.CommandReader().Combine_Get_Response_With_DataBlock(blocks, TAG.Get_Request_Normal);
@@ -650,7 +647,6 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                             ResponseAssignment(meterRequest, packet, packet.tag); return packet;
                         }
                     case TAG.Get_Response_With_Datablock:
-                    case TAG.Get_Response_With_List_And_Datablock:
                         {
                             List<XDLMS_APDU> blocks =  GetBlocksRecursive(packet);
                             Get_Response_With_Datablock mergeBlocks = new Command.CommandReader().Combine_Get_Response_With_DataBlock(blocks, TAG.Get_Request_With_List);
@@ -933,10 +929,10 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
         /// This is the blocking form of the get-next loop. It uses the same numbering (request n
         /// expects reply n+1) and allows two attempts per block.
         /// </summary>
-        List<XDLMS_APDU> GetBlocksRecursive(XDLMS_APDU previousReceivedPacket)
+        List<XDLMS_APDU> GetBlocksRecursive(APDU previousReceivedPacket)
         {
             List<XDLMS_APDU> res = new List<XDLMS_APDU>();
-            res.Add(previousReceivedPacket);
+            res.Add((XDLMS_APDU)previousReceivedPacket);
             Get_Response_With_Datablock previousBlock = (Get_Response_With_Datablock)previousReceivedPacket;
             InvokeID_and_priority i = previousBlock.invokeID_and_priority;
             UInt32 blockNumber = 1;
@@ -948,7 +944,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                 bool isCorrectBlockNumber;
                 do // in case receiving previous block next_ block number bug
                 {
-                    nextPacket =  meter.SendAndReceivePacket(blockRequest);
+                    nextPacket =  (XDLMS_APDU)meter.SendAndReceivePacket(blockRequest);
                     // both sent and received blockNumber excludes increamental block number
                     isCorrectBlockNumber = ((Get_Response_With_Datablock)nextPacket).result.block_number == blockRequest.block_number + 1;
                     if (!isCorrectBlockNumber) retryForBlockNumber++;
@@ -963,13 +959,13 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
         /// <summary>
         /// This is the blocking form of the pblock pull. It also recurses once per block.
         /// </summary>
-        static List<XDLMS_APDU> ActionBlocksRecursive(DlmsCosemMeter meter, XDLMS_APDU previousReceivedPacket)
+        static List<XDLMS_APDU> ActionBlocksRecursive(DlmsCosemMeter meter, APDU previousReceivedPacket)
         {
             List<XDLMS_APDU> res = new List<XDLMS_APDU>();
-            res.Add(previousReceivedPacket);
+            res.Add((XDLMS_APDU)previousReceivedPacket);
             Action_Response_With_Pblock previousBlock = (Action_Response_With_Pblock)previousReceivedPacket;
             Action_Request_Next_Pblock blockRequest = new Action_Request_Next_Pblock(previousBlock.invokeID_and_priority, previousBlock.pblock.block_number);
-            XDLMS_APDU nextPacket =  meter.SendAndReceivePacket(blockRequest);
+            XDLMS_APDU nextPacket =  (XDLMS_APDU)meter.SendAndReceivePacket(blockRequest);
             if (!((Action_Response_With_Pblock)nextPacket).pblock.last_block) res.AddRange( ActionBlocksRecursive(meter, nextPacket));
             else res.Add(nextPacket);
             return res;

@@ -34,7 +34,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases.SubPhases
                 {
                     capture_Definition = CD_Calendar,
                     ValueTLV = tlvCalenderName
-                }, BasicServices.GetSetAction.SET);
+                }, BasicServices.GetSetAction.Set);
                 readngResult.LatestReadingQualities[readngResult.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Calendar Name ";
                 bool res = DALRETEC.Atomic.Common.ResultChecker.SingleCheckSuccess(readngResult);
                 if (!res)

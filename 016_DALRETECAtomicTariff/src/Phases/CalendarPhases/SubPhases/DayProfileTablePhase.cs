@@ -33,7 +33,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases.SubPhases
                 {
                     capture_Definition = CD_DayProfileTable,
                     ValueTLV = dayProfileTableTLV,
-                }, BasicServices.GetSetAction.SET);
+                }, BasicServices.GetSetAction.Set);
                 readingResult.LatestReadingQualities[readingResult.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Day Profile Table ";
                 bool res = DALRETEC.Atomic.Common.ResultChecker.SingleCheckSuccess(readingResult);
                 if (!res)

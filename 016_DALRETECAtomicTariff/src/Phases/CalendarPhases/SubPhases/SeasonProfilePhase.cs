@@ -33,7 +33,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases.SubPhases
                 {
                     capture_Definition = CD_SeasonProfile,
                     ValueTLV = seasonProfileTLV
-                }, BasicServices.GetSetAction.SET);
+                }, BasicServices.GetSetAction.Set);
                 readingResult.LatestReadingQualities[readingResult.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Season Profile ";
                 bool res = DALRETEC.Atomic.Common.ResultChecker.SingleCheckSuccess(readingResult);
                 if (!res)

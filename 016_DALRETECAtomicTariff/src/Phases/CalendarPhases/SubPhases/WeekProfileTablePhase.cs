@@ -37,7 +37,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.CalendarPhases.SubPhases
                 {
                     capture_Definition = CD_WeekProfileTable,
                     ValueTLV = WeekProfileTableTLV
-                }, BasicServices.GetSetAction.SET);
+                }, BasicServices.GetSetAction.Set);
                 readingresult.LatestReadingQualities[readingresult.LatestReadingQualities.Count - 1].AdditionalComment = "Setting Week Profile Table ";
                 bool res = DALRETEC.Atomic.Common.ResultChecker.SingleCheckSuccess(readingresult);
                 if (!res)

@@ -24,9 +24,9 @@ namespace Velvovik.ApplicationLayer.Components.DataUnitFrames
         public List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushEnum(requestAfn);
-            buffer.pushBytes(dataUnitIdentification.toByteList());
-            buffer.pushEnum(err);
+            buffer.pushEnum(requestAfn, ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(dataUnitIdentification.toByteList(), ByteBuffer.BeginEnd.end);
+            buffer.pushEnum(err, ByteBuffer.BeginEnd.end);
             return buffer.bytes;
             
         }

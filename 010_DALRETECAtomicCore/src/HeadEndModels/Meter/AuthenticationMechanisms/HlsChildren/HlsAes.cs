@@ -14,6 +14,7 @@ using DALRETEC.Atomic.Ciphering.Libs;
 using Contracts;
 using DALRETEC.Atomic.Ciphering.Model.Keys;
 using static DALRETEC.Atomic.Common.Consts;
+using ByteBuffer = DALRETEC.Atomic.Common.ByteBuffer;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren
 {
@@ -24,7 +25,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         public UInt32 icCounter = 0x00000001;
         public HlsAes(DlmsCosemMeter meter) : base(meter)
         {
-            this.meter.Aarq.AssociationModel.MechanismNames = Contracts.Enums.MechanismNamesEnum.HLSAES;
+            this.meter.Aarq.AssociationModel.MechanismNames = Contracts.Enums.MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name;
             serverSystemTitle = ServerSystemTitleFactory.Instance.createServerSystemTitle(meter.LogicalDeviceName);
         }
 
@@ -32,7 +33,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                Security_Control_Byte SC = new Security_Control_Byte(Key_Set.UnicastEncryptionKey, SecurityType.AuthenticationOnly, Security_Suite_Id.ASE128GCM, CompressionUse.No);
+                Security_Control_Byte SC = new Security_Control_Byte(Key_Set.Unicast, SecurityType.AuthenticationOnly, Security_Suite_Id.Zero, CompressionUse.NoCompression);
                 InvocationCounter IC = new InvocationCounter();
                 IC.SetIC(icCounter++);
                 List<byte> T = createCipher(stoc, SC, IC, serverSystemTitle.getServerSystemTitle().sysT);
@@ -40,10 +41,10 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 fstoc.AddRange(T);
                 string fstocBytes = Contracts.Utility.ConvertToHexStringWithout(fstoc.ToArray());
                 byte invokeID = (byte)meter.invokeIdManager.Next(meter.autoClearInvokeId);
-                InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.HIGH_PRIORTY);
+                InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.HIGH);
                 Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", 1), new Contracts.TLV(Contracts.Data_Formats.Data.octet_string, (uint)(fstocBytes.Length), fstocBytes));
                 var tmp = meter.DedicatedOrGlobal;
-                meter.DedicatedOrGlobal = DedicatedOrGlobal.Global; responseReplyToHls = (Action_Response_Normal)await meter.SendAndReceivePacketAsync(requestReplyToHls); meter.DedicatedOrGlobal = tmp;
+                meter.DedicatedOrGlobal = DedicatedOrGlobal.GLOBAL; responseReplyToHls = (Action_Response_Normal)await meter.SendAndReceivePacketAsync(requestReplyToHls); meter.DedicatedOrGlobal = tmp;
                 return new AssociationResult() { result = AssociationResult.MeterAssociationResult.NotCompleted };
             }
             catch (Exception e)
@@ -55,7 +56,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                if (this.responseReplyToHls.single_response.result != CosemApdus.CosemApduBaseClasses.Data_Access_Result.success) return new AssociationResult() { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
+                if (this.responseReplyToHls.single_response.result != Contracts.Enums.Action_Result.success) return new AssociationResult() { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
                 string meterFctos = responseReplyToHls.single_response.DataTlv.val.ToString();
                 string sysTMeter = meter.systemTitle.sysT;
                 ByteBuffer buf = new ByteBuffer(Contracts.Utility.FillBytesByHexString(meterFctos));
@@ -95,7 +96,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                Security_Control_Byte SC = new Security_Control_Byte(Key_Set.UnicastEncryptionKey, SecurityType.AuthenticationOnly, Security_Suite_Id.ASE128GCM, CompressionUse.No);
+                Security_Control_Byte SC = new Security_Control_Byte(Key_Set.Unicast, SecurityType.AuthenticationOnly, Security_Suite_Id.Zero, CompressionUse.NoCompression);
                 InvocationCounter IC = new InvocationCounter();
                 IC.SetIC(icCounter++);
                 List<byte> T = createCipher(stoc, SC, IC, serverSystemTitle.getServerSystemTitle().sysT);
@@ -103,10 +104,10 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 fstoc.AddRange(T);
                 string fstocBytes = Contracts.Utility.ConvertToHexStringWithout(fstoc.ToArray());
                 byte invokeID = (byte)meter.invokeIdManager.Next(meter.autoClearInvokeId);
-                InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.HIGH_PRIORTY);
+                InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.HIGH);
                 Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", 1), new Contracts.TLV(Contracts.Data_Formats.Data.octet_string, (uint)(fstocBytes.Length), fstocBytes));
                 var tmp = meter.DedicatedOrGlobal;
-                meter.DedicatedOrGlobal = DedicatedOrGlobal.Global; responseReplyToHls = (Action_Response_Normal)meter.SendAndReceivePacket(requestReplyToHls); meter.DedicatedOrGlobal = tmp;
+                meter.DedicatedOrGlobal = DedicatedOrGlobal.GLOBAL; responseReplyToHls = (Action_Response_Normal)meter.SendAndReceivePacket(requestReplyToHls); meter.DedicatedOrGlobal = tmp;
                 return new AssociationResult() { result = AssociationResult.MeterAssociationResult.NotCompleted };
             }
             catch (Exception e)
@@ -119,7 +120,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                if (this.responseReplyToHls.single_response.result != CosemApdus.CosemApduBaseClasses.Data_Access_Result.success) return new AssociationResult() { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
+                if (this.responseReplyToHls.single_response.result != Contracts.Enums.Action_Result.success) return new AssociationResult() { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
                 string meterFctos = responseReplyToHls.single_response.DataTlv.val.ToString();
                 string sysTMeter = meter.systemTitle.sysT;
                 ByteBuffer buf = new ByteBuffer(Contracts.Utility.FillBytesByHexString(meterFctos));

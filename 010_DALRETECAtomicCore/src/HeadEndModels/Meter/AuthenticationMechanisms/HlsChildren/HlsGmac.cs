@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ByteBuffer = DALRETEC.Atomic.Common.ByteBuffer;
 
 namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsChildren
 {
@@ -29,7 +30,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
 
         public HlsGmac(DlmsCosemMeter meter) : base(meter)
         {
-            this.meter.Aarq.AssociationModel.MechanismNames = Contracts.Enums.MechanismNamesEnum.HLS_GMAC;
+            this.meter.Aarq.AssociationModel.MechanismNames = Contracts.Enums.MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_GMAC;
             // This system title goes into the IV of the tag this side sends. The meter's reply is
             // checked against the meter's own system title instead.
             this.serverSystemTitle = ServerSystemTitleFactory.Instance.createServerSystemTitle(meter.LogicalDeviceName);
@@ -47,7 +48,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                Security_Control_Byte SC = new Security_Control_Byte(Ciphering.Model.EnumsKeyManagement.Key_Set.UnicastKeys, Ciphering.Model.EnumsKeyManagement.SecurityType.Authenticated, Ciphering.Model.EnumsKeyManagement.Security_Suite_Id.AES_GCM_128, Ciphering.Model.EnumsKeyManagement.CompressionUse.NoCompression);
+                Security_Control_Byte SC = new Security_Control_Byte(Ciphering.Model.EnumsKeyManagement.Key_Set.Unicast, Ciphering.Model.EnumsKeyManagement.SecurityType.AuthenticationOnly, Ciphering.Model.EnumsKeyManagement.Security_Suite_Id.Zero, Ciphering.Model.EnumsKeyManagement.CompressionUse.NoCompression);
                 InvocationCounter IC = new InvocationCounter();
                 // This is a post-increment, so this request uses the current value and the field
                 // moves on. A second attempt therefore never repeats a counter value.
@@ -65,7 +66,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 // Create the Confirmed Service Class with Normal priority that we share its invoke id
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)fstocBytes.Length, fstocBytes));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (sbyte)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)fstocBytes.Length, fstocBytes));
 
                 // The cast throws if the meter answers with another APDU type, and the catch
                 // reports that as FailedToMakeAssociation.
@@ -86,7 +87,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                Security_Control_Byte SC = new Security_Control_Byte(Ciphering.Model.EnumsKeyManagement.Key_Set.UnicastKeys, Ciphering.Model.EnumsKeyManagement.SecurityType.Authenticated, Ciphering.Model.EnumsKeyManagement.Security_Suite_Id.AES_GCM_128, Ciphering.Model.EnumsKeyManagement.CompressionUse.NoCompression);
+                Security_Control_Byte SC = new Security_Control_Byte(Ciphering.Model.EnumsKeyManagement.Key_Set.Unicast, Ciphering.Model.EnumsKeyManagement.SecurityType.AuthenticationOnly, Ciphering.Model.EnumsKeyManagement.Security_Suite_Id.Zero, Ciphering.Model.EnumsKeyManagement.CompressionUse.NoCompression);
                 InvocationCounter IC = new InvocationCounter();
                 IC.SetIC(icCounter++);
                 List<byte> T = createHash(stoc, SC, IC, serverSystemTitle.getServerSystemTitle().sysT);
@@ -100,7 +101,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 // Create the Confirmed Service Class with Normal priority that we share its invoke id
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)fstocBytes.Length, fstocBytes));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (sbyte)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)fstocBytes.Length, fstocBytes));
 
                 responseReplyToHls = (Action_Response_Normal)meter.SendAndReceivePacket(requestReplyToHls);
                 return new AssociationResult { result = AssociationResult.MeterAssociationResult.NotCompleted };
@@ -121,7 +122,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
             {
                 // responseReplyToHls is still null if pass3 never ran. The resulting exception
                 // ends in the catch as FailedToMakeAssociation.
-                if (responseReplyToHls.single_response.result != Action_Result.SUCCESS)
+                if (responseReplyToHls.single_response.result != Contracts.Enums.Action_Result.success)
                     return new AssociationResult { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
                 string meterFctos = responseReplyToHls.single_response.DataTlv.val.ToString();
                 string sysTMeter = meter.systemTitle.sysT;
@@ -161,7 +162,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                if (responseReplyToHls.single_response.result != Action_Result.SUCCESS)
+                if (responseReplyToHls.single_response.result != Contracts.Enums.Action_Result.success)
                     return new AssociationResult { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
                 string meterFctos = responseReplyToHls.single_response.DataTlv.val.ToString();
                 string sysTMeter = meter.systemTitle.sysT;

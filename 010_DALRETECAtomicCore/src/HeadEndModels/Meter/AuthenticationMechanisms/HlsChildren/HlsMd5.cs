@@ -18,7 +18,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         
         public HlsMd5(DlmsCosemMeter meter):base(meter)
         {
-            this.meter.Aarq.AssociationModel.MechanismNames = Contracts.Enums.MechanismNamesEnum.HLS_MD5;
+            this.meter.Aarq.AssociationModel.MechanismNames = Contracts.Enums.MechanismNamesEnum.Cosem_High_Level_Security_Mechanism_Name_Using_MD5;
         }
 
         [WebApiBackEnd.ApiVisible(false)]
@@ -35,7 +35,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
 
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (sbyte)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
 
                 // The stored response is read by pass4, so pass4 must follow pass3 on the same
                 // instance.
@@ -52,7 +52,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                if (responseReplyToHls.single_response.result != Action_Result.SUCCESS)
+                if (responseReplyToHls.single_response.result != Contracts.Enums.Action_Result.success)
                     return new AssociationResult { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
                 // The expected answer is MD5 of the CtoS this side sent in pass1, followed by the
                 // same password.
@@ -86,7 +86,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 InvokeID_and_priority invokeID_and_priority = new InvokeID_and_priority(invokeID, Service_class.CONFIRMED, Contracts.Enums.Priority.NORMAL);
 
                 // create Request Action of object authentication for HLS based on meter Association_Logical_Name object complete the request action method descriptor
-                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (Int16)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
+                Action_Request_Normal requestReplyToHls = new Action_Request_Normal(invokeID_and_priority, new Cosem_Method_Descriptor(15, "0000280000FF", (sbyte)1), new TLV(Contracts.Data_Formats.Data.octet_string, (uint)Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc).Length, Contracts.Utility.ConvertToHexStringWithout(hashConcatenetadStoc)));
 
                 responseReplyToHls = (Action_Response_Normal)meter.SendAndReceivePacket(requestReplyToHls);
                 return new AssociationResult { result = AssociationResult.MeterAssociationResult.NotCompleted };
@@ -104,7 +104,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
         {
             try
             {
-                if (responseReplyToHls.single_response.result != Action_Result.SUCCESS)
+                if (responseReplyToHls.single_response.result != Contracts.Enums.Action_Result.success)
                     return new AssociationResult { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
                 byte[] hashCtoS= MD5.HashToMd5(ctos.Concat(meter.meterInfo.LlsPassword).ToList());
 

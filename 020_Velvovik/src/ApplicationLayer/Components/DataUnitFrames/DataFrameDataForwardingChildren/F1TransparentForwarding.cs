@@ -25,15 +25,15 @@ namespace Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwa
         public override List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushUInt8(terminalCommunicationPortNumber);
-            buffer.pushUInt8(transparentForwardingCommunicationControlWord);
-            buffer.pushUInt8(transparentForwardingReceiveWaitMessageTimeoutTime);
-            buffer.pushUInt8(transparentForwardingReceiveWaitByteTimeout);
+            buffer.pushUInt8(terminalCommunicationPortNumber, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(transparentForwardingCommunicationControlWord, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(transparentForwardingReceiveWaitMessageTimeoutTime, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(transparentForwardingReceiveWaitByteTimeout, ByteBuffer.BeginEnd.end);
             var transparentForwardingOfContentBytes = transparentForwardingOfContent.toByteList();
             // K is the content byte count and is written before the content itself.
             TransparentForwardingOfContentBytesK = new MbusUint16((ushort)transparentForwardingOfContentBytes.Count);
-            buffer.pushBytes(TransparentForwardingOfContentBytesK.toByteList());
-            buffer.pushBytes(transparentForwardingOfContentBytes);
+            buffer.pushBytes(TransparentForwardingOfContentBytesK.toByteList(), ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(transparentForwardingOfContentBytes, ByteBuffer.BeginEnd.end);
 
             return buffer.bytes;
 

@@ -51,7 +51,7 @@ namespace Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwa
 
 
             var cw = buffer.popUInt8();
-            subM.slaveResponse = (SlaveResponse)(cw.TestBit(6) ? 1 : 0);
+            subM.slaveResponse = (SlaveResponse)(Utility.TestBit(cw, 6) ? 1 : 0);
             if(subM.slaveResponse == SlaveResponse.SlaveCorrectAnswer)
             {
                 var len = buffer.popUInt8();
@@ -88,15 +88,15 @@ namespace Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwa
         public virtual List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushUInt8(0x68);
-            buffer.pushBytes(new List<byte>(new byte[] { 0x11, 0x11, 0x11, 0x11, 0x11, 0x11 }));
-            buffer.pushUInt8(0x68);
-            buffer.pushUInt8(0x11);
+            buffer.pushUInt8(0x68, ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(new List<byte>(new byte[] { 0x11, 0x11, 0x11, 0x11, 0x11, 0x11 }), ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(0x68, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(0x11, ByteBuffer.BeginEnd.end);
             // Count is cast to a byte, so more than 255 identification bytes wrap.
-            buffer.pushUInt8((byte)dataIdentification.Count);
-            buffer.pushBytes(dataIdentification);
-            buffer.pushUInt8(DataLinkFrameFormat.calculateChecksum(buffer));
-            buffer.pushUInt8(0x16);
+            buffer.pushUInt8((byte)dataIdentification.Count, ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(dataIdentification, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(DataLinkFrameFormat.calculateChecksum(buffer), ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(0x16, ByteBuffer.BeginEnd.end);
             return buffer.bytes;
         }
 

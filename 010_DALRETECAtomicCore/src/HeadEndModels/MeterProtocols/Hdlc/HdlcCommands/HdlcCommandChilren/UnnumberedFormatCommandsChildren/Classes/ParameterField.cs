@@ -54,9 +54,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
         public List<byte> toByteList()
         {
             ByteBuffer buff = new ByteBuffer();
-            buff.pushUInt8(identifier);
-            buff.pushUInt8(length);
-            buff.pushBytes(Value);
+            buff.pushUInt8(identifier, ByteBuffer.BeginEnd.end);
+            buff.pushUInt8(length, ByteBuffer.BeginEnd.end);
+            buff.pushBytes(Value, ByteBuffer.BeginEnd.end);
             return buff.bytes;
         }
 
@@ -97,7 +97,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
             {
                 ParameterField pf = new ParameterField(identifier);
                 ByteBuffer buff = new ByteBuffer();
-                buff.pushObject(o);
+                buff.pushObject(o, ByteBuffer.BeginEnd.end);
                 pf.Value = buff.bytes;
                 return pf;
             }
