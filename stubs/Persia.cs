@@ -9,6 +9,12 @@ namespace Persia
         public static PersianDate ConvertToPersian(DateTime dateTime)
         {
             PersianCalendar pc = new PersianCalendar();
+            if (dateTime < pc.MinSupportedDateTime)
+            {
+                // Before the first Persian year: the same day of a supported year, the year shifted back.
+                var shifted = new DateTime(2001, dateTime.Month, Math.Min(dateTime.Day, DateTime.DaysInMonth(2001, dateTime.Month)));
+                return new PersianDate(pc.GetYear(shifted) - (2001 - dateTime.Year), pc.GetMonth(shifted), pc.GetDayOfMonth(shifted));
+            }
             return new PersianDate(pc.GetYear(dateTime), pc.GetMonth(dateTime), pc.GetDayOfMonth(dateTime));
         }
     }

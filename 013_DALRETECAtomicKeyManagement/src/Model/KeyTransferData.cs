@@ -19,7 +19,7 @@ namespace DALRETEC.Atomic.KeyManagement.Model
         {
             TLV keyIdTLV = new TLV(Data_Formats.Data.ENUM, 1, (Byte)this.keyId);
 
-            TLV keyWrappedTLV = new TLV(Data_Formats.Data.octet_string, 0, this.keyWrapped, TLV.ReadingType_HE_MDM.Hex);
+            TLV keyWrappedTLV = new TLV(Data_Formats.Data.octet_string, (uint)this.keyWrapped.Length, this.keyWrapped, TLV.ReadingType_HE_MDM.Hex);
 
             TLV keyData = new TLV(Data_Formats.Data.structure, KEY_TRANSFER_DATA_COUNT, new TLV[] { keyIdTLV, keyWrappedTLV });
 
