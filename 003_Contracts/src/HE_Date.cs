@@ -416,6 +416,8 @@ namespace Contracts
             {
 
                 HE_Date rvalue = new HE_Date();
+                // Parsed values are kept as written, as the full constructor keeps them by default.
+                rvalue.SetIsGeorgian(true);
 
                 // Because the whole text is upper-cased, the "0xFD" style cases below can never
                 // match; only "FD", "FE" and "FF" can.
@@ -560,9 +562,8 @@ namespace Contracts
 
         public override string ToString()
         {
-            // DotnetDateTime is set only by the full constructor. After parsing it is the default
-            // DateTime, so the Persian values used below come from that, not from the stored
-            // fields.
+            // DotnetDateTime is set only by the full constructor; the Persian values below are used
+            // only for a date built from it as not Gregorian.
             int[] ShamsiDate = Persia.Calendar.ConvertToPersian(DotnetDateTime).ArrayType;//روز تا سال و میلادی به شمسی
 
             // Any null status makes the comparison false, so dates that were parsed always come

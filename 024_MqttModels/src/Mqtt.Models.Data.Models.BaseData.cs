@@ -9,7 +9,7 @@ namespace Mqtt.Models
     public abstract class BaseData
     {
 
-        //IMporantnt TLV that is inside Methis,, is a Structure within which there are resonsible 2 other TLV (Bool and Struct)
+        //IMporantnt TLV that is inside Methis,, is a Structure within which there are resonsible 2 other TLV (Array and Struct)
         public abstract TLV toTlv();
 
         /// <summary>

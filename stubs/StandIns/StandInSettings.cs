@@ -1,6 +1,9 @@
 // Stand-in settings: what the master stand-in hands out (HeInitializationValues, meter keys), read from standins.json.
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Contracts;
 using Newtonsoft.Json;
 
@@ -15,9 +18,16 @@ namespace StandIns
         /// </summary>
         public Dictionary<string, MeterInformation> MeterKeys { get; set; }
 
+        /// <summary>
+        /// A null mqttBeltemexClient names this machine (its first IPv4 address, as the head-end
+        /// finds its own), so the head-end running here starts the MQTT client.
+        /// </summary>
         public static StandInSettings Load(string path)
         {
-            return JsonConvert.DeserializeObject<StandInSettings>(File.ReadAllText(path));
+            var settings = JsonConvert.DeserializeObject<StandInSettings>(File.ReadAllText(path));
+            if (settings.HeInitializationValues.mqttBeltemexClient == null)
+                settings.HeInitializationValues.mqttBeltemexClient = Dns.GetHostEntry(Dns.GetHostName()).AddressList.First(a => a.AddressFamily == AddressFamily.InterNetwork).ToString();
+            return settings;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace DALRETEC.Atomic.Common.LoggerService {
         }
 
         public System.Threading.Tasks.Task LogMeterHexAsync(System.Collections.Generic.List<MeterHex> meterHexes) {
-            return base.Channel.LogMeterHexAsync(meterHexes);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.LogMeterHex(meterHexes));
         }
     }
 }

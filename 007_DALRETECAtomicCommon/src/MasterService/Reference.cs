@@ -148,7 +148,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task<Contracts.MeterInformation> NewMeterAssociationAsync(string atomicIpAddress, string meterName, string meterIpAddress, System.DateTime registerDate) {
-            return base.Channel.NewMeterAssociationAsync(atomicIpAddress, meterName, meterIpAddress, registerDate);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.NewMeterAssociation(atomicIpAddress, meterName, meterIpAddress, registerDate));
         }
         
         public void NewEvent(string atomicIpAddress, string atomicPort, System.Collections.Generic.List<Contracts.MeterEvent> meterEvents) {
@@ -156,7 +156,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task NewEventAsync(string atomicIpAddress, string atomicPort, System.Collections.Generic.List<Contracts.MeterEvent> meterEvents) {
-            return base.Channel.NewEventAsync(atomicIpAddress, atomicPort, meterEvents);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.NewEvent(atomicIpAddress, atomicPort, meterEvents));
         }
         
         public System.Collections.Generic.List<Contracts.MeterInformation> NewMetersAssociation(string atomicIpAddress, System.Collections.Generic.List<Contracts.NewMeterAssociation> meterAssociations) {
@@ -164,7 +164,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task<System.Collections.Generic.List<Contracts.MeterInformation>> NewMetersAssociationAsync(string atomicIpAddress, System.Collections.Generic.List<Contracts.NewMeterAssociation> meterAssociations) {
-            return base.Channel.NewMetersAssociationAsync(atomicIpAddress, meterAssociations);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.NewMetersAssociation(atomicIpAddress, meterAssociations));
         }
         
         public void newServerRegistration(string serverIp, string role) {
@@ -204,7 +204,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task<Contracts.MeterInformation> GetMeterKeyAsync(string meterName) {
-            return base.Channel.GetMeterKeyAsync(meterName);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetMeterKey(meterName));
         }
         
         public void TariffResponse(System.Collections.Generic.List<Contracts.TariffResultDetail> results) {
@@ -268,7 +268,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task RegisterGetServiceObserverAsync(string pass, Contracts.HeadEndServiceParameter headEndServiceParameter) {
-            return base.Channel.RegisterGetServiceObserverAsync(pass, headEndServiceParameter);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.RegisterGetServiceObserver(pass, headEndServiceParameter));
         }
         
         public void RegisterSetServiceObserver(string pass, Contracts.HeadEndServiceParameter headEndServiceParameter) {
@@ -276,7 +276,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task RegisterSetServiceObserverAsync(string pass, Contracts.HeadEndServiceParameter headEndServiceParameter) {
-            return base.Channel.RegisterSetServiceObserverAsync(pass, headEndServiceParameter);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.RegisterSetServiceObserver(pass, headEndServiceParameter));
         }
         
         public void RegisterActionServiceObserver(string pass, Contracts.HeadEndServiceParameter headEndServiceParameter) {
@@ -284,7 +284,7 @@ namespace DALRETEC.Atomic.Common.MasterService {
         }
         
         public System.Threading.Tasks.Task RegisterActionServiceObserverAsync(string pass, Contracts.HeadEndServiceParameter headEndServiceParameter) {
-            return base.Channel.RegisterActionServiceObserverAsync(pass, headEndServiceParameter);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.RegisterActionServiceObserver(pass, headEndServiceParameter));
         }
         
         public bool asyncPartialResponseErrors(System.Collections.Generic.List<Contracts.ReadingQuality> readingQualities) {

@@ -289,7 +289,7 @@ namespace DALRETEC.Atomic.Common.RfService {
         }
         
         public System.Threading.Tasks.Task<bool> SendRequestAsync(string Packet, string deviceAddress) {
-            return base.Channel.SendRequestAsync(Packet, deviceAddress);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.SendRequest(Packet, deviceAddress));
         }
         
         public RfRequest RecieveResponses(int len, string deviceAddress) {
@@ -297,7 +297,7 @@ namespace DALRETEC.Atomic.Common.RfService {
         }
         
         public System.Threading.Tasks.Task<RfRequest> RecieveResponsesAsync(int len, string deviceAddress) {
-            return base.Channel.RecieveResponsesAsync(len, deviceAddress);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.RecieveResponses(len, deviceAddress));
         }
         
         public RfRequest RecieveResponsesWithoutLen(string deviceAddress) {
@@ -305,7 +305,7 @@ namespace DALRETEC.Atomic.Common.RfService {
         }
         
         public System.Threading.Tasks.Task<RfRequest> RecieveResponsesWithoutLenAsync(string deviceAddress) {
-            return base.Channel.RecieveResponsesWithoutLenAsync(deviceAddress);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.RecieveResponsesWithoutLen(deviceAddress));
         }
         
         public bool StartListenForRF() {
@@ -409,7 +409,7 @@ namespace DALRETEC.Atomic.Common.RfService {
         }
         
         public System.Threading.Tasks.Task FinishReadProcessAsync(string logicalDeviceNameAscii) {
-            return base.Channel.FinishReadProcessAsync(logicalDeviceNameAscii);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.FinishReadProcess(logicalDeviceNameAscii));
         }
     }
 }

@@ -19,12 +19,12 @@ namespace Solrifen.Core
         }
 
         /// <summary>
-        /// Only ExternalAsync requests, whose caller has already answered the MDM, send their
-        /// results back; all others return them in place in the caller's readings.
+        /// Async requests, whose caller has already answered the MDM, send their results back;
+        /// sync ones return them in place in the caller's readings.
         /// </summary>
         public override BaseState createState0()
         {
-            return new SendingState() { solrifenStateMachine = this, asyncFlag = RequestType == ServiceEnums.RequestTypeEnum.ExternalAsync };
+            return new SendingState() { solrifenStateMachine = this, asyncFlag = RequestType == ServiceEnums.RequestTypeEnum.InternalAsync || RequestType == ServiceEnums.RequestTypeEnum.ExternalAsync };
         }
         public override async Task processAsync()
         {

@@ -163,9 +163,9 @@ namespace Mqtt.Models.BaseDataChidren
             fieldsTLV [37] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(S99startup_script.Length) , S99startup_script);
             fieldsTLV [38] = new Contracts.TLV(Contracts.Data_Formats.Data.visible_string , (uint)(RemoteUrl.Length) , RemoteUrl);
             var fieldListTLV = new Contracts.TLV(Contracts.Data_Formats.Data.structure , (uint)(fieldsTLV.Count()) , new TlvStruct(fieldsTLV.Count()) { tlvs = fieldsTLV });
-            // The field list is wrapped in a BOOLEAN with a single child, in the same shape as
+            // The field list is wrapped in an array with a single child, in the same shape as
             // RegisterValues.
-            var signalWrapper = new Contracts.TLV(Contracts.Data_Formats.Data.boolean , 1 , new Contracts.TLV [] { fieldListTLV });
+            var signalWrapper = new Contracts.TLV(Contracts.Data_Formats.Data.array , 1 , new Contracts.TLV [] { fieldListTLV });
 
             // The outer order is fixed: client id, then the health-status code, then the wrapped
             // field list.

@@ -178,7 +178,7 @@ namespace Mqtt.Models.BaseDataChidren
             }
             // Each event becomes one child, and the length is the event count. An empty Event
             // array gives a wrapper with zero children.
-            TLV FTlv = new TLV(Contracts.Data_Formats.Data.boolean, (uint)(TLVArray.Length) , TLVArray);
+            TLV FTlv = new TLV(Contracts.Data_Formats.Data.array, (uint)(TLVArray.Length) , TLVArray);
             return (FTlv);
 
         }

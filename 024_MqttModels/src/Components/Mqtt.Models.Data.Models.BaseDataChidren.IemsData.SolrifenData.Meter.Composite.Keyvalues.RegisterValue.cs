@@ -60,8 +60,8 @@ namespace Mqtt.Models.Components
         }
 
         /// <summary>
-        /// The list is wrapped in a BOOLEAN TLV with one child, which is the
-        /// Structure-inside-a-Bool shape noted on toTlv in BaseData.
+        /// The list is wrapped in an array TLV with one child, which is the
+        /// Structure-inside-an-array shape noted on toTlv in BaseData.
         /// </summary>
         public override TLV toTlv()
         {
@@ -71,7 +71,7 @@ namespace Mqtt.Models.Components
                 childTLVlist [i] = registerValues [i].toTlv();
             }
             TLV childTLV = new TLV(Contracts.Data_Formats.Data.structure, (uint)(childTLVlist.Count()) , new TlvStruct(childTLVlist.Count()) { tlvs = childTLVlist });
-            TLV mainTLV = new TLV(Contracts.Data_Formats.Data.boolean , 1 , new TLV [] { childTLV } );
+            TLV mainTLV = new TLV(Contracts.Data_Formats.Data.array , 1 , new TLV [] { childTLV } );
             return mainTLV;
         }
     }
