@@ -53,24 +53,40 @@ namespace HeadEnd.Tests
             }
         }
 
-        [Fact]
-        public void TaskOperationAnswersWithItsResultAndAWrongPassGetsNothing()
+        static void WithServiceHost(Action calls)
         {
             var host = new ServiceHost(typeof(AtomicService));
             TaskOperationInvoker.ApplyTo(host);
             host.Open();
             try
             {
-                var result = Call("ReadCalender", "<activeOrPassive>Active</activeOrPassive><meters/><pass>&lt;authentication-password&gt;</pass>");
-                Assert.False(result.Attributes().Any(a => a.Name.LocalName == "nil"));
-
-                var refused = Call("ReadCalender", "<activeOrPassive>Active</activeOrPassive><meters/><pass>wrong</pass>");
-                Assert.Contains(refused.Attributes(), a => a.Name.LocalName == "nil" && a.Value == "true");
+                calls();
             }
             finally
             {
                 host.Close();
             }
+        }
+
+        [Fact]
+        public void TaskOperationAnswersWithItsResult()
+        {
+            WithServiceHost(() =>
+            {
+                var result = Call("GetMetersReadings", "<inputParam/><pass>&lt;authentication-password&gt;</pass>");
+                // the head-end's own answer to a request without meters, not a serialized Task
+                Assert.Equal("SingleError", result.Elements().Single(e => e.Name.LocalName == "ResponseType").Value);
+            });
+        }
+
+        [Fact]
+        public void ThreadCountAnswersOnlyTheRightPass()
+        {
+            WithServiceHost(() =>
+            {
+                Assert.True(int.Parse(Call("HeadEndNumberOfThreads", "<pass>&lt;authentication-password&gt;</pass>").Value) > 0);
+                Assert.Equal("-1", Call("HeadEndNumberOfThreads", "<pass>wrong</pass>").Value);
+            });
         }
     }
 }

@@ -1,0 +1,228 @@
+// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ, GET and RLRQ behind the DLMS wrapper from a value table, and pushes data notifications.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace StandIns
+{
+    /// <summary>
+    /// A meter that connects to a head-end listener and answers what it receives: an AARQ with an
+    /// accepting AARE, a GET with the value it holds for the requested class, OBIS and attribute,
+    /// an RLRQ with an RLRE. Its logical device name (class 1, 0.0.42.0.0.255, attribute 2) is held
+    /// from the start.
+    /// </summary>
+    public class DlmsMeterStandIn : IDisposable
+    {
+        private readonly object sync = new object();
+        private readonly Dictionary<string, byte[]> values = new Dictionary<string, byte[]>();
+        private readonly List<TcpClient> connections = new List<TcpClient>();
+
+        public string Name { get; }
+
+        /// <summary>
+        /// What the meter received, one line per APDU: "AARQ", "RLRQ", "GET class obis attribute".
+        /// </summary>
+        public List<string> Received { get; } = new List<string>();
+
+        public DlmsMeterStandIn(string name)
+        {
+            Name = name;
+            Hold(1, "00002A0000FF", 2, OctetString(Encoding.ASCII.GetBytes(name)));
+        }
+
+        private static string Key(int classId, string obis, int attribute)
+        {
+            return classId + " " + obis.ToUpperInvariant() + " " + attribute;
+        }
+
+        /// <summary>
+        /// Holds the A-XDR encoded value a GET of that attribute is answered with.
+        /// </summary>
+        public void Hold(int classId, string obis, int attribute, byte[] data)
+        {
+            lock (sync)
+            {
+                values[Key(classId, obis, attribute)] = data;
+            }
+        }
+
+        public static byte[] OctetString(byte[] bytes)
+        {
+            return new byte[] { 0x09, (byte)bytes.Length }.Concat(bytes).ToArray();
+        }
+
+        public static byte[] DoubleLongUnsigned(uint value)
+        {
+            return new byte[] { 0x06, (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
+        }
+
+        private static void Log(string text)
+        {
+            Program.Log("meter", text);
+        }
+
+        private TcpClient Open(IPEndPoint headEnd)
+        {
+            var client = new TcpClient(headEnd.AddressFamily);
+            client.Connect(headEnd);
+            lock (sync)
+            {
+                connections.Add(client);
+            }
+            return client;
+        }
+
+        /// <summary>
+        /// Dials the head-end's DLMS listener and answers its requests until the connection closes.
+        /// </summary>
+        public void Connect(IPEndPoint headEnd)
+        {
+            var stream = Open(headEnd).GetStream();
+            Log(Name + " connected to " + headEnd);
+            Task.Run(() => Serve(stream));
+        }
+
+        private void Serve(NetworkStream stream)
+        {
+            try
+            {
+                while (true)
+                {
+                    var header = Read(stream, 8);
+                    var apdu = Read(stream, header[6] * 256 + header[7]);
+                    var answer = Answer(apdu);
+                    if (answer == null)
+                        continue;
+                    // the answer goes back from the wPort the request was sent to
+                    var frame = Wrap(header[4] * 256 + header[5], header[2] * 256 + header[3], answer);
+                    stream.Write(frame, 0, frame.Length);
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
+            {
+                Log(Name + " connection closed");
+            }
+        }
+
+        private static byte[] Read(NetworkStream stream, int len)
+        {
+            var bytes = new byte[len];
+            for (int got = 0, n; got < len; got += n)
+                if ((n = stream.Read(bytes, got, len - got)) == 0)
+                    throw new IOException("closed");
+            return bytes;
+        }
+
+        private static byte[] Wrap(int source, int destination, byte[] apdu)
+        {
+            return new byte[] { 0x00, 0x01, (byte)(source >> 8), (byte)source, (byte)(destination >> 8), (byte)destination, (byte)(apdu.Length >> 8), (byte)apdu.Length }.Concat(apdu).ToArray();
+        }
+
+        private void Record(string text)
+        {
+            lock (sync)
+            {
+                Received.Add(text);
+            }
+            Log(Name + " got " + text);
+        }
+
+        /// <summary>
+        /// The answer to one APDU by its tag, or null for an APDU the meter does not answer.
+        /// </summary>
+        private byte[] Answer(byte[] apdu)
+        {
+            switch (apdu[0])
+            {
+                case 0x60:
+                    Record("AARQ");
+                    return Aare(apdu);
+                case 0x62:
+                    Record("RLRQ");
+                    // reason normal
+                    return new byte[] { 0x63, 0x03, 0x80, 0x01, 0x00 };
+                case 0xC0:
+                    return GetResponse(apdu);
+                default:
+                    Record("unanswered " + apdu[0].ToString("X2"));
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Accepts with the application context the AARQ asked for, and an initiate response
+        /// granting GET, SET and ACTION with a 1024-byte PDU.
+        /// </summary>
+        private static byte[] Aare(byte[] aarq)
+        {
+            var context = new byte[0];
+            for (int i = 2; i < aarq.Length; i += 2 + aarq[i + 1])
+                if (aarq[i] == 0xA1)
+                    context = aarq.Skip(i).Take(2 + aarq[i + 1]).ToArray();
+            var body = context
+                .Concat(new byte[] { 0xA2, 0x03, 0x02, 0x01, 0x00 })                     // result accepted
+                .Concat(new byte[] { 0xA3, 0x05, 0xA1, 0x03, 0x02, 0x01, 0x00 })         // acse-service-user null
+                .Concat(new byte[] { 0xBE, 0x10, 0x04, 0x0E, 0x08, 0x00, 0x06, 0x5F, 0x1F, 0x04, 0x00, 0x00, 0x18, 0x1F, 0x04, 0x00, 0x00, 0x07 })
+                .ToArray();
+            return new byte[] { 0x61, (byte)body.Length }.Concat(body).ToArray();
+        }
+
+        /// <summary>
+        /// GET-request-normal: C0 01 invoke-id class(2) obis(6) attribute. Answers the held value,
+        /// or data-access-result object-undefined.
+        /// </summary>
+        private byte[] GetResponse(byte[] request)
+        {
+            int classId = request[3] * 256 + request[4];
+            string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
+            int attribute = request[11];
+            Record("GET " + Key(classId, obis, attribute));
+            byte[] data;
+            lock (sync)
+            {
+                values.TryGetValue(Key(classId, obis, attribute), out data);
+            }
+            var head = new byte[] { 0xC4, 0x01, request[2] };
+            return data == null
+                ? head.Concat(new byte[] { 0x01, 0x04 }).ToArray()
+                : head.Concat(new byte[] { 0x00 }).Concat(data).ToArray();
+        }
+
+        /// <summary>
+        /// Dials the head-end's data-notification listener and pushes one DATA-NOTIFICATION with the
+        /// current time and the structure { logical device name, push object, value }.
+        /// </summary>
+        public void SendDataNotification(IPEndPoint headEnd, string pushObis, byte[] value)
+        {
+            var now = DateTime.Now;
+            var time = new byte[] { 0x0C, (byte)(now.Year >> 8), (byte)now.Year, (byte)now.Month, (byte)now.Day, (byte)(now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek),
+                (byte)now.Hour, (byte)now.Minute, (byte)now.Second, 0x00, 0x80, 0x00, 0x00 };
+            var pushObject = Enumerable.Range(0, 6).Select(i => Convert.ToByte(pushObis.Substring(i * 2, 2), 16)).ToArray();
+            var apdu = new byte[] { 0x0F, 0x00, 0x00, 0x00, 0x01 }
+                .Concat(time)
+                .Concat(new byte[] { 0x02, 0x03 })
+                .Concat(OctetString(Encoding.ASCII.GetBytes(Name)))
+                .Concat(OctetString(pushObject))
+                .Concat(value)
+                .ToArray();
+            // from the management logical device to the pre-established client
+            var frame = Wrap(0x0001, 0x0066, apdu);
+            Open(headEnd).GetStream().Write(frame, 0, frame.Length);
+            Log(Name + " pushed " + pushObis + " to " + headEnd);
+        }
+
+        public void Dispose()
+        {
+            lock (sync)
+            {
+                foreach (var connection in connections)
+                    connection.Close();
+            }
+        }
+    }
+}

@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
+using Contracts;
+using DALRETEC.Atomic.BusinessLogic.Server;
+using DALRETEC.Atomic.Common;
+using IMasterService = DALRETEC.Atomic.Common.MasterService.IMasterService;
+using DALRETEC.Atomic.WinService;
+using Hes.Models;
+using StandIns;
+using Xunit;
+using static Contracts.ServiceEnums;
+using static DALRETEC.Atomic.Common.Consts;
+
+namespace HeadEnd.Tests
+{
+    /// <summary>
+    /// The meter side of the running head-end: a meter stand-in dials the DLMS listener and is
+    /// registered with the master, is read through the service, and pushes a data notification.
+    /// </summary>
+    public class MeterSideTests : IClassFixture<MeterSideTests.RunningHeadEnd>
+    {
+        /// <summary>
+        /// The master stand-in hosted in-process and the head-end started against it, as the
+        /// service starts it: listeners open on the App.config and Consts ports.
+        /// </summary>
+        public class RunningHeadEnd : IDisposable
+        {
+            readonly ServiceHost host;
+            public readonly MasterServiceStandIn Master;
+
+            public RunningHeadEnd()
+            {
+                var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
+                Master = new MasterServiceStandIn(settings);
+                host = new ServiceHost(Master);
+                host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
+                host.Open();
+                Assert.True(HeadEndServer.Instance.initialize());
+            }
+
+            public void Dispose()
+            {
+                host.Close();
+            }
+        }
+
+        readonly MasterServiceStandIn master;
+        static readonly IPEndPoint DlmsListener = new IPEndPoint(IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
+
+        public MeterSideTests(RunningHeadEnd headEnd)
+        {
+            master = headEnd.Master;
+        }
+
+        static T WaitFor<T>(Func<T> found) where T : class
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                var result = found();
+                if (result != null)
+                    return result;
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Connects the meter and waits until the head-end holds it with the keys the master gave.
+        /// </summary>
+        BaseMeter Connected(DlmsMeterStandIn meter)
+        {
+            meter.Connect(DlmsListener);
+            return WaitFor(() =>
+            {
+                var held = ConnectedMeters.getByName(meter.Name);
+                return held != null && held.meterInfo.informationSetForMeter ? held : null;
+            });
+        }
+
+        [Fact]
+        public void AMeterDiallingTheListenerIsAssociatedReadAndRegisteredWithTheMaster()
+        {
+            using (var meter = new DlmsMeterStandIn("ABC1000100000001"))
+            {
+                var held = Connected(meter);
+
+                Assert.NotNull(held);
+                Assert.Equal(meter.Name, held.LogicalDeviceName.DeviceName);
+                Assert.True(master.Meters.ContainsKey(meter.Name));
+                Assert.Equal(new[] { "AARQ", "GET 1 00002A0000FF 2", "RLRQ" }, meter.Received);
+            }
+        }
+
+        [Fact]
+        public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds()
+        {
+            var level = ConfigurableConsts.associationLevel;
+            var ciphering = ConfigurableConsts.CipheringEnabled;
+            // LLS without ciphering: the stand-in answers plain APDUs, with no HLS challenge or AES-GCM
+            ConfigurableConsts.associationLevel = AssociationLevel.LOWLEVEL;
+            ConfigurableConsts.CipheringEnabled = false;
+            try
+            {
+                using (var meter = new DlmsMeterStandIn("ABC1000100000002"))
+                {
+                    meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
+                    Assert.NotNull(Connected(meter));
+
+                    var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
+                    var input = new HeadEndServiceParameter
+                    {
+                        RequestType = RequestTypeEnum.InternalSync,
+                        MetersReadings = new List<AmeterReadings>
+                        {
+                            new AmeterReadings
+                            {
+                                Meter = new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } },
+                                Readings = new List<Reading> { reading },
+                                ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
+                            },
+                        },
+                    };
+
+                    var result = await new AtomicService().GetMetersReadings(input, "<authentication-password>");
+
+                    var read = result.MetersReadings[0].Readings[0];
+                    File.WriteAllText("/tmp/meterside/diag.txt", Newtonsoft.Json.JsonConvert.SerializeObject(result, Newtonsoft.Json.Formatting.Indented) + "\n" + string.Join("\n", meter.Received)); // DIAG
+                    Assert.Equal(Data_Formats.Data.double_long_unsigned, read.ValueTLV.Type);
+                    Assert.Equal(1234567u, Convert.ToUInt32(read.ValueTLV.val));
+                    Assert.Contains("GET 3 0100010800FF 2", meter.Received);
+                }
+            }
+            finally
+            {
+                ConfigurableConsts.associationLevel = level;
+                ConfigurableConsts.CipheringEnabled = ciphering;
+            }
+        }
+
+        [Fact]
+        public void ADataNotificationOnTheNotificationPortReachesTheMasterAsAnEvent()
+        {
+            using (var meter = new DlmsMeterStandIn("ABC1000100000003"))
+            {
+                meter.SendDataNotification(new IPEndPoint(IPAddress.IPv6Loopback, (int)DataNotificationListenPorts.PortTFC), "0000190900FF", DlmsMeterStandIn.DoubleLongUnsigned(42));
+
+                var pushed = WaitFor(() => master.Events.ToArray().FirstOrDefault(e => e.meterName == meter.Name));
+
+                Assert.NotNull(pushed);
+                Assert.Equal("0000190900ff", pushed.eventOfMeter);
+                Assert.Contains("42", pushed.meterData);
+            }
+        }
+    }
+}
