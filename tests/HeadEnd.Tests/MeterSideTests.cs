@@ -23,33 +23,9 @@ namespace HeadEnd.Tests
     /// The meter side of the running head-end: a meter stand-in dials the DLMS listener and is
     /// registered with the master, is read through the service, and pushes a data notification.
     /// </summary>
-    public class MeterSideTests : IClassFixture<MeterSideTests.RunningHeadEnd>
+    [Collection(RunningHeadEnd.Collection)]
+    public class MeterSideTests
     {
-        /// <summary>
-        /// The master stand-in hosted in-process and the head-end started against it, as the
-        /// service starts it: listeners open on the App.config and Consts ports.
-        /// </summary>
-        public class RunningHeadEnd : IDisposable
-        {
-            readonly ServiceHost host;
-            public readonly MasterServiceStandIn Master;
-
-            public RunningHeadEnd()
-            {
-                var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
-                Master = new MasterServiceStandIn(settings);
-                host = new ServiceHost(Master);
-                host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
-                host.Open();
-                Assert.True(HeadEndServer.Instance.initialize());
-            }
-
-            public void Dispose()
-            {
-                host.Close();
-            }
-        }
-
         readonly MasterServiceStandIn master;
         static readonly IPEndPoint DlmsListener = new IPEndPoint(IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
 
@@ -130,7 +106,7 @@ namespace HeadEnd.Tests
                     var result = await new AtomicService().GetMetersReadings(input, "<authentication-password>");
 
                     var read = result.MetersReadings[0].Readings[0];
-                    File.WriteAllText("/tmp/meterside/diag.txt", Newtonsoft.Json.JsonConvert.SerializeObject(result, Newtonsoft.Json.Formatting.Indented) + "\n" + string.Join("\n", meter.Received)); // DIAG
+                    Assert.True(read.ValueTLV != null, string.Join("; ", (read.LatestReadingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment.errorString + q.AdditionalComment)));
                     Assert.Equal(Data_Formats.Data.double_long_unsigned, read.ValueTLV.Type);
                     Assert.Equal(1234567u, Convert.ToUInt32(read.ValueTLV.val));
                     Assert.Contains("GET 3 0100010800FF 2", meter.Received);

@@ -14,30 +14,57 @@ using Xunit;
 namespace HeadEnd.Tests
 {
     /// <summary>
+    /// The master stand-in hosted in-process and the head-end started against it, as the service
+    /// starts it: listeners open on the App.config and Consts ports. One for all the tests that need it.
+    /// </summary>
+    public class RunningHeadEnd : IDisposable
+    {
+        public const string Collection = "Running head-end";
+        readonly ServiceHost host;
+        public readonly MasterServiceStandIn Master;
+        public readonly bool Started;
+
+        public RunningHeadEnd()
+        {
+            var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
+            Master = new MasterServiceStandIn(settings);
+            host = new ServiceHost(Master);
+            host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
+            host.Open();
+            Started = HeadEndServer.Instance.initialize();
+        }
+
+        public void Dispose()
+        {
+            host.Close();
+        }
+    }
+
+    [CollectionDefinition(RunningHeadEnd.Collection)]
+    public class RunningHeadEndCollection : ICollectionFixture<RunningHeadEnd>
+    {
+    }
+
+    /// <summary>
     /// The start: the head-end's start chain against the master, and the service's WCF host answering a
     /// Task operation with its result.
     /// </summary>
+    [Collection(RunningHeadEnd.Collection)]
     public class StartTests
     {
+        readonly RunningHeadEnd headEnd;
+
+        public StartTests(RunningHeadEnd headEnd)
+        {
+            this.headEnd = headEnd;
+        }
+
         [Fact]
         public void StartChainGetsValuesFromTheMasterAndReachesAllEnginesStarted()
         {
-            var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
-            var master = new MasterServiceStandIn(settings);
-            var host = new ServiceHost(master);
-            host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
-            host.Open();
-            try
-            {
-                Assert.True(HeadEndServer.Instance.initialize());
-
-                Assert.IsType<AllEnginesStarted>(HeadEndServer.Instance.ServerState);
-                Assert.NotEmpty(master.HeadEnds);   // the head-end registered itself
-            }
-            finally
-            {
-                host.Close();
-            }
+            Assert.True(headEnd.Started);
+            Assert.IsType<AllEnginesStarted>(HeadEndServer.Instance.ServerState);
+            Assert.NotEmpty(headEnd.Master.HeadEnds);   // the head-end registered itself
         }
 
         static XElement Call(string operation, string body)

@@ -107,6 +107,8 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                     // A list-shaped reply is accepted here as well, and it is stored under the tag
                     // the meter actually sent.
                     case TAG.Get_Response_Normal:
+                    case TAG.Get_Response_Normal___Data:
+                    case TAG.Get_Response_Normal___Data_Access_Result:
                     case TAG.Get_Response_With_List:
                         {
                             ResponseAssignment(meterRequest, packet, packet.tag); 
@@ -116,6 +118,8 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                     // are pulled with get-next requests, and all of them are merged into one
                     // datablock response.
                     case TAG.Get_Response_With_Datablock:
+                    case TAG.Get_Response_With_DataBlock___raw_data:
+                    case TAG.Get_Response_With_DataBlock___data_access_result:
                         {
                             List<XDLMS_APDU> blocks = await GetBlocksRecursiveAsync(packet);
                             // The merge is given the request tag rather than the reply tag. The
@@ -153,6 +157,8 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                             return packet;
                         }
                     case TAG.Get_Response_With_Datablock:
+                    case TAG.Get_Response_With_DataBlock___raw_data:
+                    case TAG.Get_Response_With_DataBlock___data_access_result:
                         {
                             List<XDLMS_APDU> blocks = await GetBlocksRecursiveAsync(packet);
                             Get_Response_With_Datablock mergeBlocks = new Command.CommandReader().Combine_Get_Response_With_DataBlock(blocks, TAG.Get_Request_With_List);
@@ -608,11 +614,15 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                 switch (packet.tag)
                 {
                     case TAG.Get_Response_Normal:
+                    case TAG.Get_Response_Normal___Data:
+                    case TAG.Get_Response_Normal___Data_Access_Result:
                     case TAG.Get_Response_With_List:
                         {
                             ResponseAssignment(meterRequest, packet, packet.tag); return packet;
                         }
                     case TAG.Get_Response_With_Datablock:
+                    case TAG.Get_Response_With_DataBlock___raw_data:
+                    case TAG.Get_Response_With_DataBlock___data_access_result:
                         {
                             List<XDLMS_APDU> blocks =  GetBlocksRecursive(packet);
                             Get_Response_With_Datablock mergeBlocks = new Command.CommandReader().Combine_Get_Response_With_DataBlock(blocks, TAG.Get_Request_Normal);
@@ -647,6 +657,8 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
                             ResponseAssignment(meterRequest, packet, packet.tag); return packet;
                         }
                     case TAG.Get_Response_With_Datablock:
+                    case TAG.Get_Response_With_DataBlock___raw_data:
+                    case TAG.Get_Response_With_DataBlock___data_access_result:
                         {
                             List<XDLMS_APDU> blocks =  GetBlocksRecursive(packet);
                             Get_Response_With_Datablock mergeBlocks = new Command.CommandReader().Combine_Get_Response_With_DataBlock(blocks, TAG.Get_Request_With_List);
