@@ -32,8 +32,6 @@ namespace Contracts
         [EnumMember]
         ReadingSystem,
         [EnumMember]
-        CommunicationManager,
-        [EnumMember]
         ReceiveFromMeter,
         [EnumMember]
         xDlmsMeterError,

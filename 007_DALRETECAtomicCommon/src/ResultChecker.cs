@@ -12,7 +12,7 @@ namespace DALRETEC.Atomic.Common
         }
         /// <summary>
         /// No quality records counts as success; otherwise only the last one decides, and it must
-        /// come from the communication manager with comment SUCCESS in any case.
+        /// come from the reading system (the meter's answer) with comment SUCCESS in any case.
         /// </summary>
         public static bool SingleCheckSuccess(Reading reading)
         {
@@ -22,7 +22,7 @@ namespace DALRETEC.Atomic.Common
                     return true;
 
                 int lastReadingQuality = reading.LatestReadingQualities.Count;
-                if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.CommunicationManager
+                if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
                 && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == "SUCCESS")
                 {
                     return true;
@@ -49,7 +49,7 @@ namespace DALRETEC.Atomic.Common
                 if (readingQualities.Count != 1)
                     return false;
 
-                if (readingQualities[0].Source == SystemIdentifierCode.CommunicationManager
+                if (readingQualities[0].Source == SystemIdentifierCode.ReadingSystem
                 && readingQualities[0].Comment.errorString.ToUpper() == "SUCCESS")
                 {
                     return true;
@@ -70,17 +70,17 @@ namespace DALRETEC.Atomic.Common
         public static ReadingQualityResults SinglecheckResult(Reading reading)
         {
             int lastReadingQuality = reading.LatestReadingQualities.Count;
-            if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.CommunicationManager
+            if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
             && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == ReadingQualityResults.Success.ToString().ToUpper())
             {
                 return ReadingQualityResults.Success;
             }
-            else if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.CommunicationManager
+            else if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
             && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == ReadingQualityResults.Other_reason.ToString().ToUpper())
             {
                 return ReadingQualityResults.Other_reason;
             }
-            else if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.CommunicationManager
+            else if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
             && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == ReadingQualityResults.Temporary_failure.ToString().ToUpper())
             {
                 return ReadingQualityResults.Temporary_failure;

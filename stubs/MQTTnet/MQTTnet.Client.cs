@@ -174,6 +174,11 @@ namespace MQTTnet.Client
                     await SendAsync(Disconnect, new byte[0]);
                 }
             }
+            catch (IOException)
+            {
+                // The broker closes on DISCONNECT, and the receive loop may close the socket before
+                // the write completes.
+            }
             finally
             {
                 _tcpClient.Close();

@@ -1,4 +1,4 @@
-// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ, GET and RLRQ behind the DLMS wrapper from a value table, and pushes data notifications.
+// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ, GET, SET, ACTION and RLRQ behind the DLMS wrapper from a value table, and pushes data notifications.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,8 +13,8 @@ namespace StandIns
     /// <summary>
     /// A meter that connects to a head-end listener and answers what it receives: an AARQ with an
     /// accepting AARE, a GET with the value it holds for the requested class, OBIS and attribute,
-    /// an RLRQ with an RLRE. Its logical device name (class 1, 0.0.42.0.0.255, attribute 2) is held
-    /// from the start.
+    /// a SET by holding the value, an ACTION with success, an RLRQ with an RLRE. Its logical device
+    /// name (class 1, 0.0.42.0.0.255, attribute 2) is held from the start.
     /// </summary>
     public class DlmsMeterStandIn : IDisposable
     {
@@ -25,7 +25,8 @@ namespace StandIns
         public string Name { get; }
 
         /// <summary>
-        /// What the meter received, one line per APDU: "AARQ", "RLRQ", "GET class obis attribute".
+        /// What the meter received, one line per APDU: "AARQ", "RLRQ", "GET class obis attribute",
+        /// "SET class obis attribute", "ACTION class obis method parameter-hex".
         /// </summary>
         public List<string> Received { get; } = new List<string>();
 
@@ -49,6 +50,19 @@ namespace StandIns
             {
                 values[Key(classId, obis, attribute)] = data;
             }
+        }
+
+        /// <summary>
+        /// The A-XDR encoded value held for that attribute, or null.
+        /// </summary>
+        public byte[] Value(int classId, string obis, int attribute)
+        {
+            byte[] data;
+            lock (sync)
+            {
+                values.TryGetValue(Key(classId, obis, attribute), out data);
+            }
+            return data;
         }
 
         public static byte[] OctetString(byte[] bytes)
@@ -148,6 +162,10 @@ namespace StandIns
                     return new byte[] { 0x63, 0x03, 0x80, 0x01, 0x00 };
                 case 0xC0:
                     return GetResponse(apdu);
+                case 0xC1:
+                    return SetResponse(apdu);
+                case 0xC3:
+                    return ActionResponse(apdu);
                 default:
                     Record("unanswered " + apdu[0].ToString("X2"));
                     return null;
@@ -182,15 +200,38 @@ namespace StandIns
             string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
             int attribute = request[11];
             Record("GET " + Key(classId, obis, attribute));
-            byte[] data;
-            lock (sync)
-            {
-                values.TryGetValue(Key(classId, obis, attribute), out data);
-            }
+            var data = Value(classId, obis, attribute);
             var head = new byte[] { 0xC4, 0x01, request[2] };
             return data == null
                 ? head.Concat(new byte[] { 0x01, 0x04 }).ToArray()
                 : head.Concat(new byte[] { 0x00 }).Concat(data).ToArray();
+        }
+
+        /// <summary>
+        /// SET-request-normal without selective access: C1 01 invoke-id class(2) obis(6) attribute 00
+        /// data. Holds the data and answers success.
+        /// </summary>
+        private byte[] SetResponse(byte[] request)
+        {
+            int classId = request[3] * 256 + request[4];
+            string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
+            int attribute = request[11];
+            Record("SET " + Key(classId, obis, attribute));
+            Hold(classId, obis, attribute, request.Skip(13).ToArray());
+            return new byte[] { 0xC5, 0x01, request[2], 0x00 };
+        }
+
+        /// <summary>
+        /// ACTION-request-normal: C3 01 invoke-id class(2) obis(6) method, then 00 or 01 and the
+        /// parameter. Answers success without return parameters.
+        /// </summary>
+        private byte[] ActionResponse(byte[] request)
+        {
+            int classId = request[3] * 256 + request[4];
+            string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
+            string parameter = string.Concat(request.Skip(13).Select(b => b.ToString("X2")));
+            Record("ACTION " + Key(classId, obis, request[11]) + " " + parameter);
+            return new byte[] { 0xC7, 0x01, request[2], 0x00, 0x00 };
         }
 
         /// <summary>

@@ -61,10 +61,10 @@ namespace DALRETEC.Atomic.Servers.Dispatchers
                     if (!ServerManager.Instance.KillListener)
                     {
                         if(!ConfigurableConsts.PublicAssociationLogEnabled)
-                            ((DlmsCosemMeter)meter).muteLogs();
+                            (meter as DlmsCosemMeter)?.muteLogs();
 
                         await protocol.handleclient();
-                        ((DlmsCosemMeter)meter).unMuteLogs();
+                        (meter as DlmsCosemMeter)?.unMuteLogs();
                     }
                 }
                 catch (Exception)

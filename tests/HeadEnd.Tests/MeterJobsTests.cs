@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Contracts;
+using DALRETEC.Atomic.Common;
+using DALRETEC.Atomic.Common.LoggerService;
+using DALRETEC.Atomic.WinService;
+using Hes.Models;
+using Newtonsoft.Json.Linq;
+using RabbitMQ.Client;
+using StandIns;
+using Xunit;
+using static Contracts.ServiceEnums;
+using static DALRETEC.Atomic.Common.Consts;
+
+namespace HeadEnd.Tests
+{
+    /// <summary>
+    /// The meter jobs of the running head-end against a meter stand-in on the DLMS listener: SET and
+    /// ACTION through the service (sync, and async with the result on RabbitMQ), raw hex to the meter
+    /// and back, and the meter hex reaching the logger service.
+    /// </summary>
+    [Collection(RunningHeadEnd.Collection)]
+    public class MeterJobsTests
+    {
+        const string Pass = "<authentication-password>";
+        static readonly IPEndPoint DlmsListener = new IPEndPoint(IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
+
+        public MeterJobsTests(RunningHeadEnd headEnd)
+        {
+        }
+
+        static T WaitFor<T>(Func<T> found) where T : class
+        {
+            for (int i = 0; i < 300; i++)
+            {
+                var result = found();
+                if (result != null)
+                    return result;
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        static void Connect(DlmsMeterStandIn meter)
+        {
+            meter.Connect(DlmsListener);
+            Assert.NotNull(WaitFor(() =>
+            {
+                var held = ConnectedMeters.getByName(meter.Name);
+                return held != null && held.meterInfo.informationSetForMeter ? held : null;
+            }));
+        }
+
+        /// <summary>
+        /// Runs the job against a connected meter with LLS and no ciphering (the stand-in answers plain
+        /// APDUs), restoring the settings after.
+        /// </summary>
+        static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job)
+        {
+            var level = ConfigurableConsts.associationLevel;
+            var ciphering = ConfigurableConsts.CipheringEnabled;
+            ConfigurableConsts.associationLevel = AssociationLevel.LOWLEVEL;
+            ConfigurableConsts.CipheringEnabled = false;
+            try
+            {
+                using (var meter = new DlmsMeterStandIn(name))
+                {
+                    Connect(meter);
+                    await job(meter);
+                }
+            }
+            finally
+            {
+                ConfigurableConsts.associationLevel = level;
+                ConfigurableConsts.CipheringEnabled = ciphering;
+            }
+        }
+
+        static HeadEndServiceParameter Request(DlmsMeterStandIn meter, RequestTypeEnum requestType, ushort classId, string obis, sbyte index, string value)
+        {
+            return new HeadEndServiceParameter
+            {
+                RequestType = requestType,
+                MetersReadings = new List<AmeterReadings>
+                {
+                    new AmeterReadings
+                    {
+                        Meter = DlmsMeter(meter),
+                        Readings = new List<Reading> { new Reading { capture_Definition = new Capture_Definition { class_id = classId, logical_name = obis, attributeOrMethod_index = index }, Value = value } },
+                        ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
+                    },
+                },
+            };
+        }
+
+        static Meter DlmsMeter(DlmsMeterStandIn meter)
+        {
+            return new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } };
+        }
+
+        [Fact]
+        public async Task ASetThroughTheServiceWritesTheValueIntoTheMeter()
+        {
+            await WithPlainMeter("ABC1000100000011", async meter =>
+            {
+                var input = Request(meter, RequestTypeEnum.InternalSync, 3, "0100010800FF", 2, "<Simple Type=\"double_long_unsigned\"><Val>7654321</Val></Simple>");
+
+                var result = await new AtomicService().SetMetersReadings(input, Pass);
+
+                var written = result.MetersReadings[0].Readings[0];
+                Assert.Equal(DlmsMeterStandIn.DoubleLongUnsigned(7654321), meter.Value(3, "0100010800FF", 2));
+                Assert.Equal("success", written.LatestReadingQualities?.Last().Comment.errorString, StringComparer.OrdinalIgnoreCase);
+            });
+        }
+
+        [Fact]
+        public async Task AnActionThroughTheServiceReachesTheMeterAndSucceeds()
+        {
+            await WithPlainMeter("ABC1000100000012", async meter =>
+            {
+                // disconnect control, remote_disconnect with integer 0
+                var input = Request(meter, RequestTypeEnum.InternalSync, 70, "0000600300FF", 1, "<Simple Type=\"integer\"><Val>0</Val></Simple>");
+
+                var result = await new AtomicService().ActionMetersReadings(input, Pass);
+
+                var done = result.MetersReadings[0].Readings[0];
+                Assert.Contains("ACTION 70 0000600300FF 1 0F00", meter.Received);
+                Assert.Equal("success", done.LatestReadingQualities?.Last().Comment.errorString, StringComparer.OrdinalIgnoreCase);
+            });
+        }
+
+        [Fact]
+        public async Task AnAsyncActionIsAcknowledgedAtOnceAndItsResultReachesRabbitMq()
+        {
+            await WithPlainMeter("ABC1000100000013", async meter =>
+            {
+                var input = Request(meter, RequestTypeEnum.InternalAsync, 70, "0000600300FF", 2, "<Simple Type=\"integer\"><Val>0</Val></Simple>");
+
+                var ack = await new AtomicService().ActionMetersReadings(input, Pass);
+
+                Assert.Equal(ResponseTypeEnum.AsyncAcknoledge, ack.ResponseType);
+                long id = ack.MetersReadings[0].Readings[0].ReadingId;
+                // both async kinds of a DLMS meter are published by SendBackExternalAsyncsResults
+                var factory = new ConnectionFactory { HostName = "localhost", UserName = "guest", Password = "guest" };
+                using (var connection = factory.CreateConnection())
+                using (var channel = connection.CreateModel())
+                {
+                    var sent = WaitFor(() =>
+                    {
+                        BasicGetResult message;
+                        while ((message = channel.BasicGet("ASYNC_BASIC_RESPONSES", true)) != null)
+                        {
+                            var reading = JArray.Parse(Encoding.UTF8.GetString(message.Body.ToArray())).FirstOrDefault(r => (long)r["ReadingId"] == id);
+                            if (reading != null)
+                                return reading;
+                        }
+                        return null;
+                    });
+
+                    Assert.NotNull(sent);
+                    Assert.Contains("ACTION 70 0000600300FF 2 0F00", meter.Received);
+                    Assert.Equal("success", (string)sent["LatestReadingQualities"].Last["Comment"]["errorString"], StringComparer.OrdinalIgnoreCase);
+                }
+            });
+        }
+
+        [Fact]
+        public async Task HexSentThroughTheServiceReachesTheMeterAndItsAnswerComesBack()
+        {
+            await WithPlainMeter("ABC1000100000014", async meter =>
+            {
+                meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
+                // wrapper 0001, client wPort 0001, logical device 0001, then GET-request-normal
+                var input = new HeadEndHexInput
+                {
+                    RequestType = RequestTypeEnum.InternalSync,
+                    headEndHexes = new List<HeadEndHex> { new HeadEndHex { meter = DlmsMeter(meter), sendOrReceive = HeadEndHex.SendOrReceive.ReceiveAfterSend, sendBytesString = "000100010001000DC001C100030100010800FF0200" } },
+                };
+
+                var output = (await new AtomicService().SendReceiveHex(input, Pass)).Single();
+
+                Assert.True(output.totalSuccess, string.Join("; ", (output.readingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment?.errorString)));
+                Assert.Contains("GET 3 0100010800FF 2", meter.Received);
+                Assert.Equal("0001000100010009C401C100060012D687", output.receiveBytesString);
+            });
+        }
+
+        [Fact]
+        public async Task TheHexOfAMeterExchangeReachesTheLoggerService()
+        {
+            var logger = new LoggerServiceStandIn();
+            var host = new ServiceHost(logger);
+            host.AddServiceEndpoint(typeof(ILoggerService), new NetTcpBinding(SecurityMode.None), StandIns.Program.LoggerAddress);
+            host.Open();
+            try
+            {
+                // what the logger says when it comes up: the engine starts again if it gave up while no logger answered
+                Assert.True(new AtomicService().notifyBeltemex(FEP2BELTEMEX.eFep2BeltemexCommands.LOGGER_IS_UP, "127.0.0.1", Pass));
+                await WithPlainMeter("ABC1000100000015", async meter =>
+                {
+                    // the exchange of the dial-in association is not logged (PublicAssociationLogEnabled false): read the
+                    // logical device name through the service, whose answer carries the meter's name
+                    await new AtomicService().GetMetersReadings(Request(meter, RequestTypeEnum.InternalSync, 1, "00002A0000FF", 2, null), Pass);
+                    string nameHex = string.Concat(Encoding.ASCII.GetBytes(meter.Name).Select(b => b.ToString("X2")));
+
+                    var logged = WaitFor(() => logger.MeterHexes.ToList().FirstOrDefault(h => !h.ClientToServer && h.Hex.Replace(" ", "").ToUpperInvariant().Contains(nameHex)));
+
+                    Assert.NotNull(logged);
+                });
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+    }
+}
