@@ -96,6 +96,8 @@ namespace Contracts
         public enum Access_Selector
         {
             [EnumMember]
+            NO_ACCESS_SELECTOR = 0,
+            [EnumMember]
             RANGE_DESCRIPTOR = 1,
             [EnumMember]
             ENTRY_DESCRIPTOR = 2

@@ -30,6 +30,12 @@ namespace StandIns
         /// </summary>
         public List<string> Received { get; } = new List<string>();
 
+        /// <summary>
+        /// Called with each line added to Received, before the meter answers it, so what the meter
+        /// holds can follow what it was sent (e.g. the blocks an image transfer marks received).
+        /// </summary>
+        public Action<string> OnReceived { get; set; }
+
         public DlmsMeterStandIn(string name)
         {
             Name = name;
@@ -144,6 +150,7 @@ namespace StandIns
                 Received.Add(text);
             }
             Log(Name + " got " + text);
+            OnReceived?.Invoke(text);
         }
 
         /// <summary>
