@@ -13,6 +13,7 @@ using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
 using StandIns;
 using Xunit;
+using static HeadEnd.Tests.RunningHeadEnd;
 using static Contracts.ServiceEnums;
 using static DALRETEC.Atomic.Common.Consts;
 
@@ -25,56 +26,11 @@ namespace HeadEnd.Tests
     [Collection(RunningHeadEnd.Collection)]
     public class FeatureJobsTests
     {
-        const string Pass = "<authentication-password>";
-        static readonly IPEndPoint DlmsListener = new IPEndPoint(IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
-
         readonly MasterServiceStandIn master;
 
         public FeatureJobsTests(RunningHeadEnd headEnd)
         {
             master = headEnd.Master;
-        }
-
-        static T WaitFor<T>(Func<T> found) where T : class
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                var result = found();
-                if (result != null)
-                    return result;
-                Thread.Sleep(100);
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// Runs the job against a connected meter with LLS and no ciphering (the stand-in answers plain
-        /// APDUs), restoring the settings after.
-        /// </summary>
-        static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job)
-        {
-            var level = ConfigurableConsts.associationLevel;
-            var ciphering = ConfigurableConsts.CipheringEnabled;
-            ConfigurableConsts.associationLevel = AssociationLevel.LOWLEVEL;
-            ConfigurableConsts.CipheringEnabled = false;
-            try
-            {
-                using (var meter = new DlmsMeterStandIn(name))
-                {
-                    meter.Connect(DlmsListener);
-                    Assert.NotNull(WaitFor(() =>
-                    {
-                        var held = ConnectedMeters.getByName(meter.Name);
-                        return held != null && held.meterInfo.informationSetForMeter ? held : null;
-                    }));
-                    await job(meter);
-                }
-            }
-            finally
-            {
-                ConfigurableConsts.associationLevel = level;
-                ConfigurableConsts.CipheringEnabled = ciphering;
-            }
         }
 
         static Meter DlmsMeter(DlmsMeterStandIn meter)

@@ -15,6 +15,7 @@ using Newtonsoft.Json.Linq;
 using RabbitMQ.Client;
 using StandIns;
 using Xunit;
+using static HeadEnd.Tests.RunningHeadEnd;
 using static Contracts.ServiceEnums;
 using static DALRETEC.Atomic.Common.Consts;
 
@@ -28,58 +29,8 @@ namespace HeadEnd.Tests
     [Collection(RunningHeadEnd.Collection)]
     public class MeterJobsTests
     {
-        const string Pass = "<authentication-password>";
-        static readonly IPEndPoint DlmsListener = new IPEndPoint(IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
-
         public MeterJobsTests(RunningHeadEnd headEnd)
         {
-        }
-
-        static T WaitFor<T>(Func<T> found) where T : class
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                var result = found();
-                if (result != null)
-                    return result;
-                Thread.Sleep(100);
-            }
-            return null;
-        }
-
-        static void Connect(DlmsMeterStandIn meter)
-        {
-            meter.Connect(DlmsListener);
-            Assert.NotNull(WaitFor(() =>
-            {
-                var held = ConnectedMeters.getByName(meter.Name);
-                return held != null && held.meterInfo.informationSetForMeter ? held : null;
-            }));
-        }
-
-        /// <summary>
-        /// Runs the job against a connected meter with LLS and no ciphering (the stand-in answers plain
-        /// APDUs), restoring the settings after.
-        /// </summary>
-        static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job)
-        {
-            var level = ConfigurableConsts.associationLevel;
-            var ciphering = ConfigurableConsts.CipheringEnabled;
-            ConfigurableConsts.associationLevel = AssociationLevel.LOWLEVEL;
-            ConfigurableConsts.CipheringEnabled = false;
-            try
-            {
-                using (var meter = new DlmsMeterStandIn(name))
-                {
-                    Connect(meter);
-                    await job(meter);
-                }
-            }
-            finally
-            {
-                ConfigurableConsts.associationLevel = level;
-                ConfigurableConsts.CipheringEnabled = ciphering;
-            }
         }
 
         static HeadEndServiceParameter Request(DlmsMeterStandIn meter, RequestTypeEnum requestType, ushort classId, string obis, sbyte index, string value)

@@ -14,6 +14,7 @@ using DALRETEC.Atomic.WinService;
 using Hes.Models;
 using StandIns;
 using Xunit;
+using static HeadEnd.Tests.RunningHeadEnd;
 using static Contracts.ServiceEnums;
 using static DALRETEC.Atomic.Common.Consts;
 
@@ -27,36 +28,10 @@ namespace HeadEnd.Tests
     public class MeterSideTests
     {
         readonly MasterServiceStandIn master;
-        static readonly IPEndPoint DlmsListener = new IPEndPoint(IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
 
         public MeterSideTests(RunningHeadEnd headEnd)
         {
             master = headEnd.Master;
-        }
-
-        static T WaitFor<T>(Func<T> found) where T : class
-        {
-            for (int i = 0; i < 100; i++)
-            {
-                var result = found();
-                if (result != null)
-                    return result;
-                Thread.Sleep(100);
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// Connects the meter and waits until the head-end holds it with the keys the master gave.
-        /// </summary>
-        BaseMeter Connected(DlmsMeterStandIn meter)
-        {
-            meter.Connect(DlmsListener);
-            return WaitFor(() =>
-            {
-                var held = ConnectedMeters.getByName(meter.Name);
-                return held != null && held.meterInfo.informationSetForMeter ? held : null;
-            });
         }
 
         [Fact]
@@ -76,47 +51,33 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds()
         {
-            var level = ConfigurableConsts.associationLevel;
-            var ciphering = ConfigurableConsts.CipheringEnabled;
-            // LLS without ciphering: the stand-in answers plain APDUs, with no HLS challenge or AES-GCM
-            ConfigurableConsts.associationLevel = AssociationLevel.LOWLEVEL;
-            ConfigurableConsts.CipheringEnabled = false;
-            try
+            await WithPlainMeter("ABC1000100000002", async meter =>
             {
-                using (var meter = new DlmsMeterStandIn("ABC1000100000002"))
+                meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
+
+                var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
+                var input = new HeadEndServiceParameter
                 {
-                    meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
-                    Assert.NotNull(Connected(meter));
-
-                    var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
-                    var input = new HeadEndServiceParameter
+                    RequestType = RequestTypeEnum.InternalSync,
+                    MetersReadings = new List<AmeterReadings>
                     {
-                        RequestType = RequestTypeEnum.InternalSync,
-                        MetersReadings = new List<AmeterReadings>
+                        new AmeterReadings
                         {
-                            new AmeterReadings
-                            {
-                                Meter = new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } },
-                                Readings = new List<Reading> { reading },
-                                ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
-                            },
+                            Meter = new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } },
+                            Readings = new List<Reading> { reading },
+                            ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
                         },
-                    };
+                    },
+                };
 
-                    var result = await new AtomicService().GetMetersReadings(input, "<authentication-password>");
+                var result = await new AtomicService().GetMetersReadings(input, Pass);
 
-                    var read = result.MetersReadings[0].Readings[0];
-                    Assert.True(read.ValueTLV != null, string.Join("; ", (read.LatestReadingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment.errorString + q.AdditionalComment)));
-                    Assert.Equal(Data_Formats.Data.double_long_unsigned, read.ValueTLV.Type);
-                    Assert.Equal(1234567u, Convert.ToUInt32(read.ValueTLV.val));
-                    Assert.Contains("GET 3 0100010800FF 2", meter.Received);
-                }
-            }
-            finally
-            {
-                ConfigurableConsts.associationLevel = level;
-                ConfigurableConsts.CipheringEnabled = ciphering;
-            }
+                var read = result.MetersReadings[0].Readings[0];
+                Assert.True(read.ValueTLV != null, string.Join("; ", (read.LatestReadingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment.errorString + q.AdditionalComment)));
+                Assert.Equal(Data_Formats.Data.double_long_unsigned, read.ValueTLV.Type);
+                Assert.Equal(1234567u, Convert.ToUInt32(read.ValueTLV.val));
+                Assert.Contains("GET 3 0100010800FF 2", meter.Received);
+            });
         }
 
         [Fact]

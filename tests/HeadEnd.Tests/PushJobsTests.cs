@@ -22,6 +22,7 @@ using StandIns;
 using Velvovik.ApplicationLayer;
 using Velvovik.DataLink;
 using Xunit;
+using static HeadEnd.Tests.RunningHeadEnd;
 using static DALRETEC.Atomic.Common.Consts;
 
 namespace HeadEnd.Tests
@@ -33,24 +34,11 @@ namespace HeadEnd.Tests
     [Collection(RunningHeadEnd.Collection)]
     public class PushJobsTests
     {
-        const string Pass = "<authentication-password>";
         readonly MasterServiceStandIn master;
 
         public PushJobsTests(RunningHeadEnd headEnd)
         {
             master = headEnd.Master;
-        }
-
-        static T WaitFor<T>(Func<T> found, int tries = 100) where T : class
-        {
-            for (int i = 0; i < tries; i++)
-            {
-                var result = found();
-                if (result != null)
-                    return result;
-                Thread.Sleep(100);
-            }
-            return null;
         }
 
         MeterEvent EventOf(string meterName, int tries = 100)

@@ -3,6 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.ServiceModel;
+using System.Threading;
+using System.Threading.Tasks;
+using DALRETEC.Atomic.Common;
+using Hes.Models;
 using System.Xml.Linq;
 using DALRETEC.Atomic.BusinessLogic.HeadEndState.ServerStateChildren;
 using DALRETEC.Atomic.BusinessLogic.Server;
@@ -37,6 +41,59 @@ namespace HeadEnd.Tests
         public void Dispose()
         {
             host.Close();
+        }
+
+        public const string Pass = "<authentication-password>";
+        public static readonly IPEndPoint DlmsListener = new IPEndPoint(System.Net.IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
+
+        public static T WaitFor<T>(Func<T> found, int tries = 300) where T : class
+        {
+            for (int i = 0; i < tries; i++)
+            {
+                var result = found();
+                if (result != null)
+                    return result;
+                Thread.Sleep(100);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Connects the meter and waits until the head-end holds it with the keys the master gave.
+        /// </summary>
+        public static BaseMeter Connected(DlmsMeterStandIn meter)
+        {
+            meter.Connect(DlmsListener);
+            return WaitFor(() =>
+            {
+                var held = ConnectedMeters.getByName(meter.Name);
+                return held != null && held.meterInfo.informationSetForMeter ? held : null;
+            });
+        }
+
+        /// <summary>
+        /// Runs the job against a connected meter with LLS and no ciphering (the stand-in answers plain
+        /// APDUs, with no HLS challenge or AES-GCM), restoring the settings after.
+        /// </summary>
+        public static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job)
+        {
+            var level = ConfigurableConsts.associationLevel;
+            var ciphering = ConfigurableConsts.CipheringEnabled;
+            ConfigurableConsts.associationLevel = Consts.AssociationLevel.LOWLEVEL;
+            ConfigurableConsts.CipheringEnabled = false;
+            try
+            {
+                using (var meter = new DlmsMeterStandIn(name))
+                {
+                    Assert.NotNull(Connected(meter));
+                    await job(meter);
+                }
+            }
+            finally
+            {
+                ConfigurableConsts.associationLevel = level;
+                ConfigurableConsts.CipheringEnabled = ciphering;
+            }
         }
     }
 
