@@ -272,5 +272,31 @@ namespace HeadEnd.Tests
                 Assert.Equal(NewKey, Hex(ConnectedMeters.getByName(meter.Name).meterInfo.EK_GlobalUnicast.encryptionKey.ToArray()));
             });
         }
+
+        [Fact]
+        public async Task AClockSyncSetsTheMetersClockToNowInItsCalendar()
+        {
+            await WithPlainMeter("ABC1000100000026", async meter =>
+            {
+                var clock = new Reading { capture_Definition = new Capture_Definition { class_id = 8, logical_name = "0000010000FF", attributeOrMethod_index = 2 } };
+                var dlms3099 = DlmsMeter(meter);
+                dlms3099.meterConnectionInterface.ApplicationProtocol = ApplicationProtocol.DLMS_3099;
+                var input = new HeadEndServiceParameter
+                {
+                    RequestType = RequestTypeEnum.InternalSync,
+                    MetersReadings = new List<AmeterReadings>
+                    {
+                        new AmeterReadings { Meter = dlms3099, Readings = new List<Reading> { clock }, ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>() },
+                    },
+                };
+
+                await new AtomicService().ClockSync(input, Pass);
+
+                Assert.Contains("SET 8 0000010000FF 2", meter.Received);
+                var now = DateTime.Now;
+                // an octet-string date-time: year (high byte first), month, day of today
+                Assert.Equal("090C" + now.Year.ToString("X4") + now.Month.ToString("X2") + now.Day.ToString("X2"), Hex(meter.Value(8, "0000010000FF", 2)).Substring(0, 12));
+            });
+        }
     }
 }

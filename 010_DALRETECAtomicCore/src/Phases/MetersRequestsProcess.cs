@@ -52,8 +52,8 @@ namespace DALRETEC.Atomic.Core.Phases
         private static readonly object SyncRoot2 = new Object();
 
         /// <summary>
-        /// Maps a meter's application protocol to the state machine that speaks it. The three DLMS
-        /// transports share one machine. An unlisted protocol gets an UnknownStateMachine instead
+        /// Maps a meter's application protocol to the state machine that speaks it. The DLMS
+        /// transports and DLMS meter kinds share one machine. An unlisted protocol gets an UnknownStateMachine instead
         /// of throwing.
         /// </summary>
         public BaseStateMachine createStateMachine(ApplicationProtocol applicationProtocol)
@@ -63,6 +63,9 @@ namespace DALRETEC.Atomic.Core.Phases
                 case ApplicationProtocol.Dlms:
                 case ApplicationProtocol.DlmsOverTcpUdpIp:
                 case ApplicationProtocol.DlmsOverLoraServerIp:
+                case ApplicationProtocol.DLMS_3098:
+                case ApplicationProtocol.DLMS_3099:
+                case ApplicationProtocol.DLMS_4055:
                     return new DlmsStateMachine();
 
                 case ApplicationProtocol.Solrifen:
