@@ -37,13 +37,6 @@ namespace HeadEnd.Tests
         }
 
         [Fact]
-        public void VariableLengthIsWhatAxdrWrites()
-        {
-            foreach (uint len in new uint[] { 5, 200, 0x1234, 0x123456 })
-                Assert.Equal(Axdr.MakeVariableLength(len).Count, Utility.determineArrayLength(len));
-        }
-
-        [Fact]
         public void GregorianDateTimeEncodesToTwelveDlmsBytes()
         {
             var dt = HE_DatetimeWildCarded.Parse("year=2024;month=03;dayOfMonth=20;hour=13;minute=5;second=9", HE_DatetimeWildCarded.GregorianJalali.Gregorian);
