@@ -66,26 +66,28 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols
 
         public override async Task SendPacketAsync(APDU sendingPacket)
         {
-            List<byte> apduBytes = new CommandMaker(_meter).GetByteList(sendingPacket);
-            List<byte> wrapperBytes = _meter.Wrapper.toByteList((ushort)apduBytes.Count);
-            List<byte> sendingBytes = new List<byte>(wrapperBytes);
-            sendingBytes.AddRange(apduBytes);
+            List<byte> sendingBytes = framed(sendingPacket, out string hex);
             await sendBytesAsync(sendingBytes);
-            logSending(sendingPacket, sendingHex(wrapperBytes, apduBytes));
+            logSending(sendingPacket, hex);
         }
         public virtual void SendPacket(APDU sendingPacket)
         {
+            List<byte> sendingBytes = framed(sendingPacket, out string hex);
+            sendBytes(sendingBytes);
+            logSending(sendingPacket, hex);
+        }
+        /// <summary>
+        /// The meter's wrapper header followed by the packet's bytes; hex has the same layout as
+        /// received frames are logged in: wrapper | packet.
+        /// </summary>
+        private List<byte> framed(APDU sendingPacket, out string hex)
+        {
             List<byte> apduBytes = new CommandMaker(_meter).GetByteList(sendingPacket);
             List<byte> wrapperBytes = _meter.Wrapper.toByteList((ushort)apduBytes.Count);
+            hex = Utility.ConvertToHexStringWithout(wrapperBytes.ToArray()) + " | " + Utility.ConvertToHexStringWithout(apduBytes.ToArray());
             List<byte> sendingBytes = new List<byte>(wrapperBytes);
             sendingBytes.AddRange(apduBytes);
-            sendBytes(sendingBytes);
-            logSending(sendingPacket, sendingHex(wrapperBytes, apduBytes));
-        }
-        private string sendingHex(List<byte> wrapperBytes, List<byte> apduBytes)
-        {
-            // Same layout as received frames are logged in: wrapper | packet.
-            return Utility.ConvertToHexStringWithout(wrapperBytes.ToArray()) + " | " + Utility.ConvertToHexStringWithout(apduBytes.ToArray());
+            return sendingBytes;
         }
 
         #region wrapper
