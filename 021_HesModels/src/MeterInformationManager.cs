@@ -68,14 +68,13 @@ namespace Hes.Models
         {
             try
             {
-                // MasterKey and EK_GlobalBroadcast are tagged Unicast while EK_GlobalUnicast
-                // and AK_GlobalUnicast are tagged Broadcast; the Key_Set tag is passed as written
-                // here.
+                // The encryption keys carry the key set their security control byte names and the
+                // deciphering picks by.
                 meterInformationManager.MasterKey = meterInformation.MasterKey == null ? null : new GlobalKey(Key_Set.Unicast,
                     Utility.FillBytesByHexString(meterInformation.MasterKey));
-                meterInformationManager.EK_GlobalBroadcast = meterInformation.GlobalBroadcastEncryptionKey == null ? null : new GlobalKey(Key_Set.Unicast,
+                meterInformationManager.EK_GlobalBroadcast = meterInformation.GlobalBroadcastEncryptionKey == null ? null : new GlobalKey(Key_Set.Broadcast,
                     Utility.FillBytesByHexString(meterInformation.GlobalBroadcastEncryptionKey));
-                meterInformationManager.EK_GlobalUnicast = meterInformation.GlobalUnicastEncryptionKey == null ? null : new GlobalKey(Key_Set.Broadcast,
+                meterInformationManager.EK_GlobalUnicast = meterInformation.GlobalUnicastEncryptionKey == null ? null : new GlobalKey(Key_Set.Unicast,
                     Utility.FillBytesByHexString(meterInformation.GlobalUnicastEncryptionKey));
                 meterInformationManager.AK_GlobalUnicast = meterInformation.Authenticationkey == null ? null : new GlobalKey(Key_Set.Broadcast,
                      Utility.FillBytesByHexString(meterInformation.Authenticationkey));

@@ -1,4 +1,4 @@
-// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ, GET, SET, ACTION and RLRQ behind the DLMS wrapper from a value table, and pushes data notifications.
+// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ (LLS or HLS), GET, SET, ACTION and RLRQ, plain or glo-ciphered, behind the DLMS wrapper from a value table, and pushes data notifications.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,6 +7,10 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using Contracts;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Parameters;
 
 namespace StandIns
 {
@@ -14,7 +18,13 @@ namespace StandIns
     /// A meter that connects to a head-end listener and answers what it receives: an AARQ with an
     /// accepting AARE, a GET with the value it holds for the requested class, OBIS and attribute,
     /// a SET by holding the value, an ACTION with success, an RLRQ with an RLRE. Its logical device
-    /// name (class 1, 0.0.42.0.0.255, attribute 2) is held from the start.
+    /// name (class 1, 0.0.42.0.0.255, attribute 2) and its invocation counter (class 1,
+    /// 0.0.43.1.0.255, attribute 2) are held from the start.
+    /// An AARQ with the HLS mechanism MD5 (3) or GMAC (5) gets the meter's challenge, and the
+    /// head-end's reply_to_HLS_authentication (class 15, method 1) is checked against it. In the
+    /// ciphered context the initiate request and every GET, SET and ACTION come glo-ciphered with the
+    /// keys of standins.json (AES-GCM, IV of the sender's system title and invocation counter) and are
+    /// answered ciphered the same way, the counter counting up per ciphered answer.
     /// </summary>
     public class DlmsMeterStandIn : IDisposable
     {
@@ -36,10 +46,41 @@ namespace StandIns
         /// </summary>
         public Action<string> OnReceived { get; set; }
 
+        /// <summary>
+        /// The keys the meter ciphers and authenticates with; at first those standins.json gives the master.
+        /// </summary>
+        public MeterInformation Keys { get; set; }
+
+        // the association in progress: the client's system title and challenge, the HLS mechanism, this meter's challenge
+        private byte[] clientTitle;
+        private byte[] clientChallenge;
+        private byte[] challenge;
+        private int mechanism;
+
         public DlmsMeterStandIn(string name)
         {
             Name = name;
+            Keys = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json")).KeysOf(name);
             Hold(1, "00002A0000FF", 2, OctetString(Encoding.ASCII.GetBytes(name)));
+            Hold(1, "00002B0100FF", 2, DoubleLongUnsigned(0));
+        }
+
+        /// <summary>
+        /// The meter's system title, from its name: three manufacturer letters, the type number, then the
+        /// function type in the high nibble over the 28-bit serial.
+        /// </summary>
+        public byte[] SystemTitle
+        {
+            get
+            {
+                uint serial = uint.Parse(Name.Substring(8)) | uint.Parse(Name.Substring(6, 2)) << 28;
+                return Encoding.ASCII.GetBytes(Name.Substring(0, 3)).Concat(new[] { byte.Parse(Name.Substring(3, 3)) }).Concat(Big(serial)).ToArray();
+            }
+        }
+
+        private static byte[] Big(uint value)
+        {
+            return new[] { (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
         }
 
         private static string Key(int classId, string obis, int attribute)
@@ -78,7 +119,103 @@ namespace StandIns
 
         public static byte[] DoubleLongUnsigned(uint value)
         {
-            return new byte[] { 0x06, (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value };
+            return new byte[] { 0x06 }.Concat(Big(value)).ToArray();
+        }
+
+        private static byte[] Hex(string hex)
+        {
+            return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
+        }
+
+        /// <summary>
+        /// A-XDR length, and the index of what follows it.
+        /// </summary>
+        private static int Length(byte[] bytes, ref int index)
+        {
+            int length = bytes[index++];
+            if (length < 0x80)
+                return length;
+            int count = length & 0x7F;
+            length = 0;
+            while (count-- > 0)
+                length = length * 256 + bytes[index++];
+            return length;
+        }
+
+        private static byte[] WithLength(byte tag, byte[] content)
+        {
+            var length = content.Length < 0x80 ? new[] { (byte)content.Length } : new byte[] { 0x82, (byte)(content.Length >> 8), (byte)content.Length };
+            return new[] { tag }.Concat(length).Concat(content).ToArray();
+        }
+
+        /// <summary>
+        /// AES-GCM with a 12-byte tag: the ciphered text and tag, or (decrypting) the plain text;
+        /// a wrong tag throws.
+        /// </summary>
+        private static byte[] Gcm(bool encrypt, byte[] key, byte[] iv, byte[] aad, byte[] input)
+        {
+            var gcm = new GcmBlockCipher(new AesEngine());
+            gcm.Init(encrypt, new AeadParameters(new KeyParameter(key), 96, iv, aad));
+            var output = new byte[gcm.GetOutputSize(input.Length)];
+            gcm.DoFinal(output, gcm.ProcessBytes(input, 0, input.Length, output, 0));
+            return output;
+        }
+
+        /// <summary>
+        /// The security control byte's key set picks the unicast or broadcast key.
+        /// </summary>
+        private byte[] EncryptionKey(byte sc)
+        {
+            return Hex((sc & 0x40) == 0 ? Keys.GlobalUnicastEncryptionKey : Keys.GlobalBroadcastEncryptionKey);
+        }
+
+        /// <summary>
+        /// A glo-ciphered APDU (tag, length, security control, invocation counter, ciphered text and tag)
+        /// from the client, deciphered; the security control byte comes back in sc.
+        /// </summary>
+        private byte[] Decipher(byte[] apdu, out byte sc)
+        {
+            int index = 1;
+            int length = Length(apdu, ref index);
+            sc = apdu[index];
+            var iv = clientTitle.Concat(apdu.Skip(index + 1).Take(4)).ToArray();
+            return Gcm(false, EncryptionKey(sc), iv, new[] { sc }.Concat(Hex(Keys.Authenticationkey)).ToArray(), apdu.Skip(index + 5).Take(length - 5).ToArray());
+        }
+
+        /// <summary>
+        /// The plain APDU ciphered under the given tag with the meter's next invocation counter.
+        /// </summary>
+        private byte[] Cipher(byte tag, byte sc, byte[] plain)
+        {
+            var ic = Big(NextInvocationCounter());
+            var ciphered = Gcm(true, EncryptionKey(sc), SystemTitle.Concat(ic).ToArray(), new[] { sc }.Concat(Hex(Keys.Authenticationkey)).ToArray(), plain);
+            return WithLength(tag, new[] { sc }.Concat(ic).Concat(ciphered).ToArray());
+        }
+
+        private uint NextInvocationCounter()
+        {
+            lock (sync)
+            {
+                var ic = Value(1, "00002B0100FF", 2);
+                uint next = (uint)(ic[1] << 24 | ic[2] << 16 | ic[3] << 8 | ic[4]) + 1;
+                Hold(1, "00002B0100FF", 2, DoubleLongUnsigned(next));
+                return next;
+            }
+        }
+
+        /// <summary>
+        /// The HLS answer to a challenge: MD5 over the challenge and the password (mechanism 3), or
+        /// security control, invocation counter and GMAC over security control, authentication key and
+        /// challenge (mechanism 5), with the IV of the given system title and counter.
+        /// </summary>
+        private byte[] HlsAnswer(byte[] toAnswer, byte[] title, byte[] ic)
+        {
+            if (mechanism == 3)
+                using (var md5 = System.Security.Cryptography.MD5.Create())
+                    return md5.ComputeHash(toAnswer.Concat(Encoding.ASCII.GetBytes(Keys.LlsPassword)).ToArray());
+            var sc = new byte[] { 0x10 };
+            var gmac = Gcm(true, Hex(Keys.GlobalUnicastEncryptionKey), title.Concat(ic).ToArray(), sc.Concat(Hex(Keys.Authenticationkey)).Concat(toAnswer).ToArray(), new byte[0]);
+            return sc.Concat(ic).Concat(gmac).ToArray();
         }
 
         private static void Log(string text)
@@ -173,6 +310,23 @@ namespace StandIns
                     return SetResponse(apdu);
                 case 0xC3:
                     return ActionResponse(apdu);
+                case 0xC8:
+                case 0xC9:
+                case 0xCB:
+                    byte sc;
+                    byte[] plain;
+                    try
+                    {
+                        plain = Decipher(apdu, out sc);
+                    }
+                    catch (Org.BouncyCastle.Crypto.InvalidCipherTextException)
+                    {
+                        Record("undecipherable " + apdu[0].ToString("X2"));
+                        // exception-response: service not allowed, deciphering error
+                        return new byte[] { 0xD8, 0x01, 0x05 };
+                    }
+                    // glo-get, -set and -action responses are tagged four above their requests
+                    return Cipher((byte)(apdu[0] + 4), sc, Answer(plain));
                 default:
                     Record("unanswered " + apdu[0].ToString("X2"));
                     return null;
@@ -181,18 +335,75 @@ namespace StandIns
 
         /// <summary>
         /// Accepts with the application context the AARQ asked for, and an initiate response
-        /// granting GET, SET and ACTION with a 1024-byte PDU.
+        /// granting GET, SET and ACTION with a 1024-byte PDU. For HLS the AARE carries the meter's
+        /// system title and challenge and asks for authentication; in the ciphered context the
+        /// initiate response goes glo-ciphered, and an initiate request that cannot be deciphered
+        /// gets a permanent rejection.
         /// </summary>
-        private static byte[] Aare(byte[] aarq)
+        private byte[] Aare(byte[] aarq)
         {
             var context = new byte[0];
+            var userInformation = new byte[0];
+            mechanism = 0;
+            challenge = null;
             for (int i = 2; i < aarq.Length; i += 2 + aarq[i + 1])
-                if (aarq[i] == 0xA1)
-                    context = aarq.Skip(i).Take(2 + aarq[i + 1]).ToArray();
+            {
+                var content = aarq.Skip(i + 2).Take(aarq[i + 1]).ToArray();
+                switch (aarq[i])
+                {
+                    case 0xA1:
+                        context = aarq.Skip(i).Take(2 + aarq[i + 1]).ToArray();
+                        break;
+                    case 0x8B:
+                        mechanism = content.Last();
+                        break;
+                    case 0xA6:
+                        clientTitle = content.Skip(2).ToArray();
+                        break;
+                    case 0xAC:
+                        clientChallenge = content.Skip(2).ToArray();
+                        break;
+                    case 0xBE:
+                        userInformation = content.Skip(2).ToArray();
+                        break;
+                }
+            }
+            byte result = 0, diagnostic = 0;
+            byte sc = 0;
+            var initiateResponse = new byte[] { 0x08, 0x00, 0x06, 0x5F, 0x1F, 0x04, 0x00, 0x00, 0x18, 0x1F, 0x04, 0x00, 0x00, 0x07 };
+            if (userInformation.Length > 0 && userInformation[0] == 0x21)
+            {
+                try
+                {
+                    Decipher(userInformation, out sc);
+                }
+                catch (Org.BouncyCastle.Crypto.InvalidCipherTextException)
+                {
+                    // rejected-permanent, no reason given; confirmed-service-error: initiate error, other
+                    result = 1;
+                    diagnostic = 1;
+                    sc = 0;
+                    initiateResponse = new byte[] { 0x0E, 0x01, 0x06, 0x00 };
+                }
+            }
+            var title = new byte[0];
+            if (mechanism > 2 && result == 0)
+            {
+                challenge = new byte[16];
+                new Random().NextBytes(challenge);
+                // authentication-required, the meter's system title, its requirements, mechanism and challenge
+                diagnostic = 0x0E;
+                title = new byte[] { 0xA4, 0x0A, 0x04, 0x08 }.Concat(SystemTitle)
+                    .Concat(new byte[] { 0x88, 0x02, 0x07, 0x80, 0x89, 0x07, 0x60, 0x85, 0x74, 0x05, 0x08, 0x02, (byte)mechanism })
+                    .Concat(new byte[] { 0xAA, 0x12, 0x80, 0x10 }).Concat(challenge).ToArray();
+            }
+            if (sc != 0)
+                initiateResponse = Cipher(0x28, sc, initiateResponse);
             var body = context
-                .Concat(new byte[] { 0xA2, 0x03, 0x02, 0x01, 0x00 })                     // result accepted
-                .Concat(new byte[] { 0xA3, 0x05, 0xA1, 0x03, 0x02, 0x01, 0x00 })         // acse-service-user null
-                .Concat(new byte[] { 0xBE, 0x10, 0x04, 0x0E, 0x08, 0x00, 0x06, 0x5F, 0x1F, 0x04, 0x00, 0x00, 0x18, 0x1F, 0x04, 0x00, 0x00, 0x07 })
+                .Concat(new byte[] { 0xA2, 0x03, 0x02, 0x01, result })
+                .Concat(new byte[] { 0xA3, 0x05, 0xA1, 0x03, 0x02, 0x01, diagnostic })
+                .Concat(title)
+                .Concat(WithLength(0xBE, WithLength(0x04, initiateResponse)))
                 .ToArray();
             return new byte[] { 0x61, (byte)body.Length }.Concat(body).ToArray();
         }
@@ -236,9 +447,26 @@ namespace StandIns
         {
             int classId = request[3] * 256 + request[4];
             string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
+            if (classId == 15 && request[11] == 1 && challenge != null)
+                return ReplyToHls(request);
             string parameter = string.Concat(request.Skip(13).Select(b => b.ToString("X2")));
             Record("ACTION " + Key(classId, obis, request[11]) + " " + parameter);
             return new byte[] { 0xC7, 0x01, request[2], 0x00, 0x00 };
+        }
+
+        /// <summary>
+        /// reply_to_HLS_authentication, its parameter an octet-string f(StoC): when it answers the
+        /// meter's challenge, success with f(CtoS); else other-reason.
+        /// </summary>
+        private byte[] ReplyToHls(byte[] request)
+        {
+            var fStoC = request.Skip(15).ToArray();
+            bool authenticated = fStoC.SequenceEqual(HlsAnswer(challenge, clientTitle, fStoC.Skip(1).Take(4).ToArray()));
+            Record("HLS " + (authenticated ? "authenticated" : "refused"));
+            if (!authenticated)
+                return new byte[] { 0xC7, 0x01, request[2], 0xFA, 0x00 };
+            var fCtoS = HlsAnswer(clientChallenge, SystemTitle, Big(NextInvocationCounter()));
+            return new byte[] { 0xC7, 0x01, request[2], 0x00, 0x01, 0x00 }.Concat(OctetString(fCtoS)).ToArray();
         }
 
         /// <summary>

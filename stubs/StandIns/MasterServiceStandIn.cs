@@ -42,8 +42,8 @@ namespace StandIns
         /// </summary>
         private MeterInformation KeysFor(string meterName)
         {
-            MeterInformation keys;
-            if (!settings.MeterKeys.TryGetValue(meterName, out keys) && !settings.MeterKeys.TryGetValue("default", out keys))
+            var keys = settings.KeysOf(meterName);
+            if (keys == null)
                 throw new FaultException<MasterFault>(new MasterFault { Result = false, Message = "Unknown meter", Description = "No keys for " + meterName }, "Unknown meter " + meterName);
             return new MeterInformation
             {

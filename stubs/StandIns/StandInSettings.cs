@@ -19,6 +19,17 @@ namespace StandIns
         public Dictionary<string, MeterInformation> MeterKeys { get; set; }
 
         /// <summary>
+        /// The meter's own keys, else the "default" entry's, else null.
+        /// </summary>
+        public MeterInformation KeysOf(string meterName)
+        {
+            MeterInformation keys;
+            if (!MeterKeys.TryGetValue(meterName, out keys))
+                MeterKeys.TryGetValue("default", out keys);
+            return keys;
+        }
+
+        /// <summary>
         /// A null mqttBeltemexClient names this machine (its first IPv4 address, as the head-end
         /// finds its own), so the head-end running here starts the MQTT client.
         /// </summary>

@@ -82,7 +82,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task ATariffSetupWritesThePassiveCalendarIntoTheMeter()
         {
-            await WithPlainMeter("ABC1000100000021", async meter =>
+            await WithMeter("ABC1000100000021", async meter =>
             {
                 var tariff = new TariffParameter
                 {
@@ -117,7 +117,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task ReadCalenderReadsTheMetersActiveCalendar()
         {
-            await WithPlainMeter("ABC1000100000022", async meter =>
+            await WithMeter("ABC1000100000022", async meter =>
             {
                 meter.Hold(11, "00000B0000FF", 2, Bytes(SpecialDaysAxdr));
                 meter.Hold(20, "00000D0000FF", 2, Bytes("090443414C31"));
@@ -150,7 +150,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task ConnectDisconnectSwitchesTheMeterAtOnceOrByTheTfcCalendar()
         {
-            await WithPlainMeter("ABC1000100000023", async meter =>
+            await WithMeter("ABC1000100000023", async meter =>
             {
                 var disconnect = new ConnectDisconnectInput
                 {
@@ -192,7 +192,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AnImageTransferInitiatesSendsTheBlocksVerifiesAndActivates()
         {
-            await WithPlainMeter("ABC1000100000024", async meter =>
+            await WithMeter("ABC1000100000024", async meter =>
             {
                 const string Image = "00002C0000FF";
                 var image = Enumerable.Range(0, 40).Select(i => (byte)i).ToList();
@@ -238,7 +238,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AKeyTransferSendsTheKeyWrappedUnderTheMasterKey()
         {
-            await WithPlainMeter("ABC1000100000025", async meter =>
+            await WithMeter("ABC1000100000025", async meter =>
             {
                 var kek = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json")).MeterKeys["default"].MasterKey;
                 const string NewKey = "00112233445566778899AABBCCDDEEFF";
@@ -276,7 +276,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AClockSyncSetsTheMetersClockToNowInItsCalendar()
         {
-            await WithPlainMeter("ABC1000100000026", async meter =>
+            await WithMeter("ABC1000100000026", async meter =>
             {
                 var clock = new Reading { capture_Definition = new Capture_Definition { class_id = 8, logical_name = "0000010000FF", attributeOrMethod_index = 2 } };
                 var dlms3099 = DlmsMeter(meter);

@@ -58,7 +58,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task ASetThroughTheServiceWritesTheValueIntoTheMeter()
         {
-            await WithPlainMeter("ABC1000100000011", async meter =>
+            await WithMeter("ABC1000100000011", async meter =>
             {
                 var input = Request(meter, RequestTypeEnum.InternalSync, 3, "0100010800FF", 2, "<Simple Type=\"double_long_unsigned\"><Val>7654321</Val></Simple>");
 
@@ -73,7 +73,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AnActionThroughTheServiceReachesTheMeterAndSucceeds()
         {
-            await WithPlainMeter("ABC1000100000012", async meter =>
+            await WithMeter("ABC1000100000012", async meter =>
             {
                 // disconnect control, remote_disconnect with integer 0
                 var input = Request(meter, RequestTypeEnum.InternalSync, 70, "0000600300FF", 1, "<Simple Type=\"integer\"><Val>0</Val></Simple>");
@@ -89,7 +89,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AnAsyncActionIsAcknowledgedAtOnceAndItsResultReachesRabbitMq()
         {
-            await WithPlainMeter("ABC1000100000013", async meter =>
+            await WithMeter("ABC1000100000013", async meter =>
             {
                 var input = Request(meter, RequestTypeEnum.InternalAsync, 70, "0000600300FF", 2, "<Simple Type=\"integer\"><Val>0</Val></Simple>");
 
@@ -124,7 +124,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task HexSentThroughTheServiceReachesTheMeterAndItsAnswerComesBack()
         {
-            await WithPlainMeter("ABC1000100000014", async meter =>
+            await WithMeter("ABC1000100000014", async meter =>
             {
                 meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
                 // wrapper 0001, client wPort 0001, logical device 0001, then GET-request-normal
@@ -153,14 +153,12 @@ namespace HeadEnd.Tests
             {
                 // what the logger says when it comes up: the engine starts again if it gave up while no logger answered
                 Assert.True(new AtomicService().notifyBeltemex(FEP2BELTEMEX.eFep2BeltemexCommands.LOGGER_IS_UP, "127.0.0.1", Pass));
-                await WithPlainMeter("ABC1000100000015", async meter =>
+                await WithMeter("ABC1000100000015", async meter =>
                 {
-                    // the exchange of the dial-in association is not logged (PublicAssociationLogEnabled false): read the
-                    // logical device name through the service, whose answer carries the meter's name
+                    // read the logical device name through the service: the meter answers glo-ciphered
                     await new AtomicService().GetMetersReadings(Request(meter, RequestTypeEnum.InternalSync, 1, "00002A0000FF", 2, null), Pass);
-                    string nameHex = string.Concat(Encoding.ASCII.GetBytes(meter.Name).Select(b => b.ToString("X2")));
 
-                    var logged = WaitFor(() => logger.MeterHexes.ToList().FirstOrDefault(h => !h.ClientToServer && h.Hex.Replace(" ", "").ToUpperInvariant().Contains(nameHex)));
+                    var logged = WaitFor(() => logger.MeterHexes.ToList().FirstOrDefault(h => !h.ClientToServer && h.CosemLogicalDeviceName == meter.Name && h.ApduType == "glo_get_response"));
 
                     Assert.NotNull(logged);
                 });

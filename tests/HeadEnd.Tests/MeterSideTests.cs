@@ -48,35 +48,78 @@ namespace HeadEnd.Tests
             }
         }
 
+        /// <summary>
+        /// A GET of the meter's active energy register (3, 1.0.1.8.0.255, 2) through the service.
+        /// </summary>
+        static async Task<Reading> ReadEnergy(DlmsMeterStandIn meter)
+        {
+            var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
+            var input = new HeadEndServiceParameter
+            {
+                RequestType = RequestTypeEnum.InternalSync,
+                MetersReadings = new List<AmeterReadings>
+                {
+                    new AmeterReadings
+                    {
+                        Meter = new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } },
+                        Readings = new List<Reading> { reading },
+                        ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
+                    },
+                },
+            };
+            var result = await new AtomicService().GetMetersReadings(input, Pass);
+            return result.MetersReadings[0].Readings[0];
+        }
+
+        static string Qualities(Reading read)
+        {
+            return string.Join("; ", (read.LatestReadingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment.errorString + q.AdditionalComment));
+        }
+
         [Fact]
         public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds()
         {
-            await WithPlainMeter("ABC1000100000002", async meter =>
+            await WithMeter("ABC1000100000002", async meter =>
             {
                 meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
 
-                var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
-                var input = new HeadEndServiceParameter
-                {
-                    RequestType = RequestTypeEnum.InternalSync,
-                    MetersReadings = new List<AmeterReadings>
-                    {
-                        new AmeterReadings
-                        {
-                            Meter = new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } },
-                            Readings = new List<Reading> { reading },
-                            ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
-                        },
-                    },
-                };
+                var read = await ReadEnergy(meter);
 
-                var result = await new AtomicService().GetMetersReadings(input, Pass);
-
-                var read = result.MetersReadings[0].Readings[0];
-                Assert.True(read.ValueTLV != null, string.Join("; ", (read.LatestReadingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment.errorString + q.AdditionalComment)));
+                Assert.True(read.ValueTLV != null, Qualities(read));
                 Assert.Equal(Data_Formats.Data.double_long_unsigned, read.ValueTLV.Type);
                 Assert.Equal(1234567u, Convert.ToUInt32(read.ValueTLV.val));
+                // associated at HIGHLEVEL (MD5 for this maker), the GET glo-ciphered
+                Assert.Contains("HLS authenticated", meter.Received);
                 Assert.Contains("GET 3 0100010800FF 2", meter.Received);
+            });
+        }
+
+        [Fact]
+        public async Task MeterKindsPickedByNameAreAssociatedAndRead()
+        {
+            foreach (var name in new[] { "EAA1000100000021", "BSC1000100000022", "PRG1000100000023", "SAA1000100000024", "HXE1000100000025" })
+                await WithMeter(name, async meter =>
+                {
+                    meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(4321));
+
+                    var read = await ReadEnergy(meter);
+
+                    Assert.True(read.ValueTLV != null, name + ": " + Qualities(read));
+                    Assert.Equal(4321u, Convert.ToUInt32(read.ValueTLV.val));
+                });
+        }
+
+        [Fact]
+        public async Task AMeterWithAnotherKeyEndsInTheAssociationError()
+        {
+            await WithMeter("ABC1000100000031", async meter =>
+            {
+                meter.Keys = new MeterInformation { GlobalUnicastEncryptionKey = meter.Keys.GlobalUnicastEncryptionKey, Authenticationkey = "00112233445566778899AABBCCDDEEFF", LlsPassword = meter.Keys.LlsPassword };
+
+                var read = await ReadEnergy(meter);
+
+                Assert.Null(read.ValueTLV);
+                Assert.Contains("Association Rejected By The Meter", Qualities(read));
             });
         }
 

@@ -72,27 +72,14 @@ namespace HeadEnd.Tests
         }
 
         /// <summary>
-        /// Runs the job against a connected meter with LLS and no ciphering (the stand-in answers plain
-        /// APDUs, with no HLS challenge or AES-GCM), restoring the settings after.
+        /// Runs the job against a connected meter, with the settings as shipped.
         /// </summary>
-        public static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job)
+        public static async Task WithMeter(string name, Func<DlmsMeterStandIn, Task> job)
         {
-            var level = ConfigurableConsts.associationLevel;
-            var ciphering = ConfigurableConsts.CipheringEnabled;
-            ConfigurableConsts.associationLevel = Consts.AssociationLevel.LOWLEVEL;
-            ConfigurableConsts.CipheringEnabled = false;
-            try
+            using (var meter = new DlmsMeterStandIn(name))
             {
-                using (var meter = new DlmsMeterStandIn(name))
-                {
-                    Assert.NotNull(Connected(meter));
-                    await job(meter);
-                }
-            }
-            finally
-            {
-                ConfigurableConsts.associationLevel = level;
-                ConfigurableConsts.CipheringEnabled = ciphering;
+                Assert.NotNull(Connected(meter));
+                await job(meter);
             }
         }
     }
