@@ -11,8 +11,13 @@ namespace DALRETEC.Atomic.Common
             Success, Other_reason, Temporary_failure, Null,
         }
         /// <summary>
+        /// A device's answer: the reading system's for a DLMS meter; eHes or SolrifenVee, as the MQTT
+        /// models tag it, for a SOLRIFEN one.
+        /// </summary>
+        static bool fromDevice(ReadingQuality q) => q.Source == SystemIdentifierCode.ReadingSystem || q.Source == SystemIdentifierCode.eHes || q.Source == SystemIdentifierCode.SolrifenVee;
+        /// <summary>
         /// No quality records counts as success; otherwise only the last one decides, and it must
-        /// come from the reading system (the meter's answer) with comment SUCCESS in any case.
+        /// come from the device's answer with comment SUCCESS in any case.
         /// </summary>
         public static bool SingleCheckSuccess(Reading reading)
         {
@@ -22,7 +27,7 @@ namespace DALRETEC.Atomic.Common
                     return true;
 
                 int lastReadingQuality = reading.LatestReadingQualities.Count;
-                if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
+                if (fromDevice(reading.LatestReadingQualities[lastReadingQuality - 1])
                 && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == "SUCCESS")
                 {
                     return true;
@@ -49,7 +54,7 @@ namespace DALRETEC.Atomic.Common
                 if (readingQualities.Count != 1)
                     return false;
 
-                if (readingQualities[0].Source == SystemIdentifierCode.ReadingSystem
+                if (fromDevice(readingQualities[0])
                 && readingQualities[0].Comment.errorString.ToUpper() == "SUCCESS")
                 {
                     return true;
@@ -70,17 +75,17 @@ namespace DALRETEC.Atomic.Common
         public static ReadingQualityResults SinglecheckResult(Reading reading)
         {
             int lastReadingQuality = reading.LatestReadingQualities.Count;
-            if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
+            if (fromDevice(reading.LatestReadingQualities[lastReadingQuality - 1])
             && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == ReadingQualityResults.Success.ToString().ToUpper())
             {
                 return ReadingQualityResults.Success;
             }
-            else if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
+            else if (fromDevice(reading.LatestReadingQualities[lastReadingQuality - 1])
             && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == ReadingQualityResults.Other_reason.ToString().ToUpper())
             {
                 return ReadingQualityResults.Other_reason;
             }
-            else if (reading.LatestReadingQualities[lastReadingQuality - 1].Source == SystemIdentifierCode.ReadingSystem
+            else if (fromDevice(reading.LatestReadingQualities[lastReadingQuality - 1])
             && reading.LatestReadingQualities[lastReadingQuality - 1].Comment.errorString.ToUpper() == ReadingQualityResults.Temporary_failure.ToString().ToUpper())
             {
                 return ReadingQualityResults.Temporary_failure;
