@@ -32,6 +32,8 @@ namespace StandIns
             master.Open();
             logger.Open();
             rf.Open();
+            settings.SolrifenDcu.Start(settings.HeInitializationValues.mqttServer, settings.HeInitializationValues.mqttServerPort).Wait();
+            Log("stand-ins", "SOLRIFEN DCU " + settings.SolrifenDcu.Name + " on MQTT " + settings.HeInitializationValues.mqttServer + ":" + settings.HeInitializationValues.mqttServerPort);
             Log("stand-ins", "master " + MasterAddress + ", logger " + LoggerAddress + ", RF server " + RfAddress + " (Enter or Ctrl+C stops them)");
 
             // Without a console (started in the background) ReadLine returns at once; then wait until killed.

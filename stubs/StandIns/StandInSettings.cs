@@ -18,6 +18,8 @@ namespace StandIns
         /// </summary>
         public Dictionary<string, MeterInformation> MeterKeys { get; set; }
 
+        public SolrifenDcuStandIn SolrifenDcu { get; set; }
+
         /// <summary>
         /// A null mqttBeltemexClient names this machine (its first IPv4 address, as the head-end
         /// finds its own), so the head-end running here starts the MQTT client.

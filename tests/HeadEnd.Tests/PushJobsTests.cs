@@ -143,16 +143,6 @@ namespace HeadEnd.Tests
             }
         }
 
-        /// <summary>
-        /// A health status with every field set, as HealthStatus requires; TimeStamp in Unix seconds.
-        /// </summary>
-        static string HealthStatusJson(string clientId)
-        {
-            return JsonConvert.SerializeObject(typeof(HealthStatus).GetProperties().Where(p => p.PropertyType == typeof(string)).ToDictionary(
-                p => p.GetCustomAttribute<JsonPropertyAttribute>()?.PropertyName ?? p.Name,
-                p => p.Name == "ClientID" ? clientId : p.Name == "TimeStamp" ? "1700000000" : "OK"));
-        }
-
         [Fact]
         public async Task SolrifenMqttDataAndHealthStatusPushesReachTheMasterAsEvents()
         {
@@ -163,7 +153,7 @@ namespace HeadEnd.Tests
             });
 
             var pushedData = await Pushed("A1B2C3D4", "data", data, "SRF4000000000001");
-            var pushedHealth = await Pushed("A1B2C3D4", "health_status", HealthStatusJson("SRF4000000000002"), "SRF4000000000002");
+            var pushedHealth = await Pushed("A1B2C3D4", "health_status", SolrifenDcuStandIn.HealthStatusJson("SRF4000000000002"), "SRF4000000000002");
 
             Assert.NotNull(pushedData);
             Assert.Equal(MeterEvent.TransportServiceType.MQTT, pushedData.transportServiceType);
@@ -232,7 +222,7 @@ namespace HeadEnd.Tests
             await taker.connectAsync(values.mqttServer, values.mqttServerPort, "Pushes For Beltemex", true);
             await taker.disconnectAsync();
             Assert.True(service.notifyBeltemex(FEP2BELTEMEX.eFep2BeltemexCommands.MQTT_SERVER_IS_UP, "", Pass));
-            Assert.NotNull(await Pushed("A1B2C3D4", "health_status", HealthStatusJson("SRF4000000000003"), "SRF4000000000003"));
+            Assert.NotNull(await Pushed("A1B2C3D4", "health_status", SolrifenDcuStandIn.HealthStatusJson("SRF4000000000003"), "SRF4000000000003"));
 
             // new settings are saved to the service's config file (Mono's RefreshSection does not
             // reload appSettings, so there ConfigurableConsts keeps its values until a restart)
