@@ -18,6 +18,8 @@ namespace StandIns
         /// </summary>
         public Dictionary<string, MeterInformation> MeterKeys { get; set; }
 
+        public SolrifenDcuStandIn SolrifenDcu { get; set; }
+
         /// <summary>
         /// The meter's own keys, else the "default" entry's, else null.
         /// </summary>
