@@ -298,5 +298,24 @@ namespace HeadEnd.Tests
                 Assert.Equal("090C" + now.Year.ToString("X4") + now.Month.ToString("X2") + now.Day.ToString("X2"), Hex(meter.Value(8, "0000010000FF", 2)).Substring(0, 12));
             });
         }
+
+        [Fact]
+        public async Task SetServerIpWritesTheAutoConnectDestinationOfEachConnectedMeter()
+        {
+            await WithPlainMeter("ABC1000100000027", first => WithPlainMeter("ABC1000100000028", async second =>
+            {
+                var absent = new Meter { Name = "ABC1000100000029", MeterTrackingCode = 9, meterConnectionInterface = DlmsMeter(first).meterConnectionInterface };
+                var input = new IpPortInput { meters = new List<Meter> { DlmsMeter(first), DlmsMeter(second), absent }, Ip = "10.1.2.3", Port = "4059", syncAsync = MdmRequestSyncAsyncType.Sync };
+
+                var result = await new AtomicService().SetServerIpHexMeterDevices(input, Pass);
+
+                Assert.All(result.IpPortResultDetails, d => Assert.Equal(result.RequestId, d.RequestId));
+                Assert.Equal(new[] { true, true, false }, result.IpPortResultDetails.Select(d => d.IsSuccessful));
+                Assert.Equal(9, result.IpPortResultDetails[2].MeterTrackingCode);
+                // auto connect 0.0.2.1.0.255 destination_list: array of one octet-string "10.1.2.3:4059"
+                foreach (var meter in new[] { first, second })
+                    Assert.Equal("0101090D31302E312E322E333A34303539", Hex(meter.Value(29, "0000020100FF", 6)));
+            }));
+        }
     }
 }

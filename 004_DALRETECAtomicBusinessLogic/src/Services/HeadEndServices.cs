@@ -424,9 +424,39 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
 
             return res;
         }
-        public static Task<IpPortResults> SetServerIpHexMeterDevices(IpPortInput ipPortInput)
+        /// <summary>
+        /// Writes the server's "Ip:Port" as the one destination of each meter's auto connect object.
+        /// Like ConfigDevices, the input takes the returned RequestId, and an asynchronous request
+        /// returns at once with no details while the writes go on.
+        /// </summary>
+        public static async Task<IpPortResults> SetServerIpHexMeterDevices(IpPortInput ipPortInput)
         {
-            return null;
+            ipPortInput.guidInput = Guid.NewGuid();
+            IpPortResults res = new IpPortResults { RequestId = ipPortInput.guidInput };
+            var writes = Task.WhenAll(ipPortInput.meters.Select(m => Task.Run(() => SetServerIp(m, ipPortInput))));
+            if (ipPortInput.syncAsync != MdmRequestSyncAsyncType.Async)
+                res.IpPortResultDetails = (await writes).ToList();
+            return res;
+        }
+
+        private static async Task<IpPortResultDetail> SetServerIp(Meter meter, IpPortInput ipPortInput)
+        {
+            var detail = new IpPortResultDetail { RequestId = ipPortInput.guidInput, MeterTrackingCode = meter.MeterTrackingCode };
+            try
+            {
+                var list = MeterObjectsInformation.AUTO_CONNECT_DestinationList;
+                string destination = ipPortInput.Ip + ":" + ipPortInput.Port;
+                TLV destinations = new TLV(Data_Formats.Data.array, 1, new[] { new TLV(Data_Formats.Data.octet_string, (uint)destination.Length, destination, TLV.ReadingType_HE_MDM.Ascii) });
+                Reading reading = await BasicServices.SingleGetSetAction(meter, new Reading { capture_Definition = new Capture_Definition { class_id = list.class_id, logical_name = list.instance_id, attributeOrMethod_index = list.attribute_id }, ValueTLV = destinations }, BasicServices.GetSetAction.Set);
+                detail.IsSuccessful = ResultChecker.SingleCheckSuccess(reading);
+                detail.Message = string.Join(" ", reading.LatestReadingQualities.Select(q => q.Comment?.errorString));
+            }
+            catch (Exception ex)
+            {
+                detail.Message = ex.Message;
+            }
+            detail.ResponseToMdmDateTime = DateTime.Now;
+            return detail;
         }
     }
 
