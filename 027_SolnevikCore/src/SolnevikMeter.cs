@@ -15,6 +15,7 @@ using Dlt645;
 using Velvovik.DataLink;
 using DALRETEC.Atomic.Common;
 using Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwardingChildren;
+using Velvovik.ApplicationLayer.Components.DataUnitFrames.DataFrameDataForwardingChildren.Components;
 using static Velvovik.ApplicationLayer.ApplicationLayerFrame;
 
 namespace Solnevik.Core
@@ -137,7 +138,11 @@ namespace Solnevik.Core
                 {
                     response = await getDataForwardingPacket(toSendReading);
                     if (response != null)
-                        responseIdentifier = ((F1TransparentForwarding)response.dataFrameDataForwarding).transparentForwardingOfContent.dataIdentificationStr;
+                    {
+                        var content = ((F1TransparentForwarding)response.dataFrameDataForwarding).transparentForwardingOfContent;
+                        // An abnormal response carries no data identification; it answers this request.
+                        responseIdentifier = content.slaveResponse == F1TransparentForwardingContent.SlaveResponse.SlaveAbnormalResponse ? requestIdentifier : content.dataIdentificationStr;
+                    }
                 }
                 while ((response != null) && tryOnSend < RETRY_ON_SEND && responseIdentifier != requestIdentifier);
             }

@@ -16,6 +16,11 @@ namespace StandIns
 
         public static void Main(string[] args)
         {
+            if (args.Length > 2 && args[0] == "water-meter")
+            {
+                SolnevikWaterMeterStandIn.Run(args);
+                return;
+            }
             var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
 
             var largeHttp = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
