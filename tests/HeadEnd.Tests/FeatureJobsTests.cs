@@ -302,7 +302,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task SetServerIpWritesTheAutoConnectDestinationOfEachConnectedMeter()
         {
-            await WithPlainMeter("ABC1000100000027", first => WithPlainMeter("ABC1000100000028", async second =>
+            await WithMeter("ABC1000100000027", first => WithMeter("ABC1000100000028", async second =>
             {
                 var absent = new Meter { Name = "ABC1000100000029", MeterTrackingCode = 9, meterConnectionInterface = DlmsMeter(first).meterConnectionInterface };
                 var input = new IpPortInput { meters = new List<Meter> { DlmsMeter(first), DlmsMeter(second), absent }, Ip = "10.1.2.3", Port = "4059", syncAsync = MdmRequestSyncAsyncType.Sync };
