@@ -50,7 +50,13 @@ namespace Contracts
             /// </summary>
             JalaliClockSync = 253,
             GregorgianClockSync = 254,
-            PersianDate_time = 35 //0x23
+            PersianDate_time = 35, //0x23
+            // non-DLMS codes, outside the DLMS type codes
+            NON_DLMS_SEND = 248,
+            NON_DLMS_RECEIVE = 249,
+            FORMAT_SEND = 250,
+            FORMAT_RECEIVE = 251,
+            ERROR = 252
             
 
         }

@@ -313,6 +313,17 @@ namespace ParsersAndDecoders
                         break;//1B
 
 
+                    //non dlms ds
+                    case Data.NON_DLMS_SEND:
+                        break;
+                    case Data.NON_DLMS_RECEIVE:
+                        break;
+                    case Data.FORMAT_SEND:
+                        break;
+                    case Data.FORMAT_RECEIVE:
+                        break;
+                    case Data.ERROR:
+                        break;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }

@@ -47,15 +47,15 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
 
                 #region Cosem Class
 
-                case TAG.GetResponseWithList:
+                case TAG.Get_Response_With_List:
                     // The casts rely on the tag matching the runtime type. A mismatched pair
                     // throws InvalidCastException.
                     return makeTreeNode((Get_Response_With_List)apduStruct);
 
-                case TAG.GetResponseNOrmalDataAccessResult:
+                case TAG.Get_Response_Normal___Data_Access_Result:
                     return makeTreeNode((Get_Response_Normal___Data_Access_Result)apduStruct);
 
-                case TAG.GetResponseNormalData:
+                case TAG.Get_Response_Normal___Data:
                     return makeTreeNode((Get_Response_Normal___Data)apduStruct);
 
                 case TAG.Unconfirmed_Write_Request:
@@ -70,16 +70,16 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
                 case TAG.Unconfirmed_Write_CFF_Request:
                     break;
 
-                case TAG.GetResponseWithDataBlock:
+                case TAG.Get_Response_With_DataBlock___raw_data:
                     return makeTreeNode((Get_Response_With_DataBlock___raw_data)apduStruct);
 
-                case TAG.SetRequestWithDataBlock:
+                case TAG.Set_Request_With_DataBlock:
                     break;
 
-                case TAG.SetResponseNormal:
+                case TAG.Set_Response_Normal:
                     return makeDataNode((Set_Response_Normal)apduStruct);
 
-                case TAG.SetResponseNormalBlock:
+                case TAG.Set_Response_Datablock:
                     break;
 
                 case TAG.EventNotification_4200:
@@ -162,7 +162,7 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
             {
                 node1.nodes.Add(new HETreeNode(("Item" + i.ToString())));
                 node1.nodes.Add(new HETreeNode(makeNode(apduGetResponseWithList.results[i])));
-                if (apduGetResponseWithList.results[i] == Contracts.Enums.Get_Data_Result.RESPONSE_DATA)
+                if (apduGetResponseWithList.results[i] == Contracts.Enums.Get_Data_Result.DATA)
                 {
                     node1.nodes.Add(new HETreeNode(makeNode(apduGetResponseWithList.dataTlvs[j].data)));
                     if (apduGetResponseWithList.dataTlvs[j].tlv != null)
@@ -249,7 +249,7 @@ namespace DALRETEC.Atomic.BusinessLogic.Services
                 {
                     node1.nodes.Add(new HETreeNode(("Item" + i.ToString())));
                     node1.nodes.Add(new HETreeNode(makeNode(apduGetResponseWithDataBlock__RawData.results[i])));
-                    if (apduGetResponseWithDataBlock__RawData.results[i] == Contracts.Enums.Get_Data_Result.RESPONSE_DATA)
+                    if (apduGetResponseWithDataBlock__RawData.results[i] == Contracts.Enums.Get_Data_Result.DATA)
                     {
                         node1.nodes.Add(new HETreeNode(makeNode(apduGetResponseWithDataBlock__RawData.dataTlvs[j].data)));
                         if (apduGetResponseWithDataBlock__RawData.dataTlvs[j].tlv!=null)
