@@ -79,25 +79,31 @@ namespace HeadEnd.Tests
             };
         }
 
+        /// <summary>
+        /// Calendar CAL1 with special day 1, season S1, week W1 and day 1, activated at 2030-01-01.
+        /// </summary>
+        static TariffParameter Tariff(DlmsMeterStandIn meter)
+        {
+            return new TariffParameter
+            {
+                Meters = new List<Meter> { DlmsMeter(meter) },
+                RequestId = Guid.NewGuid(),
+                CalendarName = "CAL1",
+                SpecialDays = new List<SpecialDayDTO> { new SpecialDayDTO { AffectedDate = "Year=FF;Month=12;DayOfMonth=25;DayOfWeek=FF", DayCode = 2 } },
+                Seasons = Seasons,
+                Weeks = Weeks,
+                Days = Days("06:00:00", "22:00:00"),
+                ActivationTime = "Year=2030;Month=1;DayOfMonth=1;Hour=0;Minute=0;Second=0",
+                syncAsync = MdmRequestSyncAsyncType.Sync,
+            };
+        }
+
         [Fact]
         public async Task ATariffSetupWritesThePassiveCalendarIntoTheMeter()
         {
             await WithPlainMeter("ABC1000100000021", async meter =>
             {
-                var tariff = new TariffParameter
-                {
-                    Meters = new List<Meter> { DlmsMeter(meter) },
-                    RequestId = Guid.NewGuid(),
-                    CalendarName = "CAL1",
-                    SpecialDays = new List<SpecialDayDTO> { new SpecialDayDTO { AffectedDate = "Year=FF;Month=12;DayOfMonth=25;DayOfWeek=FF", DayCode = 2 } },
-                    Seasons = Seasons,
-                    Weeks = Weeks,
-                    Days = Days("06:00:00", "22:00:00"),
-                    ActivationTime = "Year=2030;Month=1;DayOfMonth=1;Hour=0;Minute=0;Second=0",
-                    syncAsync = MdmRequestSyncAsyncType.Sync,
-                };
-
-                var result = await new AtomicService().TariffSetup(tariff, Pass);
+                var result = await new AtomicService().TariffSetup(Tariff(meter), Pass);
 
                 var detail = result.TariffResultDetails.Single();
                 Assert.True(detail.IsSuccessful, detail.Message?.errorString);
@@ -144,6 +150,20 @@ namespace HeadEnd.Tests
                 Assert.Equal(1, day.day_id);
                 Assert.Equal(new ushort[] { 1, 2 }, day.day_schedule.Select(a => a.script_selector));
                 Assert.Equal(2, output.scriptTableAndTariffNames.scripts.Count);
+            });
+        }
+
+        [Fact]
+        public async Task APassiveReadCalenderReadsTheScriptsATariffSetupWrote()
+        {
+            await WithPlainMeter("ABC1000100000027", async meter =>
+            {
+                Assert.True((await new AtomicService().TariffSetup(Tariff(meter), Pass)).TariffResultDetails.Single().IsSuccessful);
+
+                var output = (await new AtomicService().ReadCalender(MeterTariffOutput.ActiveOrPassive.Passive, new List<Meter> { DlmsMeter(meter) }, Pass)).Single();
+
+                Assert.Contains("GET 9 00000A0164FF 2", meter.Received);
+                Assert.Equal(new ushort[] { 1, 2 }, output.scriptTableAndTariffNames.scripts.Select(s => s.script_identifier));
             });
         }
 

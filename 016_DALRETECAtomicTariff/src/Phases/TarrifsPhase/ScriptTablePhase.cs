@@ -280,14 +280,12 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         logical_name = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_ACTIVE_SCRIPTS.instance_id
                     };
                     break;
-                // Both cases point at the active scripts object, so a passive read returns the
-                // same data as an active read.
                 case MeterTariffOutput.ActiveOrPassive.Passive:
                     capture_definition = new Capture_Definition()
                     {
-                        class_id = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_ACTIVE_SCRIPTS.class_id,
-                        attributeOrMethod_index = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_ACTIVE_SCRIPTS.attribute_id,
-                        logical_name = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_ACTIVE_SCRIPTS.instance_id
+                        class_id = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_PASSIVE_SCRIPTS.class_id,
+                        attributeOrMethod_index = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_PASSIVE_SCRIPTS.attribute_id,
+                        logical_name = MeterObjectsInformation.COSEM_TARIFFICATION_SCRIPT_TABLE_PASSIVE_SCRIPTS.instance_id
                     };
                     break;
             }
