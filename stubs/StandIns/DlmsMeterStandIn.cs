@@ -291,6 +291,16 @@ namespace StandIns
         }
 
         /// <summary>
+        /// The answer to one wrapped frame (as the RF server passes it on), wrapped back from the
+        /// wPort it was sent to, or null.
+        /// </summary>
+        public byte[] AnswerFrame(byte[] frame)
+        {
+            var answer = Answer(frame.Skip(8).ToArray());
+            return answer == null ? null : Wrap(frame[4] * 256 + frame[5], frame[2] * 256 + frame[3], answer);
+        }
+
+        /// <summary>
         /// The answer to one APDU by its tag, or null for an APDU the meter does not answer.
         /// </summary>
         private byte[] Answer(byte[] apdu)

@@ -27,11 +27,12 @@ namespace StandIns
             largeHttp.ReaderQuotas.MaxArrayLength = int.MaxValue;
             largeHttp.ReaderQuotas.MaxStringContentLength = int.MaxValue;
 
-            var master = new ServiceHost(new MasterServiceStandIn(settings));
+            var masterStandIn = new MasterServiceStandIn(settings);
+            var master = new ServiceHost(masterStandIn);
             master.AddServiceEndpoint(typeof(IMasterService), largeHttp, MasterAddress);
             var logger = new ServiceHost(new LoggerServiceStandIn());
             logger.AddServiceEndpoint(typeof(ILoggerService), new NetTcpBinding(SecurityMode.None), LoggerAddress);
-            var rf = new ServiceHost(new RfServiceStandIn());
+            var rf = new ServiceHost(new RfServiceStandIn(masterStandIn));
             rf.AddServiceEndpoint(typeof(IHeadEndService), largeHttp, RfAddress);
 
             master.Open();

@@ -1,24 +1,60 @@
-// Stand-in for the RF server (RfService.IHeadEndService): keeps the packets the head-end sends per RF device and reports them back; no RF meters stand behind it.
+// Stand-in for the RF server (RfService.IHeadEndService): passes each packet the head-end sends to the DLMS meter stand-in behind its RF device and hands back that meter's answer; no RF radio logic.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
+using Contracts;
 using DALRETEC.Atomic.Common.RfService;
+using DALRETEC.Atomic.Common.Specifications.Base.Meter;
 
 namespace StandIns
 {
     /// <summary>
-    /// SendRequest records the packet for its device; RecieveResponses returns that record. With no
-    /// meter behind the stand-in, MainPacket (the meter's answer) stays empty, which the head-end
-    /// reads as a silent meter.
+    /// Behind each device address stands a DlmsMeterStandIn for the meter registered with the master
+    /// whose logical device name gives that address (RfDeviceId), made at its first packet.
+    /// SendRequest records the packet (a wrapped APDU) for its device with the meter's answer as
+    /// MainPacket; RecieveResponses returns that record. Without a meter, or for a packet the meter
+    /// does not answer, MainPacket stays empty, which the head-end reads as a silent meter.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     public class RfServiceStandIn : IHeadEndService
     {
         private readonly object sync = new object();
+        private readonly MasterServiceStandIn master;
         private long lastId;
 
         public Dictionary<string, RfRequest> Requests { get; } = new Dictionary<string, RfRequest>();
+
+        /// <summary>
+        /// The meters behind the RF server by device address.
+        /// </summary>
+        public Dictionary<string, DlmsMeterStandIn> Meters { get; } = new Dictionary<string, DlmsMeterStandIn>();
+
+        public RfServiceStandIn(MasterServiceStandIn master)
+        {
+            this.master = master;
+        }
+
+        private static string DeviceAddress(string name)
+        {
+            return RfDeviceId.fillByLogicalDevName(new COSEMLogicalDeviceName(name)).ToString();
+        }
+
+        /// <summary>
+        /// The meter at the device address, made for the last meter registered with that address, or null.
+        /// </summary>
+        private DlmsMeterStandIn MeterAt(string deviceAddress)
+        {
+            DlmsMeterStandIn meter;
+            if (!Meters.TryGetValue(deviceAddress, out meter))
+            {
+                var name = master.Meters.Keys.ToArray().LastOrDefault(n => n.Length == COSEMLogicalDeviceName.LENGTH && DeviceAddress(n) == deviceAddress);
+                if (name != null)
+                    Meters[deviceAddress] = meter = new DlmsMeterStandIn(name);
+            }
+            return meter;
+        }
 
         private static void Log(string text)
         {
@@ -29,9 +65,12 @@ namespace StandIns
         {
             lock (sync)
             {
+                var answer = MeterAt(deviceAddress)?.AnswerFrame(Utility.FillBytesByHexString(Packet).ToArray());
                 Requests[deviceAddress] = new RfRequest
                 {
                     Id = ++lastId,
+                    MainPacket = answer?.ConvertToHexStringWithout(),
+                    RecieveDateTime = DateTime.Now,
                     DeviceAddress = deviceAddress,
                     IsRequest = true,
                     Packet = Packet,
@@ -57,7 +96,7 @@ namespace StandIns
             {
                 RfRequest request;
                 Requests.TryGetValue(deviceAddress, out request);
-                Log("RecieveResponses " + deviceAddress + " -> " + (request == null ? "nothing sent" : "request " + request.Id + ", no answer"));
+                Log("RecieveResponses " + deviceAddress + " -> " + (request == null ? "nothing sent" : "request " + request.Id + " " + (request.MainPacket ?? "no answer")));
                 return request;
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Net;
 using System.ServiceModel;
 using System.Threading;
@@ -9,6 +10,7 @@ using System.Threading.Tasks;
 using Contracts;
 using DALRETEC.Atomic.BusinessLogic.Server;
 using DALRETEC.Atomic.Common;
+using DALRETEC.Atomic.Common.RfService;
 using IMasterService = DALRETEC.Atomic.Common.MasterService.IMasterService;
 using DALRETEC.Atomic.WinService;
 using Hes.Models;
@@ -48,12 +50,21 @@ namespace HeadEnd.Tests
             }
         }
 
+        static readonly Capture_Definition Energy = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 };
+
         /// <summary>
         /// A GET of the meter's active energy register (3, 1.0.1.8.0.255, 2) through the service.
         /// </summary>
         static async Task<Reading> ReadEnergy(DlmsMeterStandIn meter)
         {
-            var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
+            return (await Read(meter.Name, ApplicationProtocol.Dlms, Energy))[0];
+        }
+
+        /// <summary>
+        /// GETs of the attributes through the service, from the meter spoken to with the protocol.
+        /// </summary>
+        static async Task<List<Reading>> Read(string name, ApplicationProtocol protocol, params Capture_Definition[] attributes)
+        {
             var input = new HeadEndServiceParameter
             {
                 RequestType = RequestTypeEnum.InternalSync,
@@ -61,14 +72,14 @@ namespace HeadEnd.Tests
                 {
                     new AmeterReadings
                     {
-                        Meter = new Meter { Name = meter.Name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Dlms } },
-                        Readings = new List<Reading> { reading },
+                        Meter = new Meter { Name = name, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = protocol } },
+                        Readings = attributes.Select(a => new Reading { capture_Definition = a }).ToList(),
                         ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
                     },
                 },
             };
             var result = await new AtomicService().GetMetersReadings(input, Pass);
-            return result.MetersReadings[0].Readings[0];
+            return result.MetersReadings[0].Readings;
         }
 
         static string Qualities(Reading read)
@@ -121,6 +132,37 @@ namespace HeadEnd.Tests
                 Assert.Null(read.ValueTLV);
                 Assert.Contains("Association Rejected By The Meter", Qualities(read));
             });
+        }
+
+        /// <summary>
+        /// An RF meter registered through the RF side is read through the RF server stand-in, the
+        /// meter behind it answering (HIGHLEVEL, ciphered): the logical device name it holds comes
+        /// back, a register it does not hold with its data-access error.
+        /// </summary>
+        [Fact]
+        public async Task AnRfMeterIsReadThroughTheRfServer()
+        {
+            const string name = "RFM1000100000041";
+            var rf = new RfServiceStandIn(master);
+            var host = new ServiceHost(rf);
+            host.AddServiceEndpoint(typeof(IHeadEndService), new BasicHttpBinding(), StandIns.Program.RfAddress);
+            host.Open();
+            try
+            {
+                await new HeForRfService().registeration(name, DateTime.Now);
+
+                var reads = await Read(name, ApplicationProtocol.RF, new Capture_Definition { class_id = 1, logical_name = "00002A0000FF", attributeOrMethod_index = 2 }, Energy);
+
+                Assert.True(reads[0].ValueTLV != null, Qualities(reads[0]));
+                Assert.Equal(Encoding.ASCII.GetBytes(name).ConvertToHexStringWithout(), (string)reads[0].ValueTLV.val, StringComparer.OrdinalIgnoreCase);
+                Assert.Null(reads[1].ValueTLV);
+                Assert.Equal("object_undefined", Qualities(reads[1]));
+                Assert.Contains("HLS authenticated", rf.Meters.Values.Single().Received);
+            }
+            finally
+            {
+                host.Close();
+            }
         }
 
         [Fact]

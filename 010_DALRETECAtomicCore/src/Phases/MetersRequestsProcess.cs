@@ -53,7 +53,7 @@ namespace DALRETEC.Atomic.Core.Phases
 
         /// <summary>
         /// Maps a meter's application protocol to the state machine that speaks it. The DLMS
-        /// transports and DLMS meter kinds share one machine. An unlisted protocol gets an UnknownStateMachine instead
+        /// transports, DLMS meter kinds and RF meters (DLMS through the RF server) share one machine. An unlisted protocol gets an UnknownStateMachine instead
         /// of throwing.
         /// </summary>
         public BaseStateMachine createStateMachine(ApplicationProtocol applicationProtocol)
@@ -66,6 +66,7 @@ namespace DALRETEC.Atomic.Core.Phases
                 case ApplicationProtocol.DLMS_3098:
                 case ApplicationProtocol.DLMS_3099:
                 case ApplicationProtocol.DLMS_4055:
+                case ApplicationProtocol.RF:
                     return new DlmsStateMachine();
 
                 case ApplicationProtocol.Solrifen:
