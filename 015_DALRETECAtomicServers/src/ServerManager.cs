@@ -145,9 +145,9 @@ namespace DALRETEC.Atomic.Servers
                             dfl.writeEntry(jp);
                             continue;
                         }
-                        // Every meter's ConManager is cast to TcpListenerConnectionManager; any
-                        // other manager type throws and ends this whole pass in the catch below.
-                        if (((TcpListenerConnectionManager)connectedMeters[i].ConManager).listenerSocket != null)
+                        // Only meters on a listener socket are polled; RF meters and others have
+                        // no socket to check.
+                        if ((connectedMeters[i].ConManager as TcpListenerConnectionManager)?.listenerSocket != null)
                         {
                             if (connectedMeters[i].GetType().IsSubclassOf(typeof(DlmsCosemMeter)) || connectedMeters[i].GetType() == typeof(DlmsCosemMeter))
                                 if (((DlmsCosemMeter)connectedMeters[i]).parentDc == null)

@@ -95,4 +95,22 @@ namespace HeadEnd.Tests
             }
         }
     }
+
+    [Collection(RunningHeadEnd.PollingCollection)]
+    public class SocketPollingTests
+    {
+        /// <summary>
+        /// The poller's first pass comes 40 s after the start and one each POLLING_TIME after that
+        /// (lowered here so a pass is never far off); this collection waits for it beside the others.
+        /// </summary>
+        [Fact]
+        public void AMeterThatDisconnectsIsPolledAwayFromTheConnectedMeters()
+        {
+            ConfigurableConsts.PollingTime = 1000;
+            var rf = new HeForRfService();
+            using (var meter = new DlmsMeterStandIn("ABC1000100000007"))
+                Assert.NotNull(Connected(meter));
+            Assert.NotNull(WaitFor(() => rf.ListOfConnectedMeters("127.0.0.1", Pass).Contains("ABC1000100000007") ? null : "gone", 500));
+        }
+    }
 }

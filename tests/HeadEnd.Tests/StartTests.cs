@@ -19,28 +19,33 @@ namespace HeadEnd.Tests
 {
     /// <summary>
     /// The master stand-in hosted in-process and the head-end started against it, as the service
-    /// starts it: listeners open on the App.config and Consts ports. One for all the tests that need it.
+    /// starts it: listeners open on the App.config and Consts ports. One for all the tests that need it,
+    /// started by the first collection that asks for it and kept for the whole run: the socket polling
+    /// test has a collection of its own, so that the poller's first wait passes while the others run.
     /// </summary>
-    public class RunningHeadEnd : IDisposable
+    public class RunningHeadEnd
     {
         public const string Collection = "Running head-end";
-        readonly ServiceHost host;
-        public readonly MasterServiceStandIn Master;
-        public readonly bool Started;
+        public const string PollingCollection = "Socket polling";
+        static readonly object starting = new object();
+        static MasterServiceStandIn master;
+        static bool started;
+        public MasterServiceStandIn Master => master;
+        public bool Started => started;
 
         public RunningHeadEnd()
         {
-            var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
-            Master = new MasterServiceStandIn(settings);
-            host = new ServiceHost(Master);
-            host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
-            host.Open();
-            Started = HeadEndServer.Instance.initialize();
-        }
-
-        public void Dispose()
-        {
-            host.Close();
+            lock (starting)
+            {
+                if (master != null)
+                    return;
+                var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
+                master = new MasterServiceStandIn(settings);
+                var host = new ServiceHost(master);
+                host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
+                host.Open();
+                started = HeadEndServer.Instance.initialize();
+            }
         }
 
         public const string Pass = "<authentication-password>";
@@ -99,6 +104,11 @@ namespace HeadEnd.Tests
 
     [CollectionDefinition(RunningHeadEnd.Collection)]
     public class RunningHeadEndCollection : ICollectionFixture<RunningHeadEnd>
+    {
+    }
+
+    [CollectionDefinition(RunningHeadEnd.PollingCollection)]
+    public class SocketPollingCollection : ICollectionFixture<RunningHeadEnd>
     {
     }
 

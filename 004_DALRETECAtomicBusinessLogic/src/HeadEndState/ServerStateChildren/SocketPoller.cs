@@ -1,12 +1,14 @@
 using DALRETEC.Atomic.BusinessLogic.Server;
 using DALRETEC.Atomic.Common.Logger;
+using DALRETEC.Atomic.Servers;
+using System.Threading.Tasks;
 
 
 namespace DALRETEC.Atomic.BusinessLogic.HeadEndState.ServerStateChildren
 {
     /// <summary>
-    /// Cycle step that follows SendAsyncResponsesEngine and leads to MeterHexLogger; all its work
-    /// is the base process.
+    /// Cycle step that follows SendAsyncResponsesEngine and leads to MeterHexLogger; it starts the
+    /// polling of connected meters for dropped sockets on a background task.
     /// </summary>
     public class SocketPoller : ServerState
     {
@@ -17,6 +19,7 @@ namespace DALRETEC.Atomic.BusinessLogic.HeadEndState.ServerStateChildren
 
         public override void process()
         {
+            Task.Factory.StartNew(() => ServerManager.Instance.PollSockets());
             base.process();
         }
 
