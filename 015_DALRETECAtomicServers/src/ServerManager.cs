@@ -39,6 +39,13 @@ namespace DALRETEC.Atomic.Servers
             IServer udp;
 
             Consts consts = new Consts();
+            // UDP Data Notification (CoAP) Listen ports
+            foreach (Consts.CoapUdpListening coapListeningPort in Enum.GetValues(typeof(Consts.CoapUdpListening)))
+            {
+                udp = new UdpDataNotificationServer((int)coapListeningPort);
+                this.servers.Add(udp);
+                Task.Factory.StartNew(udp.StartListening);
+            }
         }
         /// <summary>
         /// Each port gets its own server instance, added to servers before its listening task

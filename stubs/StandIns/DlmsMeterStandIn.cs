@@ -242,10 +242,11 @@ namespace StandIns
         }
 
         /// <summary>
-        /// Dials the head-end's data-notification listener and pushes one DATA-NOTIFICATION with the
-        /// current time and the structure { logical device name, push object, value }.
+        /// Dials the head-end's data-notification listener (or sends it one datagram) and pushes one
+        /// DATA-NOTIFICATION with the current time and the structure { logical device name, push
+        /// object, value }.
         /// </summary>
-        public void SendDataNotification(IPEndPoint headEnd, string pushObis, byte[] value)
+        public void SendDataNotification(IPEndPoint headEnd, string pushObis, byte[] value, bool datagram = false)
         {
             var now = DateTime.Now;
             var time = new byte[] { 0x0C, (byte)(now.Year >> 8), (byte)now.Year, (byte)now.Month, (byte)now.Day, (byte)(now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek),
@@ -260,7 +261,11 @@ namespace StandIns
                 .ToArray();
             // from the management logical device to the pre-established client
             var frame = Wrap(0x0001, 0x0066, apdu);
-            Open(headEnd).GetStream().Write(frame, 0, frame.Length);
+            if (datagram)
+                using (var udp = new UdpClient(headEnd.AddressFamily))
+                    udp.Send(frame, frame.Length, headEnd);
+            else
+                Open(headEnd).GetStream().Write(frame, 0, frame.Length);
             Log(Name + " pushed " + pushObis + " to " + headEnd);
         }
 

@@ -80,12 +80,18 @@ namespace HeadEnd.Tests
             });
         }
 
-        [Fact]
-        public void ADataNotificationOnTheNotificationPortReachesTheMasterAsAnEvent()
+        /// <summary>
+        /// On the TCP notification port, and as one datagram on the UDP one.
+        /// </summary>
+        [Theory]
+        [InlineData("ABC1000100000003", false)]
+        [InlineData("ABC1000100000005", true)]
+        public void ADataNotificationOnTheNotificationPortReachesTheMasterAsAnEvent(string name, bool datagram)
         {
-            using (var meter = new DlmsMeterStandIn("ABC1000100000003"))
+            using (var meter = new DlmsMeterStandIn(name))
             {
-                meter.SendDataNotification(new IPEndPoint(IPAddress.IPv6Loopback, (int)DataNotificationListenPorts.PortTFC), "0000190900FF", DlmsMeterStandIn.DoubleLongUnsigned(42));
+                var port = datagram ? new IPEndPoint(IPAddress.Loopback, (int)CoapUdpListening.CoapUdpPort) : new IPEndPoint(IPAddress.IPv6Loopback, (int)DataNotificationListenPorts.PortTFC);
+                meter.SendDataNotification(port, "0000190900FF", DlmsMeterStandIn.DoubleLongUnsigned(42), datagram);
 
                 var pushed = WaitFor(() => master.Events.ToArray().FirstOrDefault(e => e.meterName == meter.Name));
 

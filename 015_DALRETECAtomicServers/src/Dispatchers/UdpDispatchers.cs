@@ -52,7 +52,10 @@ namespace DALRETEC.Atomic.Servers.Dispatchers
                     var result = await udpClient.ReceiveAsync();
                     Byte[] byteBuffer = result.Buffer;
                     
-                    var protocol = protoFactory.CreateProtocol();
+                    // The meter reads the datagram already received, not the shared socket.
+                    var meter = new MeterFactory().createMeter(udpClient, "FID2");
+                    meter.meterProtcol.ConManager = new Hes.Models.TransportLayers.DummyConnectionManager(byteBuffer.ToList());
+                    var protocol = protoFactory.CreateProtocol(meter);
                     if (!ServerManager.Instance.KillListener)
                     {
                         await protocol.handleclient();

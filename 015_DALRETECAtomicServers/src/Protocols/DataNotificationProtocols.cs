@@ -37,23 +37,25 @@ namespace DALRETEC.Atomic.Servers.Protocols
             }
         }
 
-        public IDataNotificationPerConnection createDataNotificationPerConnection()
+        public virtual IDataNotificationPerConnection createDataNotificationPerConnection()
         {
             return new ManyDataNotificationsInOneConnection();
         }
     }
 
-    public class UdpDataNotificationProtocol : IProtocol
+    /// <summary>
+    /// Handles one datagram as the TCP protocol handles a connection; a datagram carries one
+    /// notification.
+    /// </summary>
+    public class UdpDataNotificationProtocol : TcpDataNotificationProtocol
     {
-        public DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeter MeterParent;
-        public UdpDataNotificationProtocol(IServer server, BaseMeter meterParent)
+        public UdpDataNotificationProtocol(IServer server, BaseMeter meterParent) : base(server, meterParent)
         {
-            MeterParent = (Core.HeadEndModels.Meter.DlmsCosemMeter)meterParent;
-            this.server = server;
         }
 
-        public override async Task handleclient()
+        public override IDataNotificationPerConnection createDataNotificationPerConnection()
         {
+            return new OneDataNotificationsInOneConnection();
         }
     }
 }

@@ -1,11 +1,12 @@
 using System.Net.Sockets;
 using DALRETEC.Atomic.Servers.Dispatchers;
 using DALRETEC.Atomic.Servers.ProtocolsFactories;
+using DALRETEC.Atomic.Servers.SyncingToMaster;
 
 namespace DALRETEC.Atomic.Servers.Servers
 {
     /// <summary>
-    /// A UDP data-notification server. It keeps the base EveryMeterSync strategy.
+    /// A UDP data-notification server.
     /// </summary>
     class UdpDataNotificationServer : IServer
     {
@@ -29,6 +30,13 @@ namespace DALRETEC.Atomic.Servers.Servers
             IUdpDispatcher udpDispatcher = new UdpPoolDispatcher(2);
             udpDispatcher.startDispatching(udpListener, protocolFactory, _port);
 
+        }
+        /// <summary>
+        /// Reports each notification as an event through EveryEventSync, as the TCP server does.
+        /// </summary>
+        public override ISyncToMaster createSyncToMaster()
+        {
+            return new EveryEventSync();
         }
     }
 }
