@@ -81,6 +81,14 @@ namespace DALRETEC.Atomic.Servers
                 Task.Factory.StartNew(server.StartListening);
             }
 
+            // HDLC
+            foreach (Consts.HeadEndListenHDLCPorts hdlcPort in Enum.GetValues(typeof(Consts.HeadEndListenHDLCPorts)))
+            {
+                server = new HeadEndHDLCServer((int)hdlcPort);
+                this.servers.Add(server);
+                Task.Factory.StartNew(server.StartListening);
+            }
+
             // SolnevikWaterServer
             List<int> solnevikWaterPorts = consts.getSolnevikWaterMeterServerListeningports();
             foreach (var hedPort in solnevikWaterPorts)
@@ -233,8 +241,7 @@ namespace DALRETEC.Atomic.Servers
             {
                 return true;
             };
-            // HeadEndListenHDLCPorts is checked here although runTcpListeners never starts servers
-            // from it.
+            // HDLC
             foreach (var port in Enum.GetValues(typeof(Consts.HeadEndListenHDLCPorts)))
             {
                 if (tcpConnInfoArray.Any(p => p.Port == (int)port))

@@ -143,6 +143,103 @@ namespace StandIns
             return new byte[] { 0x00, 0x01, (byte)(source >> 8), (byte)source, (byte)(destination >> 8), (byte)destination, (byte)(apdu.Length >> 8), (byte)apdu.Length }.Concat(apdu).ToArray();
         }
 
+        /// <summary>
+        /// Dials the head-end's HDLC listener and answers as an HDLC server: an SNRM or a DISC with a
+        /// UA, an I-frame with the answer to the APDU behind its LLC header, in an I-frame back.
+        /// </summary>
+        public void ConnectHdlc(IPEndPoint headEnd)
+        {
+            var stream = Open(headEnd).GetStream();
+            Log(Name + " connected over HDLC to " + headEnd);
+            Task.Run(() => ServeHdlc(stream));
+        }
+
+        /// <summary>
+        /// A frame whose HCS or FCS, LLC header or sequence numbers are wrong is recorded and not
+        /// answered. The answer goes from the address the frame was sent to back to the one it came
+        /// from; an I-frame back acknowledges the one answered (N(R)) and counts the meter's own (N(S)).
+        /// </summary>
+        private void ServeHdlc(NetworkStream stream)
+        {
+            int sent = 0, received = 0;
+            try
+            {
+                while (true)
+                {
+                    var head = Read(stream, 3);
+                    var rest = Read(stream, ((head[1] & 7) << 8 | head[2]) - 1);
+                    // format, length, addresses, control, [HCS, information,] FCS: no flags
+                    var frame = head.Skip(1).Concat(rest.Take(rest.Length - 1)).ToArray();
+                    int source = 2, control;
+                    while ((frame[source++] & 1) == 0) { }
+                    for (control = source; (frame[control++] & 1) == 0;) { }
+                    var information = frame.Skip(control + 3).Take(frame.Length - control - 5).ToArray();
+                    byte c = frame[control];
+                    if (!Checks(frame, frame.Length - 2) || information.Length > 0 && !Checks(frame, control + 1))
+                        Record("bad check sequence");
+                    else if ((c & 0xEF) == 0x83 || (c & 0xEF) == 0x43)
+                    {
+                        Record((c & 0xEF) == 0x83 ? "SNRM" : "DISC");
+                        sent = received = 0;
+                        Write(stream, HdlcFrame(frame.Skip(source).Take(control - source), frame.Skip(2).Take(source - 2), 0x73, new byte[0]));
+                    }
+                    else if ((c & 1) == 0 && (c >> 1 & 7) == received && c >> 5 == sent && information.Take(3).SequenceEqual(new byte[] { 0xE6, 0xE6, 0x00 }))
+                    {
+                        received = (received + 1) % 8;
+                        var answer = Answer(information.Skip(3).ToArray());
+                        if (answer == null)
+                            continue;
+                        Write(stream, HdlcFrame(frame.Skip(source).Take(control - source), frame.Skip(2).Take(source - 2), (byte)(received << 5 | 0x10 | sent << 1),
+                            new byte[] { 0xE6, 0xE7, 0x00 }.Concat(answer).ToArray()));
+                        sent = (sent + 1) % 8;
+                    }
+                    else
+                        Record("unanswered frame " + c.ToString("X2"));
+                }
+            }
+            catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
+            {
+                Log(Name + " connection closed");
+            }
+        }
+
+        private static void Write(NetworkStream stream, byte[] frame)
+        {
+            stream.Write(frame, 0, frame.Length);
+        }
+
+        private static bool Checks(byte[] frame, int count)
+        {
+            return Fcs(frame, count).SequenceEqual(frame.Skip(count).Take(2));
+        }
+
+        /// <summary>
+        /// The HDLC frame check sequence (CRC-16/X.25) of the first count bytes, low byte first as
+        /// it goes on the line.
+        /// </summary>
+        private static byte[] Fcs(byte[] bytes, int count)
+        {
+            int fcs = 0xFFFF;
+            foreach (int b in bytes.Take(count))
+                for (int bit = 0, v = b; bit < 8; bit++, v >>= 1)
+                    fcs = ((fcs ^ v) & 1) == 1 ? fcs >> 1 ^ 0x8408 : fcs >> 1;
+            return new[] { (byte)~fcs, (byte)(~fcs >> 8) };
+        }
+
+        /// <summary>
+        /// A frame between flags: format type 3 with the 11-bit length, the addresses, the control
+        /// byte, then, when there is information, the HCS and the information; the FCS last.
+        /// </summary>
+        private static byte[] HdlcFrame(IEnumerable<byte> destination, IEnumerable<byte> source, byte control, byte[] information)
+        {
+            var header = new byte[] { 0xA0, 0x00 }.Concat(destination).Concat(source).Concat(new[] { control }).ToArray();
+            int length = header.Length + 2 + (information.Length > 0 ? 2 + information.Length : 0);
+            header[0] |= (byte)(length >> 8);
+            header[1] = (byte)length;
+            var frame = information.Length > 0 ? header.Concat(Fcs(header, header.Length)).Concat(information).ToArray() : header;
+            return new byte[] { 0x7E }.Concat(frame).Concat(Fcs(frame, frame.Length)).Concat(new byte[] { 0x7E }).ToArray();
+        }
+
         private void Record(string text)
         {
             lock (sync)

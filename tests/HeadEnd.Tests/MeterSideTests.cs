@@ -48,11 +48,20 @@ namespace HeadEnd.Tests
             }
         }
 
-        [Fact]
-        public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds()
+        /// <summary>
+        /// Over the DLMS wrapper, and as an HDLC meter dialling its port: the link is set up, the
+        /// meter associated and registered with the master, then read.
+        /// </summary>
+        [Theory]
+        [InlineData("ABC1000100000002", false)]
+        [InlineData("ABC1000100000006", true)]
+        public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds(string name, bool hdlc)
         {
-            await WithPlainMeter("ABC1000100000002", async meter =>
+            await WithPlainMeter(name, async meter =>
             {
+                Assert.True(master.Meters.ContainsKey(meter.Name));
+                if (hdlc)
+                    Assert.Equal(new[] { "SNRM", "AARQ", "GET 1 00002A0000FF 2", "RLRQ" }, meter.Received);
                 meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
 
                 var reading = new Reading { capture_Definition = new Capture_Definition { class_id = 3, logical_name = "0100010800FF", attributeOrMethod_index = 2 } };
@@ -77,7 +86,7 @@ namespace HeadEnd.Tests
                 Assert.Equal(Data_Formats.Data.double_long_unsigned, read.ValueTLV.Type);
                 Assert.Equal(1234567u, Convert.ToUInt32(read.ValueTLV.val));
                 Assert.Contains("GET 3 0100010800FF 2", meter.Received);
-            });
+            }, hdlc);
         }
 
         /// <summary>

@@ -50,6 +50,7 @@ namespace HeadEnd.Tests
 
         public const string Pass = "<authentication-password>";
         public static readonly IPEndPoint DlmsListener = new IPEndPoint(System.Net.IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
+        public static readonly IPEndPoint HdlcListener = new IPEndPoint(System.Net.IPAddress.Loopback, (int)Consts.HeadEndListenHDLCPorts.PortAfzarAzma);
 
         public static T WaitFor<T>(Func<T> found, int tries = 300) where T : class
         {
@@ -64,11 +65,15 @@ namespace HeadEnd.Tests
         }
 
         /// <summary>
-        /// Connects the meter and waits until the head-end holds it with the keys the master gave.
+        /// Connects the meter (to the DLMS listener, or over HDLC to the HDLC one) and waits until the
+        /// head-end holds it with the keys the master gave.
         /// </summary>
-        public static BaseMeter Connected(DlmsMeterStandIn meter)
+        public static BaseMeter Connected(DlmsMeterStandIn meter, bool hdlc = false)
         {
-            meter.Connect(DlmsListener);
+            if (hdlc)
+                meter.ConnectHdlc(HdlcListener);
+            else
+                meter.Connect(DlmsListener);
             return WaitFor(() =>
             {
                 var held = ConnectedMeters.getByName(meter.Name);
@@ -80,7 +85,7 @@ namespace HeadEnd.Tests
         /// Runs the job against a connected meter with LLS and no ciphering (the stand-in answers plain
         /// APDUs, with no HLS challenge or AES-GCM), restoring the settings after.
         /// </summary>
-        public static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job)
+        public static async Task WithPlainMeter(string name, Func<DlmsMeterStandIn, Task> job, bool hdlc = false)
         {
             var level = ConfigurableConsts.associationLevel;
             var ciphering = ConfigurableConsts.CipheringEnabled;
@@ -90,7 +95,7 @@ namespace HeadEnd.Tests
             {
                 using (var meter = new DlmsMeterStandIn(name))
                 {
-                    Assert.NotNull(Connected(meter));
+                    Assert.NotNull(Connected(meter, hdlc));
                     await job(meter);
                 }
             }

@@ -111,7 +111,7 @@ namespace DALRETEC.Atomic.Servers.ProtocolsFactories
         public override BaseMeter CreateMeter()
         {
             Core.HeadEndModels.Meter.MeterFactory m = new Core.HeadEndModels.Meter.MeterFactory();
-            return m.createMeter(socket, "FID2");
+            return m.createMeter(socket, "FID2", ApplicationProtocol.Hdlc);
         }
     }
     public abstract class IProtocolFactory

@@ -60,7 +60,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols
             try
             {
                 List<byte> withOutHeaderTrailers = new CommandMaker(_meter).GetByteList(sendingPacket);
-                List<byte> sendingBytes = new List<byte>();
+                List<byte> sendingBytes = hdlcConnection.informationFrame(withOutHeaderTrailers);
                 await this._meter.meterProtcol.sendBytesAsync(sendingBytes);
                 logSending(sendingPacket, Utility.ConvertToHexStringWithout(sendingBytes.ToArray()));
             }
@@ -68,6 +68,15 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// What one burst stands for over HDLC: the information of the meter's next frame, without
+        /// its MAC and LLC headers.
+        /// </summary>
+        public override async Task<List<byte>> receiveByteListAsync()
+        {
+            return await hdlcConnection.receiveInformationAsync();
         }
     }
 }

@@ -3,6 +3,7 @@ using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.HdlcCommandChilren.UnnumberedFormatCommandsChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcLibs;
+using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers;
 using Contracts;
 using System;
 using System.Collections.Generic;
@@ -42,8 +43,8 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
         }
 
         /// <summary>
-        /// Runs the link setup, association and clock read only when isEstablished is false; any
-        /// failure is rethrown to the caller.
+        /// Runs the link setup only when isEstablished is false; any failure is rethrown to the
+        /// caller.
         /// </summary>
         public async Task<bool> establish()
         {
@@ -64,8 +65,8 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
         }
 
         /// <summary>
-        /// Runs three exchanges in a fixed order: link setup, public association, clock read. Each
-        /// waits for its reply before the next is sent, so the order cannot change.
+        /// Link setup: SNRM, then the meter's UA. The association and the reads that follow are the
+        /// caller's own APDUs, sent in information frames.
         /// </summary>
         private async Task hardCoded()
         {
@@ -98,29 +99,73 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
 
                 await _meter.meterProtcol.sendBytesAsync(buffer.bytes);
 
-                // Reads 3 bytes, the opening flag plus the two format/length bytes, then takes the
-                // length from index 2.
-                var streamHeader = await _meter.meterProtcol.receiveStreamAsync(3);
-                byte len = streamHeader.ToArray()[2];
-                // The length counts from the format byte, and two of those bytes are already read,
-                // yet the closing flag is still outstanding. So reading len - 1 more bytes gets
-                // the rest of the frame including that flag. Example: len 0x1F reads 30 more
-                // bytes.
-                var streamPayload = await _meter.meterProtcol.receiveStreamAsync(len - 1);
-                var x1 = new List<byte>();
-                x1.AddRange(streamHeader.ToArray());
-                x1.AddRange(streamPayload.ToArray());
-
-                string s2 = Utility.ConvertToHexStringWithout(x1.ToArray());
-
-                await sendAARqPublicHardCode();
-                await sendReadReqForClock();
-
+                // the meter's UA
+                await receiveFrameAsync();
+                sendSequence = receiveSequence = 0;
+                isEstablished = true;
             }
             catch (Exception ex)
             {
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Reads 3 bytes, the opening flag plus the two format/length bytes. The length counts from
+        /// the format byte, and two of those bytes are already read, yet the closing flag is still
+        /// outstanding. So reading length - 1 more bytes gets the rest of the frame including that
+        /// flag. Example: length 0x1F reads 30 more bytes.
+        /// </summary>
+        private async Task<List<byte>> receiveFrameAsync()
+        {
+            byte[] header = (await _meter.meterProtcol.receiveStreamAsync(3)).ToArray();
+            var frame = new List<byte>(header);
+            frame.AddRange((await _meter.meterProtcol.receiveStreamAsync(((header[1] & 0x07) << 8 | header[2]) - 1)).ToArray());
+            return frame;
+        }
+
+        private int sendSequence;
+        private int receiveSequence;
+
+        /// <summary>
+        /// An information frame laid out as the public association request below: the LLC header
+        /// and the pdu behind the header checksum. Its control byte holds the receive sequence
+        /// number, the poll bit and the send sequence number (RRR P SSS 0).
+        /// </summary>
+        public List<byte> informationFrame(List<byte> pdu)
+        {
+            ByteBuffer buffer = new ByteBuffer();
+            buffer.pushUInt16(0xA000, ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(Utility.FillBytesByHexString("00209095"), ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(0x21, ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8((byte)(receiveSequence << 5 | 0x10 | sendSequence << 1), ByteBuffer.BeginEnd.end);
+            sendSequence = (sendSequence + 1) % 8;
+            buffer.pushUInt16(0x0000, ByteBuffer.BeginEnd.end);
+            buffer.pushBytes(Llc.addHeaderTrailers(pdu), ByteBuffer.BeginEnd.end);
+            // the 11-bit length behind the frame type, checksums included
+            buffer.setUInt16(0, (ushort)(0xA000 | buffer.bytes.Count + 2));
+            buffer.setUInt16(8, FCS16.CountFCS16(buffer.bytes.ToArray(), 0, 8));
+            buffer.pushUInt16(FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count), ByteBuffer.BeginEnd.end);
+            buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.Begin);
+            buffer.pushUInt8(0x7e, ByteBuffer.BeginEnd.end);
+            return buffer.bytes;
+        }
+
+        /// <summary>
+        /// The information of the meter's next frame without its MAC and LLC headers. After the
+        /// flag and the format come the two addresses, each ending on a byte with bit 0 set, then
+        /// the control byte and the header checksum; the FCS and the closing flag follow the
+        /// information. An information frame moves the receive sequence number on.
+        /// </summary>
+        public async Task<List<byte>> receiveInformationAsync()
+        {
+            List<byte> frame = await receiveFrameAsync();
+            int control = 3;
+            for (int addresses = 0; addresses < 2; control++)
+                if ((frame[control] & 1) == 1) addresses++;
+            if ((frame[control] & 1) == 0)
+                receiveSequence = ((frame[control] >> 1) + 1) & 0x07;
+            return Llc.removeHeaderTrailers(frame.GetRange(control + 3, frame.Count - control - 6));
         }
 
         /// <summary>

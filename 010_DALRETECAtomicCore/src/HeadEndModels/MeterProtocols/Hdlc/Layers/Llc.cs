@@ -21,15 +21,14 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
             Response
         }
         /// <summary>
-        /// Each push goes to the front, so the bytes come out in reverse push order, and the pdu
-        /// pushed last lands ahead of them.
+        /// The three LLC bytes, then the pdu.
         /// </summary>
         public static List<byte> addHeaderTrailers(List<byte> pdu, CommandOrResponse comResp = CommandOrResponse.Command)
         {
             try
             {
                 ByteBuffer buffer = new ByteBuffer();
-                buffer.pushUInt8(DESTINATION_LSAP, ByteBuffer.BeginEnd.Begin);
+                buffer.pushUInt8(DESTINATION_LSAP, ByteBuffer.BeginEnd.end);
                 // Bit 0 of the source byte marks command (clear) or response (set). Example: 0xE6
                 // stays 0xE6 for a command and becomes 0xE7 for a response.
                 byte sourceControl = DESTINATION_LSAP;
@@ -43,9 +42,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
                         break;
                 }
                 
-                buffer.pushUInt8(sourceControl, ByteBuffer.BeginEnd.Begin);
-                buffer.pushUInt8(LLC_QUALITY, ByteBuffer.BeginEnd.Begin);
-                buffer.pushBytes(pdu, ByteBuffer.BeginEnd.Begin);
+                buffer.pushUInt8(sourceControl, ByteBuffer.BeginEnd.end);
+                buffer.pushUInt8(LLC_QUALITY, ByteBuffer.BeginEnd.end);
+                buffer.pushBytes(pdu, ByteBuffer.BeginEnd.end);
                 return buffer.bytes;
             }
             catch (Exception ex)
