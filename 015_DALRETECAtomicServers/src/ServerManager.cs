@@ -39,6 +39,13 @@ namespace DALRETEC.Atomic.Servers
             IServer udp;
 
             Consts consts = new Consts();
+            // UDP Data Notification (CoAP) Listen ports
+            foreach (Consts.CoapUdpListening coapListeningPort in Enum.GetValues(typeof(Consts.CoapUdpListening)))
+            {
+                udp = new UdpDataNotificationServer((int)coapListeningPort);
+                this.servers.Add(udp);
+                Task.Factory.StartNew(udp.StartListening);
+            }
         }
         /// <summary>
         /// Each port gets its own server instance, added to servers before its listening task
@@ -70,6 +77,14 @@ namespace DALRETEC.Atomic.Servers
             foreach (var hedPort in headEndBehindSazanPorts)
             {
                 server = new HeadEndDLMSServerSoldaRo(hedPort);
+                this.servers.Add(server);
+                Task.Factory.StartNew(server.StartListening);
+            }
+
+            // HDLC
+            foreach (Consts.HeadEndListenHDLCPorts hdlcPort in Enum.GetValues(typeof(Consts.HeadEndListenHDLCPorts)))
+            {
+                server = new HeadEndHDLCServer((int)hdlcPort);
                 this.servers.Add(server);
                 Task.Factory.StartNew(server.StartListening);
             }
@@ -145,9 +160,9 @@ namespace DALRETEC.Atomic.Servers
                             dfl.writeEntry(jp);
                             continue;
                         }
-                        // Every meter's ConManager is cast to TcpListenerConnectionManager; any
-                        // other manager type throws and ends this whole pass in the catch below.
-                        if (((TcpListenerConnectionManager)connectedMeters[i].ConManager).listenerSocket != null)
+                        // Only meters on a listener socket are polled; RF meters and others have
+                        // no socket to check.
+                        if ((connectedMeters[i].ConManager as TcpListenerConnectionManager)?.listenerSocket != null)
                         {
                             if (connectedMeters[i].GetType().IsSubclassOf(typeof(DlmsCosemMeter)) || connectedMeters[i].GetType() == typeof(DlmsCosemMeter))
                                 if (((DlmsCosemMeter)connectedMeters[i]).parentDc == null)
@@ -226,8 +241,7 @@ namespace DALRETEC.Atomic.Servers
             {
                 return true;
             };
-            // HeadEndListenHDLCPorts is checked here although runTcpListeners never starts servers
-            // from it.
+            // HDLC
             foreach (var port in Enum.GetValues(typeof(Consts.HeadEndListenHDLCPorts)))
             {
                 if (tcpConnInfoArray.Any(p => p.Port == (int)port))

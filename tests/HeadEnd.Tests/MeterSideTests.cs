@@ -87,11 +87,20 @@ namespace HeadEnd.Tests
             return string.Join("; ", (read.LatestReadingQualities ?? new List<ReadingQuality>()).Select(q => q.Comment.errorString + q.AdditionalComment));
         }
 
-        [Fact]
-        public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds()
+        /// <summary>
+        /// Over the DLMS wrapper, and as an HDLC meter dialling its port: the link is set up, the
+        /// meter associated and registered with the master, then read.
+        /// </summary>
+        [Theory]
+        [InlineData("ABC1000100000002", false)]
+        [InlineData("ABC1000100000006", true)]
+        public async Task AGetThroughTheServiceReadsTheRegisterTheMeterHolds(string name, bool hdlc)
         {
-            await WithMeter("ABC1000100000002", async meter =>
+            await WithMeter(name, async meter =>
             {
+                Assert.True(master.Meters.ContainsKey(meter.Name));
+                if (hdlc)
+                    Assert.Equal(new[] { "SNRM", "AARQ", "GET 1 00002A0000FF 2", "RLRQ" }, meter.Received);
                 meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
 
                 var read = await ReadEnergy(meter);
@@ -102,7 +111,7 @@ namespace HeadEnd.Tests
                 // associated at HIGHLEVEL (MD5 for this maker), the GET glo-ciphered
                 Assert.Contains("HLS authenticated", meter.Received);
                 Assert.Contains("GET 3 0100010800FF 2", meter.Received);
-            });
+            }, hdlc);
         }
 
         [Fact]
@@ -165,12 +174,18 @@ namespace HeadEnd.Tests
             }
         }
 
-        [Fact]
-        public void ADataNotificationOnTheNotificationPortReachesTheMasterAsAnEvent()
+        /// <summary>
+        /// On the TCP notification port, and as one datagram on the UDP one.
+        /// </summary>
+        [Theory]
+        [InlineData("ABC1000100000003", false)]
+        [InlineData("ABC1000100000005", true)]
+        public void ADataNotificationOnTheNotificationPortReachesTheMasterAsAnEvent(string name, bool datagram)
         {
-            using (var meter = new DlmsMeterStandIn("ABC1000100000003"))
+            using (var meter = new DlmsMeterStandIn(name))
             {
-                meter.SendDataNotification(new IPEndPoint(IPAddress.IPv6Loopback, (int)DataNotificationListenPorts.PortTFC), "0000190900FF", DlmsMeterStandIn.DoubleLongUnsigned(42));
+                var port = datagram ? new IPEndPoint(IPAddress.Loopback, (int)CoapUdpListening.CoapUdpPort) : new IPEndPoint(IPAddress.IPv6Loopback, (int)DataNotificationListenPorts.PortTFC);
+                meter.SendDataNotification(port, "0000190900FF", DlmsMeterStandIn.DoubleLongUnsigned(42), datagram);
 
                 var pushed = WaitFor(() => master.Events.ToArray().FirstOrDefault(e => e.meterName == meter.Name));
 
@@ -178,6 +193,24 @@ namespace HeadEnd.Tests
                 Assert.Equal("0000190900ff", pushed.eventOfMeter);
                 Assert.Contains("42", pushed.meterData);
             }
+        }
+    }
+
+    [Collection(RunningHeadEnd.PollingCollection)]
+    public class SocketPollingTests
+    {
+        /// <summary>
+        /// The poller's first pass comes 40 s after the start and one each POLLING_TIME after that
+        /// (lowered here so a pass is never far off); this collection waits for it beside the others.
+        /// </summary>
+        [Fact]
+        public void AMeterThatDisconnectsIsPolledAwayFromTheConnectedMeters()
+        {
+            ConfigurableConsts.PollingTime = 1000;
+            var rf = new HeForRfService();
+            using (var meter = new DlmsMeterStandIn("ABC1000100000007"))
+                Assert.NotNull(Connected(meter));
+            Assert.NotNull(WaitFor(() => rf.ListOfConnectedMeters("127.0.0.1", Pass).Contains("ABC1000100000007") ? null : "gone", 500));
         }
     }
 }

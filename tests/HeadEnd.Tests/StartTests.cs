@@ -19,32 +19,38 @@ namespace HeadEnd.Tests
 {
     /// <summary>
     /// The master stand-in hosted in-process and the head-end started against it, as the service
-    /// starts it: listeners open on the App.config and Consts ports. One for all the tests that need it.
+    /// starts it: listeners open on the App.config and Consts ports. One for all the tests that need it,
+    /// started by the first collection that asks for it and kept for the whole run: the socket polling
+    /// test has a collection of its own, so that the poller's first wait passes while the others run.
     /// </summary>
-    public class RunningHeadEnd : IDisposable
+    public class RunningHeadEnd
     {
         public const string Collection = "Running head-end";
-        readonly ServiceHost host;
-        public readonly MasterServiceStandIn Master;
-        public readonly bool Started;
+        public const string PollingCollection = "Socket polling";
+        static readonly object starting = new object();
+        static MasterServiceStandIn master;
+        static bool started;
+        public MasterServiceStandIn Master => master;
+        public bool Started => started;
 
         public RunningHeadEnd()
         {
-            var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
-            Master = new MasterServiceStandIn(settings);
-            host = new ServiceHost(Master);
-            host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
-            host.Open();
-            Started = HeadEndServer.Instance.initialize();
-        }
-
-        public void Dispose()
-        {
-            host.Close();
+            lock (starting)
+            {
+                if (master != null)
+                    return;
+                var settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
+                master = new MasterServiceStandIn(settings);
+                var host = new ServiceHost(master);
+                host.AddServiceEndpoint(typeof(IMasterService), new BasicHttpBinding(), StandIns.Program.MasterAddress);
+                host.Open();
+                started = HeadEndServer.Instance.initialize();
+            }
         }
 
         public const string Pass = "<authentication-password>";
         public static readonly IPEndPoint DlmsListener = new IPEndPoint(System.Net.IPAddress.Loopback, new Consts().getHeadEndListenDLMSPorts()[0]);
+        public static readonly IPEndPoint HdlcListener = new IPEndPoint(System.Net.IPAddress.Loopback, (int)Consts.HeadEndListenHDLCPorts.PortAfzarAzma);
 
         public static T WaitFor<T>(Func<T> found, int tries = 300) where T : class
         {
@@ -59,11 +65,15 @@ namespace HeadEnd.Tests
         }
 
         /// <summary>
-        /// Connects the meter and waits until the head-end holds it with the keys the master gave.
+        /// Connects the meter (to the DLMS listener, or over HDLC to the HDLC one) and waits until the
+        /// head-end holds it with the keys the master gave.
         /// </summary>
-        public static BaseMeter Connected(DlmsMeterStandIn meter)
+        public static BaseMeter Connected(DlmsMeterStandIn meter, bool hdlc = false)
         {
-            meter.Connect(DlmsListener);
+            if (hdlc)
+                meter.ConnectHdlc(HdlcListener);
+            else
+                meter.Connect(DlmsListener);
             return WaitFor(() =>
             {
                 var held = ConnectedMeters.getByName(meter.Name);
@@ -74,11 +84,11 @@ namespace HeadEnd.Tests
         /// <summary>
         /// Runs the job against a connected meter, with the settings as shipped.
         /// </summary>
-        public static async Task WithMeter(string name, Func<DlmsMeterStandIn, Task> job)
+        public static async Task WithMeter(string name, Func<DlmsMeterStandIn, Task> job, bool hdlc = false)
         {
             using (var meter = new DlmsMeterStandIn(name))
             {
-                Assert.NotNull(Connected(meter));
+                Assert.NotNull(Connected(meter, hdlc));
                 await job(meter);
             }
         }
@@ -86,6 +96,11 @@ namespace HeadEnd.Tests
 
     [CollectionDefinition(RunningHeadEnd.Collection)]
     public class RunningHeadEndCollection : ICollectionFixture<RunningHeadEnd>
+    {
+    }
+
+    [CollectionDefinition(RunningHeadEnd.PollingCollection)]
+    public class SocketPollingCollection : ICollectionFixture<RunningHeadEnd>
     {
     }
 
