@@ -74,7 +74,9 @@ namespace StandIns
             get
             {
                 uint serial = uint.Parse(Name.Substring(8)) | uint.Parse(Name.Substring(6, 2)) << 28;
-                return Encoding.ASCII.GetBytes(Name.Substring(0, 3)).Concat(new[] { byte.Parse(Name.Substring(3, 3)) }).Concat(Big(serial)).ToArray();
+                // a name without a type number (LYECIR...) gives type 0: the head-end takes such a title from the AARE
+                byte.TryParse(Name.Substring(3, 3), out var type);
+                return Encoding.ASCII.GetBytes(Name.Substring(0, 3)).Concat(new[] { type }).Concat(Big(serial)).ToArray();
             }
         }
 
@@ -240,8 +242,18 @@ namespace StandIns
         public void Connect(IPEndPoint headEnd)
         {
             var stream = Open(headEnd).GetStream();
+            var first = DialIn();
+            stream.Write(first, 0, first.Length);
             Log(Name + " connected to " + headEnd);
             Task.Run(() => Serve(stream));
+        }
+
+        /// <summary>
+        /// What the device sends first on dialling in, before it answers: nothing for a meter that waits to be asked.
+        /// </summary>
+        protected virtual byte[] DialIn()
+        {
+            return new byte[0];
         }
 
         private void Serve(NetworkStream stream)
@@ -251,19 +263,33 @@ namespace StandIns
                 while (true)
                 {
                     var header = Read(stream, 8);
-                    var apdu = Read(stream, header[6] * 256 + header[7]);
-                    var answer = Answer(apdu);
-                    if (answer == null)
-                        continue;
-                    // the answer goes back from the wPort the request was sent to
-                    var frame = Wrap(header[4] * 256 + header[5], header[2] * 256 + header[3], answer);
-                    stream.Write(frame, 0, frame.Length);
+                    var frame = Reply(header, Read(stream, header[6] * 256 + header[7]));
+                    if (frame != null)
+                        stream.Write(frame, 0, frame.Length);
                 }
             }
             catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
             {
                 Log(Name + " connection closed");
             }
+        }
+
+        /// <summary>
+        /// The frame answering a received one (its wrapper header and what follows), or null.
+        /// </summary>
+        protected virtual byte[] Reply(byte[] header, byte[] apdu)
+        {
+            var answer = Answer(apdu);
+            // the answer goes back from the wPort the request was sent to
+            return answer == null ? null : Wrap(header[4] * 256 + header[5], header[2] * 256 + header[3], answer);
+        }
+
+        /// <summary>
+        /// The answer of the given device (e.g. a meter behind a concentrator) to one APDU.
+        /// </summary>
+        protected static byte[] AnswerOf(DlmsMeterStandIn device, byte[] apdu)
+        {
+            return device.Answer(apdu);
         }
 
         private static byte[] Read(NetworkStream stream, int len)
@@ -386,14 +412,15 @@ namespace StandIns
                     initiateResponse = new byte[] { 0x0E, 0x01, 0x06, 0x00 };
                 }
             }
-            var title = new byte[0];
+            // the meter's system title, with which a ciphered answer is deciphered
+            var title = sc != 0 || mechanism > 2 && result == 0 ? new byte[] { 0xA4, 0x0A, 0x04, 0x08 }.Concat(SystemTitle).ToArray() : new byte[0];
             if (mechanism > 2 && result == 0)
             {
                 challenge = new byte[16];
                 new Random().NextBytes(challenge);
-                // authentication-required, the meter's system title, its requirements, mechanism and challenge
+                // authentication-required, the meter's requirements, mechanism and challenge
                 diagnostic = 0x0E;
-                title = new byte[] { 0xA4, 0x0A, 0x04, 0x08 }.Concat(SystemTitle)
+                title = title
                     .Concat(new byte[] { 0x88, 0x02, 0x07, 0x80, 0x89, 0x07, 0x60, 0x85, 0x74, 0x05, 0x08, 0x02, (byte)mechanism })
                     .Concat(new byte[] { 0xAA, 0x12, 0x80, 0x10 }).Concat(challenge).ToArray();
             }

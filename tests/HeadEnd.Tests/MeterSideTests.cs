@@ -109,6 +109,44 @@ namespace HeadEnd.Tests
                 });
         }
 
+        /// <summary>
+        /// Dials the device into the listener on the port, waits until the head-end holds the meter
+        /// (itself or one behind it), and reads the meter's energy register through the service.
+        /// </summary>
+        static async Task DialsInAndIsRead(DlmsMeterStandIn device, int port, DlmsMeterStandIn meter, uint energy)
+        {
+            meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(energy));
+
+            Assert.NotNull(Connected(device, port, meter.Name));
+            var read = await ReadEnergy(meter);
+
+            Assert.True(read.ValueTLV != null, Qualities(read));
+            Assert.Equal(energy, Convert.ToUInt32(read.ValueTLV.val));
+            Assert.Contains("HLS authenticated", meter.Received);
+        }
+
+        [Fact]
+        public async Task AConcentratorDiallingTheLyeListenerIsRegisteredWithItsMetersAndAMeterBehindItIsRead()
+        {
+            using (var concentrator = new LyeConcentratorStandIn("LYECIR0150000345", "LYE0040775004401", "LYE0040775004402"))
+            {
+                await DialsInAndIsRead(concentrator, new Consts().getHeadEndListenDLMSSelriViaPorts()[0], concentrator.Meters[1], 7654321);
+
+                Assert.True(new[] { concentrator.Name, concentrator.Meters[0].Name, concentrator.Meters[1].Name }.All(master.Meters.ContainsKey));
+            }
+        }
+
+        [Fact]
+        public async Task AnOldHxeMeterSendingItsHeartbeatToTheHxeListenerIsRegisteredAndRead()
+        {
+            using (var meter = new OldHxeMeterStandIn("HXE100000041"))
+            {
+                await DialsInAndIsRead(meter, new Consts().getHeadEndListenDLMSSoldaRoPorts()[0], meter, 5678);
+
+                Assert.True(master.Meters.ContainsKey(meter.Name));
+            }
+        }
+
         [Fact]
         public async Task AMeterWithAnotherKeyEndsInTheAssociationError()
         {

@@ -59,14 +59,15 @@ namespace HeadEnd.Tests
         }
 
         /// <summary>
-        /// Connects the meter and waits until the head-end holds it with the keys the master gave.
+        /// Connects the meter (to the DLMS listener or the given port) and waits until the head-end holds it,
+        /// or the named meter behind it, with the keys the master gave.
         /// </summary>
-        public static BaseMeter Connected(DlmsMeterStandIn meter)
+        public static BaseMeter Connected(DlmsMeterStandIn meter, int port = 0, string name = null)
         {
-            meter.Connect(DlmsListener);
+            meter.Connect(port == 0 ? DlmsListener : new IPEndPoint(System.Net.IPAddress.Loopback, port));
             return WaitFor(() =>
             {
-                var held = ConnectedMeters.getByName(meter.Name);
+                var held = ConnectedMeters.getByName(name ?? meter.Name);
                 return held != null && held.meterInfo.informationSetForMeter ? held : null;
             });
         }
