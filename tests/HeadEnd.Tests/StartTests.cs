@@ -65,18 +65,18 @@ namespace HeadEnd.Tests
         }
 
         /// <summary>
-        /// Connects the meter (to the DLMS listener, or over HDLC to the HDLC one) and waits until the
-        /// head-end holds it with the keys the master gave.
+        /// Connects the meter (to the DLMS listener or the given port, or over HDLC to the HDLC one) and
+        /// waits until the head-end holds it, or the named meter behind it, with the keys the master gave.
         /// </summary>
-        public static BaseMeter Connected(DlmsMeterStandIn meter, bool hdlc = false)
+        public static BaseMeter Connected(DlmsMeterStandIn meter, int port = 0, string name = null, bool hdlc = false)
         {
             if (hdlc)
                 meter.ConnectHdlc(HdlcListener);
             else
-                meter.Connect(DlmsListener);
+                meter.Connect(port == 0 ? DlmsListener : new IPEndPoint(System.Net.IPAddress.Loopback, port));
             return WaitFor(() =>
             {
-                var held = ConnectedMeters.getByName(meter.Name);
+                var held = ConnectedMeters.getByName(name ?? meter.Name);
                 return held != null && held.meterInfo.informationSetForMeter ? held : null;
             });
         }
@@ -88,7 +88,7 @@ namespace HeadEnd.Tests
         {
             using (var meter = new DlmsMeterStandIn(name))
             {
-                Assert.NotNull(Connected(meter, hdlc));
+                Assert.NotNull(Connected(meter, hdlc: hdlc));
                 await job(meter);
             }
         }
