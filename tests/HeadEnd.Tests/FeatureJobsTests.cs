@@ -156,7 +156,7 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task APassiveReadCalenderReadsTheScriptsATariffSetupWrote()
         {
-            await WithMeter("ABC1000100000027", async meter =>
+            await WithMeter("ABC1000100000032", async meter =>
             {
                 Assert.True((await new AtomicService().TariffSetup(Tariff(meter), Pass)).TariffResultDetails.Single().IsSuccessful);
 
