@@ -48,7 +48,7 @@ namespace StandIns
                 return base.Reply(header, body);
             int named = 3 + body[2];
             var meter = Meters.FirstOrDefault(m => m.Name == Encoding.ASCII.GetString(body, 3, body[2]));
-            var answer = body.Length == named + 1 ? new[] { (byte)(meter == null ? 0 : 1) } : AnswerOf(meter, body.Skip(named + 5).ToArray());
+            var answer = body.Length == named + 1 ? new[] { (byte)(meter == null ? 0 : 1) } : meter.Answer(body.Skip(named + 5).ToArray());
             if (answer == null)
                 return null;
             if (body.Length > named + 1)

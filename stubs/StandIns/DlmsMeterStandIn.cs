@@ -57,10 +57,12 @@ namespace StandIns
         private byte[] challenge;
         private int mechanism;
 
+        private static readonly StandInSettings Settings = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json"));
+
         public DlmsMeterStandIn(string name)
         {
             Name = name;
-            Keys = StandInSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "standins.json")).KeysOf(name);
+            Keys = Settings.KeysOf(name);
             Hold(1, "00002A0000FF", 2, OctetString(Encoding.ASCII.GetBytes(name)));
             Hold(1, "00002B0100FF", 2, DoubleLongUnsigned(0));
         }
@@ -284,14 +286,6 @@ namespace StandIns
             return answer == null ? null : Wrap(header[4] * 256 + header[5], header[2] * 256 + header[3], answer);
         }
 
-        /// <summary>
-        /// The answer of the given device (e.g. a meter behind a concentrator) to one APDU.
-        /// </summary>
-        protected static byte[] AnswerOf(DlmsMeterStandIn device, byte[] apdu)
-        {
-            return device.Answer(apdu);
-        }
-
         private static byte[] Read(NetworkStream stream, int len)
         {
             var bytes = new byte[len];
@@ -426,7 +420,7 @@ namespace StandIns
         /// <summary>
         /// The answer to one APDU by its tag, or null for an APDU the meter does not answer.
         /// </summary>
-        private byte[] Answer(byte[] apdu)
+        internal byte[] Answer(byte[] apdu)
         {
             switch (apdu[0])
             {
