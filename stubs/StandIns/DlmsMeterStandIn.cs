@@ -1,4 +1,4 @@
-// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ (LLS or HLS), GET, SET, ACTION and RLRQ, plain or glo-ciphered, behind the DLMS wrapper from a value table, and pushes data notifications.
+// Stand-in for a DLMS meter on TCP: dials the head-end, answers AARQ (LLS or HLS), GET, SET and ACTION (normal and with list) and RLRQ, plain or glo-ciphered, behind the DLMS wrapper from a value table, and pushes data notifications.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +36,8 @@ namespace StandIns
 
         /// <summary>
         /// What the meter received, one line per APDU: "AARQ", "RLRQ", "GET class obis attribute",
-        /// "SET class obis attribute", "ACTION class obis method parameter-hex".
+        /// "SET class obis attribute", "ACTION class obis method parameter-hex"; a request with a
+        /// list adds "GET with list of count" (SET, ACTION), then a line for each item.
         /// </summary>
         public List<string> Received { get; } = new List<string>();
 
@@ -97,9 +98,14 @@ namespace StandIns
         /// </summary>
         public void Hold(int classId, string obis, int attribute, byte[] data)
         {
+            Hold(Key(classId, obis, attribute), data);
+        }
+
+        private void Hold(string key, byte[] data)
+        {
             lock (sync)
             {
-                values[Key(classId, obis, attribute)] = data;
+                values[key] = data;
             }
         }
 
@@ -108,10 +114,15 @@ namespace StandIns
         /// </summary>
         public byte[] Value(int classId, string obis, int attribute)
         {
+            return Value(Key(classId, obis, attribute));
+        }
+
+        private byte[] Value(string key)
+        {
             byte[] data;
             lock (sync)
             {
-                values.TryGetValue(Key(classId, obis, attribute), out data);
+                values.TryGetValue(key, out data);
             }
             return data;
         }
@@ -146,10 +157,17 @@ namespace StandIns
             return length;
         }
 
+        /// <summary>
+        /// An A-XDR length (or count): one byte below 0x80, else 0x82 and two bytes.
+        /// </summary>
+        private static byte[] AxdrLength(int length)
+        {
+            return length < 0x80 ? new[] { (byte)length } : new byte[] { 0x82, (byte)(length >> 8), (byte)length };
+        }
+
         private static byte[] WithLength(byte tag, byte[] content)
         {
-            var length = content.Length < 0x80 ? new[] { (byte)content.Length } : new byte[] { 0x82, (byte)(content.Length >> 8), (byte)content.Length };
-            return new[] { tag }.Concat(length).Concat(content).ToArray();
+            return new[] { tag }.Concat(AxdrLength(content.Length)).Concat(content).ToArray();
         }
 
         /// <summary>
@@ -462,10 +480,10 @@ namespace StandIns
 
         /// <summary>
         /// Accepts with the application context the AARQ asked for, and an initiate response
-        /// granting GET, SET and ACTION with a 1024-byte PDU. For HLS the AARE carries the meter's
-        /// system title and challenge and asks for authentication; in the ciphered context the
-        /// initiate response goes glo-ciphered, and an initiate request that cannot be deciphered
-        /// gets a permanent rejection.
+        /// granting GET, SET and ACTION, each also with a list (multiple references), with a
+        /// 1024-byte PDU. For HLS the AARE carries the meter's system title and challenge and asks
+        /// for authentication; in the ciphered context the initiate response goes glo-ciphered, and
+        /// an initiate request that cannot be deciphered gets a permanent rejection.
         /// </summary>
         private byte[] Aare(byte[] aarq)
         {
@@ -497,7 +515,7 @@ namespace StandIns
             }
             byte result = 0, diagnostic = 0;
             byte sc = 0;
-            var initiateResponse = new byte[] { 0x08, 0x00, 0x06, 0x5F, 0x1F, 0x04, 0x00, 0x00, 0x18, 0x1F, 0x04, 0x00, 0x00, 0x07 };
+            var initiateResponse = new byte[] { 0x08, 0x00, 0x06, 0x5F, 0x1F, 0x04, 0x00, 0x00, 0x1A, 0x1F, 0x04, 0x00, 0x00, 0x07 };
             if (userInformation.Length > 0 && userInformation[0] == 0x21)
             {
                 try
@@ -537,49 +555,142 @@ namespace StandIns
         }
 
         /// <summary>
-        /// GET-request-normal: C0 01 invoke-id class(2) obis(6) attribute. Answers the held value,
+        /// The descriptors of a GET, SET or ACTION request from index on, as "class OBIS
+        /// attribute-or-method": one in the normal form, a count and that many in the with-list
+        /// form. An attribute's access selection (absent, or a selector and its parameter) is
+        /// passed over; index ends after the last descriptor.
+        /// </summary>
+        private static List<string> Descriptors(byte[] request, ref int index, bool list, bool withSelection)
+        {
+            int count = list ? Length(request, ref index) : 1;
+            var keys = new List<string>();
+            for (int i = 0; i < count; i++)
+            {
+                keys.Add(Key(request[index] * 256 + request[index + 1], string.Concat(request.Skip(index + 2).Take(6).Select(b => b.ToString("X2"))), request[index + 8]));
+                index += 9;
+                if (withSelection)
+                    index = request[index] == 0x01 ? DataEnd(request, index + 2) : index + 1;
+            }
+            return keys;
+        }
+
+        /// <summary>
+        /// The A-XDR data from index on, one item each, as many as the A-XDR count before them gives.
+        /// </summary>
+        private static List<byte[]> DataList(byte[] request, int index)
+        {
+            var list = new List<byte[]>();
+            for (int count = Length(request, ref index), end; count > 0; count--, index = end)
+                list.Add(request.Skip(index).Take((end = DataEnd(request, index)) - index).ToArray());
+            return list;
+        }
+
+        // the sizes of the A-XDR data types of fixed size, by tag
+        private static readonly Dictionary<byte, int> FixedSizes = new Dictionary<byte, int>
+        {
+            { 0x00, 0 }, { 0x03, 1 }, { 0x05, 4 }, { 0x06, 4 }, { 0x0D, 1 }, { 0x0F, 1 }, { 0x10, 2 }, { 0x11, 1 }, { 0x12, 2 },
+            { 0x14, 8 }, { 0x15, 8 }, { 0x16, 1 }, { 0x17, 4 }, { 0x18, 8 }, { 0x19, 12 }, { 0x1A, 5 }, { 0x1B, 4 },
+        };
+
+        /// <summary>
+        /// The index after the A-XDR data that starts at index: an array or structure after its
+        /// elements, a bit-string after its bits, a string after its bytes.
+        /// </summary>
+        private static int DataEnd(byte[] bytes, int index)
+        {
+            byte tag = bytes[index++];
+            switch (tag)
+            {
+                case 0x01:
+                case 0x02:
+                    for (int count = Length(bytes, ref index); count > 0; count--)
+                        index = DataEnd(bytes, index);
+                    return index;
+                case 0x04:
+                    int bits = Length(bytes, ref index);
+                    return index + (bits + 7) / 8;
+                case 0x09:
+                case 0x0A:
+                case 0x0C:
+                    int length = Length(bytes, ref index);
+                    return index + length;
+                default:
+                    return index + FixedSizes[tag];
+            }
+        }
+
+        /// <summary>
+        /// The response to a normal or with-list request: the response tag, the form, the request's
+        /// invoke-id, then the single result, or a count and the results in order.
+        /// </summary>
+        private static byte[] Response(byte tag, byte form, byte[] request, bool list, List<byte[]> results)
+        {
+            var head = new byte[] { tag, form, request[2] };
+            if (!list)
+                return head.Concat(results[0]).ToArray();
+            return head.Concat(AxdrLength(results.Count)).Concat(results.SelectMany(r => r)).ToArray();
+        }
+
+        /// <summary>
+        /// GET-request-normal (C0 01 invoke-id, an attribute descriptor and its access selection) or
+        /// -with-list (C0 03 invoke-id, a count and that many). Each is answered with the held value,
         /// or data-access-result object-undefined.
         /// </summary>
         private byte[] GetResponse(byte[] request)
         {
-            int classId = request[3] * 256 + request[4];
-            string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
-            int attribute = request[11];
-            Record("GET " + Key(classId, obis, attribute));
-            var data = Value(classId, obis, attribute);
-            var head = new byte[] { 0xC4, 0x01, request[2] };
-            return data == null
-                ? head.Concat(new byte[] { 0x01, 0x04 }).ToArray()
-                : head.Concat(new byte[] { 0x00 }).Concat(data).ToArray();
+            int index = 3;
+            bool list = request[1] == 0x03;
+            var keys = Descriptors(request, ref index, list, true);
+            if (list)
+                Record("GET with list of " + keys.Count);
+            var results = keys.Select(key =>
+            {
+                Record("GET " + key);
+                var data = Value(key);
+                return data == null ? new byte[] { 0x01, 0x04 } : new byte[] { 0x00 }.Concat(data).ToArray();
+            }).ToList();
+            return Response(0xC4, request[1], request, list, results);
         }
 
         /// <summary>
-        /// SET-request-normal without selective access: C1 01 invoke-id class(2) obis(6) attribute 00
-        /// data. Holds the data and answers success.
+        /// SET-request-normal (C1 01 invoke-id, an attribute descriptor, its access selection, the
+        /// data) or -with-list (C1 04 invoke-id, a count and that many descriptors, a count and that
+        /// many data). Holds each data and answers success for each, with-list as C5 05.
         /// </summary>
         private byte[] SetResponse(byte[] request)
         {
-            int classId = request[3] * 256 + request[4];
-            string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
-            int attribute = request[11];
-            Record("SET " + Key(classId, obis, attribute));
-            Hold(classId, obis, attribute, request.Skip(13).ToArray());
-            return new byte[] { 0xC5, 0x01, request[2], 0x00 };
+            int index = 3;
+            bool list = request[1] == 0x04;
+            var keys = Descriptors(request, ref index, list, true);
+            if (list)
+                Record("SET with list of " + keys.Count);
+            var data = list ? DataList(request, index) : new List<byte[]> { request.Skip(index).ToArray() };
+            for (int i = 0; i < keys.Count; i++)
+            {
+                Record("SET " + keys[i]);
+                Hold(keys[i], data[i]);
+            }
+            return Response(0xC5, (byte)(list ? 0x05 : 0x01), request, list, keys.Select(k => new byte[] { 0x00 }).ToList());
         }
 
         /// <summary>
-        /// ACTION-request-normal: C3 01 invoke-id class(2) obis(6) method, then 00 or 01 and the
-        /// parameter. Answers success without return parameters.
+        /// ACTION-request-normal (C3 01 invoke-id, a method descriptor, then 00 or 01 and the
+        /// parameter) or -with-list (C3 03 invoke-id, a count and that many descriptors, a count and
+        /// that many parameters). Answers success without return parameters for each.
         /// </summary>
         private byte[] ActionResponse(byte[] request)
         {
-            int classId = request[3] * 256 + request[4];
-            string obis = string.Concat(request.Skip(5).Take(6).Select(b => b.ToString("X2")));
-            if (classId == 15 && request[11] == 1 && challenge != null)
+            if (request[1] == 0x01 && request[3] * 256 + request[4] == 15 && request[11] == 1 && challenge != null)
                 return ReplyToHls(request);
-            string parameter = string.Concat(request.Skip(13).Select(b => b.ToString("X2")));
-            Record("ACTION " + Key(classId, obis, request[11]) + " " + parameter);
-            return new byte[] { 0xC7, 0x01, request[2], 0x00, 0x00 };
+            int index = 3;
+            bool list = request[1] == 0x03;
+            var keys = Descriptors(request, ref index, list, false);
+            if (list)
+                Record("ACTION with list of " + keys.Count);
+            var parameters = list ? DataList(request, index) : new List<byte[]> { request.Skip(index + 1).ToArray() };
+            for (int i = 0; i < keys.Count; i++)
+                Record("ACTION " + keys[i] + " " + string.Concat(parameters[i].Select(b => b.ToString("X2"))));
+            return Response(0xC7, request[1], request, list, keys.Select(k => new byte[] { 0x00, 0x00 }).ToList());
         }
 
         /// <summary>

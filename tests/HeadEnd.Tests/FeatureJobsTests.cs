@@ -136,7 +136,7 @@ namespace HeadEnd.Tests
                 var outputs = await new AtomicService().ReadCalender(MeterTariffOutput.ActiveOrPassive.Active, new List<Meter> { DlmsMeter(meter) }, Pass);
 
                 var output = outputs.Single();
-                Assert.Equal(new[] { "GET 11 00000B0000FF 2", "GET 20 00000D0000FF 2", "GET 20 00000D0000FF 3", "GET 20 00000D0000FF 4", "GET 20 00000D0000FF 5", "GET 9 00000A0064FF 2" },
+                Assert.Equal(new[] { "GET with list of 6", "GET 11 00000B0000FF 2", "GET 20 00000D0000FF 2", "GET 20 00000D0000FF 3", "GET 20 00000D0000FF 4", "GET 20 00000D0000FF 5", "GET 9 00000A0064FF 2" },
                     meter.Received.Where(r => r.StartsWith("GET") && !r.StartsWith("GET 1 ")));
                 var special = output.SpecialDays.specDayEntries.specialDayEntries.Single();
                 Assert.Equal(new[] { 1, 2 }, new[] { (int)special.index, special.day_id });

@@ -43,11 +43,16 @@ namespace HeadEnd.Tests
                     new AmeterReadings
                     {
                         Meter = DlmsMeter(meter),
-                        Readings = new List<Reading> { new Reading { capture_Definition = new Capture_Definition { class_id = classId, logical_name = obis, attributeOrMethod_index = index }, Value = value } },
+                        Readings = new List<Reading> { Reading(classId, obis, index, value) },
                         ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>(),
                     },
                 },
             };
+        }
+
+        static Reading Reading(ushort classId, string obis, sbyte index, string value)
+        {
+            return new Reading { capture_Definition = new Capture_Definition { class_id = classId, logical_name = obis, attributeOrMethod_index = index }, Value = value };
         }
 
         static Meter DlmsMeter(DlmsMeterStandIn meter)
@@ -67,6 +72,31 @@ namespace HeadEnd.Tests
                 var written = result.MetersReadings[0].Readings[0];
                 Assert.Equal(DlmsMeterStandIn.DoubleLongUnsigned(7654321), meter.Value(3, "0100010800FF", 2));
                 Assert.Equal("success", written.LatestReadingQualities?.Last().Comment.errorString, StringComparer.OrdinalIgnoreCase);
+            });
+        }
+
+        /// <summary>
+        /// An EAA meter takes several values in one SET with list, each answered on its own; a value
+        /// that does not parse is reported and left out of the list, the others still paired with
+        /// their attributes.
+        /// </summary>
+        [Fact]
+        public async Task SeveralValuesSetOnAnEaaMeterGoAsOneListAndEachGetsItsOwnResult()
+        {
+            await WithMeter("EAA0000000000016", async meter =>
+            {
+                var input = Request(meter, RequestTypeEnum.InternalSync, 3, "0100010800FF", 2, "<Simple Type=\"double_long_unsigned\"><Val>99</Val></Simple>");
+                input.MetersReadings[0].Readings.Add(Reading(1, "0000600200FF", 2, "<Simple Type=\"unknown\"></Simple>"));
+                input.MetersReadings[0].Readings.Add(Reading(1, "0000600100FF", 2, "<Simple Type=\"octet_string\"><Val>41424344</Val></Simple>"));
+
+                var result = await new AtomicService().SetMetersReadings(input, Pass);
+
+                var qualities = result.MetersReadings[0].Readings.Select(r => r.LatestReadingQualities?.Last().Comment.errorString.ToLowerInvariant());
+                Assert.Contains("SET with list of 2", meter.Received);
+                Assert.Equal(new[] { "success", Errors.MDM_VALUES_OR_STRUCTURES_ERROR.errorString.ToLowerInvariant(), "success" }, qualities);
+                Assert.Equal(DlmsMeterStandIn.DoubleLongUnsigned(99), meter.Value(3, "0100010800FF", 2));
+                Assert.Equal(DlmsMeterStandIn.OctetString(Encoding.ASCII.GetBytes("ABCD")), meter.Value(1, "0000600100FF", 2));
+                Assert.Null(meter.Value(1, "0000600200FF", 2));
             });
         }
 

@@ -114,6 +114,30 @@ namespace HeadEnd.Tests
             }, hdlc);
         }
 
+        /// <summary>
+        /// A meter granting multiple references is read in one GET with list: each register gets its
+        /// own result, the value held or the meter's access result.
+        /// </summary>
+        [Fact]
+        public async Task AGetOfSeveralRegistersGoesAsOneListAndEachGetsItsOwnResult()
+        {
+            await WithMeter("ABC1000100000008", async meter =>
+            {
+                meter.Hold(3, "0100010800FF", 2, DlmsMeterStandIn.DoubleLongUnsigned(1234567));
+                meter.Hold(1, "0000600100FF", 2, DlmsMeterStandIn.OctetString(Encoding.ASCII.GetBytes("12")));
+
+                var reads = await Read(meter.Name, ApplicationProtocol.Dlms, Energy,
+                    new Capture_Definition { class_id = 1, logical_name = "0000600100FF", attributeOrMethod_index = 2 },
+                    new Capture_Definition { class_id = 3, logical_name = "0100020800FF", attributeOrMethod_index = 2 });
+
+                Assert.Contains("GET with list of 3", meter.Received);
+                Assert.Equal(1234567u, Convert.ToUInt32(reads[0].ValueTLV.val));
+                Assert.Equal(Data_Formats.Data.octet_string, reads[1].ValueTLV.Type);
+                Assert.Null(reads[2].ValueTLV);
+                Assert.Contains("object_undefined", Qualities(reads[2]));
+            });
+        }
+
         [Fact]
         public async Task MeterKindsPickedByNameAreAssociatedAndRead()
         {

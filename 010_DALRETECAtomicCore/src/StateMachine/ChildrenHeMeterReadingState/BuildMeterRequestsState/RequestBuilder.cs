@@ -224,16 +224,14 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.BuildMet
                     Range_descriptor range_Descriptor = Range_descriptor.createRange_descriptor(reading.range_Descriptor);
                     Entry_Descriptor entry_Descriptor = Entry_Descriptor.createEntry_descriptor(reading.entry_Descriptor);
 
-                    cosem_Attribute_Descriptors.Add(new Cosem_Attribute_Descriptor_With_Selection(cosem_Attribute_Descriptor, range_Descriptor, entry_Descriptor));
-
-                    // tLVs and choiceReadings are added after the descriptor, so a parse failure
-                    // here leaves cosem_Attribute_Descriptors one entry longer than tLVs for that
-                    // reading.
+                    // The descriptor is added after its value, so a parse failure here leaves
+                    // neither in the request and the two lists stay paired by position.
                     if (reading.SetTLV && reading.ValueTLV != null)
                         tLVs.Add(reading.ValueTLV);
                     else
                         tLVs.Add(XmlParserToTlv.FillTLVsByXmlString(reading.Value).First());
 
+                    cosem_Attribute_Descriptors.Add(new Cosem_Attribute_Descriptor_With_Selection(cosem_Attribute_Descriptor, range_Descriptor, entry_Descriptor));
                     choiceReadings.Add(reading);
                 }
                 catch (Exception e)
@@ -312,15 +310,16 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.BuildMet
             {
                 try
                 {
-                    cosem_Method_Descriptors.Add(new Cosem_Method_Descriptor(reading.capture_Definition.class_id, reading.capture_Definition.logical_name, reading.capture_Definition.attributeOrMethod_index));
+                    Cosem_Method_Descriptor cosem_Method_Descriptor = new Cosem_Method_Descriptor(reading.capture_Definition.class_id, reading.capture_Definition.logical_name, reading.capture_Definition.attributeOrMethod_index);
 
-                    // The method descriptor is added before the TLV; if the TLV step throws, that
-                    // descriptor stays in the list while the reading is reported as failed.
+                    // The method descriptor is added after the TLV; if the TLV step throws,
+                    // neither is in the lists while the reading is reported as failed.
                     if (reading.SetTLV && reading.ValueTLV != null)
                         tLVs.Add(reading.ValueTLV);
                     else
                         tLVs.Add(XmlParserToTlv.FillTLVsByXmlString(reading.Value).First());
 
+                    cosem_Method_Descriptors.Add(cosem_Method_Descriptor);
                     choiceReadings.Add(reading);
                 }
                 catch (Exception e)
