@@ -54,10 +54,10 @@ namespace Contracts
             if (reader.TokenType == JsonToken.StartObject)
             {
                 // The object's contents are read so the reader moves past the object; the returned
-                // Error is empty and keeps none of the values.
-                var item = new Dictionary<string, int>();
+                // Error keeps the number and text given in the object.
+                var item = new Error();
                 serializer.Populate(reader, item);
-                return new Error();
+                return item;
             }
             else if (reader.TokenType == JsonToken.String)
             {
