@@ -171,14 +171,15 @@ namespace Contracts
                 dayOfMonthStatusWild = dayOfMonthStatus;
                 dayOFWeekStatusWild = dayOFWeekStatus;
                 DotnetDateTime = dotnetDateTime;
-                // The day of week is copied from DayOfWeek, where Sunday is 0, not the DLMS value
+                IsGeorgian = isGeorgian;
+                // The day of week is copied from DayOfWeek, with Sunday (0) mapped to the DLMS value
                 // 7 (SUNDAY_DAY_OF_WEEK).
                 YearWild = (ushort)dotnetDateTime.Year;
                 MonthWild = (byte)dotnetDateTime.Month;
                 DayOfMonthWild = (byte)dotnetDateTime.Day;
                 // The values are filled even when a status is a wildcard; toDATA then writes the
                 // wildcard byte in their place.
-                DayofWeekWild = (byte)dotnetDateTime.DayOfWeek;
+                DayofWeekWild = dotnetDateTime.DayOfWeek == DayOfWeek.Sunday ? SUNDAY_DAY_OF_WEEK : (byte)dotnetDateTime.DayOfWeek;
             }
             catch (Exception ex)
             {
@@ -419,8 +420,8 @@ namespace Contracts
                 // Parsed values are kept as written, as the full constructor keeps them by default.
                 rvalue.SetIsGeorgian(true);
 
-                // Because the whole text is upper-cased, the "0xFD" style cases below can never
-                // match; only "FD", "FE" and "FF" can.
+                // The whole text is upper-cased, so the hex-prefixed cases below are written as
+                // "0XFD" style.
                 var rt_id_splits = p.Trim().Replace(" ", "").ToUpper().Split(';');
 
                 foreach (var x in rt_id_splits)
@@ -439,9 +440,9 @@ namespace Contracts
                     if (parameterName == "YEAR")
                     {
                         // Every non-digit is removed before parsing, so "FD" becomes empty and
-                        // goes to the wildcard branch. Text mixing letters and digits keeps its
-                        // digits, for example "0xFF" becomes "0".
-                        string yearz = Regex.Replace(parameterValueInStr, "[^0-9]", "");
+                        // goes to the wildcard branch. The wildcard "0xFFFF" (or "0xFF") also goes
+                        // to the wildcard branch; other text mixing letters and digits keeps its digits.
+                        string yearz = Regex.IsMatch(parameterValueInStr, "^0XFF(FF)?$") ? "" : Regex.Replace(parameterValueInStr, "[^0-9]", "");
                         ushort yearInt=0;
                         // A year above 65535 or one with no digits fails TryParse and is treated
                         // as "not specified".
@@ -463,7 +464,7 @@ namespace Contracts
                     }
                     else if (parameterName == "MONTH")
                     {
-                        string monthz = Regex.Replace(parameterValueInStr, "[^0-9]", "");
+                        string monthz = Regex.IsMatch(parameterValueInStr, "^0XF[DEF]$") ? "" : Regex.Replace(parameterValueInStr, "[^0-9]", "");
                         byte monthInt = 0;
                         if(byte.TryParse(monthz,out monthInt))
                         {
@@ -473,15 +474,15 @@ namespace Contracts
                         {
                             switch (parameterValueInStr)
                             {
-                                case "0xFD":
+                                case "0XFD":
                                 case "FD":
                                     rvalue.monthStatusWild = MonthStatus.DAYLIGHTSAVINGSEND;
                                     break;
-                                case "0xFE":
+                                case "0XFE":
                                 case "FE":
                                     rvalue.monthStatusWild = MonthStatus.DAYLIGHTSAVINGSBEGIN;
                                     break;
-                                case "0xFF":
+                                case "0XFF":
                                 case "FF":
                                 // Any text that is not numeric and not FD or FE becomes
                                 // NOTSPECIFIED; it is not treated as an error.
@@ -499,7 +500,7 @@ namespace Contracts
                     }
                     else if (parameterName == "DAYOFMONTH")
                     {
-                        string dayOfMonthIntz = Regex.Replace(parameterValueInStr, "[^0-9]", "");
+                        string dayOfMonthIntz = Regex.IsMatch(parameterValueInStr, "^0XF[DEF]$") ? "" : Regex.Replace(parameterValueInStr, "[^0-9]", "");
                         byte parsedDayOfMonthInt = 0;
                         if(byte.TryParse(dayOfMonthIntz,out parsedDayOfMonthInt))
                         {
@@ -509,15 +510,15 @@ namespace Contracts
                         {
                             switch (parameterValueInStr)
                             {
-                                case "0xFD":
+                                case "0XFD":
                                 case "FD":
                                     rvalue.dayOfMonthStatusWild = DayOfMonthStatus.SECONDLASTDAYOFMONTH;
                                     break;
-                                case "0xFE":
+                                case "0XFE":
                                 case "FE":
                                     rvalue.dayOfMonthStatusWild = DayOfMonthStatus.LASTDAYOFMONTH;
                                     break;
-                                case "0xFF":
+                                case "0XFF":
                                 case "FF":
                                 default:
 
@@ -533,7 +534,7 @@ namespace Contracts
                     }
                     else if (parameterName == "DAYOFWEEK")
                     {
-                        var intDayOfWeek = Regex.Replace(parameterValueInStr, "[^0-9]", "");
+                        var intDayOfWeek = parameterValueInStr == "0XFF" ? "" : Regex.Replace(parameterValueInStr, "[^0-9]", "");
                         byte DayOfWeekInt = 0;
                         if(byte.TryParse(intDayOfWeek,out DayOfWeekInt))
                         {

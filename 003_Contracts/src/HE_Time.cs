@@ -293,7 +293,7 @@ namespace Contracts
                             // Non-digits are stripped before parsing. "*" or an empty value
                             // becomes NOTSPECIFIED, and so does a number above 255, because
                             // byte.TryParse fails.
-                            var hourString = Regex.Replace(Value, "[^0-9]", "");
+                            var hourString = Value == "0XFF" ? "" : Regex.Replace(Value, "[^0-9]", "");
                             byte hour = 0;
                             if (byte.TryParse(hourString, out hour))
                             {
@@ -315,7 +315,7 @@ namespace Contracts
                         }
                         else if (Parameter == "MINUTE")
                         {
-                            var hourString = Regex.Replace(Value, "[^0-9]", "");
+                            var hourString = Value == "0XFF" ? "" : Regex.Replace(Value, "[^0-9]", "");
                             byte minute = 0;
                             if (byte.TryParse(hourString, out minute))
                             {
@@ -332,7 +332,7 @@ namespace Contracts
                         }
                         else if (Parameter == "SECOND")
                         {
-                            var hourString = Regex.Replace(Value, "[^0-9]", "");
+                            var hourString = Value == "0XFF" ? "" : Regex.Replace(Value, "[^0-9]", "");
                             byte second = 0;
                             if (byte.TryParse(hourString, out second))
                             {
@@ -349,7 +349,7 @@ namespace Contracts
                         }
                         else if (Parameter == "HUNDREDTHSOFSECOND")
                         {
-                            var hourString = Regex.Replace(Value, "[^0-9]", "");
+                            var hourString = Value == "0XFF" ? "" : Regex.Replace(Value, "[^0-9]", "");
                             byte hundredthsofsecond = 0;
                             if (byte.TryParse(hourString, out hundredthsofsecond))
                             {
