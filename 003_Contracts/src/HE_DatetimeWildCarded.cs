@@ -391,7 +391,7 @@ namespace Contracts
                         yearHByte = yearLByte = NOT_SPECIFIED_DAY_OF_WEEK;
                         break;
                     default: // Maybe out of range jsut pass it.
-                        var OORyearIntToByteArray = BitConverter.GetBytes(this.YearWild.Value);
+                        var OORyearIntToByteArray = BitConverter.GetBytes(this.YearWild ?? 0xFFFF);
                         yearHByte = OORyearIntToByteArray[1];
                         yearLByte = OORyearIntToByteArray[0];
                         break;
@@ -416,7 +416,7 @@ namespace Contracts
                         month = NOT_SPECIFIED_DAY_OF_WEEK;
                         break;
                     default:
-                        month = this.MonthWild.Value;
+                        month = this.MonthWild == null ? NOT_SPECIFIED_DAY_OF_WEEK : this.MonthWild.Value;
                         break;
                 }
 
@@ -438,7 +438,7 @@ namespace Contracts
                         dayOfMonth = NOT_SPECIFIED_DAY_OF_WEEK;
                         break;
                     default:
-                        dayOfMonth = this.DayOfMonthWild.Value;
+                        dayOfMonth = this.DayOfMonthWild == null ? NOT_SPECIFIED_DAY_OF_WEEK : this.DayOfMonthWild.Value;
                         break;
                 }
 
@@ -475,8 +475,17 @@ namespace Contracts
                         deviationLByte = 0x00;
                         break;
                     default:
-                        deviationHByte = 0x80;
-                        deviationLByte = 0x00;
+                        if (this.deviationWild.HasValue)
+                        {
+                            var devIntToByteArray = BitConverter.GetBytes(this.deviationWild.Value);
+                            deviationHByte = devIntToByteArray[1];
+                            deviationLByte = devIntToByteArray[0];
+                        }
+                        else
+                        {
+                            deviationHByte = 0x80;
+                            deviationLByte = 0x00;
+                        }
                         break;
                 }
              
@@ -525,7 +534,7 @@ namespace Contracts
                         fullHour = NOT_SPECIFIED_DAY_OF_WEEK;
                         break;
                     default:
-                        fullHour = this.HourWild.Value;
+                        fullHour = this.HourWild == null ? NOT_SPECIFIED_DAY_OF_WEEK : this.HourWild.Value;
                         break;
                 }
 
@@ -539,7 +548,7 @@ namespace Contracts
                         Minute = NOT_SPECIFIED_DAY_OF_WEEK;
                         break;
                     default:
-                        Minute = this.MinuteWild.Value;
+                        Minute = this.MinuteWild == null ? NOT_SPECIFIED_DAY_OF_WEEK : this.MinuteWild.Value;
                         break;
                 }
 
@@ -554,7 +563,7 @@ namespace Contracts
                         Second = NOT_SPECIFIED_DAY_OF_WEEK;
                         break;
                     default:
-                        Second = this.SecondWild.Value;
+                        Second = this.SecondWild == null ? NOT_SPECIFIED_DAY_OF_WEEK : this.SecondWild.Value;
                         break;
                 }
 
