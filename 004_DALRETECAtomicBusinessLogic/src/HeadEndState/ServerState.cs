@@ -62,6 +62,7 @@ namespace DALRETEC.Atomic.BusinessLogic.HeadEndState
             try
             {
                 serverState.process();
+                Next = serverState.Next;
             }
             catch (Exception ex)
             {
