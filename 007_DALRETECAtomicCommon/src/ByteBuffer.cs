@@ -108,9 +108,8 @@ namespace DALRETEC.Atomic.Common
             }
             else
             {
-                // Starts at Count - 1, so it needs Count - 1 + 2 bytes to exist; with the current
-                // length it throws ArgumentOutOfRangeException.
-                setUInt16(bytes.Count - 1, value);
+                // Starts at Count - 2, so it overwrites the last two bytes.
+                setUInt16(bytes.Count - 2, value);
             }
         }
 
@@ -146,7 +145,7 @@ namespace DALRETEC.Atomic.Common
             }
             else
             {
-                setInt16(bytes.Count - 1, value);
+                setInt16(bytes.Count - 2, value);
             }
         }
 
@@ -198,9 +197,8 @@ namespace DALRETEC.Atomic.Common
             }
             else
             {
-                // Like the other End set overloads this begins at Count - 1 and so runs past the
-                // end.
-                setUInt32(bytes.Count - 1, value);
+                // Like the other End set overloads this overwrites the last bytes of the buffer.
+                setUInt32(bytes.Count - 4, value);
             }
         }
 
@@ -224,7 +222,7 @@ namespace DALRETEC.Atomic.Common
             }
             else
             {
-                setInt32(bytes.Count - 1, value);
+                setInt32(bytes.Count - 4, value);
             }
         }
 
@@ -282,7 +280,7 @@ namespace DALRETEC.Atomic.Common
             }
             else
             {
-                setUInt64(bytes.Count - 1, value);
+                setUInt64(bytes.Count - 8, value);
             }
         }
 
@@ -294,7 +292,7 @@ namespace DALRETEC.Atomic.Common
             }
             else
             {
-                setInt64(bytes.Count - 1, value);
+                setInt64(bytes.Count - 8, value);
             }
         }
 
@@ -325,16 +323,15 @@ namespace DALRETEC.Atomic.Common
 
         public void setInt64(int index, Int64 item)
         {
-            // Here the least significant byte goes to index and the most significant to index + 7,
-            // the reverse of setUInt64.
-            bytes [index + 7] = (byte)((item >> 0x38) & 0xFF);
-            bytes [index + 6] = (byte)((item >> 0x30) & 0xFF);
-            bytes [index + 5] = (byte)((item >> 0x28) & 0xFF);
-            bytes [index + 4] = (byte)((item >> 0x20) & 0xFF);
-            bytes [index + 3] = (byte)((item >> 0x18) & 0xFF);
-            bytes [index + 2] = (byte)((item >> 0x10) & 0xFF);
-            bytes [index + 1] = (byte)((item >> 0x08) & 0xFF);
-            bytes [index] = (byte)((item >> 0x00) & 0xFF);
+            // Most significant byte first, the same order as setUInt64.
+            bytes [index] = (byte)((item >> 0x38) & 0xFF);
+            bytes [index + 1] = (byte)((item >> 0x30) & 0xFF);
+            bytes [index + 2] = (byte)((item >> 0x28) & 0xFF);
+            bytes [index + 3] = (byte)((item >> 0x20) & 0xFF);
+            bytes [index + 4] = (byte)((item >> 0x18) & 0xFF);
+            bytes [index + 5] = (byte)((item >> 0x10) & 0xFF);
+            bytes [index + 6] = (byte)((item >> 0x08) & 0xFF);
+            bytes [index + 7] = (byte)((item >> 0x00) & 0xFF);
         }
 
         public void pushBytes(List<byte> value, BeginEnd beginEnd)
@@ -363,8 +360,8 @@ namespace DALRETEC.Atomic.Common
                 }
                 else
                 {
-                    // Begins at Count - 1, so writing more than one byte runs past the end.
-                    setBytes(value, bytes.Count - 1, value.Count);
+                    // Begins at Count - value.Count, so it overwrites the last bytes.
+                    setBytes(value, bytes.Count - value.Count, value.Count);
                 }
             }
         }
@@ -456,8 +453,9 @@ namespace DALRETEC.Atomic.Common
                     case int value1:
                         pushInt32(value1, beginEnd);
                         break;
-                    // A long matches here and nothing is written.
-                    case long _:
+                    // A long is written as its eight two's-complement bytes.
+                    case long value1:
+                        pushUInt64(unchecked((ulong)value1), beginEnd);
                         break;
                     case string value1:
                         // Non-ASCII characters become '?' under ASCII encoding, one byte per
@@ -576,10 +574,15 @@ namespace DALRETEC.Atomic.Common
 
         public float getFloat(int index)
         {
-            // BitConverter uses machine byte order, which is little-endian on common .NET
-            // Framework hosts, not the big-endian order the other readers use. It copies the whole
+            // BitConverter uses machine byte order, so on little-endian hosts the four bytes are
+            // reversed to read big-endian like the other readers. It copies the whole
             // buffer on each call and checks no length before that.
-            float ret = BitConverter.ToSingle(bytes.ToArray(), index);
+            byte[] raw = bytes.ToArray();
+            if (BitConverter.IsLittleEndian)
+            {
+                Array.Reverse(raw, index, 4);
+            }
+            float ret = BitConverter.ToSingle(raw, index);
             return ret;
         }
 
