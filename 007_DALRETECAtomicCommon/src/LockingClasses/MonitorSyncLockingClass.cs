@@ -20,7 +20,7 @@ namespace DALRETEC.Atomic.Common.LockingClasses
 
         public void enter()
         {
-            bool taken = lockTaken;
+            bool taken = false;
             // Monitor.Enter sets taken only once the lock is actually held, so exit releases only
             // after a successful enter.
             Monitor.Enter(lockObject, ref taken);
