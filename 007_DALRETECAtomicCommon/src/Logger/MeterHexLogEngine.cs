@@ -23,8 +23,8 @@ namespace DALRETEC.Atomic.Common.Logger
         private const int MAX_RETRY = 50;
         private LoggerServices service;
         /// <summary>
-        /// Loops until more than MAX_RETRY failures have accumulated, then sets
-        /// loggerIsNotAccessible and returns; successes do not reset the counter.
+        /// Loops until more than MAX_RETRY consecutive failures have occurred, then sets
+        /// loggerIsNotAccessible and returns; a successful send resets the counter.
         /// </summary>
         public async Task Start() 
         {
@@ -80,6 +80,7 @@ namespace DALRETEC.Atomic.Common.Logger
                     service.Open();
                     await service.loggerService.LogMeterHexAsync(MasterInput);
                     service.Close();
+                    retry = 0;
 
                     // Entries are removed only after the send completes, so a failed send leaves
                     // them for the next pass.
