@@ -39,9 +39,9 @@ namespace DALRETEC.Atomic.Common.Logger
             {
                 try
                 {
-                    // Substring throws when the culture's timestamp is shorter than 20 characters,
-                    // and the catch then drops the entry.
-                    sw.WriteLine(DateTime.Now.ToString().Substring(0, 20) + " -  " + s);
+                    // The culture's timestamp is cut to at most 20 characters.
+                    string ts = DateTime.Now.ToString();
+                    sw.WriteLine(ts.Substring(0, Math.Min(20, ts.Length)) + " -  " + s);
                     sw.Flush();
                 }
                 catch (Exception ex)
