@@ -47,6 +47,7 @@ namespace DALRETEC.Atomic.Common.ServiceClients
                 // channel is not reused.
                 Dispose();
                 MasterService = new MasterServiceClient();
+                Open();
 
                 debugFileLogger.writeEntry("End open masterservice " + DateTime.Now.ToString());
 
