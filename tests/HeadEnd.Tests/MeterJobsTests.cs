@@ -73,6 +73,13 @@ namespace HeadEnd.Tests
                 Assert.Equal(DlmsMeterStandIn.DoubleLongUnsigned(7654321), meter.Value(3, "0100010800FF", 2));
                 Assert.Equal("success", written.LatestReadingQualities?.Last().Comment.errorString, StringComparer.OrdinalIgnoreCase);
             });
+            // function type 12: its system title nibble is the hex letter C
+            await WithMeter("ABC1001200000017", async meter =>
+            {
+                var result = await new AtomicService().SetMetersReadings(Request(meter, RequestTypeEnum.InternalSync, 3, "0100010800FF", 2, "<Simple Type=\"double_long_unsigned\"><Val>17</Val></Simple>"), Pass);
+
+                Assert.Equal("success", result.MetersReadings[0].Readings[0].LatestReadingQualities?.Last().Comment.errorString, StringComparer.OrdinalIgnoreCase);
+            });
         }
 
         /// <summary>

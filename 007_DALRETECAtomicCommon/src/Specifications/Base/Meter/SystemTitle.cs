@@ -25,7 +25,7 @@ namespace DALRETEC.Atomic.Common.Specifications.Base.Meter
             ManufacturerCode = Utility.ConvertHexStrToAsciiStr(sysT.Substring(0, 6));
             SN = extractSerialNum(sysT);
             // The ninth hex character is the function type nibble.
-            FT = new FunctionType(Convert.ToInt32(sysT.Substring(8, 1)));
+            FT = new FunctionType(Convert.ToInt32(sysT.Substring(8, 1), 16));
         }
 
         private UInt32 extractSerialNum(string p)
