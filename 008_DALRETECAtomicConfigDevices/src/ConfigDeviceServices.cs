@@ -50,7 +50,9 @@ namespace DALRETEC.Atomic.ConfigDevices
                 {
                     // Each task fills only its own pre-built entry, and the dictionary is never
                     // changed after it is built, so the tasks only read it.
-                    await createConfigDeviceManager(m, res[m]).deviceConfig();
+                    IConfigDeviceManager manager = createConfigDeviceManager(m, res[m]);
+                    if (manager != null)
+                        await manager.deviceConfig();
                 }));
             }
             // If any meter's configuration throws, awaiting rethrows it and no result list is

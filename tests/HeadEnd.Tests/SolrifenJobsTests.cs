@@ -18,7 +18,7 @@ namespace HeadEnd.Tests
     [Collection(RunningHeadEnd.Collection)]
     public class SolrifenJobsTests
     {
-        static async Task<ConfigDeviceResultDetail> ConfigDevices(string configStr)
+        static async Task<ConfigDeviceResultDetail> ConfigDevices(string configStr, params Meter[] others)
         {
             var values = HeadEndServer.Instance.heInitializationValues;
             var dcu = new SolrifenDcuStandIn { Name = "SOLR0003" };
@@ -27,11 +27,11 @@ namespace HeadEnd.Tests
             {
                 var input = new ConfigDeviceInput
                 {
-                    meters = new List<Meter> { new Meter { Name = dcu.Name, MeterTrackingCode = 9, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Solrifen } } },
+                    meters = new List<Meter> { new Meter { Name = dcu.Name, MeterTrackingCode = 9, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.Solrifen } } }.Concat(others).ToList(),
                     configStr = configStr,
                     syncAsync = MdmRequestSyncAsyncType.Sync,
                 };
-                return (await new AtomicService().ConfigDevices(input, Pass)).ConfigDeviceResultDetails.Single();
+                return (await new AtomicService().ConfigDevices(input, Pass)).ConfigDeviceResultDetails.Single(d => d.MeterTrackingCode == 9);
             }
             finally
             {
@@ -42,7 +42,9 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task ConfigDevicesOfASolrifenDcuSucceedsWhenItConfiguresTheDevicesSent()
         {
-            var detail = await ConfigDevices("{\"rf_dlms\":[{\"physical_id\":\"M1\"},{\"physical_id\":\"M2\"}]}");
+            // a PLC meter sent alongside has no config manager and leaves the others' results alone
+            var plc = new Meter { Name = "PLC0000000000001", MeterTrackingCode = 10, meterConnectionInterface = new MeterConnectionInterface { ApplicationProtocol = ApplicationProtocol.PLC } };
+            var detail = await ConfigDevices("{\"rf_dlms\":[{\"physical_id\":\"M1\"},{\"physical_id\":\"M2\"}]}", plc);
 
             Assert.True(detail.IsSuccessful, detail.Message);
             Assert.Equal(9, detail.MeterTrackingCode);
