@@ -63,11 +63,14 @@ namespace DALRETEC.Atomic.ConnectDisconnect.ConDisconManager
             try
             {
                 var ConnectDisconnectAction = new ConnectDisconnectAction(ConnectDisconnectLogger);
-                // Value throws if ConnectOrDisconnect is null, but the empty catch swallows that
-                // and any other failure.
+                // Value throws if ConnectOrDisconnect is null; that and any other failure is
+                // logged as a failed result.
                 await ConnectDisconnectAction.run(meter, tfcConnectDisconnectInput.ConnectOrDisconnect.Value);
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                ConnectDisconnectLogger.log(false, "Connect/Disconnect Operation Failed: " + ex.Message);
+            }
         }
 
         public virtual IConnectDisconnectLogger createConnectDisconnectLogger()
