@@ -323,6 +323,7 @@ namespace DALRETEC.Atomic.Core.Command
             }
             catch (Exception e)
             {
+                throw;
             }
 
             return res;
