@@ -66,6 +66,7 @@ namespace DALRETEC.Atomic.Core.CosemApdus.AcseApduChildren
                     }
                     break;
                 case 0xa2:
+                    ResultSourceChoiceEnum = ResultSourceChoiceEnum.AcseServiceProvider;
                     // Only codes 0 to 2 are mapped. Anything higher leaves AcseServiceProvider at
                     // its default.
                     switch (acseService)
