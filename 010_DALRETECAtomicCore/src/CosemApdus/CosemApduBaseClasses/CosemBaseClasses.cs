@@ -588,22 +588,20 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             this.priority = prio;
         }
         /// <summary>
-        /// Appends 3 id bytes, then one flag byte.
+        /// Appends one flag byte, then 3 id bytes.
         /// </summary>
         public List<byte> toByteList()
         {
             List<byte> pdu = new List<byte>();
 
-            pdu.AddRange(this.invoke_id.toByteList());
-
             byte tmp = 0x00;
             switch (this.selfDescriptive)
             {
                 case SelfDescriptive.NotSelfDescriptive:
-                    tmp = Utility.ClearBit(tmp, 28);
+                    tmp = Utility.ClearBit(tmp, 4);
                     break;
                 case SelfDescriptive.SelfDescriptive:
-                    tmp = Utility.SetBit(tmp, 28);
+                    tmp = Utility.SetBit(tmp, 4);
                     break;
                 default:
                     break;
@@ -612,10 +610,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             switch (this.processingOption)
             {
                 case ProcessingOption.ContinueOnError:
-                    tmp = Utility.ClearBit(tmp, 29);
+                    tmp = Utility.ClearBit(tmp, 5);
                     break;
                 case ProcessingOption.BreakOnError:
-                    tmp = Utility.SetBit(tmp, 29);
+                    tmp = Utility.SetBit(tmp, 5);
                     break;
                 default:
                     break;
@@ -624,10 +622,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             switch (this.service_class)
             {
                 case Service_class.UNCONFIRMED:
-                    tmp = Utility.ClearBit(tmp, 30);
+                    tmp = Utility.ClearBit(tmp, 6);
                     break;
                 case Service_class.CONFIRMED:
-                    tmp = Utility.SetBit(tmp, 30);
+                    tmp = Utility.SetBit(tmp, 6);
                     break;
                 default:
                     break;
@@ -636,15 +634,16 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
             switch (this.priority)
             {
                 case Enums.Priority.NORMAL:
-                    tmp = Utility.ClearBit(tmp, 31);
+                    tmp = Utility.ClearBit(tmp, 7);
                     break;
                 case Enums.Priority.HIGH:
-                    tmp = Utility.SetBit(tmp, 31);
+                    tmp = Utility.SetBit(tmp, 7);
                     break;
                 default:
                     break;
             }
             pdu.Add((byte)tmp);
+            pdu.AddRange(this.invoke_id.toByteList());
             return pdu;
         }
 
@@ -734,8 +733,10 @@ namespace DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses
         {
             ObjectName obj = new ObjectName();
             List<byte> ln = bytes.GetRange(0, 2);
-            // BitConverter reads in host order, little-endian on usual hosts. Fewer than 2 bytes
-            // throws.
+            // BitConverter reads in host order, so the big-endian bytes are reversed on
+            // little-endian hosts. Fewer than 2 bytes throws.
+            if (BitConverter.IsLittleEndian)
+                ln.Reverse();
             obj.NamedObject = BitConverter.ToInt16(ln.ToArray(), 0);
             return obj;
         }
