@@ -75,7 +75,8 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren.General_Block_Transf
                 maxReceivingSize - 
                 SIZE_OF_BLOCKCONTROL 
                 - SIZE_OF_BLOCKNUMBER 
-                - SIZE_OF_BLOCKNUMBERACK; }
+                - SIZE_OF_BLOCKNUMBERACK
+                - 1; } // apdu tag
     }
 
 }
