@@ -73,13 +73,13 @@ namespace DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren
             if (!responseAllowed)
                 s.Add(0x00);// response Allowed default value TRUE (1)
             else
-                s.Add(0x01);
+                s.AddRange(new byte[] { 0x01, 0xFF });
 
             //optional proposed quality of service : quality of service is defined in part 1 but for this edition 1 is to be used.
             if (!ProposedQualityOfService.HasValue)
                 s.Add(0x00);
             else
-                s.Add((byte)ProposedQualityOfService);
+                s.AddRange(new byte[] { 0x01, (byte)ProposedQualityOfService });
 
             s.Add(ProtocolVersion);
             // TAG " 0x5F1F0400" followed by lenngh 0x04 followed by the value which is 4 bytes
