@@ -108,6 +108,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
 
                 List<byte> PlainApdu = output.PlainBytes.ToList();
+                if (receiverSC.A && !receiverSC.E)
+                    PlainApdu = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
 
                 return PlainApdu;
             }
@@ -205,6 +207,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
 
                 List<byte> PlainApdu = output.PlainBytes.ToList();
+                if (receiverSC.A && !receiverSC.E)
+                    PlainApdu = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
 
                 return PlainApdu;
             }
@@ -294,7 +298,10 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                         bytes.GetRange(j, add_AuthData_len).ToArray(), bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
 
                 }
-                return output.PlainBytes.ToList();
+                List<byte> PlainApdu = output.PlainBytes.ToList();
+                if (receiverSC.A && !receiverSC.E)
+                    PlainApdu = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
+                return PlainApdu;
             }
             catch (Exception e)
             {
@@ -381,6 +388,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                 }
                 List<byte> PlainC_toS_CHLG = output.PlainBytes.ToList();
+                if (receiverSC.A && !receiverSC.E)
+                    PlainC_toS_CHLG = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
 
                 return PlainC_toS_CHLG;
             }
