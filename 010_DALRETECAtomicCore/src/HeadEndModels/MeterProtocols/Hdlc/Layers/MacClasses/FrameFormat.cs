@@ -20,9 +20,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers.MacClass
             byte highByte = TYPE3_FRAME_FORMAT_HIGHBYTE;
             if (segmentaionSubField())
             {
-                // The return value is not assigned, so highByte keeps its value whatever the check
-                // gives.
-                Utility.SetBit(highByte, 3); // The frame contains a segmentation sub-field
+                highByte = Utility.SetBit(highByte, 3); // The frame contains a segmentation sub-field
             }
             buffer.pushUInt8(highByte, ByteBuffer.BeginEnd.Begin);
         }

@@ -50,39 +50,39 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Cl
             //m3
             if (functionModifier.getFunctionModifier().ToArray()[4])
             {
-                Utility.SetBit(bt, 7);
+                bt = Utility.SetBit(bt, 7);
             }
             //m2
             if (functionModifier.getFunctionModifier().ToArray()[3])
             {
-                Utility.SetBit(bt, 6);
+                bt = Utility.SetBit(bt, 6);
             }
             //m1
             if (functionModifier.getFunctionModifier().ToArray()[2])
             {
-                Utility.SetBit(bt, 5);
+                bt = Utility.SetBit(bt, 5);
             }
             if (pf)
             {
-                Utility.SetBit(bt, 4);
+                bt = Utility.SetBit(bt, 4);
             }
             //m5
             if (functionModifier.getFunctionModifier().ToArray()[1])
             {
-                Utility.SetBit(bt, 3);
+                bt = Utility.SetBit(bt, 3);
             }
             //m4
             if (functionModifier.getFunctionModifier().ToArray()[0])
             {
-                Utility.SetBit(bt, 2);
+                bt = Utility.SetBit(bt, 2);
             }
             if (b1)
             {
-                Utility.SetBit(bt, 1);
+                bt = Utility.SetBit(bt, 1);
             }
             if (b0)
             {
-                Utility.SetBit(bt, 0);
+                bt = Utility.SetBit(bt, 0);
             }
             return bt;
         }
