@@ -320,7 +320,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
             {
                 if (isEstablished == true)
                 {
-
+                    isEstablished = false;
                 }
                 return true;
             }
