@@ -35,7 +35,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.WrapperBasedComponen
             }
             else
             {
-                if (firstGeneralBlockTransferReceived.blockControl.streaming == Streaming.StreamingActive)
+                if (firstGeneralBlockTransferReceived != null && firstGeneralBlockTransferReceived.blockControl.streaming == Streaming.StreamingActive)
                 {
                     return new ReceiveBnBlockDatasState();
                 }
