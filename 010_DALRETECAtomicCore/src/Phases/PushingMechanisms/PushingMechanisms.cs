@@ -78,9 +78,10 @@ namespace DALRETEC.Atomic.Core.Phases.PushingMechanisms
                         throw new Exception("nashod post she + debugsb = " + stateMachines[i].debugSb?.ToString());
                     }
                 }
-                // Complete only stops new posts. The block's Completion is not awaited, so this
-                // method returns before the machines finish.
+                // Complete stops new posts. The block's Completion is awaited, so this
+                // method returns after the machines finish.
                 workerBlock.Complete();
+                await workerBlock.Completion;
             }
             catch (Exception ex)
             {
