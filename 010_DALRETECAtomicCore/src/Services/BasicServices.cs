@@ -51,7 +51,7 @@ namespace DALRETEC.Atomic.Core.Services
                     return null;
             }
             if (retryAttmep > 0 && !ResultChecker.SingleCheckSuccess(res))
-                return await SingleGetSetAction(meter, reading, getSetAction, --retryAttmep);
+                return await SingleGetSetAction(meter, reading, getSetAction, --retryAttmep, dontRelease);
             return res;
         }
         /// <summary>
@@ -88,7 +88,7 @@ namespace DALRETEC.Atomic.Core.Services
                 // Relies on the response list having the same order and count as the input
                 // readings. A shorter list throws here.
                 if (retryAttempts[i] > 0 && !ResultChecker.SingleCheckSuccess(res[i]))
-                    res[i] = await SingleGetSetAction(meter, readings[i], getSetAction, --retryAttempts[i]);
+                    res[i] = await SingleGetSetAction(meter, readings[i], getSetAction, --retryAttempts[i], dontRelease);
             }
             return res;
         }
@@ -184,8 +184,9 @@ namespace DALRETEC.Atomic.Core.Services
                 {
                     // Overwrites any ReadingId the caller set with a fresh random non-negative
                     // value. Collisions are possible. The shared Random is not thread-safe, so
-                    // concurrent sync requests can damage its state.
-                    reading.ReadingId = (long)random.Next(0, Int32.MaxValue);
+                    // it is locked.
+                    lock (random)
+                        reading.ReadingId = (long)random.Next(0, Int32.MaxValue);
                     reading.SetTLV = true;
                 }
             }

@@ -22,7 +22,8 @@ namespace DALRETEC.Atomic.Core.Services
             {
                 foreach (var reading in meterReadings.Readings)
                 {
-                    reading.ReadingId = (long)random.Next(0, Int32.MaxValue);
+                    lock (random)
+                        reading.ReadingId = (long)random.Next(0, Int32.MaxValue);
                     reading.SetTLV = true;
                 }
             }
