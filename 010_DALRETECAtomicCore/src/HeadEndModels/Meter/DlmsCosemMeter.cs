@@ -282,6 +282,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             List<CosemApdus.XDLMS_APDU> res = new List<CosemApdus.XDLMS_APDU>() { previousReceivedPacket };
             CosemApdus.XdlmsApduChildren.Get_Response_With_Datablock previousBlock = (CosemApdus.XdlmsApduChildren.Get_Response_With_Datablock)previousReceivedPacket;
             CosemApdus.CosemApduBaseClasses.InvokeID_and_priority invokeID_and_priority = previousBlock.invokeID_and_priority;
+            if (previousBlock.result.last_block) return res;
             uint blockNumber = 1;
             CosemApdus.XDLMS_APDU nextPacket;
             do
@@ -325,6 +326,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
             List<CosemApdus.XDLMS_APDU> res = new List<CosemApdus.XDLMS_APDU>() { previousReceivedPacket };
             CosemApdus.XdlmsApduChildren.Get_Response_With_Datablock previousBlock = (CosemApdus.XdlmsApduChildren.Get_Response_With_Datablock)previousReceivedPacket;
             CosemApdus.CosemApduBaseClasses.InvokeID_and_priority invokeID_and_priority = previousBlock.invokeID_and_priority;
+            if (previousBlock.result.last_block) return res;
             uint blockNumber = 1;
             CosemApdus.XDLMS_APDU nextPacket;
             do

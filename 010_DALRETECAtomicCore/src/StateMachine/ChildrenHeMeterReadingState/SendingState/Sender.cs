@@ -491,6 +491,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
             // Every get-next request reuses the invoke id of the first reply, so the meter ties
             // the requests to the same transfer.
             InvokeID_and_priority i = previousBlock.invokeID_and_priority;
+            if (previousBlock.result.last_block) return res;
             // Counting starts at 1. The request carries the number of the block already held, and
             // the reply must be the next one. For example, request 1 expects reply 2, and request
             // 2 expects reply 3.
@@ -532,6 +533,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
             List<XDLMS_APDU> res = new List<XDLMS_APDU>();
             res.Add((XDLMS_APDU)previousReceivedPacket);
             Action_Response_With_Pblock previousBlock = (Action_Response_With_Pblock)previousReceivedPacket;
+            if (previousBlock.pblock.last_block) return res;
             // The next request echoes the number of the block just received and keeps the original
             // invoke id and priority.
             Action_Request_Next_Pblock blockRequest = new Action_Request_Next_Pblock(previousBlock.invokeID_and_priority, previousBlock.pblock.block_number);
@@ -947,6 +949,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
             res.Add((XDLMS_APDU)previousReceivedPacket);
             Get_Response_With_Datablock previousBlock = (Get_Response_With_Datablock)previousReceivedPacket;
             InvokeID_and_priority i = previousBlock.invokeID_and_priority;
+            if (previousBlock.result.last_block) return res;
             UInt32 blockNumber = 1;
             XDLMS_APDU nextPacket;
             do
@@ -976,6 +979,7 @@ namespace DALRETEC.Atomic.Core.StateMachine.ChildrenHeMeterReadingState.SendingS
             List<XDLMS_APDU> res = new List<XDLMS_APDU>();
             res.Add((XDLMS_APDU)previousReceivedPacket);
             Action_Response_With_Pblock previousBlock = (Action_Response_With_Pblock)previousReceivedPacket;
+            if (previousBlock.pblock.last_block) return res;
             Action_Request_Next_Pblock blockRequest = new Action_Request_Next_Pblock(previousBlock.invokeID_and_priority, previousBlock.pblock.block_number);
             XDLMS_APDU nextPacket =  (XDLMS_APDU)meter.SendAndReceivePacket(blockRequest);
             if (!((Action_Response_With_Pblock)nextPacket).pblock.last_block) res.AddRange( ActionBlocksRecursive(meter, nextPacket));
