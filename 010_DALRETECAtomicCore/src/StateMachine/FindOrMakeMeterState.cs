@@ -44,6 +44,12 @@ namespace DALRETEC.Atomic.Core.StateMachine
                 nextState = new CheckMeterInformationState(hemeterReadings, (DlmsCosemMeter)madeMeter);
                 return;
             }
+            // A cluster child with a MacId that could not be made must not fall back to its parent.
+            if (hemeterReadings.ameterReadings.Meter.getActiveConnectionInteface().ApplicationProtocol == ApplicationProtocol.MaketritechCluster && !string.IsNullOrEmpty(hemeterReadings.ameterReadings.Meter.MacId))
+            {
+                nextState = new FindOrMakeMeterFailureState(hemeterReadings);
+                return;
+            }
             // The cast assumes that every meter in ConnectedMeters is a DlmsCosemMeter. Any other
             // type throws InvalidCastException.
             DlmsCosemMeter foundMeter = (DlmsCosemMeter)GetMeter(hemeterReadings.ameterReadings);
