@@ -35,7 +35,11 @@ namespace DALRETEC.Atomic.Core.UnknownStateMachine.Components
 
             // The new state is assigned after processAsync would normally have set it. It only
             // takes effect if the exception came before the successor was built.
-            heMeterReadingsState.nextState = new UnknownAllErrorsState(errorReadingQuality);
+            heMeterReadingsState.nextState = new UnknownAllErrorsState(errorReadingQuality)
+            {
+                UnknownStateMachine = heMeterReadingsState.UnknownStateMachine,
+                asyncFlag = heMeterReadingsState.asyncFlag
+            };
 
 
         }
