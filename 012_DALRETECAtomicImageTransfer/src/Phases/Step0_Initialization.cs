@@ -281,7 +281,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                     if (sizefromMeter1 != 0)
                     {
                         image.makeImageBlocks(sizefromMeter1);
-                        StartMethodGetImageTransferredBlocksStatus(3).Wait();
+                        return StartMethodGetImageTransferredBlocksStatus(3).Result;
                     }
                     else
                         throw new System.Exception(e1.Message + string.Format(" at Step {0}",stepnum));
