@@ -40,7 +40,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                 await Task.Delay(System.TimeSpan.FromSeconds(10));
 
                 // FirstOrDefault returns null when this meter has no activation entry, and the
-                // next line then throws into the empty catch, so nothing final is logged.
+                // next line then throws into the catch, which logs a failed final result.
                 var activationInfo = imageTransferInput.meterActivationInfos.FirstOrDefault(ma => ma.meter == imageTransferResultDetail.meter);
                 ProgressiveResult Step7_ProgResult;
                 // Either activates now or only sets the activation time; both results end the log
@@ -58,6 +58,9 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
             }
             catch (System.Exception e)
             {
+                var failRet = new ProgressiveResult("Step 7 ");
+                failRet.success = false;
+                logger.log(imageTransferResultDetail.meter, failRet, true);
             }
         }
 
@@ -84,11 +87,12 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                 else
                     blocksize = 460;
 
-                // Blocks are built on the shared Image, so every meter's transfer rebuilds the
-                // same list with its own block size.
-                image.makeImageBlocks(blocksize);
+                // Blocks are built on an Image owned by this meter's transfer, so each meter keeps
+                // its own block size.
+                var meterImage = new Image(imageTransferInput.firmware.imageBytes, imageTransferInput.firmware.imageIdentifier);
+                meterImage.makeImageBlocks(blocksize);
 
-                var Step2progResult = await Step2_ClientInitiateImageTransfer.start(imageTransferResultDetail.meter, image.imageIdentifier, image.imageSize);
+                var Step2progResult = await Step2_ClientInitiateImageTransfer.start(imageTransferResultDetail.meter, meterImage.imageIdentifier, meterImage.imageSize);
                 if (!Step2progResult.success)
                 {
                     logger.log(imageTransferResultDetail.meter, Step2progResult, true);
@@ -104,7 +108,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                 {
                        // Each pass reads the meter's block status and resends missing blocks, so
                        // the initial send of all blocks also happens through this check.
-                       result = await new Step4_ClientChecksCompletenessOfImage(image, imageTransferResultDetail.meter, imageTransferInput.guidImageTransferInput, logger).
+                       result = await new Step4_ClientChecksCompletenessOfImage(meterImage, imageTransferResultDetail.meter, imageTransferInput.guidImageTransferInput, logger).
                             start(Step4_ClientChecksCompletenessOfImage.CompletenessMethdod.GetImageTransferredBlocksStatus);
                     countOfTry++;
                 } while (!result );
@@ -116,7 +120,9 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
             }
             catch (System.Exception)
             {
-
+                var failRet = new ProgressiveResult("Step 4 ");
+                failRet.success = false;
+                logger.log(imageTransferResultDetail.meter, failRet, true);
             }
         }
 
@@ -142,10 +148,11 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                 else
                     blocksize = 460;
 
-                // imageBlocks is not used directly; step 4 reads the blocks from the shared Image.
-                var imageBlocks = image.makeImageBlocks(blocksize);
+                // imageBlocks is not used directly; step 4 reads the blocks from this meter's Image.
+                var meterImage = new Image(imageTransferInput.firmware.imageBytes, imageTransferInput.firmware.imageIdentifier);
+                var imageBlocks = meterImage.makeImageBlocks(blocksize);
 
-                    var Step2progResult = await Step2_ClientInitiateImageTransfer.start(imageTransferResultDetail.meter, image.imageIdentifier, image.imageSize);
+                    var Step2progResult = await Step2_ClientInitiateImageTransfer.start(imageTransferResultDetail.meter, meterImage.imageIdentifier, meterImage.imageSize);
                 if (!Step2progResult.success)
                 {
                     logger.log(imageTransferResultDetail.meter, Step2progResult, true);
@@ -154,7 +161,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                 logger.log(imageTransferResultDetail.meter, Step2progResult, false);
 
 
-                var Step4 = new Step4_ClientChecksCompletenessOfImage(image, imageTransferResultDetail.meter, imageTransferInput.guidImageTransferInput, logger);
+                var Step4 = new Step4_ClientChecksCompletenessOfImage(meterImage, imageTransferResultDetail.meter, imageTransferInput.guidImageTransferInput, logger);
                     bool result;
                     // Loops until every block is reported received, with no limit on attempts.
                     do
@@ -192,6 +199,9 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
             }
             catch (System.Exception)
             {
+                var failRet = new ProgressiveResult("Transfer ");
+                failRet.success = false;
+                logger.log(imageTransferResultDetail.meter, failRet, true);
             }
         }
     }
