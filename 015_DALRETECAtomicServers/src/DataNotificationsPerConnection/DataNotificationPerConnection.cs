@@ -85,6 +85,8 @@ namespace DALRETEC.Atomic.Servers.DataNotificationsPerConnection
             do
             {
                 recevingApdu = await MeterParent.GetPacket();
+                if (recevingApdu == null)
+                    break;
                 ParsersAndDecoders.TlvToXml tlvToXml = new ParsersAndDecoders.TlvToXml();
                 var dataNotification = (DataNotification)recevingApdu;
                 tlvToXml.MakeDataXml(dataNotification.notificationBody.dataValue);
