@@ -55,8 +55,12 @@ namespace DALRETEC.Atomic.Servers.Dispatchers
                     if (!clntSock.IsConnected())
                         continue;
 
-                    protoFactory.socket = clntSock;
-                    BaseMeter meter = protoFactory.CreateMeter();
+                    BaseMeter meter;
+                    lock (protoFactory)
+                    {
+                        protoFactory.socket = clntSock;
+                        meter = protoFactory.CreateMeter();
+                    }
                     var protocol = protoFactory.CreateProtocol(meter);
                     if (!ServerManager.Instance.KillListener)
                     {
