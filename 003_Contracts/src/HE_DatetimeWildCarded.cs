@@ -120,7 +120,7 @@ namespace Contracts
             {
                 // Formatting errors come back as text in place of the date, so callers never see
                 // an exception from this method.
-                return string.Format("Unknown datetime format " + ex.Message);
+                return "Unknown datetime format " + ex.Message;
             }
 
 

@@ -180,7 +180,7 @@ namespace DALRETEC.Atomic.Servers
                     // Collects up to two levels of inner exception messages, using empty strings
                     // where a level is missing.
                     var innerExceptionMSg2 = ex.InnerException == null ? string.Empty : ex.InnerException.InnerException == null ? string.Empty : ex.InnerException.InnerException.Message;
-                    var jp = string.Format(" Exception in pollsockets " + ex.Message + "---" + innerExceptionMSg1 + "---" + innerExceptionMSg2 + "Stack Trace: " + ex.StackTrace);
+                    var jp = " Exception in pollsockets " + ex.Message + "---" + innerExceptionMSg1 + "---" + innerExceptionMSg2 + "Stack Trace: " + ex.StackTrace;
                     DebugFileLogger dfl = new DebugFileLogger();
                     dfl.logFilePath = "PollSockets";
                     dfl.writeEntry(jp);

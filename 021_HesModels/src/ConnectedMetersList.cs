@@ -165,7 +165,7 @@ namespace Hes.Models
                 {
                     string m = ex.InnerException == null ? string.Empty : ex.InnerException.Message;
                     string i = ex.InnerException == null ? string.Empty : ex.InnerException.InnerException == null ? string.Empty : ex.InnerException.InnerException.Message;
-                    string main = string.Format(" Exception in RemoveTheDiconnectedMeterSockets " + ex.Message + "---" + m + "---" + i + "--- Stack Trace" + ex.StackTrace);
+                    string main = " Exception in RemoveTheDiconnectedMeterSockets " + ex.Message + "---" + m + "---" + i + "--- Stack Trace" + ex.StackTrace;
                     DebugFileLogger dfm = new DebugFileLogger();
                     dfm.logFilePath = "RemoveTheDiconnectedMeterSockets";
                     dfm.writeEntry(main);
@@ -250,7 +250,7 @@ namespace Hes.Models
                 {
                     string m = ex.InnerException == null ? string.Empty : ex.InnerException.Message;
                     string i = ex.InnerException == null ? string.Empty : ex.InnerException.InnerException == null ? string.Empty : ex.InnerException.InnerException.Message;
-                    string main = string.Format(" Exception in DisposeAndremoveTheDiconnectedMeter " + ex.Message + "---" + m + "---" + i + "--- Stack Trace" + ex.StackTrace);
+                    string main = " Exception in DisposeAndremoveTheDiconnectedMeter " + ex.Message + "---" + m + "---" + i + "--- Stack Trace" + ex.StackTrace;
                     DebugFileLogger dfm = new DebugFileLogger();
                     dfm.logFilePath = "DisposeAndremoveTheDiconnectedMeter";
                     dfm.writeEntry(main);

@@ -309,7 +309,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
             {
                 // Any failure is logged and returned as false rather than thrown, so the caller
                 // keeps retrying.
-                var step4Ret = new ProgressiveResult(string.Format("Step {0} false returning2 with catch" + e.Message, stepnum));
+                var step4Ret = new ProgressiveResult(string.Format("Step {0} false returning2 with catch{1}", stepnum, e.Message));
 
                 logger.log(meter, step4Ret, false);
                 return false;

@@ -537,7 +537,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
                 return false;
             }
             catch (Exception ex) { this.Aarq = null;
-                Rlrq = null; throw new Exception(string.Format("Release Failed" + ex.Message)); }
+                Rlrq = null; throw new Exception("Release Failed" + ex.Message); }
             
         }
         public virtual bool ReleaseAssociation()
@@ -567,7 +567,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter
               
                 return false;
             }
-            catch (Exception ex) { this.Aarq = null; this.Rlrq = null; throw new Exception(string.Format("Release Failed" + ex.Message)); }
+            catch (Exception ex) { this.Aarq = null; this.Rlrq = null; throw new Exception("Release Failed" + ex.Message); }
         }
         public virtual CosemApdus.Wrapper createWrapper(string publicOrmanagementClient, string meterName = "", ushort SapOfTheMeter = 1,string additionalInfo="")
         {
