@@ -52,12 +52,20 @@ namespace DALRETEC.Atomic.Servers.Servers
         public bool synAllToMaster { get; set; }
         /// <summary>
         /// The flag is set before syncAll runs, so a later assignment of syncToMaster does not
-        /// start a second full sync.
+        /// start a second full sync; a failed full sync clears it again.
         /// </summary>
         public async Task syncAllToMaster()
         {
             synAllToMaster = true;
-            syncToMaster.syncAll();
+            try
+            {
+                await syncToMaster.syncAll();
+            }
+            catch
+            {
+                synAllToMaster = false;
+                throw;
+            }
         }
         public async Task syncAllToMaster<T>(List<T> meters, DateTime dt, string eventMeter, string eventData) where T : BaseMeter
         {
