@@ -156,8 +156,8 @@ namespace DALRETEC.Atomic.Servers.SyncingToMaster
             }
             try
             {
-                // The count mismatch is only logged; key assignment below still pairs results and
-                // meters by index.
+                // On a count mismatch the method returns before key assignment, so the flagged
+                // meters stay queued and are sent again next cycle.
                 if (meterInformations.Count != syncedMeters.Count)
                 {
                     throw new Exception("The number of synced meters is different from number of informations");
@@ -167,6 +167,7 @@ namespace DALRETEC.Atomic.Servers.SyncingToMaster
             {
                 var l = new DebugFileLogger();
                 l.writeEntry("Master given information problem " + ex.Message + tempServerMeters.temporaryMeters.Count.ToString() + " Not synced to Master");
+                return;
             }
             try
             {
