@@ -118,6 +118,18 @@ namespace HeadEnd.Tests
                 Assert.Equal(ScriptsAxdr, Hex(meter.Value(9, "00000A0164FF", 2)));
                 Assert.Equal("090C07EE0101FF000000008000FF", Hex(meter.Value(20, "00000D0000FF", 10)));
             });
+            // eight rate codes in a day: no tariff script takes the relay's connect or disconnect
+            // identifier; wildcards may be given as 0x-prefixed hex
+            await WithMeter("ABC1000100000041", async meter =>
+            {
+                var tariff = Tariff(meter);
+                tariff.SpecialDays[0].AffectedDate = "Year=0xFFFF;Month=12;DayOfMonth=0xFE;DayOfWeek=0xFF";
+                tariff.Days[0].RegistersSwitchs = Enumerable.Range(1, 8).Select(i => new RegistersSwitchDTO { Time = $"0{i}:00:00", registerRateCodes = new List<RegisterRateCode> { new RegisterRateCode { registerId = 1, RateCode = $"0{i}" } } }).ToList();
+
+                Assert.True((await new AtomicService().TariffSetup(tariff, Pass)).TariffResultDetails.Single().IsSuccessful);
+                Assert.DoesNotContain("000060030AFF", Hex(meter.Value(9, "00000A0164FF", 2)));
+                Assert.Equal("010102031200010905FFFF0CFEFF1102", Hex(meter.Value(11, "00000B0001FF", 2)));
+            });
         }
 
         [Fact]

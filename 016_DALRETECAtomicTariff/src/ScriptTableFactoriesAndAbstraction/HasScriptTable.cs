@@ -119,8 +119,8 @@ namespace DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction
         }
 
         /// <summary>
-        /// Switches with the same rate code pair reuse one script. A new pair takes the next
-        /// identifier, list count plus 1.
+        /// Switches with the same rate code pair reuse one script. A new pair takes the lowest
+        /// free identifier, skipping the reserved connect and disconnect identifiers.
         /// </summary>
         protected virtual void TariffScripts(RegistersSwitchDTO swich, List<ScriptAction> scriptList)
         {
@@ -148,7 +148,7 @@ namespace DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction
                 var newScript = new ScriptAction
                 {
                     Time = swich.Time,
-                    ScriptIdentifier = (ushort)(scriptList.Count + 1),
+                    ScriptIdentifier = NextTariffScriptIdentifier(scriptList),
                 };
                 newScript.ActiveEnergyRateCode = checkForUpdate.ActiveEnergyRateCode;
                 newScript.MaximumDemandRateCode = checkForUpdate.MaximumDemandRateCode;
@@ -161,6 +161,17 @@ namespace DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction
             {
                 throw new Exception("Too many number of " + "day switches" + " in the calendar (the " + "maximum number of day switches" + " in FID2 is " + "7" + "). Please check the " + "daily patterns" + " of the calendar");
             }
+        }
+
+        protected static ushort NextTariffScriptIdentifier(List<ScriptAction> scriptList)
+        {
+            int id = 1;
+            while (id == RESERVED_CONNECT_SCRIPT_FID2 || id == RESERVED_DISCONNECT_SCRIPT_FID2
+                || scriptList.Any(s => s.ScriptIdentifier == id))
+            {
+                id++;
+            }
+            return (ushort)id;
         }
 
     }

@@ -95,7 +95,7 @@ namespace DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction
                 var newScript = new ScriptAction
                 {
                     Time = swich.Time,
-                    ScriptIdentifier = (ushort)(scriptList.Count + 1),
+                    ScriptIdentifier = NextTariffScriptIdentifier(scriptList),
                 };
                 newScript.ActiveEnergyRateCode = checkForUpdate.ActiveEnergyRateCode;
                 newScript.MaximumDemandRateCode = checkForUpdate.MaximumDemandRateCode;
@@ -103,8 +103,8 @@ namespace DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction
                 swich.ScriptSelector = newScript.ScriptIdentifier;
                 scriptList.Add(newScript);
             }
-            // Identifiers grow by one per distinct combination, so a 32nd combination throws,
-            // since the limit is 31.
+            // Identifiers grow by one per distinct combination and skip the reserved connect and
+            // disconnect identifiers, so a 30th combination throws, since the limit is 31.
             if (swich.ScriptSelector > MAX_TARIFF_RATES_FID2)
             {
                 throw new Exception("Too many number of " + "day switches" + " in the calendar (the " + "maximum number of day switches" + " in FID2 is " + "7" + "). Please check the " + "daily patterns" + " of the calendar");
