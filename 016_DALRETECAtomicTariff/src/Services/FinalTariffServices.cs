@@ -89,9 +89,15 @@ namespace DALRETEC.Atomic.Tariff.Services
 
 
                 }
-                // If any meter task throws, WhenAll rethrows and no result list is returned for
-                // the other meters.
-                await Task.WhenAll(tasks);
+                // If any meter task throws, the result list is still returned for the other
+                // meters.
+                try
+                {
+                    await Task.WhenAll(tasks);
+                }
+                catch (Exception)
+                {
+                }
                 res.TariffResultDetails = dic.Values.ToList();
              
 
