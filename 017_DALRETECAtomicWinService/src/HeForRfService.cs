@@ -17,7 +17,7 @@ namespace DALRETEC.Atomic.WinService
             }
             catch (Exception e)
             {
-
+                throw;
             }
         }
 
@@ -29,7 +29,7 @@ namespace DALRETEC.Atomic.WinService
             }
             catch (Exception e)
             {
-
+                throw;
             }
         }
         public string[] ListOfConnectedMeters(string headEndIp, string pass)
