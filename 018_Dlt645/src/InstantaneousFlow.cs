@@ -1,6 +1,7 @@
 using Contracts;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Dlt645
 {
@@ -24,7 +25,7 @@ namespace Dlt645
 
             var convert = Utility.ConvertToHexStringWithout(bytes.ToArray());
 
-            rt.val = Convert.ToSingle(convert.Substring(0, 3) + "." + convert.Substring(3, 3));
+            rt.val = Convert.ToSingle(convert.Substring(0, 3) + "." + convert.Substring(3, 3), CultureInfo.InvariantCulture);
 
             return rt;
         }

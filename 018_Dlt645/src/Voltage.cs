@@ -1,6 +1,7 @@
 using Contracts;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Dlt645
 {
@@ -19,7 +20,7 @@ namespace Dlt645
 
             // Reads four hex digits with one decimal place, so "2205" gives 220.5; later digits
             // are ignored.
-            rt.val = Convert.ToSingle(convert.Substring(0, 3) + "." + convert.Substring(3, 1));
+            rt.val = Convert.ToSingle(convert.Substring(0, 3) + "." + convert.Substring(3, 1), CultureInfo.InvariantCulture);
 
             return rt;
         }
