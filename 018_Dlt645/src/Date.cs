@@ -6,7 +6,7 @@ namespace Dlt645
 {
     /// <summary>
     /// 日期
-    /// 共4字节格式：WWYYMMDD
+    /// 共4字节格式：YYMMDDWW
     /// </summary>
     public class Date
     {
@@ -16,16 +16,16 @@ namespace Dlt645
         public DateTime dateTime { get; set; }
 
         /// <summary>
-        /// Needs at least eight hex digits. The first four become the year, so the leading week
-        /// byte counts as the year's high digits. Invalid months or days throw.
+        /// Needs at least six hex digits: YYMMDD, with the week byte last and not read; the year is
+        /// within 2000-2099. Invalid months or days throw.
         /// </summary>
         public static Date fillByBytes(List<byte> bytes)
         {
             var convert = Utility.ConvertToHexStringWithout(bytes.ToArray());
 
-            int year = Convert.ToInt32(convert.Substring(0, 4));
-            byte month = Convert.ToByte(convert.Substring(4, 2));
-            byte day = Convert.ToByte(convert.Substring(6, 2));
+            int year = 2000 + Convert.ToInt32(convert.Substring(0, 2));
+            byte month = Convert.ToByte(convert.Substring(2, 2));
+            byte day = Convert.ToByte(convert.Substring(4, 2));
 
             var rt = new Date
             {

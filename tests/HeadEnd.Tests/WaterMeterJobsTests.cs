@@ -51,11 +51,14 @@ namespace HeadEnd.Tests
             {
                 meter.Hold("02F00100", "012345");
                 meter.Hold("00000101", "00098765");
+                meter.Hold("04000101", "24031505");
 
-                var read = await Read(meter, "02F00100", "00000101");
+                var read = await Read(meter, "02F00100", "00000101", "04000101");
 
                 Assert.Equal("<Simple Type=\"octet_string\"><Val>12.345</Val></Simple>", read[0].Value);
                 Assert.Equal("<Simple Type=\"octet_string\"><Val>00098765</Val></Simple>", read[1].Value);
+                // date and week, YYMMDDWW
+                Assert.Equal("<Simple Type=\"octet_string\"><Val>2024/03/15</Val></Simple>", read[2].Value);
             }
         }
 
