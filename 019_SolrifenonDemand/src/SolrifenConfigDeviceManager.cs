@@ -20,8 +20,8 @@ namespace Solrifen.onDemand
         }
         public override async Task deviceConfig()
         {
-            // Any exception, including one from logger creation, is caught and dropped, so the
-            // caller sees the task complete normally.
+            // Any exception is caught and logged as a failed result when the logger exists, so
+            // the other meters of the request keep their results.
             try
             {
                 // The logger is chosen before the meter call, so every later step can report
@@ -44,7 +44,7 @@ namespace Solrifen.onDemand
             }
             catch (Exception ex)
             {
-
+                this.ConfigDeviceLogger?.log(false, "Config Operation Failed: " + ex.Message);
             }
         }
 
