@@ -22,8 +22,8 @@ namespace Solrifen.onDemand
 
         public override async Task MeterConnectDisconnect()
         {
-            // Exceptions are swallowed here, so a failed switch leaves no log entry unless the
-            // logger recorded it before throwing.
+            // Exceptions are caught and logged as a failed result when the logger exists, so the
+            // other meters of the request keep their results.
             try
             {
                 // The logger is created first so the outcome of the switch can be logged against
@@ -46,7 +46,7 @@ namespace Solrifen.onDemand
             }
             catch (Exception ex)
             {
-
+                this.ConnectDisconnectLogger?.log(false, "Connect/Disconnect Operation Failed: " + ex.Message);
             }
         }
 
