@@ -188,11 +188,10 @@ namespace Hes.Models
 
             if (meter.LogicalDeviceName != null && !string.IsNullOrEmpty(meter.LogicalDeviceName.DeviceName))
             {
-                BaseMeter cmeter;
-                // Removes by name, not by reference. A newer meter that has replaced the argument
-                // is disposed in its place, and the argument itself is neither disposed nor marked
-                // dead.
-                var res = Instance.Meters.TryRemove(meter.LogicalDeviceName.DeviceName, out cmeter);
+                BaseMeter cmeter = meter;
+                // Removes only when the entry under this name is the argument itself, so a newer
+                // meter registered under the same name stays in place.
+                var res = ((ICollection<KeyValuePair<string, BaseMeter>>)Instance.Meters).Remove(new KeyValuePair<string, BaseMeter>(meter.LogicalDeviceName.DeviceName, meter));
                 if (res)
                 {
                     cmeter.Dispose();

@@ -58,6 +58,10 @@ namespace HeadEnd.Tests
                 // a meter syncing again under the same name replaces the one held
                 ConnectedMeters.UpdateTheConnectedMeters(second, false);
                 Assert.Same(second, ConnectedMeters.getByName(name));
+                // a late disconnect of the replaced meter leaves the one held alive
+                new DisposingMechanism(first).onDisconnect();
+                Assert.Same(second, ConnectedMeters.getByName(name));
+                Assert.True(second.isMeterAlive);
 
                 new DisposingMechanism(second).onDisconnect();
                 Assert.Null(ConnectedMeters.getByName(name));
