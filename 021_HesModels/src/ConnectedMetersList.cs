@@ -58,9 +58,8 @@ namespace Hes.Models
         /// <param name="killServer"></param>
         public static void UpdateTheConnectedMeters(BaseMeter meter, bool killServer)
         {         
-            // A null meter is only logged here. The removal step below then meets
-            // meter.LogicalDeviceName on a non-null entry, and that exception is caught and logged
-            // inside the removal.
+            // A null meter is only logged here. The removal step below then matches no entry by
+            // name and only removes null entries.
             if(meter == null)
             {
                 StackTrace stackTrace = new StackTrace();
@@ -154,7 +153,7 @@ namespace Hes.Models
 
                                 return true;
                             }
-                            else if (m.LogicalDeviceName.DeviceName == meter.LogicalDeviceName.DeviceName)
+                            else if (meter != null && meter.LogicalDeviceName != null && m.LogicalDeviceName != null && m.LogicalDeviceName.DeviceName == meter.LogicalDeviceName.DeviceName)
                             {
                                 m.Dispose();
                                 return true;
@@ -222,7 +221,7 @@ namespace Hes.Models
                     }
                     // An exact reference match comes first, so a newer meter registered under the
                     // same name is kept. The name match below is used only when this instance is
-                    // not in the list.
+                    // not in the list, and only takes entries that are no longer alive.
                     List<BaseMeter> fmeters = _instance.Meters.FindAll(p => ReferenceEquals(p, meter));
                     if (fmeters.Any())
                     {
@@ -237,7 +236,7 @@ namespace Hes.Models
                     }
                     else
                     {
-                        List<BaseMeter> bfmeters = _instance.Meters.Where(p => p.LogicalDeviceName.DeviceName == meter.LogicalDeviceName.DeviceName).ToList();
+                        List<BaseMeter> bfmeters = _instance.Meters.Where(p => p.isMeterAlive == false && p.LogicalDeviceName.DeviceName == meter.LogicalDeviceName.DeviceName).ToList();
                         for (int i = bfmeters.Count - 1; i > -1; i--)
                         {
                             _instance.Meters.Remove(bfmeters[i]);
