@@ -120,7 +120,7 @@ namespace Hes.Models.TransportLayers
                     if(bytesRead <= 0)
                         throw new EndOfStreamException("Meter has been Disconnected and stream reached to end! Connection is Lost!");
 
-                    mStream.Write(buffer, 0, bytesRead);
+                    mStream.Write(buffer, offset, bytesRead);
                     remaining -= bytesRead;
                     offset += bytesRead;
                 }
@@ -361,7 +361,7 @@ namespace Hes.Models.TransportLayers
                     if (bytesRead <= 0)
                         throw new EndOfStreamException("Meter has been Disconnected and stream reached to end! Connection is Lost!");
 
-                    mStream.Write(buffer, 0, bytesRead);
+                    mStream.Write(buffer, offset, bytesRead);
                     remaining -= bytesRead;
                     offset += bytesRead;
                 }
