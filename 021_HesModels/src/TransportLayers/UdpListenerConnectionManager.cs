@@ -64,11 +64,14 @@ namespace Hes.Models.TransportLayers
 
         /// <summary>
         /// Send without an endpoint needs a connected UdpClient. This client is never connected
-        /// here, so sending relies on the socket passed in.
+        /// here, so replies go to the last sender unless the socket passed in is already connected.
         /// </summary>
         private void sendUdp(UdpClient udp, List<byte> sendBytes)
         {
-            udp.Send(sendBytes.ToArray(), sendBytes.Count);
+            if (udp.Client.Connected)
+                udp.Send(sendBytes.ToArray(), sendBytes.Count);
+            else
+                udp.Send(sendBytes.ToArray(), sendBytes.Count, this.udpListenerRemoteIpEp);
         }
         /// <summary>
         /// len is ignored. Each call returns one whole datagram from any sender.
@@ -88,6 +91,7 @@ namespace Hes.Models.TransportLayers
         private MemoryStream ReadUdp(UdpClient udp, IPEndPoint ipRemote)
         {
             Byte[] bytesReceived = udp.Receive(ref ipRemote);
+            this.udpListenerRemoteIpEp = ipRemote;
             return new MemoryStream(bytesReceived);
         }
 
@@ -150,7 +154,10 @@ namespace Hes.Models.TransportLayers
 
         private async Task sendUdpAsync(UdpClient udp, List<byte> sendBytes)
         {
-            await udp.SendAsync(sendBytes.ToArray(), sendBytes.Count);
+            if (udp.Client.Connected)
+                await udp.SendAsync(sendBytes.ToArray(), sendBytes.Count);
+            else
+                await udp.SendAsync(sendBytes.ToArray(), sendBytes.Count, this.udpListenerRemoteIpEp);
         }
 
         public override async Task<MemoryStream> ReadBytesAsync(int len)
@@ -180,6 +187,7 @@ namespace Hes.Models.TransportLayers
         private async Task<MemoryStream> ReadUdpAsync(UdpClient udp, IPEndPoint ipRemote)
         {
             UdpReceiveResult res = await udp.ReceiveAsync();
+            this.udpListenerRemoteIpEp = res.RemoteEndPoint;
 
             return new MemoryStream(res.Buffer);
         }
