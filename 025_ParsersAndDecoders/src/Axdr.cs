@@ -31,7 +31,7 @@ namespace ParsersAndDecoders
                             return BitConverter.ToUInt16(byteArray, 0);
                         case 0x3: //LEN is three byte
                             byteArray = byteBuffer.popBytes(3).ToArray();
-                            return 0;
+                            return (uint)((byteArray[0] << 16) | (byteArray[1] << 8) | byteArray[2]);
                         case 0x4: //LEN is four byte
                             byteArray = byteBuffer.popBytes(4).ToArray();
                             Array.Reverse(byteArray);

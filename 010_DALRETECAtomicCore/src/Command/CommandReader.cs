@@ -751,7 +751,7 @@ namespace DALRETEC.Atomic.Core.Command
                             return BitConverter.ToUInt16(lengthBytes, 0);
                         case 0x03:
                             lengthBytes = reader.ReadBytes(3);
-                            return 0;
+                            return (uint)((lengthBytes[0] << 16) | (lengthBytes[1] << 8) | lengthBytes[2]);
                         case 0x04:
                             lengthBytes = reader.ReadBytes(4);
                             Array.Reverse(lengthBytes);

@@ -201,7 +201,7 @@ namespace DALRETEC.Atomic.Core.Command
                             return BitConverter.ToUInt16(bytes, 0);
                         case 3:
                             bytes = reader.ReadBytes(3);
-                            return 0;
+                            return (uint)((bytes[0] << 16) | (bytes[1] << 8) | bytes[2]);
                         case 4:
                             bytes = reader.ReadBytes(4);
                             Array.Reverse(bytes);
@@ -244,7 +244,7 @@ namespace DALRETEC.Atomic.Core.Command
                             break;
                         case 3:
                             bytes = reader.ReadBytes(3);
-                            bitCount = 0;
+                            bitCount = (uint)((bytes[0] << 16) | (bytes[1] << 8) | bytes[2]);
                             break;
                         case 4:
                             bytes = reader.ReadBytes(4);

@@ -427,7 +427,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                             {
                                 sizeBytes = 4;
                                 temp = bytes.GetRange((indexIn + 1), (sizeBytes - 1)).ToArray();
-                                return 0;
+                                return (uint)((temp[0] << 16) | (temp[1] << 8) | temp[2]);
                             }
                         case 4:
                             {
