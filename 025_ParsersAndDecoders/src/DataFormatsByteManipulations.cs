@@ -77,7 +77,7 @@ namespace ParsersAndDecoders
                     break; //C
 
                 case SimpleDataTypes.integer:
-                    result.Add(Convert.ToByte((SByte)val));
+                    result.Add(unchecked((byte)(SByte)val));
                     break;//F
 
                 case SimpleDataTypes.LONG:
