@@ -129,11 +129,18 @@ namespace RabbitMq.Sender
             {
                 DebugFileLogger dfl = new DebugFileLogger();
                 dfl.logFilePath = "Rabbit sendProblem";
-                dfl.writeEntry(((List<Reading>)(data))[0].ReadingId+ex.Message);
+                var readings = data as List<Reading>;
+                dfl.writeEntry((readings != null && readings.Count > 0 ? readings[0].ReadingId + "" : "") + ex.Message);
                 // After logging, it waits 30 s and sends again.
                 await Task.Delay(30000);
-               await Send(data);
-                throw ex;
+                try
+                {
+                    await Send(data);
+                }
+                catch
+                {
+                    throw ex;
+                }
             }
         }
     }
