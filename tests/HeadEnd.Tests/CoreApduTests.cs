@@ -21,7 +21,7 @@ using static HeadEnd.Tests.FoundationTests;
 namespace HeadEnd.Tests
 {
     /// <summary>
-    /// The DLMS/COSEM APDU layer (010): requests encode, responses decode, associations, ciphering.
+    /// The DLMS/COSEM APDU layer (DALRETEC.Atomic.Core): requests encode, responses decode, associations, ciphering.
     /// </summary>
     public class CoreApduTests
     {

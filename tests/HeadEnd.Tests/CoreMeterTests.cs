@@ -19,7 +19,7 @@ using static HeadEnd.Tests.FoundationTests;
 namespace HeadEnd.Tests
 {
     /// <summary>
-    /// The DLMS engine (010) talking to a meter: the TCP wrapper, general block transfer, the HDLC
+    /// The DLMS engine (DALRETEC.Atomic.Core) talking to a meter: the TCP wrapper, general block transfer, the HDLC
     /// check sequence, and a reading request run through the state machine.
     /// </summary>
     public class CoreMeterTests

@@ -21,8 +21,9 @@ using static Contracts.ServiceEnums;
 namespace HeadEnd.Tests
 {
     /// <summary>
-    /// The feature parts as far as they go before a meter answers: the tariff calendar (016),
-    /// connect/disconnect (009), image blocks (012), key transfer (013) and clock sync (006).
+    /// The feature parts as far as they go before a meter answers: the tariff calendar,
+    /// connect/disconnect, image blocks, key transfer and clock sync (DALRETEC.Atomic.Tariff, ConnectDisconnect,
+    /// ImageTransfer, KeyManagement and ClockSync).
     /// </summary>
     public class FeatureTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 namespace HeadEnd.Tests
 {
     /// <summary>
-    /// The rules the foundation parts (003, 005, 025) give every job: hex/ASCII/bit conversions,
+    /// The rules the foundation parts (Contracts, DALRETEC.Atomic.Ciphering, ParsersAndDecoders) give every job: hex/ASCII/bit conversions,
     /// the DLMS date-time encoding, TLV to and from XML and A-XDR, and AES-GCM.
     /// </summary>
     public class FoundationTests

@@ -16,8 +16,8 @@ using Xunit;
 namespace HeadEnd.Tests
 {
     /// <summary>
-    /// The models other parts stand on: the Velvovik link frame (020), the connected-meter
-    /// registry (021) and the MQTT push payloads (024).
+    /// The models other parts stand on: the Velvovik link frame, the connected-meter
+    /// registry (Hes.Models) and the MQTT push payloads (Mqtt.Models).
     /// </summary>
     public class ModelsTests
     {
