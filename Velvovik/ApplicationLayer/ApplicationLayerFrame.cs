@@ -73,8 +73,8 @@ namespace Velvovik.ApplicationLayer
                     throw new Exception("Unknown Receiving Packet Form Solnevik Meter");
             }
 
-            // This buffer holds the whole input and is only read for two bytes, so a frame with
-            // more bytes than that throws here.
+            // The subclass parsers pop from this buffer's own list, so what is left here is
+            // trailing data that no parser read.
             if (buffer.length > 0)
             {
                 throw new Exception("VELVOVIK ApplicationLayer Frame Format problem");

@@ -74,8 +74,8 @@ namespace Velvovik.DataLink
             DLFormat.address = Utility.byteArrayToBcdResult(new byte[] { addressBytes[1], addressBytes[0], addressBytes[3], addressBytes[2], addressBytes[4] }).ToString();
             DLFormat.checksum = buffer.popUInt8(buffer.length - 2);
             buffer.popUInt8(buffer.length - 1);
-            // The application layer is parsed from the full input list, not from the bytes still
-            // in the buffer.
+            // The buffer pops from the input list itself, so the application layer is parsed from
+            // what is left of it between the header and the checksum.
             DLFormat.applicationLayer = ApplicationLayerFrame.fillByBytes(bytes);
             if (buffer.length > 0)
             {
