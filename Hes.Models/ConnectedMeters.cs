@@ -188,15 +188,14 @@ namespace Hes.Models
 
             if (meter.LogicalDeviceName != null && !string.IsNullOrEmpty(meter.LogicalDeviceName.DeviceName))
             {
-                BaseMeter cmeter = meter;
                 // Removes only when the entry under this name is the argument itself, so a newer
                 // meter registered under the same name stays in place.
                 var res = ((ICollection<KeyValuePair<string, BaseMeter>>)Instance.Meters).Remove(new KeyValuePair<string, BaseMeter>(meter.LogicalDeviceName.DeviceName, meter));
                 if (res)
                 {
-                    cmeter.Dispose();
-                    cmeter.isMeterAlive = false;
-                    return cmeter;
+                    meter.Dispose();
+                    meter.isMeterAlive = false;
+                    return meter;
                 }
                 else
                 {
