@@ -6,6 +6,7 @@ using DALRETEC.Atomic.Core.Classes.Class70_Objects;
 using DALRETEC.Atomic.Core.Model.BlueBookModels.ScriptTable;
 using DALRETEC.Atomic.Core.Services;
 using DALRETEC.Atomic.Tariff.Models;
+using DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -110,7 +111,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                     List<ActionSpecification> actionSpecification_List = new List<ActionSpecification>();
 
                     //SetConnectDisconnectScript
-                    if (mScriptAction.ScriptIdentifier.Equals(8))
+                    if (mScriptAction.ScriptIdentifier.Equals(HasScriptTable.RESERVED_CONNECT_SCRIPT_FID2))
                     {
                         ActionSpecification actionSpecification_ = new ActionSpecification
                         {
@@ -128,7 +129,7 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         actionSpecification_List.Add(actionSpecification_);
 
                     }
-                    else if (mScriptAction.ScriptIdentifier.Equals(9))
+                    else if (mScriptAction.ScriptIdentifier.Equals(HasScriptTable.RESERVED_DISCONNECT_SCRIPT_FID2))
                     {
 
                         ActionSpecification actionSpecification_ = new ActionSpecification
