@@ -62,7 +62,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                 int j = i + SIZEOF_IC;
 
-                int add_AuthData_len;
+                int payloadLength;
                 int Du_j;
                 List<byte> add_AuthData;
                 //sAA = Prefix (from challenger) | PassToChxt
@@ -72,11 +72,11 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 // first time check the A and E
                 if (receiverSC.A && !receiverSC.E)
                 {//1. add_Aut_Data, GMAC, then PlainAPDU                                     
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, payloadLength), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -86,24 +86,24 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
                 if (!receiverSC.A && receiverSC.E)
                 {//2. only ciphering
-                    add_AuthData_len = (int)length - (5);
+                    payloadLength = (int)length - (5);
                     add_AuthData = new List<byte>();
                     output = bouncy.DecryptBouncy(null, Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(),
+                        bytes.GetRange(j, payloadLength).ToArray(),
                         Utility.FillBytesByHexString("0387BA79BDB9DF0E1349AE2A").ToArray());
 
                 }
                 if (receiverSC.A && receiverSC.E)
                 {// 3.encrypted Command with GCM
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
                     add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(), bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
+                        bytes.GetRange(j, payloadLength).ToArray(), bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
 
                 }
 
@@ -160,7 +160,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                 int j = i + SIZEOF_IC;
 
-                int add_AuthData_len;
+                int payloadLength;
                 int Du_j;
                 List<byte> add_AuthData;
                 //sAA = Prefix (from challenger) | PassToChxt
@@ -170,11 +170,11 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 // first time check the A and E
                 if (receiverSC.A && !receiverSC.E)
                 {//1. add_Aut_Data, GMAC, then PlainAPDU                                     
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, payloadLength), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -184,24 +184,24 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
                 if (!receiverSC.A && receiverSC.E)
                 {//2. only ciphering
-                    add_AuthData_len = (int)length - (5);
+                    payloadLength = (int)length - (5);
                     add_AuthData = new List<byte>();
                     output = bouncy.DecryptBouncy(null, Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(),
+                        bytes.GetRange(j, payloadLength).ToArray(),
                         Utility.FillBytesByHexString("0387BA79BDB9DF0E1349AE2A").ToArray());
 
                 }
                 if (receiverSC.A && receiverSC.E)
                 {// 3.encrypted Command with GCM
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
                     add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(),
+                        bytes.GetRange(j, payloadLength).ToArray(),
                         bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
 
                 }
@@ -254,7 +254,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                 int j = i + SIZEOF_IC;
 
-                int add_AuthData_len;
+                int payloadLength;
                 int Du_j;
                 List<byte> add_AuthData;
                 //sAA = Prefix (from challenger) | PassToChxt
@@ -264,11 +264,11 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 // first time check the A and E
                 if (receiverSC.A && !receiverSC.E)
                 {//1. add_Aut_Data, GMAC, then PlainAPDU                                     
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, payloadLength), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -278,24 +278,24 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
                 if (!receiverSC.A && receiverSC.E)
                 {//2. only ciphering
-                    add_AuthData_len = (int)length - (5);
+                    payloadLength = (int)length - (5);
                     add_AuthData = new List<byte>();
                     output = bouncy.DecryptBouncy(null, Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(),
+                        bytes.GetRange(j, payloadLength).ToArray(),
                         Utility.FillBytesByHexString("0387BA79BDB9DF0E1349AE2A").ToArray());
 
                 }
                 if (receiverSC.A && receiverSC.E)
                 {// 3.encrypted Command with GCM
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
                     add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(), bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
+                        bytes.GetRange(j, payloadLength).ToArray(), bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
 
                 }
                 List<byte> PlainApdu = output.PlainBytes.ToList();
@@ -342,7 +342,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                 int j = i + SIZEOF_IC;
 
-                int add_AuthData_len;
+                int payloadLength;
                 int Du_j;
                 List<byte> add_AuthData;
                 //sAA = Prefix (from challenger) | PassToChxt
@@ -352,11 +352,11 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 // first time check the A and E
                 if (receiverSC.A && !receiverSC.E)
                 {//1. add_Aut_Data, GMAC, then PlainAPDU                                     
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
-                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, add_AuthData_len), SecurityType.AuthenticationOnly,
+                    add_AuthData = Additional_Authenticated_Data.generate(bytes.GetRange(j, payloadLength), SecurityType.AuthenticationOnly,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy
@@ -366,24 +366,24 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
                 if (!receiverSC.A && receiverSC.E)
                 {//2. only ciphering
-                    add_AuthData_len = (int)length - (5);
+                    payloadLength = (int)length - (5);
                     add_AuthData = new List<byte>();
                     output = bouncy.DecryptBouncy(null, Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(),
+                        bytes.GetRange(j, payloadLength).ToArray(),
                         Utility.FillBytesByHexString("0387BA79BDB9DF0E1349AE2A").ToArray());
 
                 }
                 if (receiverSC.A && receiverSC.E)
                 {// 3.encrypted Command with GCM
-                    add_AuthData_len = (int)length - (5 + SIZEOF_TAG);
+                    payloadLength = (int)length - (5 + SIZEOF_TAG);
 
-                    Du_j = j + add_AuthData_len;
+                    Du_j = j + payloadLength;
 
                     add_AuthData = Additional_Authenticated_Data.generate(new List<byte>(), SecurityType.AuthenticatedEncryption,
                         Authentication_Key.encryptionKey, receiverSC);
 
                     output = bouncy.DecryptBouncy(add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(),
-                        bytes.GetRange(j, add_AuthData_len).ToArray(),
+                        bytes.GetRange(j, payloadLength).ToArray(),
                         bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
 
                 }
