@@ -82,6 +82,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                     output = bouncy.DecryptBouncy
                         (add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(), new List<byte>().ToArray(),
                         bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
+                    // Authentication only: the APDU itself travels in clear between counter and tag.
+                    output.PlainBytes = bytes.GetRange(j, payloadLength).ToArray();
 
                 }
                 if (!receiverSC.A && receiverSC.E)
@@ -108,8 +110,6 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
 
                 List<byte> PlainApdu = output.PlainBytes.ToList();
-                if (receiverSC.A && !receiverSC.E)
-                    PlainApdu = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
 
                 return PlainApdu;
             }
@@ -180,6 +180,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                     output = bouncy.DecryptBouncy
                         (add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(), new List<byte>().ToArray(),
                         bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
+                    // Authentication only: the APDU itself travels in clear between counter and tag.
+                    output.PlainBytes = bytes.GetRange(j, payloadLength).ToArray();
 
                 }
                 if (!receiverSC.A && receiverSC.E)
@@ -207,8 +209,6 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                 }
 
                 List<byte> PlainApdu = output.PlainBytes.ToList();
-                if (receiverSC.A && !receiverSC.E)
-                    PlainApdu = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
 
                 return PlainApdu;
             }
@@ -274,6 +274,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                     output = bouncy.DecryptBouncy
                         (add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(), new List<byte>().ToArray(),
                         bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
+                    // Authentication only: the APDU itself travels in clear between counter and tag.
+                    output.PlainBytes = bytes.GetRange(j, payloadLength).ToArray();
 
                 }
                 if (!receiverSC.A && receiverSC.E)
@@ -298,10 +300,7 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                         bytes.GetRange(j, payloadLength).ToArray(), bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
 
                 }
-                List<byte> PlainApdu = output.PlainBytes.ToList();
-                if (receiverSC.A && !receiverSC.E)
-                    PlainApdu = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
-                return PlainApdu;
+                return output.PlainBytes.ToList();
             }
             catch (Exception e)
             {
@@ -362,6 +361,8 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
                     output = bouncy.DecryptBouncy
                         (add_AuthData.ToArray(), Initialization_Vector.ToArray(), Encryption_Key.encryptionKey.ToArray(), new List<byte>().ToArray(),
                         bytes.GetRange(Du_j, SIZEOF_TAG).ToArray());
+                    // Authentication only: the APDU itself travels in clear between counter and tag.
+                    output.PlainBytes = bytes.GetRange(j, payloadLength).ToArray();
 
                 }
                 if (!receiverSC.A && receiverSC.E)
@@ -388,8 +389,6 @@ namespace DALRETEC.Atomic.Core.EncryptDecryptManager
 
                 }
                 List<byte> PlainC_toS_CHLG = output.PlainBytes.ToList();
-                if (receiverSC.A && !receiverSC.E)
-                    PlainC_toS_CHLG = bytes.GetRange(j, (int)length - (5 + SIZEOF_TAG));
 
                 return PlainC_toS_CHLG;
             }
