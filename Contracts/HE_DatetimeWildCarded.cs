@@ -475,17 +475,11 @@ namespace Contracts
                         deviationLByte = 0x00;
                         break;
                     default:
-                        if (this.deviationWild.HasValue)
-                        {
-                            var devIntToByteArray = BitConverter.GetBytes(this.deviationWild.Value);
-                            deviationHByte = devIntToByteArray[1];
-                            deviationLByte = devIntToByteArray[0];
-                        }
-                        else
-                        {
-                            deviationHByte = 0x80;
-                            deviationLByte = 0x00;
-                        }
+                        // A deviation given without its status is written; none at all is the
+                        // "not specified" marker -32768 (0x80 0x00).
+                        var devIntToByteArray = BitConverter.GetBytes(this.deviationWild ?? short.MinValue);
+                        deviationHByte = devIntToByteArray[1];
+                        deviationLByte = devIntToByteArray[0];
                         break;
                 }
              
