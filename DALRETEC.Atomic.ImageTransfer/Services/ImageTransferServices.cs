@@ -89,7 +89,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
 
                 // Blocks are built on an Image owned by this meter's transfer, so each meter keeps
                 // its own block size.
-                var meterImage = new Image(imageTransferInput.firmware.imageBytes, imageTransferInput.firmware.imageIdentifier);
+                var meterImage = new Image(image.imageBytes, image.imageIdentifier);
                 meterImage.makeImageBlocks(blocksize);
 
                 var Step2progResult = await Step2_ClientInitiateImageTransfer.start(imageTransferResultDetail.meter, meterImage.imageIdentifier, meterImage.imageSize);
@@ -149,7 +149,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                     blocksize = 460;
 
                 // imageBlocks is not used directly; step 4 reads the blocks from this meter's Image.
-                var meterImage = new Image(imageTransferInput.firmware.imageBytes, imageTransferInput.firmware.imageIdentifier);
+                var meterImage = new Image(image.imageBytes, image.imageIdentifier);
                 var imageBlocks = meterImage.makeImageBlocks(blocksize);
 
                     var Step2progResult = await Step2_ClientInitiateImageTransfer.start(imageTransferResultDetail.meter, meterImage.imageIdentifier, meterImage.imageSize);
