@@ -1,7 +1,10 @@
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml.Linq;
 using Contracts;
 using DALRETEC.Atomic.Common.Specifications.Base.Meter;
+using DALRETEC.Atomic.Core.Classes.Class17Components;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
 using Hes.Models;
 using Hes.Models.MeterDisconnectionMechanisms;
@@ -70,6 +73,32 @@ namespace HeadEnd.Tests
             finally
             {
                 ConnectedMeters.RemoveTheDiconnectedMeterSockets(first);
+            }
+        }
+
+        [Fact]
+        public void AConcentratorThatDropsIsRemovedAndDisposed()
+        {
+            const string name = "LYECIR0150000399";
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var far = new TcpClient())
+            {
+                far.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                far.ReceiveTimeout = 5000;
+                var saps = new AsslistType { asslist_elements = new[] { new asslist_element { SAP = 1, logicalDeviceName = name }, new asslist_element { SAP = 17, logicalDeviceName = "LYE0040775004499" } } };
+                // as the LYE listener's meter hands itself on to the concentrator its SAP list names
+                var dc = new MeterFactory().createDc(listener.AcceptSocket(), new MeterInformationManager(), saps, "LYE");
+                listener.Stop();
+                ConnectedMeters.AddMeter(dc);
+                Assert.Same(dc, ConnectedMeters.getByName(name));
+
+                dc.onDisconnect();
+
+                Assert.Null(ConnectedMeters.getByName(name));
+                Assert.False(dc.isMeterAlive);
+                // its connection is shut
+                Assert.Equal(0, far.GetStream().Read(new byte[1], 0, 1));
             }
         }
 

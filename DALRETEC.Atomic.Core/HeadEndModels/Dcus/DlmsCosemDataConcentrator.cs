@@ -45,6 +45,8 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Dcus
             this.asslistType = asslistType;
             this.socket = socket;
             this.DcItself = createDcItself();
+            // DcItself's disconnection drops and disposes the concentrator, which is registered under the name.
+            this.DisconnectionMechanism = this.meterComponentsFactory.createDisconnectionMechanism(this);
             this.meters = createDcChildMeters();
 
             // Each child meter is given this concentrator as its parent. A null list from
@@ -65,6 +67,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Dcus
             this.asslistType = asslistType;
             this.socket = socket;
             this.DcItself = createDcItself();
+            this.DisconnectionMechanism = this.meterComponentsFactory.createDisconnectionMechanism(this);
             this.meters = createDcChildMeters();
             this.meterInfo = meterInfo;
 
