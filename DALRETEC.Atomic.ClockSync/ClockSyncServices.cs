@@ -12,15 +12,12 @@ namespace DALRETEC.Atomic.ClockSync
 
             foreach (AmeterReadings ameterReading in inputParam.MetersReadings)
             {
-                // A null list is replaced by one holding a single empty Reading, so Readings[0]
-                // below exists; an existing empty list is not filled and would throw.
+                // A null or empty list gets a single empty Reading, so Readings[0] below exists.
                 if (ameterReading.Readings == null)
-                {
                     ameterReading.Readings = new List<Reading>();
 
-                    if (ameterReading.Readings.Count == 0)
-                        ameterReading.Readings.Add(new Reading());
-                }
+                if (ameterReading.Readings.Count == 0)
+                    ameterReading.Readings.Add(new Reading());
 
                 if (ameterReading.Meter.getActiveConnectionInteface().ApplicationProtocol == ApplicationProtocol.DLMS_3099 || 
                     ameterReading.Meter.getActiveConnectionInteface().ApplicationProtocol == ApplicationProtocol.DLMS_4055)

@@ -34,22 +34,27 @@ namespace DALRETEC.Atomic.Core.Services
             metersReadings.Add(new AmeterReadings { Meter = meter, Readings = readings, dontRelease = dontRelease });
             var input = new HeadEndServiceParameter { MetersReadings = metersReadings, RequestType = RequestTypeEnum.InternalSync, };
             Reading res;
+            HeadEndServiceParameter output;
             switch (getSetAction)
             {
                 case (GetSetAction.Get):
-                    res = (await GetMetersReadings(input)).MetersReadings[0].Readings[0];
+                    output = await GetMetersReadings(input);
                     break;
                 case (GetSetAction.Set):
-                    res = (await SetMetersReadings(input)).MetersReadings[0].Readings[0];
+                    output = await SetMetersReadings(input);
                     break;
                 case (GetSetAction.Action):
-                    res = (await ActionMetersReadings(input)).MetersReadings[0].Readings[0];
+                    output = await ActionMetersReadings(input);
                     break;
                 // Not reached for the three defined enum values; only a cast integer outside them
                 // gets here.
                 default:
                     return null;
             }
+            // A fault comes back without readings; its message then goes on the reading as its error.
+            if (output.MetersReadings == null)
+                ErrorService.SetMeterReadingError(reading, new ReadingQuality(new Error(output.ResponseMessage), SystemIdentifierCode.DALRETEC));
+            res = output.MetersReadings?[0].Readings[0] ?? reading;
             if (retryAttmep > 0 && !ResultChecker.SingleCheckSuccess(res))
                 return await SingleGetSetAction(meter, reading, getSetAction, --retryAttmep, dontRelease);
             return res;
@@ -64,20 +69,25 @@ namespace DALRETEC.Atomic.Core.Services
             metersReadings.Add(new AmeterReadings { Meter = meter, Readings = readings, dontRelease = dontRelease });
             var input = new HeadEndServiceParameter { MetersReadings = metersReadings, RequestType = RequestTypeEnum.InternalSync, };
             List<Reading> res;
+            HeadEndServiceParameter output;
             switch (getSetAction)
             {
                 case (GetSetAction.Get):
-                    res = (await GetMetersReadings(input)).MetersReadings[0].Readings;
+                    output = await GetMetersReadings(input);
                     break;
                 case (GetSetAction.Set):
-                    res = (await SetMetersReadings(input)).MetersReadings[0].Readings;
+                    output = await SetMetersReadings(input);
                     break;
                 case (GetSetAction.Action):
-                    res = (await ActionMetersReadings(input)).MetersReadings[0].Readings;
+                    output = await ActionMetersReadings(input);
                     break;
                 default:
                     return null;
             }
+            // A fault comes back without readings; its message then goes on each reading as its error.
+            if (output.MetersReadings == null)
+                ErrorService.SetMeterReadingsError(readings, new ReadingQuality(new Error(output.ResponseMessage), SystemIdentifierCode.DALRETEC));
+            res = output.MetersReadings?[0].Readings ?? readings;
             // Every reading starts with the same attempt budget. The first retry uses one unit,
             // and SingleGetSetAction spends the rest.
             var retryAttempts = new int[readings.Count];

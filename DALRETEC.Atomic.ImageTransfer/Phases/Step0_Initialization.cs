@@ -237,7 +237,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
             }
             return false;
         }
-        private async Task<bool>  StartMethodGetImageTransferredBlocksStatus(int stepnum)
+        private async Task<bool>  StartMethodGetImageTransferredBlocksStatus(int stepnum, int countOfTry = 1)
         {
             try
             {
@@ -288,13 +288,15 @@ namespace DALRETEC.Atomic.ImageTransfer.Phases
                 }
 
                 // Missing blocks are resent, then the check repeats recursively until nothing is
-                // missing.
+                // missing, at most Step3_4FirmwareUpgradeRetry checks in all.
                 if (FailedBLocks.Count > 0)
                 {
                     try
                     {
                         await sendBlocks(FailedBLocks, stepnum);
-                        return await StartMethodGetImageTransferredBlocksStatus(4);
+                        if (countOfTry >= Common.ConfigurableConsts.Step3_4FirmwareUpgradeRetry)
+                            return false;
+                        return await StartMethodGetImageTransferredBlocksStatus(4, countOfTry + 1);
                     }
                     catch (System.Exception e2) { throw new System.Exception("for paeini FailedBLocks.Count " + FailedBLocks.Count); }
                 }

@@ -100,8 +100,8 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                 }
                 logger.log(imageTransferResultDetail.meter, Step2progResult, false);
 
-                // countOfTry is incremented but never bounds the loop; it repeats until the check
-                // returns true.
+                // countOfTry bounds the loop: it repeats until the check returns true or
+                // Step3_4FirmwareUpgradeRetry checks have failed.
                 int countOfTry = 0;
                 bool result;
                 do
@@ -111,7 +111,7 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
                        result = await new Step4_ClientChecksCompletenessOfImage(meterImage, imageTransferResultDetail.meter, imageTransferInput.guidImageTransferInput, logger).
                             start(Step4_ClientChecksCompletenessOfImage.CompletenessMethdod.GetImageTransferredBlocksStatus);
                     countOfTry++;
-                } while (!result );
+                } while (!result && countOfTry < Common.ConfigurableConsts.Step3_4FirmwareUpgradeRetry);
                 var step4Ret = new ProgressiveResult("Step 4 ");
 
                 step4Ret.success = result;
@@ -163,16 +163,22 @@ namespace DALRETEC.Atomic.ImageTransfer.Services
 
                 var Step4 = new Step4_ClientChecksCompletenessOfImage(meterImage, imageTransferResultDetail.meter, imageTransferInput.guidImageTransferInput, logger);
                     bool result;
-                    // Loops until every block is reported received, with no limit on attempts.
+                    int countOfTry = 0;
+                    // Loops until every block is reported received, at most Step3_4FirmwareUpgradeRetry times.
                     do
                     {
                          result = await Step4.start(Step4_ClientChecksCompletenessOfImage.CompletenessMethdod.GetImageTransferredBlocksStatus);
-                    } while (!result);
+                         countOfTry++;
+                    } while (!result && countOfTry < Common.ConfigurableConsts.Step3_4FirmwareUpgradeRetry);
 
                     var step4Ret=new ProgressiveResult("Step 4 ");
 
-                    // Always true, since the loop above only exits on success.
-                    step4Ret.success = true;
+                    step4Ret.success = result;
+                    if (!result)
+                    {
+                        logger.log(imageTransferResultDetail.meter, step4Ret, true);
+                        return;
+                    }
 
                     logger.log(imageTransferResultDetail.meter, step4Ret, false);
                 

@@ -34,6 +34,9 @@ namespace DALRETEC.Atomic.Servers.Protocols
             catch (Exception ex)
             {
                 Debug.WriteLine(AppDomain.GetCurrentThreadId().ToString("x2") + " " + System.Threading.Thread.CurrentThread.Name + " Data Notification UnsuccessFully Exit and Connection released because of " + ex.Message);
+                // The notifying meter is held in no connected list, so its own connection is closed
+                // here; a datagram's is the datagram read, not the listener.
+                MeterParent.meterProtcol.ConManager.killTheConnections();
             }
         }
 

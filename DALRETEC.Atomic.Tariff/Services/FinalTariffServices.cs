@@ -36,19 +36,24 @@ namespace DALRETEC.Atomic.Tariff.Services
                 {
 
 
-                    // Exceptions in these fire-and-forget tasks are never observed, so a meter
-                    // that throws leaves no result.
+                    // A meter whose task throws gets a failed result with the exception's message.
                     _ = Task.Run(
                         async () =>
                         {
-
-                            IScriptTableManager scriptTableManager = tariffComponentsFactory
-                           .createScriptTableManager(meter, tariffParameter.ProcedureVersion);
-                            Models.MeterTariffParameter meterTariffParameter =
-                           tariffComponentsFactory.createCastTarrifParameter(meter, scriptTableManager)
-                           .Cast(tariffParameter);
-                            await new TariffServices(tariffComponentsFactory.createTariffLogger(meter, tariffParameter.RequestId, "ASYNC"), scriptTableManager)
-                             .SetMeterTariffs(tariffParameter.RequestId, meterTariffParameter, meter);
+                            try
+                            {
+                                IScriptTableManager scriptTableManager = tariffComponentsFactory
+                               .createScriptTableManager(meter, tariffParameter.ProcedureVersion);
+                                Models.MeterTariffParameter meterTariffParameter =
+                               tariffComponentsFactory.createCastTarrifParameter(meter, scriptTableManager)
+                               .Cast(tariffParameter);
+                                await new TariffServices(tariffComponentsFactory.createTariffLogger(meter, tariffParameter.RequestId, "ASYNC"), scriptTableManager)
+                                 .SetMeterTariffs(tariffParameter.RequestId, meterTariffParameter, meter);
+                            }
+                            catch (Exception e)
+                            {
+                                tariffComponentsFactory.createTariffLogger(meter, tariffParameter.RequestId, "ASYNC").log(false, " Tariff Setup Failed " + e.Message);
+                            }
                         }
                     );
                 }

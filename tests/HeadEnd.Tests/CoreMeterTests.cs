@@ -9,6 +9,7 @@ using DALRETEC.Atomic.Common;
 using DALRETEC.Atomic.Core.CosemApdus.CosemApduBaseClasses;
 using DALRETEC.Atomic.Core.CosemApdus.XdlmsApduChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.Meter;
+using DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren;
 using DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcLibs;
 using DALRETEC.Atomic.Core.Services;
 using Xunit;
@@ -146,6 +147,36 @@ namespace HeadEnd.Tests
             var frame = Hex("A011214132" + "61EE" + "E6E6000501024F08" + "CEDA");
             Assert.Equal(0x61EE, FCS16.CountFCS16(frame, 0, 5));
             Assert.Equal(0xCEDA, FCS16.CountFCS16(frame, 0, 15));
+        }
+
+        [Fact]
+        public async Task ACipheredOldHxeMeterWhosePublicAssociationIsRejectedStaysCiphered()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (var far = new TcpClient())
+            {
+                far.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                far.ReceiveTimeout = 5000;
+                var meter = (OldHxeMeter)new MeterFactory().createMeter(listener.AcceptSocket(), "OLDHXE");
+                listener.Stop();
+                meter.meterExtractedSerial = "HXE100000042";
+                await meter.GetMrid();
+                meter.meterInfo.LlsPassword = Utility.FillBytesbyAsciiString("00000000");
+                meter.meterInfo.CipheringEnabled = true;
+
+                var association = meter.MakeLlsOrHlsAssociationAsync();
+                var header = new byte[8];
+                for (int got = 0; got < 8; got += far.GetStream().Read(header, got, 8 - got)) { }
+                far.GetStream().Read(new byte[header[6] * 256 + header[7]], 0, header[6] * 256 + header[7]);
+                // the public association is rejected (permanent)
+                var aare = Hex("6129A109060760857405080101A203020101A305A103020100BE10040E0800065F1F040000181F04000007");
+                var frame = Hex("000100010010" + aare.Length.ToString("X4")).Concat(aare).ToArray();
+                far.GetStream().Write(frame, 0, frame.Length);
+
+                Assert.NotEqual(AssociationResult.MeterAssociationResult.Accepted, (await association).result);
+                Assert.True(meter.meterInfo.CipheringEnabled);
+            }
         }
 
         [Fact]

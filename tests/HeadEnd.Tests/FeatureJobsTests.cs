@@ -130,6 +130,31 @@ namespace HeadEnd.Tests
                 Assert.DoesNotContain("000060030AFF", Hex(meter.Value(9, "00000A0164FF", 2)));
                 Assert.Equal("010102031200010905FFFF0CFEFF1102", Hex(meter.Value(11, "00000B0001FF", 2)));
             });
+            // an async setup the meter's script table cannot take (more rate codes in a day than script
+            // identifiers) reaches the master as a failed result
+            await WithMeter("ABC1000100000036", async meter =>
+            {
+                var tariff = Tariff(meter);
+                tariff.syncAsync = MdmRequestSyncAsyncType.Async;
+                tariff.Days[0].RegistersSwitchs = Enumerable.Range(1, 32).Select(i => new RegistersSwitchDTO { Time = $"00:{i:00}:00", registerRateCodes = new List<RegisterRateCode> { new RegisterRateCode { registerId = 1, RateCode = i.ToString("X2") } } }).ToList();
+
+                await new AtomicService().TariffSetup(tariff, Pass);
+
+                var failed = WaitFor(() => master.Responses.ToArray().OfType<TariffResultDetail>().FirstOrDefault(d => d.RequestId == tariff.RequestId));
+                Assert.NotNull(failed);
+                Assert.False(failed.IsSuccessful);
+            });
+            // procedure 1.3 on an EAA meter: a relay DISCONNECT in a tariff switch writes the control state disconnected (0)
+            await WithMeter("EAA1000100000035", async meter =>
+            {
+                var tariff = Tariff(meter);
+                tariff.ProcedureVersion = "1.3";
+                tariff.Days[0].RegistersSwitchs[1].registerRateCodes.Add(new RegisterRateCode { registerId = 3, RateCode = "DISCONNECT" });
+
+                Assert.True((await new AtomicService().TariffSetup(tariff, Pass)).TariffResultDetails.Single().IsSuccessful);
+                // disconnect control 0.0.96.3.10.255 attribute 3, enum 0
+                Assert.Contains("1200460906000060030AFF0F031600", Hex(meter.Value(9, "00000A0164FF", 2)));
+            });
         }
 
         [Fact]
@@ -265,6 +290,26 @@ namespace HeadEnd.Tests
                 // then image_verify and image_activate
                 Assert.Equal(new[] { "ACTION 18 " + Image + " 3 0F00", "ACTION 18 " + Image + " 4 0F00" }, sent.Skip(5));
             });
+            // a meter that never reports its blocks received: the checks end and the transfer ends failed
+            await WithMeter("ABC1000100000034", async meter =>
+            {
+                const string Image = "00002C0000FF";
+                meter.Hold(18, Image, 2, DlmsMeterStandIn.DoubleLongUnsigned(16));
+                meter.Hold(18, Image, 3, new byte[] { 0x04, 0x03, 0x00 });
+                var input = new ImageTransferInput
+                {
+                    firmware = new Firmware { imageIdentifier = "4657303031", imageBytes = Enumerable.Range(0, 40).Select(i => (byte)i).ToList() },
+                    meterActivationInfos = new List<MeterActivationInfo> { new MeterActivationInfo { meter = DlmsMeter(meter), immediately = true } },
+                    guidImageTransferInput = Guid.NewGuid(),
+                };
+
+                await new AtomicService().ImageTransfer(input, Pass);
+
+                var finished = WaitFor(() => master.Responses.ToArray().OfType<ImageTransferResultDetail>().FirstOrDefault(d => d.parentGuid == input.guidImageTransferInput && d.TotallyFinished));
+                Assert.NotNull(finished);
+                Assert.False(finished.progressiveResults.Single().success);
+                Assert.DoesNotContain("ACTION 18 " + Image + " 3 0F00", meter.Received);
+            });
         }
 
         [Fact]
@@ -328,6 +373,11 @@ namespace HeadEnd.Tests
                 var now = DateTime.Now;
                 // an octet-string date-time: year (high byte first), month, day of today
                 Assert.Equal("090C" + now.Year.ToString("X4") + now.Month.ToString("X2") + now.Day.ToString("X2"), Hex(meter.Value(8, "0000010000FF", 2)).Substring(0, 12));
+
+                // a meter sent with no readings gets the one reading the sync writes, as with none given
+                input.MetersReadings[0].Readings = new List<Reading>();
+                var answer = await new AtomicService().ClockSync(input, Pass);
+                Assert.Single(answer.MetersReadings[0].Readings);
             });
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Net;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -254,6 +255,18 @@ namespace HeadEnd.Tests
                 Assert.NotNull(pushed);
                 Assert.Equal("0000190900ff", pushed.eventOfMeter);
                 Assert.Contains("42", pushed.meterData);
+            }
+            if (datagram)
+                return;
+            // a frame that is no notification fails the connection, and the head-end closes it
+            using (var client = new TcpClient(AddressFamily.InterNetworkV6))
+            {
+                client.Connect(IPAddress.IPv6Loopback, (int)DataNotificationListenPorts.PortTFC);
+                client.ReceiveTimeout = 10000;
+                // a get-response (double-long-unsigned 42) in the wrapper
+                var frame = FoundationTests.Hex("0001000100660009" + "C401C100060000002A");
+                client.GetStream().Write(frame, 0, frame.Length);
+                Assert.Equal(0, client.GetStream().Read(new byte[1], 0, 1));
             }
         }
     }

@@ -207,9 +207,8 @@ namespace DALRETEC.Atomic.Tariff.Phases.TarrifsPhase
                         }
                         else if (mScriptAction.ConnectDisconnectRateCode.ToUpper() == "DISCONNECT")
                         {
-                            // Here DISCONNECT is sent as 2, while the identifier 9 rule above
-                            // sends 0.
-                            actionSpecification_.parameter = new TLV(disconnectControl.controlState.dataType, 1, ((byte)2));
+                            // DISCONNECT is sent as 0, as the reserved disconnect script above sends it.
+                            actionSpecification_.parameter = new TLV(disconnectControl.controlState.dataType, 1, ((byte)0));
                         }
 
                         actionSpecification_List.Add(actionSpecification_);

@@ -49,9 +49,9 @@ namespace Hes.Models.ConfigDevices.ResultLogger
         {
             try
             {
-                // Uses the same lock object as the connect/disconnect logger, so config and relay
-                // result writes are serialized against each other.
-                lock (ClientsRequestManager.Instance.lockconnectDisconnectRequests)
+                // Uses the config-device lock that the engine holds while it clears the sent
+                // results.
+                lock (ClientsRequestManager.Instance.lockconfigDeviceRequests)
                 {
 
                     ClientsRequestManager.Instance.readyConfigDeviceDetails.Add(new ConfigDeviceResultDetail

@@ -95,13 +95,12 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 // built and back on before the counter read.
                 if (meterInfo.CipheringEnabled)
                 {
-                    // Cleared only for the public association. If that association is not
-                    // accepted, the method returns at the next check and the flag stays false.
+                    // Cleared only for the public association, and set again whatever its
+                    // result, so a rejected or failed one leaves the meter ciphered.
                     meterInfo.CipheringEnabled = false;
                     var publicAssociationResult = await AssociationAsync(AuthenticationTypeEnum.LowLevelSecurityLn);
-                    if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
-
                     meterInfo.CipheringEnabled = true;
+                    if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
 
                     // The result is not used here. The call is made inside the public session so
                     // the counter is read before the ciphered association.
@@ -141,8 +140,8 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.DlmsCosemMeterChildren
                 {
                     meterInfo.CipheringEnabled = false;
                     AssociationResult publicAssociationResult = Association(AuthenticationTypeEnum.LowLevelSecurityLn);
-                    if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
                     meterInfo.CipheringEnabled = true;
+                    if (publicAssociationResult.result != AssociationResult.MeterAssociationResult.Accepted) return publicAssociationResult;
 
                     var fcUni = GetSecurityFrameCounterUnicastKey();
 

@@ -47,22 +47,22 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc
         }
 
         /// <summary>
-        /// Computes the checksum over the current buffer contents and pushes it at the front.
+        /// Computes the checksum over the current buffer contents and pushes it at the end.
         /// </summary>
         public void addFcs()
         {
             ushort fcs = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count);
-            buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.Begin);
+            buffer.pushUInt16(fcs, ByteBuffer.BeginEnd.end);
         }
 
         /// <summary>
-        /// Compares the popped value against a checksum taken from the command's bytes, not from
-        /// the received buffer, and throws on any mismatch.
+        /// Pops the trailing checksum and compares it against one taken from the rest of the
+        /// buffer, and throws on any mismatch.
         /// </summary>
         public void removeFcs()
         {
-            ushort fcsRecived = buffer.popUInt16();
-            ushort fcsComputed = FCS16.CountFCS16(command.toByteList().ToArray(), 0, command.toByteList().Count);
+            ushort fcsRecived = buffer.popUInt16(buffer.bytes.Count - 2);
+            ushort fcsComputed = FCS16.CountFCS16(buffer.bytes.ToArray(), 0, buffer.bytes.Count);
             if (fcsRecived != fcsComputed)
                 throw new Exception("Frame Check Sequence(FCS) Problem");
         }

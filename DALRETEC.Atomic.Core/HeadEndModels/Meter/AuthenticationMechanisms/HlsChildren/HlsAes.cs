@@ -64,6 +64,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 InvocationCounter ic = InvocationCounter.fillByBytes(buf.popBytes(4));
                 List<byte> meterHashCtos = buf.bytes;
                 List<byte> T = createCipher(ctos, SC, ic, sysTMeter);
+                if (!meterHashCtos.SequenceEqual(T)) return new AssociationResult() { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
 
                 return new AssociationResult() { result = AssociationResult.MeterAssociationResult.Accepted };
             }
@@ -128,6 +129,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.Meter.AuthenticationMechanisms.HlsC
                 InvocationCounter ic = InvocationCounter.fillByBytes(buf.popBytes(4));
                 List<byte> meterHashCtos = buf.bytes;
                 List<byte> T = createCipher(ctos, SC, ic, sysTMeter);
+                if (!meterHashCtos.SequenceEqual(T)) return new AssociationResult() { result = AssociationResult.MeterAssociationResult.RejectedByMeter };
 
                 return new AssociationResult() { result = AssociationResult.MeterAssociationResult.Accepted };
             }

@@ -20,10 +20,9 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
         {
             buffer.bytes = pdu;
             new FrameFormat(buffer).addHeader();
-            // Both flags are pushed at the front, so the frame starts with two 0x7E bytes and no
-            // closing flag is added.
+            // One flag opens the frame and one closes it.
             new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Begin);
-            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.Begin);
+            new Flag(buffer).addFlag(ByteBuffer.BeginEnd.end);
             return buffer.bytes;
         }
         public List<byte> removeHeaderTrailers(List<byte> MacPacket)

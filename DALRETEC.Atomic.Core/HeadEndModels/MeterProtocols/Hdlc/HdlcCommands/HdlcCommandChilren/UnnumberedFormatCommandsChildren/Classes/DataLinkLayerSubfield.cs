@@ -43,16 +43,15 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
         {
 
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushUInt8(groupIdentifier, ByteBuffer.BeginEnd.Begin);
-            // The length byte is stored as 0 and is never updated from the parameters that are
-            // added.
-            buffer.pushUInt8(Convert.ToByte(groupLength), ByteBuffer.BeginEnd.Begin);
+            buffer.pushUInt8(groupIdentifier, ByteBuffer.BeginEnd.end);
+            // The length byte counts the bytes of all parameters that follow it.
+            groupLength = Convert.ToByte(parameters.Sum(p => p.toByteList().Count));
+            buffer.pushUInt8(Convert.ToByte(groupLength), ByteBuffer.BeginEnd.end);
 
-            // Each push goes to the front, so the byte order comes out reversed, with later
-            // parameters first.
+            // Identifier, length, then the parameters in the order they were added.
             foreach (ParameterField p in parameters)
             {
-                buffer.pushBytes(p.toByteList(), ByteBuffer.BeginEnd.Begin);
+                buffer.pushBytes(p.toByteList(), ByteBuffer.BeginEnd.end);
             }
             return buffer.bytes;
         }

@@ -26,19 +26,19 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
             this.formatIdentifier = formatIdentifier;
         }
         /// <summary>
-        /// Front pushes reverse the order, so the format identifier ends up last. The user data
+        /// The format identifier comes first, then the subfields in order. The user data
         /// subfield is added only when it is not null.
         /// </summary>
         public List<byte> toByteList()
         {
             ByteBuffer buffer = new ByteBuffer();
-            buffer.pushUInt8(formatIdentifier, ByteBuffer.BeginEnd.Begin);
+            buffer.pushUInt8(formatIdentifier, ByteBuffer.BeginEnd.end);
             foreach (var dataLinkLayerSubfield in dataLinkLayerSubfields)
             {
-                buffer.pushBytes(dataLinkLayerSubfield.toByteList(), ByteBuffer.BeginEnd.Begin);
+                buffer.pushBytes(dataLinkLayerSubfield.toByteList(), ByteBuffer.BeginEnd.end);
             }
             if (userDataSubfield != null)
-                buffer.pushBytes(userDataSubfield.toByteList(), ByteBuffer.BeginEnd.Begin);
+                buffer.pushBytes(userDataSubfield.toByteList(), ByteBuffer.BeginEnd.end);
             return buffer.bytes;
         }
 
