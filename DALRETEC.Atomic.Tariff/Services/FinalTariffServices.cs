@@ -6,6 +6,7 @@ using DALRETEC.Atomic.Tariff.Phases.CalendarPhases.SubPhases;
 using DALRETEC.Atomic.Tariff.Phases.SpecialDaysPhase;
 using DALRETEC.Atomic.Tariff.Phases.TarrifsPhase;
 using DALRETEC.Atomic.Tariff.ScriptTableFactoriesAndAbstraction;
+using DALRETEC.Atomic.Tariff.TariffResultLogger;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +41,7 @@ namespace DALRETEC.Atomic.Tariff.Services
                     _ = Task.Run(
                         async () =>
                         {
+                            ITariffLogger tariffLogger = tariffComponentsFactory.createTariffLogger(meter, tariffParameter.RequestId, "ASYNC");
                             try
                             {
                                 IScriptTableManager scriptTableManager = tariffComponentsFactory
@@ -47,12 +49,12 @@ namespace DALRETEC.Atomic.Tariff.Services
                                 Models.MeterTariffParameter meterTariffParameter =
                                tariffComponentsFactory.createCastTarrifParameter(meter, scriptTableManager)
                                .Cast(tariffParameter);
-                                await new TariffServices(tariffComponentsFactory.createTariffLogger(meter, tariffParameter.RequestId, "ASYNC"), scriptTableManager)
+                                await new TariffServices(tariffLogger, scriptTableManager)
                                  .SetMeterTariffs(tariffParameter.RequestId, meterTariffParameter, meter);
                             }
                             catch (Exception e)
                             {
-                                tariffComponentsFactory.createTariffLogger(meter, tariffParameter.RequestId, "ASYNC").log(false, " Tariff Setup Failed " + e.Message);
+                                tariffLogger.log(false, " Tariff Setup Failed " + e.Message);
                             }
                         }
                     );

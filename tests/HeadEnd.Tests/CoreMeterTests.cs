@@ -38,12 +38,12 @@ namespace HeadEnd.Tests
             public readonly DlmsCosemMeter Meter;
             public NetworkStream Stream => far.GetStream();
 
-            public MeterLine()
+            public MeterLine(Func<Socket, DlmsCosemMeter> accept = null)
             {
                 listener.Start();
                 far.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
                 far.ReceiveTimeout = 5000;
-                Meter = new DlmsCosemMeter(listener.AcceptSocket());
+                Meter = (accept ?? (socket => new DlmsCosemMeter(socket)))(listener.AcceptSocket());
             }
 
             /// <summary>
@@ -152,27 +152,18 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task ACipheredOldHxeMeterWhosePublicAssociationIsRejectedStaysCiphered()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            using (var far = new TcpClient())
+            using (var line = new MeterLine(socket => new MeterFactory().createMeter(socket, "OLDHXE")))
             {
-                far.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-                far.ReceiveTimeout = 5000;
-                var meter = (OldHxeMeter)new MeterFactory().createMeter(listener.AcceptSocket(), "OLDHXE");
-                listener.Stop();
+                var meter = (OldHxeMeter)line.Meter;
                 meter.meterExtractedSerial = "HXE100000042";
                 await meter.GetMrid();
                 meter.meterInfo.LlsPassword = Utility.FillBytesbyAsciiString("00000000");
                 meter.meterInfo.CipheringEnabled = true;
 
                 var association = meter.MakeLlsOrHlsAssociationAsync();
-                var header = new byte[8];
-                for (int got = 0; got < 8; got += far.GetStream().Read(header, got, 8 - got)) { }
-                far.GetStream().Read(new byte[header[6] * 256 + header[7]], 0, header[6] * 256 + header[7]);
+                line.ReadFrame();
                 // the public association is rejected (permanent)
-                var aare = Hex("6129A109060760857405080101A203020101A305A103020100BE10040E0800065F1F040000181F04000007");
-                var frame = Hex("000100010010" + aare.Length.ToString("X4")).Concat(aare).ToArray();
-                far.GetStream().Write(frame, 0, frame.Length);
+                line.Answer("6129A109060760857405080101A203020101A305A103020100BE10040E0800065F1F040000181F04000007");
 
                 Assert.NotEqual(AssociationResult.MeterAssociationResult.Accepted, (await association).result);
                 Assert.True(meter.meterInfo.CipheringEnabled);

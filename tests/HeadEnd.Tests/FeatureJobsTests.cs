@@ -249,10 +249,16 @@ namespace HeadEnd.Tests
         [Fact]
         public async Task AnImageTransferInitiatesSendsTheBlocksVerifiesAndActivates()
         {
+            const string Image = "00002C0000FF";
+            var image = Enumerable.Range(0, 40).Select(i => (byte)i).ToList();
+            Func<DlmsMeterStandIn, ImageTransferInput> Input = meter => new ImageTransferInput
+            {
+                firmware = new Firmware { imageIdentifier = "4657303031", imageBytes = image },
+                meterActivationInfos = new List<MeterActivationInfo> { new MeterActivationInfo { meter = DlmsMeter(meter), immediately = true } },
+                guidImageTransferInput = Guid.NewGuid(),
+            };
             await WithMeter("ABC1000100000024", async meter =>
             {
-                const string Image = "00002C0000FF";
-                var image = Enumerable.Range(0, 40).Select(i => (byte)i).ToList();
                 // image_block_transfer parameter: structure { block number double-long-unsigned, block octet-string }
                 Func<string, string> parameter = line => line.Split(' ')[4];
                 Func<string, int> blockNumber = line => Convert.ToInt32(parameter(line).Substring(6, 8), 16);
@@ -265,12 +271,7 @@ namespace HeadEnd.Tests
                     if (line.StartsWith("ACTION 18 " + Image + " 2 "))
                         meter.Hold(18, Image, 3, new byte[] { 0x04, 0x03, status |= (byte)(0x80 >> blockNumber(line)) });
                 };
-                var input = new ImageTransferInput
-                {
-                    firmware = new Firmware { imageIdentifier = "4657303031", imageBytes = image },
-                    meterActivationInfos = new List<MeterActivationInfo> { new MeterActivationInfo { meter = DlmsMeter(meter), immediately = true } },
-                    guidImageTransferInput = Guid.NewGuid(),
-                };
+                var input = Input(meter);
 
                 var result = await new AtomicService().ImageTransfer(input, Pass);
 
@@ -293,15 +294,9 @@ namespace HeadEnd.Tests
             // a meter that never reports its blocks received: the checks end and the transfer ends failed
             await WithMeter("ABC1000100000034", async meter =>
             {
-                const string Image = "00002C0000FF";
                 meter.Hold(18, Image, 2, DlmsMeterStandIn.DoubleLongUnsigned(16));
                 meter.Hold(18, Image, 3, new byte[] { 0x04, 0x03, 0x00 });
-                var input = new ImageTransferInput
-                {
-                    firmware = new Firmware { imageIdentifier = "4657303031", imageBytes = Enumerable.Range(0, 40).Select(i => (byte)i).ToList() },
-                    meterActivationInfos = new List<MeterActivationInfo> { new MeterActivationInfo { meter = DlmsMeter(meter), immediately = true } },
-                    guidImageTransferInput = Guid.NewGuid(),
-                };
+                var input = Input(meter);
 
                 await new AtomicService().ImageTransfer(input, Pass);
 
