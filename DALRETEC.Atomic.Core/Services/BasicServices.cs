@@ -282,15 +282,35 @@ namespace DALRETEC.Atomic.Core.Services
                 }
             }
             new DebugFileLogger { logFilePath = "GetsRequestedIDs" }.writeEntry(sb.ToString());
-            // Fire-and-forget: the task is not awaited, so an exception inside
-            // getSetActionRequests never reaches this caller. ConfigureAwait on an unawaited task
-            // has no effect.
-            Task.Run(async () => await new MetersRequestsProcess().getSetActionRequests(inputParam, mdmBasicRequestType)).ConfigureAwait(false);
+            // Fire-and-forget: the task is not awaited, so a failure is sent back to the master by
+            // BackgroundGetSetAction, not to this caller. ConfigureAwait on an unawaited task has
+            // no effect.
+            Task.Run(() => BackgroundGetSetAction(inputParam, mdmBasicRequestType)).ConfigureAwait(false);
             // This log is written as soon as the background work is scheduled, not when it
             // finishes.
             new DebugFileLogger { logFilePath = "FinitoGetsRequestedIDs" }.writeEntry(sb.ToString());
 
             return Task.FromResult(new HeadEndBasicRequests(inputParam).ReturnAsyncRegistrationMessageToMdm());
+        }
+
+        /// <summary>
+        /// The background processing of both async kinds. Each meter's machine reports its own
+        /// result, so what throws here comes before any machine ran: every reading then goes to
+        /// the master with the message, as a sync request answers with a SingleError.
+        /// </summary>
+        private static async Task BackgroundGetSetAction(HeadEndServiceParameter inputParam, MdmBasicRequestType mdmBasicRequestType)
+        {
+            try
+            {
+                await new MetersRequestsProcess().getSetActionRequests(inputParam, mdmBasicRequestType);
+            }
+            catch (Exception ex)
+            {
+                var readings = inputParam.MetersReadings.SelectMany(meterReadings => meterReadings.Readings).ToList();
+                readings.ForEach(rd => rd.mdmBasicRequestType = mdmBasicRequestType);
+                ErrorService.SetMeterReadingsError(readings, new ReadingQuality(new Error(ex.Message), SystemIdentifierCode.DALRETEC));
+                await RabbitMq.Sender.RabbitSender.Senders["ASYNC_BASIC_RESPONSES"][0].Send(readings);
+            }
         }
 
         #endregion

@@ -27,9 +27,9 @@ namespace DALRETEC.Atomic.Core.Services
                     reading.SetTLV = true;
                 }
             }
-            // Fire-and-forget, as in external async: a failure inside getSetActionRequests does
-            // not reach this caller.
-            Task.Run(async () => await new MetersRequestsProcess().getSetActionRequests(inputParam, mdmBasicRequestType));
+            // Fire-and-forget, as in external async: a failure is sent back to the master by
+            // BackgroundGetSetAction, not to this caller.
+            Task.Run(() => BackgroundGetSetAction(inputParam, mdmBasicRequestType));
 
             return Task.FromResult(new HeadEndBasicRequests(inputParam).ReturnAsyncRegistrationMessageToMdm());
         }

@@ -133,29 +133,43 @@ namespace HeadEnd.Tests
                 var ack = await new AtomicService().ActionMetersReadings(input, Pass);
 
                 Assert.Equal(ResponseTypeEnum.AsyncAcknoledge, ack.ResponseType);
-                long id = ack.MetersReadings[0].Readings[0].ReadingId;
                 // both async kinds of a DLMS meter are published by SendBackExternalAsyncsResults
-                var factory = new ConnectionFactory { HostName = "localhost", UserName = "guest", Password = "guest" };
-                using (var connection = factory.CreateConnection())
-                using (var channel = connection.CreateModel())
-                {
-                    var sent = WaitFor(() =>
-                    {
-                        BasicGetResult message;
-                        while ((message = channel.BasicGet("ASYNC_BASIC_RESPONSES", true)) != null)
-                        {
-                            var reading = JArray.Parse(Encoding.UTF8.GetString(message.Body.ToArray())).FirstOrDefault(r => (long)r["ReadingId"] == id);
-                            if (reading != null)
-                                return reading;
-                        }
-                        return null;
-                    });
+                var sent = AsyncResult(ack.MetersReadings[0].Readings[0].ReadingId);
 
-                    Assert.NotNull(sent);
-                    Assert.Contains("ACTION 70 0000600300FF 2 0F00", meter.Received);
-                    Assert.Equal("success", (string)sent["LatestReadingQualities"].Last["Comment"]["errorString"], StringComparer.OrdinalIgnoreCase);
-                }
+                Assert.NotNull(sent);
+                Assert.Contains("ACTION 70 0000600300FF 2 0F00", meter.Received);
+                Assert.Equal("success", (string)sent["LatestReadingQualities"].Last["Comment"]["errorString"], StringComparer.OrdinalIgnoreCase);
             });
+            // a meter sent without its connection interface: no machine can start, the reading is still answered
+            var unreachable = new HeadEndServiceParameter
+            {
+                RequestType = RequestTypeEnum.InternalAsync,
+                MetersReadings = new List<AmeterReadings> { new AmeterReadings { Meter = new Meter { Name = "ABC1000100000019" }, Readings = new List<Reading> { Reading(70, "0000600300FF", 2, "<Simple Type=\"integer\"><Val>0</Val></Simple>") }, ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>() } },
+            };
+
+            var failed = AsyncResult((await new AtomicService().ActionMetersReadings(unreachable, Pass)).MetersReadings[0].Readings[0].ReadingId);
+
+            Assert.Contains("MeterConnectionInterface for Meter = ABC1000100000019", (string)failed?["LatestReadingQualities"].Last["Comment"]["errorString"]);
+        }
+
+        static JToken AsyncResult(long id)
+        {
+            var factory = new ConnectionFactory { HostName = "localhost", UserName = "guest", Password = "guest" };
+            using (var connection = factory.CreateConnection())
+            using (var channel = connection.CreateModel())
+            {
+                return WaitFor(() =>
+                {
+                    BasicGetResult message;
+                    while ((message = channel.BasicGet("ASYNC_BASIC_RESPONSES", true)) != null)
+                    {
+                        var reading = JArray.Parse(Encoding.UTF8.GetString(message.Body.ToArray())).FirstOrDefault(r => (long)r["ReadingId"] == id);
+                        if (reading != null)
+                            return reading;
+                    }
+                    return null;
+                });
+            }
         }
 
         [Fact]

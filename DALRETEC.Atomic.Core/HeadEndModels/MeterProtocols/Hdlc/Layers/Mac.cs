@@ -30,8 +30,11 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.Layers
             try
             {
                 buffer.bytes = MacPacket;
-                // Checks only a single flag byte taken by popUInt8.
+                // Takes off what addHeaderTrailers put on: the opening flag, the frame format byte
+                // and the closing flag.
                 new Flag(buffer).removeFlag();
+                buffer.popUInt8();
+                new Flag(buffer).controlFlag(buffer.popUInt8(buffer.bytes.Count - 1));
                 return buffer.bytes;
             }
             catch (Exception ex)

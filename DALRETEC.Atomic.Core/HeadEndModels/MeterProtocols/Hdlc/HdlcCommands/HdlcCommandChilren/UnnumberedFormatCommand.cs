@@ -28,14 +28,14 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
 
         #region 
         /// <summary>
-        /// Serialises only the information field. Throws if no information field was set, as with
-        /// Ua and Disc built by their own constructors.
+        /// Serialises only the information field. A command without one, as Ua and Disc built by
+        /// their own constructors, has no bytes.
         /// </summary>
         public override List<byte> toByteList()
         {
             try
             {
-                return informationField.toByteList();
+                return informationField == null ? new List<byte>() : informationField.toByteList();
             }
             catch (Exception ex)
             {

@@ -10,7 +10,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
     public class Disc : UnnumberedFormatCommand
     {
         /// <summary>
-        /// Has no information field, so toByteList throws as for Ua.
+        /// Has no information field, so toByteList gives no bytes, as for Ua.
         /// </summary>
         public Disc() : base()
         {

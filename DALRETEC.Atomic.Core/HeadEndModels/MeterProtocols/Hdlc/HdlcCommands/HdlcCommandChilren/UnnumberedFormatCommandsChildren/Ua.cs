@@ -9,7 +9,7 @@ namespace DALRETEC.Atomic.Core.HeadEndModels.MeterProtocols.Hdlc.HdlcCommands.Hd
     public class Ua : UnnumberedFormatCommand
     {
         /// <summary>
-        /// Sets no information field, so toByteList throws for this command.
+        /// Sets no information field, so toByteList gives no bytes for this command.
         /// </summary>
         public Ua() : base()
         {
