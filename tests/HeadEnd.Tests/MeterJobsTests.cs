@@ -139,17 +139,15 @@ namespace HeadEnd.Tests
                 Assert.NotNull(sent);
                 Assert.Contains("ACTION 70 0000600300FF 2 0F00", meter.Received);
                 Assert.Equal("success", (string)sent["LatestReadingQualities"].Last["Comment"]["errorString"], StringComparer.OrdinalIgnoreCase);
+
+                // the meter sent without its connection interface: no machine can start, the reading is still answered
+                var unreachable = Request(meter, RequestTypeEnum.InternalAsync, 70, "0000600300FF", 2, "<Simple Type=\"integer\"><Val>0</Val></Simple>");
+                unreachable.MetersReadings[0].Meter.meterConnectionInterface = null;
+
+                var failed = AsyncResult((await new AtomicService().ActionMetersReadings(unreachable, Pass)).MetersReadings[0].Readings[0].ReadingId);
+
+                Assert.Contains("MeterConnectionInterface for Meter = ABC1000100000013", (string)failed?["LatestReadingQualities"].Last["Comment"]["errorString"]);
             });
-            // a meter sent without its connection interface: no machine can start, the reading is still answered
-            var unreachable = new HeadEndServiceParameter
-            {
-                RequestType = RequestTypeEnum.InternalAsync,
-                MetersReadings = new List<AmeterReadings> { new AmeterReadings { Meter = new Meter { Name = "ABC1000100000019" }, Readings = new List<Reading> { Reading(70, "0000600300FF", 2, "<Simple Type=\"integer\"><Val>0</Val></Simple>") }, ServerInTheMiddleInfos = new List<ServerInTheMiddleInfo>() } },
-            };
-
-            var failed = AsyncResult((await new AtomicService().ActionMetersReadings(unreachable, Pass)).MetersReadings[0].Readings[0].ReadingId);
-
-            Assert.Contains("MeterConnectionInterface for Meter = ABC1000100000019", (string)failed?["LatestReadingQualities"].Last["Comment"]["errorString"]);
         }
 
         static JToken AsyncResult(long id)
